@@ -1,0 +1,9 @@
+/// <summary>
+/// Implicit values; reordering shifts them.
+/// </summary>
+public enum FSMType
+{
+	BeginnerTutorial,
+	AdvancedTutorial,
+	PinataBreaker
+}

@@ -1,0 +1,8 @@
+/// <summary>
+/// SimpleLookAt is 0 and is the default.
+/// </summary>
+public enum FaceCameraType
+{
+    SimpleLookAt,
+    CameraForward
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+/// <summary>
+/// A store gear type with no behaviour beyond StoreGear.
+/// </summary>
+public class GameModeGear : StoreGear {
+}

@@ -1,0 +1,14 @@
+using UnityEngine;
+
+/// <summary>
+/// Starts at 1, so a default 0 matches no formula.
+/// </summary>
+public enum HeuristicFormula
+{
+    Manhattan = 1,
+    MaxDXDY = 2,
+    DiagonalShortCut = 3,
+    Euclidean = 4,
+    EuclideanNoSQR = 5,
+    Custom1 = 6
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+/// <summary>
+/// Normal is 0 and is the default.
+/// </summary>
+public enum HitTypeDetail
+{
+    Normal,
+    Electric,
+    Poison,
+}

@@ -1,0 +1,9 @@
+/// <summary>
+/// HorizontalAxis is 0 and is the default.
+/// </summary>
+public enum InputType
+{
+	HorizontalAxis,
+	VerticalAxis,
+	Button
+}

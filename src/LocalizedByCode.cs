@@ -1,0 +1,9 @@
+using Pathfinding;
+using UnityEngine;
+
+/// <summary>
+/// Empty marker component.
+/// </summary>
+public class LocalizedByCode : MonoBehaviour
+{
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// A marker attribute with no members of its own.
+/// </summary>
+public class LocalizedNameAttribute : PropertyAttribute
+{
+}

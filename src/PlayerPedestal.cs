@@ -1,0 +1,9 @@
+using UnityEngine;
+
+/// <summary>
+/// Marks a pedestal with the PlayerIndex it belongs to.
+/// </summary>
+public class PlayerPedestal : MonoBehaviour 
+{
+	public PlayerIndex player;
+}
