@@ -1,8 +1,6 @@
 using UnityEngine;
 using System.Collections;
-using BeardedManStudios.Network;
 using Rewired;
-using UnityEngine.PS4;
 
 public class AgreementsMenuView : BaseMenuView
 {

@@ -1,10 +1,8 @@
-using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 using System.Collections.Generic;
 using Rewired;
 using System;
-using Skullgirls;
 using UnityEngine.SceneManagement;
 /// <summary>
 /// Per-player input state shared by concrete input sources. Holds this frame's and last frame's

@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using Rewired;
-using IngameDebugConsole;
 
 /// <summary>
 /// Keeps two stacks, pages and dialogs layered over them. Only the top of the dialog stack, or else

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Nordevex.Extension;
 using UnityEngine;
 using UnityEngine.Audio;
 

@@ -1,4 +1,3 @@
-using com.ootii.Actors.LifeCores;
 using UnityEngine;
 
 public class CharacterMovementState

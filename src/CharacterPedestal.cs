@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using AssetBundles;
-using DarkTonic.MasterAudio;
 using Rewired;
 using UnityEngine;
 using UnityEngine.UI;

@@ -2,7 +2,6 @@ using System;
 using BeldeTec.Core;
 using Steamworks;
 using UnityEngine;
-using UnityLocalization;
 
 /// <summary>
 /// Stats tab: shows the player's online stats, favourite hero and rank, or a waiting panel until

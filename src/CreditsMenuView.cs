@@ -1,5 +1,4 @@
 using UnityEngine;
-using EnhancedHeroWarz.Core;
 
 /// <summary>
 /// The Credits Scene

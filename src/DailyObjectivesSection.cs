@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using UnityLocalization;
 
 /// <summary>
 /// Daily objectives tab: fetches today's objectives, then shows a countdown to the next reset and

@@ -1,5 +1,4 @@
 using UnityEngine;
-using ControllerExtensions;
 
 public class DrifterCharacter : BrawlerCharacter {
 

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using Movement;
 
 public class EnterRage : SimpleCustomMoveLogic
 {

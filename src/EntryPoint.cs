@@ -7,7 +7,6 @@ using BeldeTec.Core;
 using Steamworks;
 using Brawlout;
 using Brawlout.Multiplayer;
-using Brawlout.ApiServices;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 

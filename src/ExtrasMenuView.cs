@@ -1,5 +1,4 @@
 using UnityEngine;
-using EnhancedHeroWarz.Core;
 /// <summary>
 /// Extras screen; visibility follows the view's own GameObject active state.
 /// </summary>

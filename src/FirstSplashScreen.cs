@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using BestHTTP;
 using UnityEngine;
 using Random = System.Random;
 

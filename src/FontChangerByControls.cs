@@ -1,5 +1,4 @@
 using UnityEngine;
-using EnhancedHeroWarz.Controllers;
 /// <summary>
 /// Shows a button prompt either as keyboard text or as a glyph in a controller-specific bitmap
 /// font; exactly one of the two is visible afterwards.

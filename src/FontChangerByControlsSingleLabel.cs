@@ -1,5 +1,4 @@
 using UnityEngine;
-using EnhancedHeroWarz.Controllers;
 /// <summary>
 /// Single-label variant: the same label takes the text and the controller font for any device,
 /// keyboard included.

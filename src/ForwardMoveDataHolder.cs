@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 
-using ControllerExtensions;
 using UnityEngine;
 
 public class ForwardMoveDataHolder

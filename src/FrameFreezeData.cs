@@ -1,5 +1,4 @@
 using System;
-using ControllerExtensions;
 using UnityEngine;
 
 public class FrameFreezeData

@@ -1,6 +1,4 @@
 using UnityEngine;
-using HnSF.Input;
-using Tools;
 
 /// <summary>
 /// Plain data holder with no serialization of its own; inputs and positions are expected to be read

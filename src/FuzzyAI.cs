@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using AForge.Fuzzy;
 using AI4Unity.Fuzzy;
-using Pathfinding;
+using static Pathfinding;
 using UnityEngine;
 
 /// <summary>

@@ -1,5 +1,4 @@
 using System;
-using EnhancedHeroWarz.Core;
 using UnityEngine;
 
 /// <summary>

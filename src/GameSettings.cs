@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Reflection;
-using FENSALIX.Parser;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Rewired;

@@ -1,5 +1,4 @@
 using UnityEngine;
-using EnhancedHeroWarz.Core;
 
 /// <summary>
 /// Goals screen with objective and leaderboard tabs; online tabs are hidden when online features

@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using UnityEngine;
-using MeldeLin;
 
 /// <summary>
 /// This class manages grabbing a victim and breaking out of the grab.

@@ -1,4 +1,3 @@
-using EnhancedHeroWarz.Core;
 using UnityEngine;
 
 /// <summary>

@@ -3,9 +3,7 @@ using System;
 
 using Steamworks;
 
-using WingroveAudio;
 
-using CharacterCreator2D;
 
 
 [Serializable]

@@ -2,8 +2,6 @@ using UnityEngine;
 using System.Collections;
 using Com.LuisPedroFonseca.ProCamera2D;
 using System.Collections.Generic;
-using Assets;
-using ObjectPool;
 
 /// <summary>
 /// Match ends as soon as any controller reaches KillsToWin kills; each controller has one life and

@@ -1,5 +1,4 @@
 using UnityEngine;
-using HnSF;
 using Rewired;
 
 public class ClientLobbyState : BinarySerializable

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using UnityLocalization;
 
 /// <summary>
 /// Mastery titles tab: lists a title per hero that is neither a placeholder nor hidden in the

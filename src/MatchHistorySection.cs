@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using BeldeTec.Core;
 using UnityEngine;
-using UnityLocalization;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 

@@ -5,7 +5,6 @@ using UnityEngine;
 using System.Linq;
 
 using BeldeTec.Core;
-using BeldeTec.Models.Common;
 using Newtonsoft.Json;
 using System.Runtime.CompilerServices;
 

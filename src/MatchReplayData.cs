@@ -1,6 +1,5 @@
 using Newtonsoft.Json;
 using UnityEngine;
-using EModules;
 
 /// <summary>
 /// Binary record of a player's setup change at a given replay frame; fields are written and read in

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using UnityLocalization;
 
 /// <summary>
 /// Base for replay lists: fills in gamer tags for match players, caching them until the section is

@@ -2,8 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Threading;
-using I2.Loc;
-using JetBrains.Annotations;
 using Priority_Queue;
 using UnityEngine;
 using Debug = UnityEngine.Debug;

@@ -1,4 +1,3 @@
-using EasyCharacterMovement;
 using Rewired;
 using Steamworks;
 using UnityEngine;

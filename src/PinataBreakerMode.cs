@@ -1,9 +1,7 @@
 using UnityEngine;
 using System.Collections;
-using ObjectPool;
 using System.Collections.Generic;
 using System;
-using Assets;
 using Com.LuisPedroFonseca.ProCamera2D;
 using AssetBundles;
 

@@ -1,6 +1,6 @@
 using UnityEngine;
 using System.Collections;
-using ObjectPool;
+using static ObjectPool;
 using System.Collections.Generic;
 using Com.LuisPedroFonseca.ProCamera2D;
 using AssetBundles;

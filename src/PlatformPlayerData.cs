@@ -1,4 +1,3 @@
-using Nordevex.Extension;
 using BeldeTec.Core;
 using Newtonsoft.Json;
 using Rewired;
@@ -6,7 +5,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.Profiling;
 
 /// <summary>
 /// A set of information and utilities relevant to a specific platform/player. 

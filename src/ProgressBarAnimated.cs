@@ -1,5 +1,4 @@
 using System.Collections;
-using BeldeTec.Collections;
 using BeldeTec.Core;
 using UnityEngine;
 

@@ -1,7 +1,6 @@
 using EnvironmentManagement.Traps;
 using System.Collections;
 using UnityEngine;
-using static UnityEngine.ParticleSystem;
 
 public class RatPoisonProjectile : ElectricSpearProjectile
 {

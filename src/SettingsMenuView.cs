@@ -1,4 +1,3 @@
-using WCG;
 
 public class SettingsMenuView : TabbedMenuView
 {

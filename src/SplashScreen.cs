@@ -3,7 +3,6 @@ using UnityEngine;
 
 using System;
 
-using WCG;
 
 /// <summary>
 /// Title screen: waits for one confirm press, plays the punch intro, then shows the terms or starts

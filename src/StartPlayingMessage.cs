@@ -1,5 +1,4 @@
 using UnityEngine;
-using MatchActions;
 public class StartPlayingMessage : BinarySerializable
 {
     //data

@@ -4,10 +4,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
-using MonsterLove.StateMachine;
 using Rewired;
-using Anima2D;
-using PlayerInput.Mapping;
 
 public class StoreMenuView : TabbedMenuView
 {

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System;
 using UnityEngine;
-using UnityEngine.EventSystems;
 
 /// <summary>
 /// PC video settings tab: edits work on the live GraphicsSettings and keep a deep copy taken on

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System;
-using UnityEngine.Events;
 using URandom = UnityEngine.Random;
 using Rewired;
 

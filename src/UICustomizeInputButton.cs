@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 
 using Rewired;
-using Rewired.Platforms.Custom;
 
 /// <summary>
 /// A control-remap button: it shows the current binding of one action and pole, and on click polls

@@ -1,7 +1,6 @@
 using UnityEngine;
 
 using Steamworks;
-using UnityEngine.Experimental.GlobalIllumination;
 
 [RequireComponent (typeof(UITexture))]
 public class UIFriendAvatar : MonoBehaviour {

@@ -1,7 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using Brawlout.UI;
-using Maximum.Systems;
 using UnityEngine;
 
 /// <summary>

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Maximum.Systems;
 using UnityEngine;
 
 public class UIInputMappingEntrySingleFont : MonoBehaviour

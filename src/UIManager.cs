@@ -1,7 +1,5 @@
 using UnityEngine;
-using Spine.Unity;
 using UnityEngine.SceneManagement;
-using DG.Tweening;
 
 public class UIManager : MonoBehaviour {
 

@@ -1,4 +1,3 @@
-using BeldeTec.Core.Server;
 using UnityEngine;
 
 /// <summary>

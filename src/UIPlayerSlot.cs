@@ -1,7 +1,5 @@
 using System;
 using UnityEngine;
-using EnhancedHeroWarz.Core;
-using EnhancedHeroWarz.Controllers;
 
 /// <summary>
 /// Lobby slot for one player index; mirrors that player's PlayerSetup onto prompts, name label,

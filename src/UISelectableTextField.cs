@@ -1,5 +1,4 @@
 using UnityEngine;
-using Spine;
 
 [RequireComponent(typeof(UIInput))]
 public class UISelectableTextField : UISelectableWidget {

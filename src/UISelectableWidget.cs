@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.Events;
-using DentedPixel;
 
 /// <summary>
 /// Selectable menu widget that records per-player selection (up to 8 local players) and drives
