@@ -1,0 +1,22 @@
+// Stand-in for the game's backend server: starts BackendServer on the loopback address until Ctrl+C.
+using System;
+using System.Threading;
+
+namespace Backend
+{
+	public static class Program
+	{
+		public static void Main(string[] args)
+		{
+			int port = args.Length > 0 ? int.Parse(args[0]) : BackendServer.DEFAULT_PORT;
+			using (BackendServer server = new BackendServer(port))
+			{
+				server.Start();
+				Console.WriteLine("Backend stand-in listening on ws://127.0.0.1:" + port + "/ (Ctrl+C stops it)");
+				ManualResetEvent stop = new ManualResetEvent(false);
+				Console.CancelKeyPress += (sender, e) => { e.Cancel = true; stop.Set(); };
+				stop.WaitOne();
+			}
+		}
+	}
+}
