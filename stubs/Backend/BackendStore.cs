@@ -33,7 +33,7 @@ namespace Backend
 		}
 
 		/// <summary>Turns a base 64 auth ticket into the player id it was issued to, or null.</summary>
-		public Func<string, string> CheckTicket = ticket => Steamworks.SteamUser.ReadAuthTicket(ticket);
+		public Func<string, string> CheckTicket = ReadSteamTicket;
 
 		private readonly Dictionary<string, PlayerRecord> _players = new Dictionary<string, PlayerRecord>();
 		private readonly List<MatchRecord> _matches = new List<MatchRecord>();
@@ -189,6 +189,22 @@ namespace Backend
 				response["live"] = true;
 			}
 			return null;
+		}
+
+		/// <summary>A ticket the Steam stand-in issued names its owner's Steam id.</summary>
+		private static string ReadSteamTicket(string ticket)
+		{
+			ulong steamId;
+			uint appId;
+			try
+			{
+				byte[] bytes = Convert.FromBase64String(ticket ?? string.Empty);
+				return Steamworks.SteamAuthTicket.TryDecode(bytes, bytes.Length, out steamId, out appId) ? steamId.ToString() : null;
+			}
+			catch (FormatException)
+			{
+				return null;
+			}
 		}
 
 		private PlayerRecord Player(string playerId)
