@@ -32,9 +32,6 @@ namespace Backend
 			public bool Live = true;
 		}
 
-		/// <summary>Turns a base 64 auth ticket into the player id it was issued to, or null.</summary>
-		public Func<string, string> CheckTicket = ReadSteamTicket;
-
 		private readonly Dictionary<string, PlayerRecord> _players = new Dictionary<string, PlayerRecord>();
 		private readonly List<MatchRecord> _matches = new List<MatchRecord>();
 
@@ -73,7 +70,7 @@ namespace Backend
 		{
 			JObject response = new JObject();
 			response["event"] = "AuthenticationResponse";
-			string playerId = CheckTicket((string)request["auth"]);
+			string playerId = ReadSteamTicket((string)request["auth"]);
 			if (playerId == null)
 			{
 				response["error"] = new JObject { { "message", "Invalid auth ticket" } };
@@ -191,7 +188,7 @@ namespace Backend
 			return null;
 		}
 
-		/// <summary>A ticket the Steam stand-in issued names its owner's Steam id.</summary>
+		/// <summary>A base 64 ticket that the Steam stand-in issued names its owner's Steam id; else null.</summary>
 		private static string ReadSteamTicket(string ticket)
 		{
 			ulong steamId;
