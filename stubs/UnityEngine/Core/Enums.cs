@@ -1,0 +1,103 @@
+// Stand-in for small engine enums: HideFlags, SendMessageOptions, Space, RuntimePlatform, SystemLanguage, PrimitiveType.
+using System;
+
+namespace UnityEngine
+{
+	[Flags]
+	public enum HideFlags
+	{
+		None = 0,
+		HideInHierarchy = 1,
+		HideInInspector = 2,
+		DontSaveInEditor = 4,
+		NotEditable = 8,
+		DontSaveInBuild = 16,
+		DontUnloadUnusedAsset = 32,
+		DontSave = 52,
+		HideAndDontSave = 61
+	}
+
+	public enum SendMessageOptions
+	{
+		RequireReceiver = 0,
+		DontRequireReceiver = 1
+	}
+
+	public enum Space
+	{
+		World = 0,
+		Self = 1
+	}
+
+	public enum RuntimePlatform
+	{
+		OSXEditor = 0,
+		OSXPlayer = 1,
+		WindowsPlayer = 2,
+		WindowsEditor = 7,
+		IPhonePlayer = 8,
+		Android = 11,
+		LinuxPlayer = 13,
+		LinuxEditor = 16,
+		PS4 = 25,
+		XboxOne = 27,
+		Switch = 32
+	}
+
+	public enum SystemLanguage
+	{
+		Afrikaans,
+		Arabic,
+		Basque,
+		Belarusian,
+		Bulgarian,
+		Catalan,
+		Chinese,
+		Czech,
+		Danish,
+		Dutch,
+		English,
+		Estonian,
+		Faroese,
+		Finnish,
+		French,
+		German,
+		Greek,
+		Hebrew,
+		Hungarian,
+		Icelandic,
+		Indonesian,
+		Italian,
+		Japanese,
+		Korean,
+		Latvian,
+		Lithuanian,
+		Norwegian,
+		Polish,
+		Portuguese,
+		Romanian,
+		Russian,
+		SerboCroatian,
+		Slovak,
+		Slovenian,
+		Spanish,
+		Swedish,
+		Thai,
+		Turkish,
+		Ukrainian,
+		Vietnamese,
+		ChineseSimplified,
+		ChineseTraditional,
+		Unknown
+	}
+
+	public enum PrimitiveType
+	{
+		Sphere = 0,
+		Capsule = 1,
+		Cylinder = 2,
+		Cube = 3,
+		Plane = 4,
+		Quad = 5
+	}
+}

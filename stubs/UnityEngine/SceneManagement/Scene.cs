@@ -1,0 +1,75 @@
+// Stand-in for UnityEngine.SceneManagement.Scene: a handle to a loaded scene.
+using System.Collections.Generic;
+
+namespace UnityEngine.SceneManagement
+{
+	public struct Scene
+	{
+		private readonly int _handle;
+
+		internal Scene(int handle)
+		{
+			_handle = handle;
+		}
+
+		internal int handle
+		{
+			get { return _handle; }
+		}
+
+		public string name
+		{
+			get
+			{
+				SceneManager.SceneData data = SceneManager.DataOf(_handle);
+				return data == null ? null : data.Name;
+			}
+		}
+
+		public string path
+		{
+			get
+			{
+				SceneManager.SceneData data = SceneManager.DataOf(_handle);
+				return data == null ? null : "Assets/Scenes/" + data.Name + ".unity";
+			}
+		}
+
+		public int buildIndex
+		{
+			get { return -1; }
+		}
+
+		public bool isLoaded
+		{
+			get
+			{
+				SceneManager.SceneData data = SceneManager.DataOf(_handle);
+				return data != null && data.Loaded;
+			}
+		}
+
+		public bool IsValid()
+		{
+			return SceneManager.DataOf(_handle) != null;
+		}
+
+		public int rootCount
+		{
+			get { return GetRootGameObjects().Length; }
+		}
+
+		public GameObject[] GetRootGameObjects()
+		{
+			List<GameObject> roots = new List<GameObject>();
+			foreach (GameObject go in EngineLoop.GameObjects)
+			{
+				if (!go._destroyed && go._sceneHandle == _handle && ReferenceEquals(go.transform.parent, null))
+				{
+					roots.Add(go);
+				}
+			}
+			return roots.ToArray();
+		}
+	}
+}

@@ -1,0 +1,275 @@
+// Stand-in for UnityEngine.SceneManagement.SceneManager: the loaded scenes, loads and unloads; scene content comes from registered builders.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine.SceneManagement
+{
+	public static class SceneManager
+	{
+		internal sealed class SceneData
+		{
+			public int Handle;
+			public string Name;
+			public bool Loaded;
+		}
+
+		private sealed class PendingLoad
+		{
+			public string Name;
+			public LoadSceneMode Mode;
+			public bool Unload;
+			public AsyncOperation Operation;
+		}
+
+		internal const int DontDestroyOnLoadHandle = -1;
+
+		private static readonly SceneData _dontDestroyOnLoad = new SceneData { Handle = DontDestroyOnLoadHandle, Name = "DontDestroyOnLoad", Loaded = true };
+		private static readonly List<SceneData> _loaded = new List<SceneData>();
+		private static readonly List<PendingLoad> _pending = new List<PendingLoad>();
+		private static readonly Dictionary<string, Action<Scene>> _builders = new Dictionary<string, Action<Scene>>();
+		private static int _nextHandle;
+		private static int _activeHandle;
+		private static int _buildingHandle;
+
+		public static event Action<Scene, LoadSceneMode> sceneLoaded;
+
+		public static event Action<Scene> sceneUnloaded;
+
+		/// Stand-in only: the start registers what creates a scene's objects; it runs when that scene loads.
+		/// Objects made by it get Awake and OnEnable after it returns, as a loaded scene's objects do.
+		public static void RegisterSceneContent(string sceneName, Action<Scene> createObjects)
+		{
+			_builders[sceneName] = createObjects;
+		}
+
+		public static int sceneCount
+		{
+			get { return _loaded.Count; }
+		}
+
+		public static Scene GetSceneAt(int index)
+		{
+			if (index < 0 || index >= _loaded.Count)
+			{
+				throw new ArgumentException("Invalid scene index " + index + " (" + _loaded.Count + " scenes loaded)");
+			}
+			return new Scene(_loaded[index].Handle);
+		}
+
+		public static Scene GetActiveScene()
+		{
+			return new Scene(_activeHandle);
+		}
+
+		public static bool SetActiveScene(Scene scene)
+		{
+			if (!scene.isLoaded || scene.handle == DontDestroyOnLoadHandle)
+			{
+				return false;
+			}
+			_activeHandle = scene.handle;
+			return true;
+		}
+
+		public static Scene GetSceneByName(string name)
+		{
+			foreach (SceneData data in _loaded)
+			{
+				if (data.Name == name)
+				{
+					return new Scene(data.Handle);
+				}
+			}
+			return new Scene(0);
+		}
+
+		/// Loads at the start of the next frame, as the engine does.
+		public static void LoadScene(string sceneName)
+		{
+			LoadScene(sceneName, LoadSceneMode.Single);
+		}
+
+		public static void LoadScene(string sceneName, LoadSceneMode mode)
+		{
+			_pending.Add(new PendingLoad { Name = sceneName, Mode = mode, Operation = new AsyncOperation() });
+		}
+
+		public static AsyncOperation LoadSceneAsync(string sceneName)
+		{
+			return LoadSceneAsync(sceneName, LoadSceneMode.Single);
+		}
+
+		public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode)
+		{
+			AsyncOperation op = new AsyncOperation();
+			_pending.Add(new PendingLoad { Name = sceneName, Mode = mode, Operation = op });
+			return op;
+		}
+
+		public static AsyncOperation UnloadSceneAsync(string sceneName)
+		{
+			return UnloadSceneAsync(GetSceneByName(sceneName));
+		}
+
+		public static AsyncOperation UnloadSceneAsync(Scene scene)
+		{
+			if (!scene.isLoaded || _loaded.Count <= 1)
+			{
+				Debug.LogWarning("Cannot unload scene '" + scene.name + "': not loaded, or the only loaded scene.");
+				return null;
+			}
+			AsyncOperation op = new AsyncOperation();
+			_pending.Add(new PendingLoad { Name = scene.name, Unload = true, Operation = op });
+			return op;
+		}
+
+		internal static SceneData DataOf(int handle)
+		{
+			if (handle == DontDestroyOnLoadHandle)
+			{
+				return _dontDestroyOnLoad;
+			}
+			foreach (SceneData data in _loaded)
+			{
+				if (data.Handle == handle)
+				{
+					return data;
+				}
+			}
+			return null;
+		}
+
+		internal static Scene SceneOf(int handle)
+		{
+			return new Scene(handle);
+		}
+
+		/// The scene a new GameObject goes to: the one being built, else the active one (an empty "Untitled" scene if none is loaded).
+		internal static int CreationSceneHandle
+		{
+			get
+			{
+				if (_buildingHandle != 0)
+				{
+					return _buildingHandle;
+				}
+				if (_loaded.Count == 0)
+				{
+					_activeHandle = Add("Untitled").Handle;
+				}
+				return _activeHandle;
+			}
+		}
+
+		private static SceneData Add(string name)
+		{
+			SceneData data = new SceneData { Handle = ++_nextHandle, Name = name, Loaded = true };
+			_loaded.Add(data);
+			return data;
+		}
+
+		/// Called by the frame loop at the start of a frame: does the loads and unloads asked for since the last one.
+		internal static void ProcessPending()
+		{
+			List<PendingLoad> ready = new List<PendingLoad>();
+			foreach (PendingLoad p in _pending.ToArray())
+			{
+				if (p.Unload || p.Operation.allowSceneActivation)
+				{
+					_pending.Remove(p);
+					ready.Add(p);
+				}
+				else
+				{
+					p.Operation.progress = 0.9f;
+				}
+			}
+			foreach (PendingLoad p in ready)
+			{
+				if (p.Unload)
+				{
+					SceneData data = DataOf(GetSceneByName(p.Name).handle);
+					if (data != null)
+					{
+						Unload(data);
+					}
+				}
+				else
+				{
+					Load(p.Name, p.Mode);
+				}
+				p.Operation.Complete();
+			}
+		}
+
+		private static void Load(string name, LoadSceneMode mode)
+		{
+			if (mode == LoadSceneMode.Single)
+			{
+				foreach (SceneData old in _loaded.ToArray())
+				{
+					Unload(old);
+				}
+			}
+			SceneData data = Add(name);
+			if (mode == LoadSceneMode.Single || DataOf(_activeHandle) == null)
+			{
+				_activeHandle = data.Handle;
+			}
+			Scene scene = new Scene(data.Handle);
+			Action<Scene> builder;
+			if (_builders.TryGetValue(name, out builder))
+			{
+				int outer = _buildingHandle;
+				_buildingHandle = data.Handle;
+				Lifecycle.Suspended++;
+				try
+				{
+					builder(scene);
+				}
+				catch (Exception e)
+				{
+					Debug.LogException(e);
+				}
+				finally
+				{
+					Lifecycle.Suspended--;
+					_buildingHandle = outer;
+				}
+				foreach (GameObject root in scene.GetRootGameObjects())
+				{
+					Lifecycle.ActivateTree(root);
+				}
+			}
+			else
+			{
+				Debug.LogWarning("Scene '" + name + "' loads empty: this repo holds no scene content.");
+			}
+			Action<Scene, LoadSceneMode> handler = sceneLoaded;
+			if (handler != null)
+			{
+				handler(scene, mode);
+			}
+		}
+
+		private static void Unload(SceneData data)
+		{
+			Scene scene = new Scene(data.Handle);
+			foreach (GameObject root in scene.GetRootGameObjects())
+			{
+				root.DestroyNow();
+			}
+			data.Loaded = false;
+			_loaded.Remove(data);
+			if (_activeHandle == data.Handle)
+			{
+				_activeHandle = _loaded.Count > 0 ? _loaded[0].Handle : 0;
+			}
+			Action<Scene> handler = sceneUnloaded;
+			if (handler != null)
+			{
+				handler(scene);
+			}
+		}
+	}
+}
