@@ -124,6 +124,7 @@ namespace UnityEngine
 					go.DestroyNow();
 				}
 			}
+			PlayerPrefs.SaveIfLoaded();
 		}
 
 		private static void CallStarts()

@@ -1,5 +1,6 @@
 // Stand-in engine internals: which fields the engine serializes (used by Instantiate and JsonUtility).
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
 
@@ -80,15 +81,16 @@ namespace UnityEngine
 			{
 				return allowCollection && IsSerializableType(t.GetGenericArguments()[0], false);
 			}
-			if (t.IsGenericType || t.IsAbstract || t.IsInterface || typeof(Delegate).IsAssignableFrom(t) || t == typeof(object))
+			if (t.IsAbstract || t.IsInterface || typeof(Delegate).IsAssignableFrom(t) || t == typeof(object))
 			{
 				return false;
 			}
-			if (t.IsValueType)
+			if (t.Namespace == "UnityEngine")
 			{
-				return t.IsSerializable || t.Namespace == "UnityEngine";
+				return true;
 			}
-			return t.IsSerializable || t.Namespace == "UnityEngine";
+			string ns = t.Namespace ?? string.Empty;
+			return t.IsSerializable && !ns.StartsWith("System") && !typeof(IEnumerable).IsAssignableFrom(t);
 		}
 	}
 }
