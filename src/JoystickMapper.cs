@@ -15,7 +15,7 @@ public class JoystickMapper : Singleton<JoystickMapper>
   private Dictionary<int, int> assignedControllerPlayerPairs;
   private Dictionary<int, int> oldAssignedControllerPlayerPairs;
   private bool joystickAssignedToMainPlayer;
-  private Player pollInputForPlayer;
+  private Rewired.Player pollInputForPlayer;
   private int primaryKeyboardOwner = -1;
   private int secondaryKeyboardOwner = -1;
   private bool controllerReconnectDialogShowing;
@@ -50,9 +50,9 @@ public class JoystickMapper : Singleton<JoystickMapper>
     }
   }
 
-  public event Action<Player, Controller> OnControllerAssignedToPlayer;
+  public event Action<Rewired.Player, Controller> OnControllerAssignedToPlayer;
 
-  public event Action<Player, Controller> OnControllerDisconnectedFromPlayer;
+  public event Action<Rewired.Player, Controller> OnControllerDisconnectedFromPlayer;
 
   public void Initialize()
   {
@@ -61,7 +61,7 @@ public class JoystickMapper : Singleton<JoystickMapper>
     this.assignedControllerPlayerPairs = new Dictionary<int, int>(4);
     this.oldAssignedControllerPlayerPairs = new Dictionary<int, int>(4);
     this.controllerReconnectPlayerIds = new Queue<int>();
-    this.pollInputForPlayer = (Player) null;
+    this.pollInputForPlayer = (Rewired.Player) null;
     this.AssignAllControllersToSystem();
     Singleton<MenuSelections>.Instance.OnMainPlayerDataChanged += new Action<PlayerSetup>(this.OnMainPlayerDataChanged);
   }
@@ -275,7 +275,7 @@ public class JoystickMapper : Singleton<JoystickMapper>
     }
   }
 
-  public void BeginPollingForPlayer(Player rPlayer) => this.pollInputForPlayer = rPlayer;
+  public void BeginPollingForPlayer(Rewired.Player rPlayer) => this.pollInputForPlayer = rPlayer;
 
   public void BeginLRAssignment()
   {
@@ -289,12 +289,12 @@ public class JoystickMapper : Singleton<JoystickMapper>
   /// Polling stops only for the player it was started for. A mismatched call is logged and leaves
   /// polling running.
   /// </summary>
-  public void EndPollingForPlayer(Player rPlayer)
+  public void EndPollingForPlayer(Rewired.Player rPlayer)
   {
     if (this.pollInputForPlayer == null)
       return;
     if (this.pollInputForPlayer == rPlayer)
-      this.pollInputForPlayer = (Player) null;
+      this.pollInputForPlayer = (Rewired.Player) null;
     else
       UnityEngine.Debug.LogError((object) ("Trying to stop polling for player: " + rPlayer.descriptiveName + " while polling is started for: " + this.pollInputForPlayer.descriptiveName));
   }
@@ -329,7 +329,7 @@ public class JoystickMapper : Singleton<JoystickMapper>
 
   private void LoadAssignedJoystickMapToPlayer(
     FilePrefs prefs,
-    Player player,
+    Rewired.Player player,
     string category,
     Controller controller,
     bool startEnabled = true)
@@ -344,7 +344,7 @@ public class JoystickMapper : Singleton<JoystickMapper>
 
   private void LoadAssignKeyboardMapToPlayer(
     FilePrefs prefs,
-    Player player,
+    Rewired.Player player,
     string category,
     bool primary)
   {
@@ -379,7 +379,7 @@ public class JoystickMapper : Singleton<JoystickMapper>
     Controller controller = ReInput.controllers.GetController(obj.controllerType, obj.controllerId);
     if (this.assignedControllerPlayerPairs.ContainsKey(obj.controllerId))
     {
-      Player player = ReInput.players.GetPlayer(this.assignedControllerPlayerPairs[obj.controllerId]);
+      Rewired.Player player = ReInput.players.GetPlayer(this.assignedControllerPlayerPairs[obj.controllerId]);
       // Overwrites rather than adds, because Dictionary.Add throws on a duplicate controller id.
       if (this.oldAssignedControllerPlayerPairs.ContainsKey(obj.controllerId))
         this.oldAssignedControllerPlayerPairs[obj.controllerId] = this.assignedControllerPlayerPairs[obj.controllerId];
@@ -398,7 +398,7 @@ public class JoystickMapper : Singleton<JoystickMapper>
             this.joystickAssignedToMainPlayer = false;
         }
       }
-      Action<Player, Controller> disconnectedFromPlayer = this.OnControllerDisconnectedFromPlayer;
+      Action<Rewired.Player, Controller> disconnectedFromPlayer = this.OnControllerDisconnectedFromPlayer;
       if (disconnectedFromPlayer != null)
         disconnectedFromPlayer(player, controller);
     }
@@ -442,7 +442,7 @@ public class JoystickMapper : Singleton<JoystickMapper>
     // now. The remembered entry is dropped either way, so a later reconnect is treated as new.
     if (this.oldAssignedControllerPlayerPairs.ContainsKey(controller1.id))
     {
-      Player player = ReInput.players.GetPlayer(this.oldAssignedControllerPlayerPairs[obj.controllerId]);
+      Rewired.Player player = ReInput.players.GetPlayer(this.oldAssignedControllerPlayerPairs[obj.controllerId]);
       if (player.controllers.joystickCount == 0)
       {
         this.AssignJoystickToPlayer(controller1, player);
@@ -474,7 +474,7 @@ public class JoystickMapper : Singleton<JoystickMapper>
   {
     foreach (int key in this.oldAssignedControllerPlayerPairs.Keys)
     {
-      Player player = ReInput.players.GetPlayer(this.oldAssignedControllerPlayerPairs[key]);
+      Rewired.Player player = ReInput.players.GetPlayer(this.oldAssignedControllerPlayerPairs[key]);
       // Up to 8 player setups are scanned.
       for (int playerIndex = 0; playerIndex < 8; ++playerIndex)
       {
@@ -514,7 +514,7 @@ public class JoystickMapper : Singleton<JoystickMapper>
   /// A player holding keyboard maps loses only the keyboard, and the matching owner slot is freed.
   /// Otherwise the player loses all joysticks and their tracked assignment.
   /// </summary>
-  public void RemoveInputFromPlayer(Player rPlayer)
+  public void RemoveInputFromPlayer(Rewired.Player rPlayer)
   {
     IEnumerable<ControllerMap> allMaps = rPlayer.controllers.maps.GetAllMaps(ControllerType.Keyboard);
     if (allMaps != null && allMaps.Count<ControllerMap>() > 0)
@@ -567,7 +567,7 @@ public class JoystickMapper : Singleton<JoystickMapper>
   /// one. In a private lobby that is connecting or in the lobby, the player's keyboard maps are
   /// also cleared.
   /// </summary>
-  public void PoolForMainJoystick(Player player)
+  public void PoolForMainJoystick(Rewired.Player player)
   {
     if (this.joystickAssignedToMainPlayer)
       return;
@@ -742,11 +742,11 @@ public class JoystickMapper : Singleton<JoystickMapper>
   /// Moves a controller to rPlayer. The previous owner loses all its joysticks, not just this one,
   /// and rPlayer's remembered disconnected controller is forgotten.
   /// </summary>
-  public void ReAssignJoystick(Controller controller, Player rPlayer)
+  public void ReAssignJoystick(Controller controller, Rewired.Player rPlayer)
   {
     if (this.assignedControllerPlayerPairs.ContainsKey(controller.id))
     {
-      Player player = ReInput.players.GetPlayer(this.assignedControllerPlayerPairs[controller.id]);
+      Rewired.Player player = ReInput.players.GetPlayer(this.assignedControllerPlayerPairs[controller.id]);
       player.controllers.ClearControllersOfType(ControllerType.Joystick);
       this.assignedControllerPlayerPairs.Remove(controller.id);
     }
@@ -773,14 +773,14 @@ public class JoystickMapper : Singleton<JoystickMapper>
     return ulong.MaxValue;
   }
 
-  public void AssignJoystickToPlayer(Controller controller, Player rPlayer)
+  public void AssignJoystickToPlayer(Controller controller, Rewired.Player rPlayer)
   {
     // The false argument to AddController leaves the controller on other players too, in
     // particular the system player. This lets menus keep reading it.
     rPlayer.controllers.AddController(controller, false);
     // Maps are reloaded only for real players once a main player exists. With multi-account
     // support, each setup uses its own prefs and preset.
-    if (Singleton<MenuSelections>.Instance.MainPlayerSetup != null && rPlayer != (Player) ReInput.players.SystemPlayer)
+    if (Singleton<MenuSelections>.Instance.MainPlayerSetup != null && rPlayer != (Rewired.Player) ReInput.players.SystemPlayer)
     {
       if (!Singleton<MenuSelections>.Instance.MultiAccountSupport)
       {
@@ -802,7 +802,7 @@ public class JoystickMapper : Singleton<JoystickMapper>
           Debug.LogError((object) ("Controller assigned to rewired player: " + rPlayer.name + " but Rplayer not assigned to any playersetups!"));
       }
     }
-    Action<Player, Controller> controllerAssignedToPlayer = this.OnControllerAssignedToPlayer;
+    Action<Rewired.Player, Controller> controllerAssignedToPlayer = this.OnControllerAssignedToPlayer;
     if (controllerAssignedToPlayer == null)
       return;
     controllerAssignedToPlayer(rPlayer, controller);
@@ -817,7 +817,7 @@ public class JoystickMapper : Singleton<JoystickMapper>
   /// </summary>
   public void LoadControllerMaps(
     FilePrefs prefs,
-    Player rPlayer,
+    Rewired.Player rPlayer,
     Controller controller,
     ControlSettings.SettingsControllerPreset scheme)
   {
@@ -853,17 +853,17 @@ public class JoystickMapper : Singleton<JoystickMapper>
     }
   }
 
-  internal bool IsUsingJoystick(Player rewiredPlayer)
+  internal bool IsUsingJoystick(Rewired.Player rewiredPlayer)
   {
     return rewiredPlayer.controllers.joystickCount > 0;
   }
 
-  public bool IsPrimaryKeyboadOwner(Player rewiredPlayer)
+  public bool IsPrimaryKeyboadOwner(Rewired.Player rewiredPlayer)
   {
     return rewiredPlayer.id == this.primaryKeyboardOwner;
   }
 
-  public bool IsSecondaryKeyboardOwner(Player rewiredPlayer)
+  public bool IsSecondaryKeyboardOwner(Rewired.Player rewiredPlayer)
   {
     return rewiredPlayer.id == this.secondaryKeyboardOwner;
   }
@@ -873,7 +873,7 @@ public class JoystickMapper : Singleton<JoystickMapper>
   /// records the player id as that layout's owner. The player must belong to a setup, because its
   /// Prefs are read.
   /// </summary>
-  public void AssignKeyboardToPlayer(Player player, bool primary)
+  public void AssignKeyboardToPlayer(Rewired.Player player, bool primary)
   {
     PlayerSetup playerSetupFromRewiredPlayer = this.GetPlayerSetupFromRewiredPlayer(player);
     player.controllers.maps.ClearMaps(ControllerType.Keyboard);
@@ -885,7 +885,7 @@ public class JoystickMapper : Singleton<JoystickMapper>
       this.secondaryKeyboardOwner = player.id;
   }
 
-  private PlayerSetup GetPlayerSetupFromRewiredPlayer(Player player)
+  private PlayerSetup GetPlayerSetupFromRewiredPlayer(Rewired.Player player)
   {
     for (int playerIndex = 0; playerIndex < 8; ++playerIndex)
     {
@@ -902,7 +902,7 @@ public class JoystickMapper : Singleton<JoystickMapper>
   /// </summary>
   public void SetLastUsedDeviceOnEnterCharacterSelect(int rewiredId)
   {
-    Player player = ReInput.players.GetPlayer(rewiredId);
+    Rewired.Player player = ReInput.players.GetPlayer(rewiredId);
     Controller lastActiveController = player.controllers.GetLastActiveController();
     if (lastActiveController != null && lastActiveController.type == ControllerType.Joystick)
     {
@@ -1037,14 +1037,14 @@ public class JoystickMapper : Singleton<JoystickMapper>
   {
     if (this.primaryKeyboardOwner >= 0)
     {
-      Player player = ReInput.players.GetPlayer(this.primaryKeyboardOwner);
+      Rewired.Player player = ReInput.players.GetPlayer(this.primaryKeyboardOwner);
       player.controllers.maps.ClearMaps(ControllerType.Keyboard);
       player.controllers.maps.LoadMap(ControllerType.Keyboard, 0, JoystickMapper.GetMenuControlLayout(), "Player1");
       player.controllers.maps.LoadMap(ControllerType.Keyboard, 0, "CharacterController", "Player1");
     }
     if (this.secondaryKeyboardOwner >= 0)
     {
-      Player player = ReInput.players.GetPlayer(this.secondaryKeyboardOwner);
+      Rewired.Player player = ReInput.players.GetPlayer(this.secondaryKeyboardOwner);
       player.controllers.maps.ClearMaps(ControllerType.Keyboard);
       player.controllers.maps.LoadMap(ControllerType.Keyboard, 0, JoystickMapper.GetMenuControlLayout(), "Player2");
       player.controllers.maps.LoadMap(ControllerType.Keyboard, 0, "CharacterController", "Player2");
@@ -1154,7 +1154,7 @@ public class JoystickMapper : Singleton<JoystickMapper>
     FilePrefs prefs,
     bool primaryLayout,
     string category,
-    Player player)
+    Rewired.Player player)
   {
     if (prefs != null)
     {
@@ -1197,7 +1197,7 @@ public class JoystickMapper : Singleton<JoystickMapper>
     FilePrefs prefs,
     Controller controller,
     string category,
-    Player player)
+    Rewired.Player player)
   {
     string xml = prefs.GetString("JOYSTICK_" + JoystickMapper.GetControllerIdentifier(controller) + "_" + category, "NONE");
     if (xml != "NONE")

@@ -6,7 +6,7 @@ public class ShowGoToMarker : FsmStateAction
     public FsmGameObject gotoPoint;
 
     [RequiredField]
-    [Tooltip("TutorialHelper")]
+    [HutongGames.PlayMaker.Tooltip("TutorialHelper")]
     public FsmGameObject tutorialHelper;
     [RequiredField]
     public FsmBool show;

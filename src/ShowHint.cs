@@ -1,7 +1,7 @@
 using HutongGames.PlayMaker;
 using UnityEngine;
 
-[Tooltip("Display a message in a form of a Gameplay Hint")]
+[HutongGames.PlayMaker.Tooltip("Display a message in a form of a Gameplay Hint")]
 public class ShowHint:FsmStateAction
 {
 

@@ -11,7 +11,7 @@ public class ShowPopupModal : FsmStateAction
 	//Localization key
 	[RequiredField]
 	[UIHint(UIHint.TextArea)]
-	[Tooltip("Localization key")]
+	[HutongGames.PlayMaker.Tooltip("Localization key")]
 	public FsmString message;
 	[UIHint(UIHint.TextArea)]
 	public FsmString keyboardMessage;
@@ -20,7 +20,7 @@ public class ShowPopupModal : FsmStateAction
 
 
     [DefaultValue(Value = true)]
-    [Tooltip("Replace [A],[B] set with platform specific strings")]
+    [HutongGames.PlayMaker.Tooltip("Replace [A],[B] set with platform specific strings")]
     public FsmBool formatForButtonInput;
 
 

@@ -14,7 +14,7 @@ public class ShowPopupYesNo : InputFrameFSMAction
 	[UIHint(UIHint.TextArea)]
 	public FsmString popupKeyboardMessage;
     [DefaultValue(Value = true)]
-    [Tooltip("Replace [A],[B] set with platform specific strings")]
+    [HutongGames.PlayMaker.Tooltip("Replace [A],[B] set with platform specific strings")]
     public FsmBool formatForButtonInput;
     [RequiredField]
 	public FsmEvent noEvent;

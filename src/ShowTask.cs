@@ -3,7 +3,7 @@ using UnityEngine;
 
 public class ShowTask : FsmStateAction
 {
-    [Tooltip("Localization Key")]
+    [HutongGames.PlayMaker.Tooltip("Localization Key")]
     [UIHint(UIHint.TextArea)]
     [LocalizedName]
     public FsmString message;
@@ -15,7 +15,7 @@ public class ShowTask : FsmStateAction
     public FsmInt totalProgress;
     public FsmBool completed;
     [DefaultValue(Value = true)]
-    [Tooltip("Replace [A],[B] set with platform specific strings")]
+    [HutongGames.PlayMaker.Tooltip("Replace [A],[B] set with platform specific strings")]
     public FsmBool formatForButtonInput;
 
 	public override void OnEnter()

@@ -37,7 +37,7 @@ public class SpawnCharacter : InputFrameFSMAction
 	[ObjectType(typeof(BrawlerCharacterController))]
 	public FsmObject saveToVariable;
 
-	[Tooltip("Players input device will be used for text formatting")]
+	[HutongGames.PlayMaker.Tooltip("Players input device will be used for text formatting")]
 	public FsmBool isMainPlayer;
 
 	/// <summary>

@@ -22,7 +22,7 @@ public class WaitToGetHitMoveInfo : InputFrameFSMAction
 	[RequiredField]
 	[ArrayEditor(VariableType.Object)]
 	[ObjectType(typeof(MoveInfo))]
-	[Tooltip("Getting hit by any of these moves will count")]
+	[HutongGames.PlayMaker.Tooltip("Getting hit by any of these moves will count")]
 	public FsmArray moveInfos;
 
 	[RequiredField]
