@@ -89,15 +89,12 @@ namespace UnityEngine
 		private static GameObject CloneTree(GameObject src, Transform parent, Dictionary<object, object> map, List<KeyValuePair<Component, Component>> pairs)
 		{
 			GameObject go = new GameObject(src.name, true);
+			go.SetActive(src.activeSelf);
 			map[src] = go;
 			map[src.transform] = go.transform;
 			go.layer = src.layer;
 			go.tag = src.tag;
 			go.isStatic = src.isStatic;
-			if (!src.activeSelf)
-			{
-				go.SetActive(false);
-			}
 			go.transform.localPosition = src.transform.localPosition;
 			go.transform.localRotation = src.transform.localRotation;
 			go.transform.localScale = src.transform.localScale;

@@ -27,6 +27,15 @@ namespace UnityEngine
 		private static readonly List<PendingInvoke> _invokes = new List<PendingInvoke>();
 		private static bool _shutDown;
 
+		/// A GameObject that is an asset, as a prefab is: in no scene, never active in the hierarchy, so its scripts get
+		/// no messages; Instantiate makes live copies. Parent children to it before adding their components.
+		public static GameObject CreatePrefab(string name)
+		{
+			GameObject go = new GameObject(name, false);
+			go._isAsset = true;
+			return go;
+		}
+
 		/// One frame: scene loads, Start, FixedUpdate steps, Update, coroutines and Invoke, LateUpdate, end of frame, destroys.
 		public static void Step()
 		{

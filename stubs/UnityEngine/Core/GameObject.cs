@@ -12,6 +12,7 @@ namespace UnityEngine
 		private bool _activeSelf = true;
 		private string _tag = "Untagged";
 		internal int _sceneHandle;
+		internal bool _isAsset;
 
 		public GameObject() : this("New Game Object")
 		{
@@ -101,7 +102,7 @@ namespace UnityEngine
 		{
 			get
 			{
-				if (!_activeSelf || _destroyed)
+				if (!_activeSelf || _destroyed || _isAsset)
 				{
 					return false;
 				}

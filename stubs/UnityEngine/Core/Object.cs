@@ -145,6 +145,10 @@ namespace UnityEngine
 				return;
 			}
 			Transform root = go.transform.root;
+			if (root.gameObject._isAsset)
+			{
+				return;
+			}
 			if (root != go.transform)
 			{
 				Debug.LogWarning("DontDestroyOnLoad only works for root GameObjects or components on root GameObjects.");

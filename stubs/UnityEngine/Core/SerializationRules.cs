@@ -4,6 +4,8 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
 
+#pragma warning disable SYSLIB0050 // the engine's own serializer reads [Serializable] and [NonSerialized]
+
 namespace UnityEngine
 {
 	internal static class SerializationRules
@@ -56,7 +58,7 @@ namespace UnityEngine
 
 		private static bool IsSerialized(FieldInfo f)
 		{
-			if (f.IsStatic || f.IsInitOnly || f.IsLiteral || f.IsNotSerialized)
+			if (f.IsStatic || f.IsInitOnly || f.IsLiteral || (f.Attributes & FieldAttributes.NotSerialized) != 0)
 			{
 				return false;
 			}
@@ -90,7 +92,7 @@ namespace UnityEngine
 				return true;
 			}
 			string ns = t.Namespace ?? string.Empty;
-			return t.IsSerializable && !ns.StartsWith("System") && !typeof(IEnumerable).IsAssignableFrom(t);
+			return (t.Attributes & TypeAttributes.Serializable) != 0 && !ns.StartsWith("System") && !typeof(IEnumerable).IsAssignableFrom(t);
 		}
 	}
 }

@@ -221,6 +221,7 @@ namespace UnityEngine.SceneManagement
 			if (_builders.TryGetValue(name, out builder))
 			{
 				int outer = _buildingHandle;
+				int firstCreated = EngineLoop.GameObjects.Count;
 				_buildingHandle = data.Handle;
 				Lifecycle.Suspended++;
 				try
@@ -236,9 +237,10 @@ namespace UnityEngine.SceneManagement
 					Lifecycle.Suspended--;
 					_buildingHandle = outer;
 				}
-				foreach (GameObject root in scene.GetRootGameObjects())
+				List<GameObject> created = EngineLoop.GameObjects.GetRange(firstCreated, EngineLoop.GameObjects.Count - firstCreated);
+				foreach (GameObject go in created)
 				{
-					Lifecycle.ActivateTree(root);
+					Lifecycle.ActivateTree(go);
 				}
 			}
 			else
