@@ -1,0 +1,238 @@
+// Stand-in for UnityEngine.Animation (legacy): clips kept by name, states that play on game time; no poses are computed.
+using System.Collections;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+	public class Animation : Behaviour, IEnumerable
+	{
+		private readonly List<AnimationState> _states = new List<AnimationState>();
+
+		public AnimationClip clip { get; set; }
+		public WrapMode wrapMode { get; set; }
+
+		// A name without a clip gets a blank placeholder clip (this repo holds no art).
+		public AnimationState this[string name]
+		{
+			get { return GetState(name); }
+		}
+
+		public bool isPlaying
+		{
+			get
+			{
+				foreach (AnimationState state in _states)
+				{
+					if (state.playing)
+					{
+						return true;
+					}
+				}
+				return false;
+			}
+		}
+
+		public void AddClip(AnimationClip clip, string newName)
+		{
+			AnimationState state = _states.Find(s => s.name == newName);
+			if (state != null)
+			{
+				_states.Remove(state);
+			}
+			_states.Add(new AnimationState(clip, newName));
+		}
+
+		public bool Play()
+		{
+			return Play(PlayMode.StopSameLayer);
+		}
+
+		public bool Play(PlayMode mode)
+		{
+			if (clip == null)
+			{
+				return false;
+			}
+			return Play(clip.name, mode);
+		}
+
+		public bool Play(string animation)
+		{
+			return Play(animation, PlayMode.StopSameLayer);
+		}
+
+		public bool Play(string animation, PlayMode mode)
+		{
+			AnimationState target = GetState(animation);
+			foreach (AnimationState state in _states)
+			{
+				if (state != target && (mode == PlayMode.StopAll || state.layer == target.layer))
+				{
+					state.Stop();
+				}
+			}
+			target.Start();
+			return true;
+		}
+
+		// Fades are not blended: the clip starts at once.
+		public void CrossFade(string animation, float fadeLength)
+		{
+			Play(animation, PlayMode.StopSameLayer);
+		}
+
+		public bool IsPlaying(string name)
+		{
+			AnimationState state = _states.Find(s => s.name == name);
+			return state != null && state.playing;
+		}
+
+		public void Stop()
+		{
+			foreach (AnimationState state in _states)
+			{
+				state.Stop();
+			}
+		}
+
+		public void Stop(string name)
+		{
+			AnimationState state = _states.Find(s => s.name == name);
+			if (state != null)
+			{
+				state.Stop();
+			}
+		}
+
+		public void Rewind()
+		{
+			foreach (AnimationState state in _states)
+			{
+				state.time = 0f;
+			}
+		}
+
+		// No pose is applied here.
+		public void Sample()
+		{
+		}
+
+		public IEnumerator GetEnumerator()
+		{
+			return _states.ToArray().GetEnumerator();
+		}
+
+		private AnimationState GetState(string name)
+		{
+			AnimationState state = _states.Find(s => s.name == name);
+			if (state == null)
+			{
+				AnimationClip found = clip != null && clip.name == name ? clip : new AnimationClip { name = name };
+				state = new AnimationState(found, name);
+				state.wrapMode = wrapMode;
+				_states.Add(state);
+			}
+			return state;
+		}
+	}
+
+	// Stand-in for UnityEngine.AnimationState: one clip's playback; time runs on game time while enabled.
+	public class AnimationState
+	{
+		private float _time;
+		private float _stamp;
+		private bool _enabled;
+		private WrapMode _wrapMode;
+
+		internal AnimationState(AnimationClip clip, string name)
+		{
+			this.clip = clip;
+			this.name = name;
+			speed = 1f;
+			_wrapMode = clip != null ? clip.wrapMode : WrapMode.Default;
+		}
+
+		public AnimationClip clip { get; private set; }
+		public string name { get; set; }
+		public float speed { get; set; }
+		public int layer { get; set; }
+		public float weight { get; set; }
+		public WrapMode wrapMode { get { return _wrapMode; } set { _wrapMode = value; } }
+		public float length { get { return clip != null ? clip.length : 0f; } }
+
+		public bool enabled
+		{
+			get { return _enabled; }
+			set
+			{
+				_time = time;
+				_stamp = Time.time;
+				_enabled = value;
+			}
+		}
+
+		public float time
+		{
+			get { return _enabled ? _time + (Time.time - _stamp) * speed : _time; }
+			set
+			{
+				_time = value;
+				_stamp = Time.time;
+			}
+		}
+
+		public float normalizedTime
+		{
+			get { return length > 0f ? time / length : 0f; }
+			set { time = value * length; }
+		}
+
+		internal bool playing
+		{
+			get
+			{
+				if (!_enabled)
+				{
+					return false;
+				}
+				if (_wrapMode == WrapMode.Loop || _wrapMode == WrapMode.PingPong || _wrapMode == WrapMode.ClampForever)
+				{
+					return true;
+				}
+				return time < length;
+			}
+		}
+
+		internal void Start()
+		{
+			time = 0f;
+			weight = 1f;
+			enabled = true;
+		}
+
+		internal void Stop()
+		{
+			enabled = false;
+			time = 0f;
+		}
+
+		public static implicit operator bool(AnimationState state)
+		{
+			return state != null;
+		}
+	}
+
+	// Stand-in for UnityEngine.AnimationClip: a clip asset (blank: this repo holds no art).
+	public class AnimationClip : Object
+	{
+		public float length { get; set; }
+		public WrapMode wrapMode { get; set; }
+	}
+
+	// Stand-in for UnityEngine.AnimationEvent: the argument of an animation event message.
+	public class AnimationEvent
+	{
+		public string functionName { get; set; }
+		public float time { get; set; }
+	}
+}

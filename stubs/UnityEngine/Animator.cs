@@ -1,0 +1,233 @@
+// Stand-in for UnityEngine.Animator (Mecanim): keeps parameters and the playing state; no poses are computed.
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+	public class Animator : Behaviour
+	{
+		private readonly Dictionary<int, float> _floats = new Dictionary<int, float>();
+		private readonly Dictionary<int, int> _ints = new Dictionary<int, int>();
+		private readonly Dictionary<int, bool> _bools = new Dictionary<int, bool>();
+		private readonly HashSet<int> _triggers = new HashSet<int>();
+		private int _stateHash;
+		private float _normalizedTime;
+
+		public RuntimeAnimatorController runtimeAnimatorController { get; set; }
+		public float speed { get; set; } = 1f;
+		public bool applyRootMotion { get; set; }
+
+		// No root motion is computed: the animated root never moves.
+		public Vector3 deltaPosition { get { return Vector3.zero; } }
+
+		// Name hash as used for states and parameters (CRC-32 of the name).
+		public static int StringToHash(string name)
+		{
+			uint crc = 0xFFFFFFFFu;
+			foreach (char ch in name)
+			{
+				crc ^= (byte)ch;
+				for (int k = 0; k < 8; k++)
+				{
+					crc = (crc & 1u) != 0 ? (crc >> 1) ^ 0xEDB88320u : crc >> 1;
+				}
+			}
+			return (int)~crc;
+		}
+
+		public void SetFloat(string name, float value) { SetFloat(StringToHash(name), value); }
+		public void SetFloat(int id, float value) { _floats[id] = value; }
+		public float GetFloat(string name) { return GetFloat(StringToHash(name)); }
+
+		public float GetFloat(int id)
+		{
+			float value;
+			return _floats.TryGetValue(id, out value) ? value : 0f;
+		}
+
+		public void SetInteger(string name, int value) { SetInteger(StringToHash(name), value); }
+		public void SetInteger(int id, int value) { _ints[id] = value; }
+		public int GetInteger(string name) { return GetInteger(StringToHash(name)); }
+
+		public int GetInteger(int id)
+		{
+			int value;
+			return _ints.TryGetValue(id, out value) ? value : 0;
+		}
+
+		public void SetBool(string name, bool value) { SetBool(StringToHash(name), value); }
+		public void SetBool(int id, bool value) { _bools[id] = value; }
+		public bool GetBool(string name) { return GetBool(StringToHash(name)); }
+
+		public bool GetBool(int id)
+		{
+			bool value;
+			return _bools.TryGetValue(id, out value) && value;
+		}
+
+		public void SetTrigger(string name) { SetTrigger(StringToHash(name)); }
+		public void SetTrigger(int id) { _triggers.Add(id); }
+		public void ResetTrigger(string name) { ResetTrigger(StringToHash(name)); }
+		public void ResetTrigger(int id) { _triggers.Remove(id); }
+
+		public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity)
+		{
+			Play(StringToHash(stateName), layer, normalizedTime);
+		}
+
+		public void Play(int stateNameHash, int layer = -1, float normalizedTime = float.NegativeInfinity)
+		{
+			if (float.IsNegativeInfinity(normalizedTime))
+			{
+				if (stateNameHash != _stateHash)
+				{
+					_normalizedTime = 0f;
+				}
+			}
+			else
+			{
+				_normalizedTime = normalizedTime;
+			}
+			_stateHash = stateNameHash;
+		}
+
+		// Transitions are not blended: the target state starts at once.
+		public void CrossFade(string stateName, float normalizedTransitionDuration, int layer = -1, float normalizedTimeOffset = float.NegativeInfinity)
+		{
+			Play(StringToHash(stateName), layer, normalizedTimeOffset);
+		}
+
+		public void CrossFadeInFixedTime(int stateHashName, float fixedTransitionDuration, int layer = -1, float fixedTimeOffset = 0f)
+		{
+			_stateHash = stateHashName;
+			_normalizedTime = fixedTimeOffset / StateLength(stateHashName);
+		}
+
+		public void CrossFadeInFixedTime(string stateName, float fixedTransitionDuration, int layer = -1, float fixedTimeOffset = 0f)
+		{
+			CrossFadeInFixedTime(StringToHash(stateName), fixedTransitionDuration, layer, fixedTimeOffset);
+		}
+
+		public void StopPlayback()
+		{
+		}
+
+		// Advances the current state by deltaTime seconds (scaled by speed).
+		public void Update(float deltaTime)
+		{
+			_normalizedTime += deltaTime * speed / StateLength(_stateHash);
+		}
+
+		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
+		{
+			AnimationClip clip = FindClip(_stateHash);
+			return new AnimatorStateInfo(_stateHash, _normalizedTime, StateLength(_stateHash), 1f, speed, clip != null && clip.wrapMode == WrapMode.Loop);
+		}
+
+		// Transitions complete at once, so there is never a next state.
+		public AnimatorStateInfo GetNextAnimatorStateInfo(int layerIndex)
+		{
+			return new AnimatorStateInfo();
+		}
+
+		public AnimatorClipInfo[] GetCurrentAnimatorClipInfo(int layerIndex)
+		{
+			AnimationClip clip = FindClip(_stateHash);
+			return clip == null ? new AnimatorClipInfo[0] : new[] { new AnimatorClipInfo(clip, 1f) };
+		}
+
+		private AnimationClip FindClip(int stateHash)
+		{
+			if (runtimeAnimatorController == null)
+			{
+				return null;
+			}
+			foreach (AnimationClip clip in runtimeAnimatorController.animationClips)
+			{
+				if (clip != null && StringToHash(clip.name) == stateHash)
+				{
+					return clip;
+				}
+			}
+			return null;
+		}
+
+		// A state without a known clip lasts one second.
+		private float StateLength(int stateHash)
+		{
+			AnimationClip clip = FindClip(stateHash);
+			return clip != null && clip.length > 0f ? clip.length : 1f;
+		}
+	}
+
+	// Stand-in for UnityEngine.AnimatorStateInfo: a snapshot of an Animator's state.
+	public struct AnimatorStateInfo
+	{
+		private readonly int _hash;
+		private readonly float _normalizedTime;
+		private readonly float _length;
+		private readonly float _speed;
+		private readonly float _speedMultiplier;
+		private readonly bool _loop;
+
+		public AnimatorStateInfo(int hash, float normalizedTime, float length, float speed, float speedMultiplier, bool loop)
+		{
+			_hash = hash;
+			_normalizedTime = normalizedTime;
+			_length = length;
+			_speed = speed;
+			_speedMultiplier = speedMultiplier;
+			_loop = loop;
+		}
+
+		public int shortNameHash { get { return _hash; } }
+		public int fullPathHash { get { return _hash; } }
+		public float normalizedTime { get { return _normalizedTime; } }
+		public float length { get { return _length; } }
+		public float speed { get { return _speed; } }
+		public float speedMultiplier { get { return _speedMultiplier; } }
+		public bool loop { get { return _loop; } }
+
+		public bool IsName(string name)
+		{
+			return Animator.StringToHash(name) == _hash;
+		}
+	}
+
+	// Stand-in for UnityEngine.AnimatorClipInfo: a clip and its blend weight.
+	public struct AnimatorClipInfo
+	{
+		private readonly AnimationClip _clip;
+		private readonly float _weight;
+
+		public AnimatorClipInfo(AnimationClip clip, float weight)
+		{
+			_clip = clip;
+			_weight = weight;
+		}
+
+		public AnimationClip clip { get { return _clip; } }
+		public float weight { get { return _weight; } }
+	}
+
+	// Stand-in for UnityEngine.RuntimeAnimatorController: a controller asset holding its clips.
+	public class RuntimeAnimatorController : Object
+	{
+		public AnimationClip[] animationClips = new AnimationClip[0];
+	}
+
+	// Stand-in for UnityEngine.StateMachineBehaviour: state callbacks that game scripts override.
+	public abstract class StateMachineBehaviour : ScriptableObject
+	{
+		public virtual void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
+		{
+		}
+
+		public virtual void OnStateUpdate(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
+		{
+		}
+
+		public virtual void OnStateExit(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
+		{
+		}
+	}
+}
