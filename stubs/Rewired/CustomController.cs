@@ -7,7 +7,7 @@ namespace Rewired
 	{
 		private readonly List<ControllerElementIdentifier> _buttons = new List<ControllerElementIdentifier>();
 
-		public CustomController(int id, string name)
+		internal CustomController(int id, string name)
 			: base(id, name, name, ControllerType.Custom)
 		{
 		}

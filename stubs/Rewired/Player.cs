@@ -95,12 +95,16 @@ namespace Rewired
 			return sources;
 		}
 
+		/// <summary>
+		/// The action's id; an unknown name is logged and gives -1, which no element maps to.
+		/// </summary>
 		private static int ActionId(string actionName)
 		{
 			InputAction action = ReInput.mapping.GetAction(actionName);
 			if (action == null)
 			{
-				throw new ArgumentException("No Rewired action named " + actionName);
+				Debug.LogError("Rewired: no action named " + actionName);
+				return -1;
 			}
 			return action.id;
 		}

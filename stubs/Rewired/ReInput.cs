@@ -8,7 +8,7 @@ namespace Rewired
 {
 	public static class ReInput
 	{
-		public const int SystemPlayerId = 9999999;
+		private const int SystemPlayerId = 9999999;
 
 		private static int _frame = -1;
 		private static long _stamp;
@@ -127,7 +127,7 @@ namespace Rewired
 			}
 
 			/// <summary>
-			/// The player of that id (the system player's is SystemPlayerId), or null.
+			/// The player of that id (the system player's is 9999999), or null.
 			/// </summary>
 			public Player GetPlayer(int playerId)
 			{
