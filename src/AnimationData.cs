@@ -76,7 +76,7 @@ public class AnimationData
 
 		wrapMode = basicMove.wrapMode;
 		// Sets the wrap mode on the shared clip asset itself, affecting every user of that clip.
-		clip.wrapMode = basicMove.wrapMode;
+		clip.wrapMode = (WrapMode)basicMove.wrapMode;
 		
 		secondsTotal = clip.length;
 	}
@@ -110,7 +110,7 @@ public class AnimationData
 		}
 		
 		wrapMode = move.wrapMode;
-		clip.wrapMode = move.wrapMode;
+		clip.wrapMode = (WrapMode)move.wrapMode;
 		
 		secondsTotal = clip.length;
 	}

@@ -3253,7 +3253,7 @@ public abstract class BrawlerCharacterController : RageDamageReceiver
       if (GameplayController.Instance.LastFrameFrozen(Character) && Character.BehaviourState.IsStunned)
       {
          FrameFreezeData frameData = GameplayController.Instance.GetFreezeData(Character);
-         Vector3 prevMovement = frameData.ForceToApply != Vector2.zero ? frameData.ForceToApply : Character.Movement.ExternalForces;
+         Vector3 prevMovement = frameData.ForceToApply != Vector2.zero ? (Vector3)frameData.ForceToApply : Character.Movement.ExternalForces;
          Vector3 input = new Vector3(Input.GetAxisRaw(Input.HorizontalAxis), Input.GetAxisRaw(Input.VerticalAxis), 0);
          Quaternion q = Quaternion.FromToRotation(prevMovement, input);
          

@@ -13,6 +13,7 @@ namespace UnityEngine
 		public float startLifetime { get; set; } = 5f;
 		public float startSpeed { get; set; } = 5f;
 		public float startSize { get; set; } = 1f;
+		public float gravityModifier { get; set; }
 		public bool isPlaying { get; private set; }
 		public bool isEmitting { get; private set; }
 

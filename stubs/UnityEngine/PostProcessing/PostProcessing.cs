@@ -10,10 +10,16 @@ namespace UnityEngine.PostProcessing
 
 	public class PostProcessingProfile : ScriptableObject
 	{
-		public AmbientOcclusionModel ambientOcclusion = new AmbientOcclusionModel();
+		public FogModel fog = new FogModel();
 		public AntialiasingModel antialiasing = new AntialiasingModel();
+		public AmbientOcclusionModel ambientOcclusion = new AmbientOcclusionModel();
+		public ScreenSpaceReflectionModel screenSpaceReflection = new ScreenSpaceReflectionModel();
+		public DepthOfFieldModel depthOfField = new DepthOfFieldModel();
 		public MotionBlurModel motionBlur = new MotionBlurModel();
+		public EyeAdaptationModel eyeAdaptation = new EyeAdaptationModel();
 		public BloomModel bloom = new BloomModel();
+		public ColorGradingModel colorGrading = new ColorGradingModel();
+		public UserLutModel userLut = new UserLutModel();
 		public ChromaticAberrationModel chromaticAberration = new ChromaticAberrationModel();
 		public GrainModel grain = new GrainModel();
 		public VignetteModel vignette = new VignetteModel();
@@ -23,6 +29,36 @@ namespace UnityEngine.PostProcessing
 	public abstract class PostProcessingModel
 	{
 		public bool enabled;
+	}
+
+	[Serializable]
+	public class FogModel : PostProcessingModel
+	{
+	}
+
+	[Serializable]
+	public class ScreenSpaceReflectionModel : PostProcessingModel
+	{
+	}
+
+	[Serializable]
+	public class DepthOfFieldModel : PostProcessingModel
+	{
+	}
+
+	[Serializable]
+	public class EyeAdaptationModel : PostProcessingModel
+	{
+	}
+
+	[Serializable]
+	public class ColorGradingModel : PostProcessingModel
+	{
+	}
+
+	[Serializable]
+	public class UserLutModel : PostProcessingModel
+	{
 	}
 
 	[Serializable]
