@@ -14,6 +14,7 @@ namespace UnityStandardAssets.ImageEffects
 
 	public class DepthOfField : MonoBehaviour
 	{
+		public float focalLength = 10f;
 	}
 
 	public class SunShafts : MonoBehaviour
