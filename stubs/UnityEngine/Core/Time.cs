@@ -33,11 +33,6 @@ namespace UnityEngine
 			get { return UnscaledFrameDelta; }
 		}
 
-		public static float fixedTime
-		{
-			get { return (float)FixedTimeExact; }
-		}
-
 		public static float fixedDeltaTime
 		{
 			get { return _fixedDeltaTime; }
