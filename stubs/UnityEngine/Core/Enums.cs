@@ -93,11 +93,6 @@ namespace UnityEngine
 
 	public enum PrimitiveType
 	{
-		Sphere = 0,
-		Capsule = 1,
-		Cylinder = 2,
-		Cube = 3,
-		Plane = 4,
-		Quad = 5
+		Cube = 3
 	}
 }

@@ -313,6 +313,16 @@ namespace UnityEngine
 			}
 		}
 
+		/// The code makes cubes only: a mesh, a renderer and a box collider, as the engine's cube has.
+		public static GameObject CreatePrimitive(PrimitiveType type)
+		{
+			GameObject go = new GameObject(type.ToString());
+			go.AddComponent<MeshFilter>();
+			go.AddComponent<MeshRenderer>();
+			go.AddComponent<BoxCollider>();
+			return go;
+		}
+
 		internal override void DestroyNow()
 		{
 			Lifecycle.DestroyGameObject(this);
