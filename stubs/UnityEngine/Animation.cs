@@ -6,7 +6,7 @@ namespace UnityEngine
 {
 	public class Animation : Behaviour, IEnumerable
 	{
-		private readonly List<AnimationState> _states = new List<AnimationState>();
+		private List<AnimationState> _states = new List<AnimationState>();
 
 		public AnimationClip clip { get; set; }
 		public WrapMode wrapMode { get; set; }
@@ -21,7 +21,7 @@ namespace UnityEngine
 		{
 			get
 			{
-				foreach (AnimationState state in _states)
+				foreach (AnimationState state in States)
 				{
 					if (state.playing)
 					{
@@ -34,12 +34,12 @@ namespace UnityEngine
 
 		public void AddClip(AnimationClip clip, string newName)
 		{
-			AnimationState state = _states.Find(s => s.name == newName);
+			AnimationState state = States.Find(s => s.name == newName);
 			if (state != null)
 			{
-				_states.Remove(state);
+				States.Remove(state);
 			}
-			_states.Add(new AnimationState(clip, newName));
+			States.Add(new AnimationState(this, clip, newName));
 		}
 
 		public bool Play()
@@ -64,7 +64,7 @@ namespace UnityEngine
 		public bool Play(string animation, PlayMode mode)
 		{
 			AnimationState target = GetState(animation);
-			foreach (AnimationState state in _states)
+			foreach (AnimationState state in States)
 			{
 				if (state != target && (mode == PlayMode.StopAll || state.layer == target.layer))
 				{
@@ -83,13 +83,13 @@ namespace UnityEngine
 
 		public bool IsPlaying(string name)
 		{
-			AnimationState state = _states.Find(s => s.name == name);
+			AnimationState state = States.Find(s => s.name == name);
 			return state != null && state.playing;
 		}
 
 		public void Stop()
 		{
-			foreach (AnimationState state in _states)
+			foreach (AnimationState state in States)
 			{
 				state.Stop();
 			}
@@ -97,7 +97,7 @@ namespace UnityEngine
 
 		public void Stop(string name)
 		{
-			AnimationState state = _states.Find(s => s.name == name);
+			AnimationState state = States.Find(s => s.name == name);
 			if (state != null)
 			{
 				state.Stop();
@@ -106,7 +106,7 @@ namespace UnityEngine
 
 		public void Rewind()
 		{
-			foreach (AnimationState state in _states)
+			foreach (AnimationState state in States)
 			{
 				state.time = 0f;
 			}
@@ -119,18 +119,31 @@ namespace UnityEngine
 
 		public IEnumerator GetEnumerator()
 		{
-			return _states.ToArray().GetEnumerator();
+			return States.ToArray().GetEnumerator();
+		}
+
+		// States of a copied component still belong to the original: take copies of them first.
+		private List<AnimationState> States
+		{
+			get
+			{
+				if (_states.Count > 0 && _states[0].owner != this)
+				{
+					_states = _states.ConvertAll(s => s.CopyFor(this));
+				}
+				return _states;
+			}
 		}
 
 		private AnimationState GetState(string name)
 		{
-			AnimationState state = _states.Find(s => s.name == name);
+			AnimationState state = States.Find(s => s.name == name);
 			if (state == null)
 			{
 				AnimationClip found = clip != null && clip.name == name ? clip : new AnimationClip { name = name };
-				state = new AnimationState(found, name);
+				state = new AnimationState(this, found, name);
 				state.wrapMode = wrapMode;
-				_states.Add(state);
+				States.Add(state);
 			}
 			return state;
 		}
@@ -144,14 +157,16 @@ namespace UnityEngine
 		private bool _enabled;
 		private WrapMode _wrapMode;
 
-		internal AnimationState(AnimationClip clip, string name)
+		internal AnimationState(Animation owner, AnimationClip clip, string name)
 		{
+			this.owner = owner;
 			this.clip = clip;
 			this.name = name;
 			speed = 1f;
 			_wrapMode = clip != null ? clip.wrapMode : WrapMode.Default;
 		}
 
+		internal Animation owner { get; private set; }
 		public AnimationClip clip { get; private set; }
 		public string name { get; set; }
 		public float speed { get; set; }
@@ -201,6 +216,13 @@ namespace UnityEngine
 				}
 				return time < length;
 			}
+		}
+
+		internal AnimationState CopyFor(Animation newOwner)
+		{
+			AnimationState copy = (AnimationState)MemberwiseClone();
+			copy.owner = newOwner;
+			return copy;
 		}
 
 		internal void Start()

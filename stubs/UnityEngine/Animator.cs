@@ -8,7 +8,7 @@ namespace UnityEngine
 		private readonly Dictionary<int, float> _floats = new Dictionary<int, float>();
 		private readonly Dictionary<int, int> _ints = new Dictionary<int, int>();
 		private readonly Dictionary<int, bool> _bools = new Dictionary<int, bool>();
-		private readonly HashSet<int> _triggers = new HashSet<int>();
+		private readonly Dictionary<int, bool> _triggers = new Dictionary<int, bool>();
 		private int _stateHash;
 		private float _normalizedTime;
 
@@ -65,7 +65,7 @@ namespace UnityEngine
 		}
 
 		public void SetTrigger(string name) { SetTrigger(StringToHash(name)); }
-		public void SetTrigger(int id) { _triggers.Add(id); }
+		public void SetTrigger(int id) { _triggers[id] = true; }
 		public void ResetTrigger(string name) { ResetTrigger(StringToHash(name)); }
 		public void ResetTrigger(int id) { _triggers.Remove(id); }
 

@@ -5,10 +5,23 @@ namespace UnityEngine
 {
 	public class ParticleSystem : Component
 	{
-		private readonly ShapeData _shape = new ShapeData();
-		private readonly EmissionData _emission = new EmissionData();
-		private readonly ColorOverLifetimeData _colorOverLifetime = new ColorOverLifetimeData();
-		private readonly TriggerData _trigger = new TriggerData();
+		// Module settings live here, so a copy of the system gets its own.
+		internal ParticleSystemShapeType _shapeType = ParticleSystemShapeType.Cone;
+		internal ParticleSystemMeshShapeType _meshShapeType;
+		internal MeshRenderer _meshRenderer;
+		internal SkinnedMeshRenderer _skinnedMeshRenderer;
+		internal float _normalOffset;
+		internal bool _useMeshColors = true;
+		internal bool _emissionEnabled = true;
+		internal Burst[] _bursts = new Burst[0];
+		internal bool _colorOverLifetimeEnabled;
+		internal MinMaxGradient _colorOverLifetime = new MinMaxGradient(new Gradient());
+		internal bool _triggerEnabled;
+		internal ParticleSystemOverlapAction _triggerEnter;
+		internal ParticleSystemOverlapAction _triggerExit;
+		internal ParticleSystemOverlapAction _triggerInside;
+		internal ParticleSystemOverlapAction _triggerOutside;
+		internal List<Component> _triggerColliders = new List<Component>();
 
 		public float startLifetime { get; set; } = 5f;
 		public float startSpeed { get; set; } = 5f;
@@ -17,10 +30,10 @@ namespace UnityEngine
 		public bool isPlaying { get; private set; }
 		public bool isEmitting { get; private set; }
 
-		public ShapeModule shape { get { return new ShapeModule(_shape); } }
-		public EmissionModule emission { get { return new EmissionModule(_emission); } }
-		public ColorOverLifetimeModule colorOverLifetime { get { return new ColorOverLifetimeModule(_colorOverLifetime); } }
-		public TriggerModule trigger { get { return new TriggerModule(_trigger); } }
+		public ShapeModule shape { get { return new ShapeModule(this); } }
+		public EmissionModule emission { get { return new EmissionModule(this); } }
+		public ColorOverLifetimeModule colorOverLifetime { get { return new ColorOverLifetimeModule(this); } }
+		public TriggerModule trigger { get { return new TriggerModule(this); } }
 
 		public void Play(bool withChildren = true)
 		{
@@ -63,116 +76,84 @@ namespace UnityEngine
 			return new[] { this };
 		}
 
-		private class ShapeData
-		{
-			public ParticleSystemShapeType shapeType = ParticleSystemShapeType.Cone;
-			public ParticleSystemMeshShapeType meshShapeType;
-			public MeshRenderer meshRenderer;
-			public SkinnedMeshRenderer skinnedMeshRenderer;
-			public float normalOffset;
-			public bool useMeshColors = true;
-		}
-
-		private class EmissionData
-		{
-			public bool enabled = true;
-			public Burst[] bursts = new Burst[0];
-		}
-
-		private class ColorOverLifetimeData
-		{
-			public bool enabled;
-			public MinMaxGradient color = new MinMaxGradient(new Gradient());
-		}
-
-		private class TriggerData
-		{
-			public bool enabled;
-			public ParticleSystemOverlapAction enter;
-			public ParticleSystemOverlapAction exit;
-			public ParticleSystemOverlapAction inside;
-			public ParticleSystemOverlapAction outside;
-			public readonly List<Component> colliders = new List<Component>();
-		}
-
 		// Modules are views on their system: a copy writes through, as in the engine.
 		public struct ShapeModule
 		{
-			private readonly ShapeData _data;
+			private readonly ParticleSystem _ps;
 
-			internal ShapeModule(object data)
+			internal ShapeModule(ParticleSystem ps)
 			{
-				_data = (ShapeData)data;
+				_ps = ps;
 			}
 
-			public ParticleSystemShapeType shapeType { get { return _data.shapeType; } set { _data.shapeType = value; } }
-			public ParticleSystemMeshShapeType meshShapeType { get { return _data.meshShapeType; } set { _data.meshShapeType = value; } }
-			public MeshRenderer meshRenderer { get { return _data.meshRenderer; } set { _data.meshRenderer = value; } }
-			public SkinnedMeshRenderer skinnedMeshRenderer { get { return _data.skinnedMeshRenderer; } set { _data.skinnedMeshRenderer = value; } }
-			public float normalOffset { get { return _data.normalOffset; } set { _data.normalOffset = value; } }
-			public bool useMeshColors { get { return _data.useMeshColors; } set { _data.useMeshColors = value; } }
+			public ParticleSystemShapeType shapeType { get { return _ps._shapeType; } set { _ps._shapeType = value; } }
+			public ParticleSystemMeshShapeType meshShapeType { get { return _ps._meshShapeType; } set { _ps._meshShapeType = value; } }
+			public MeshRenderer meshRenderer { get { return _ps._meshRenderer; } set { _ps._meshRenderer = value; } }
+			public SkinnedMeshRenderer skinnedMeshRenderer { get { return _ps._skinnedMeshRenderer; } set { _ps._skinnedMeshRenderer = value; } }
+			public float normalOffset { get { return _ps._normalOffset; } set { _ps._normalOffset = value; } }
+			public bool useMeshColors { get { return _ps._useMeshColors; } set { _ps._useMeshColors = value; } }
 		}
 
 		public struct EmissionModule
 		{
-			private readonly EmissionData _data;
+			private readonly ParticleSystem _ps;
 
-			internal EmissionModule(object data)
+			internal EmissionModule(ParticleSystem ps)
 			{
-				_data = (EmissionData)data;
+				_ps = ps;
 			}
 
-			public bool enabled { get { return _data.enabled; } set { _data.enabled = value; } }
-			public int burstCount { get { return _data.bursts.Length; } }
+			public bool enabled { get { return _ps._emissionEnabled; } set { _ps._emissionEnabled = value; } }
+			public int burstCount { get { return _ps._bursts.Length; } }
 
 			public int GetBursts(Burst[] bursts)
 			{
-				int n = System.Math.Min(bursts.Length, _data.bursts.Length);
-				System.Array.Copy(_data.bursts, bursts, n);
+				int n = System.Math.Min(bursts.Length, _ps._bursts.Length);
+				System.Array.Copy(_ps._bursts, bursts, n);
 				return n;
 			}
 
 			public void SetBursts(Burst[] bursts)
 			{
-				_data.bursts = (Burst[])bursts.Clone();
+				_ps._bursts = (Burst[])bursts.Clone();
 			}
 		}
 
 		public struct ColorOverLifetimeModule
 		{
-			private readonly ColorOverLifetimeData _data;
+			private readonly ParticleSystem _ps;
 
-			internal ColorOverLifetimeModule(object data)
+			internal ColorOverLifetimeModule(ParticleSystem ps)
 			{
-				_data = (ColorOverLifetimeData)data;
+				_ps = ps;
 			}
 
-			public bool enabled { get { return _data.enabled; } set { _data.enabled = value; } }
-			public MinMaxGradient color { get { return _data.color; } set { _data.color = value; } }
+			public bool enabled { get { return _ps._colorOverLifetimeEnabled; } set { _ps._colorOverLifetimeEnabled = value; } }
+			public MinMaxGradient color { get { return _ps._colorOverLifetime; } set { _ps._colorOverLifetime = value; } }
 		}
 
 		public struct TriggerModule
 		{
-			private readonly TriggerData _data;
+			private readonly ParticleSystem _ps;
 
-			internal TriggerModule(object data)
+			internal TriggerModule(ParticleSystem ps)
 			{
-				_data = (TriggerData)data;
+				_ps = ps;
 			}
 
-			public bool enabled { get { return _data.enabled; } set { _data.enabled = value; } }
-			public ParticleSystemOverlapAction enter { get { return _data.enter; } set { _data.enter = value; } }
-			public ParticleSystemOverlapAction exit { get { return _data.exit; } set { _data.exit = value; } }
-			public ParticleSystemOverlapAction inside { get { return _data.inside; } set { _data.inside = value; } }
-			public ParticleSystemOverlapAction outside { get { return _data.outside; } set { _data.outside = value; } }
+			public bool enabled { get { return _ps._triggerEnabled; } set { _ps._triggerEnabled = value; } }
+			public ParticleSystemOverlapAction enter { get { return _ps._triggerEnter; } set { _ps._triggerEnter = value; } }
+			public ParticleSystemOverlapAction exit { get { return _ps._triggerExit; } set { _ps._triggerExit = value; } }
+			public ParticleSystemOverlapAction inside { get { return _ps._triggerInside; } set { _ps._triggerInside = value; } }
+			public ParticleSystemOverlapAction outside { get { return _ps._triggerOutside; } set { _ps._triggerOutside = value; } }
 
 			public void SetCollider(int index, Component collider)
 			{
-				while (_data.colliders.Count <= index)
+				while (_ps._triggerColliders.Count <= index)
 				{
-					_data.colliders.Add(null);
+					_ps._triggerColliders.Add(null);
 				}
-				_data.colliders[index] = collider;
+				_ps._triggerColliders[index] = collider;
 			}
 		}
 

@@ -70,10 +70,7 @@ namespace UnityEngine
 
 		public void SetPropertyBlock(MaterialPropertyBlock properties)
 		{
-			if (_block == null)
-			{
-				_block = new MaterialPropertyBlock();
-			}
+			_block = new MaterialPropertyBlock();
 			_block.CopyFrom(properties);
 		}
 
