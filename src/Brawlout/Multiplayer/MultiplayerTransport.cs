@@ -2,6 +2,7 @@ using UnityEngine;
 using System;
 using System.Diagnostics;
 using Steamworks;
+using Debug = UnityEngine.Debug;
 
 	namespace Brawlout.Multiplayer
 {

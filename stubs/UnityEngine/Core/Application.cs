@@ -30,6 +30,12 @@ namespace UnityEngine
 			get { return true; }
 		}
 
+		/// This program runs as it was built; nothing here alters it afterwards.
+		public static bool genuine
+		{
+			get { return true; }
+		}
+
 		/// From the setting GAME_DATA_PATH, else a folder under the user's home.
 		public static string persistentDataPath
 		{

@@ -170,6 +170,11 @@ namespace UnityEngine
 			LookAt(target.position, Vector3.up);
 		}
 
+		public void LookAt(Transform target, Vector3 worldUp)
+		{
+			LookAt(target.position, worldUp);
+		}
+
 		public void LookAt(Vector3 worldPosition)
 		{
 			LookAt(worldPosition, Vector3.up);

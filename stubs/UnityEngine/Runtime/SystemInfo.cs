@@ -1,5 +1,7 @@
-// Stand-in for UnityEngine.SystemInfo: facts about this machine.
+// Stand-in for UnityEngine.SystemInfo: facts about this machine; there is no graphics device.
 using System;
+using System.IO;
+using System.Runtime.InteropServices;
 using System.Security.Cryptography;
 using System.Text;
 
@@ -21,6 +23,42 @@ namespace UnityEngine
 				}
 				return _deviceUniqueIdentifier;
 			}
+		}
+
+		public static string operatingSystem
+		{
+			get { return RuntimeInformation.OSDescription; }
+		}
+
+		/// The CPU's model name where the system tells it (/proc/cpuinfo), else its architecture.
+		public static string processorType
+		{
+			get
+			{
+				const string cpuInfo = "/proc/cpuinfo";
+				if (File.Exists(cpuInfo))
+				{
+					foreach (string line in File.ReadLines(cpuInfo))
+					{
+						if (line.StartsWith("model name"))
+						{
+							return line.Substring(line.IndexOf(':') + 1).Trim();
+						}
+					}
+				}
+				return RuntimeInformation.ProcessArchitecture.ToString();
+			}
+		}
+
+		/// What the engine reports when it runs without graphics.
+		public static string graphicsDeviceName
+		{
+			get { return "Null Device"; }
+		}
+
+		public static string graphicsDeviceVersion
+		{
+			get { return "NULL 1.0 [1.0]"; }
 		}
 	}
 }
