@@ -6,9 +6,13 @@ namespace UnityEngine
 	[Serializable]
 	public struct Keyframe
 	{
+		[SerializeField]
 		private float _time;
+		[SerializeField]
 		private float _value;
+		[SerializeField]
 		private float _inTangent;
+		[SerializeField]
 		private float _outTangent;
 
 		public Keyframe(float time, float value)
@@ -33,6 +37,7 @@ namespace UnityEngine
 	[Serializable]
 	public class AnimationCurve
 	{
+		[SerializeField]
 		private Keyframe[] _keys;
 
 		public AnimationCurve(params Keyframe[] keys)

@@ -6,7 +6,9 @@ namespace UnityEngine
 	[Serializable]
 	public struct Bounds : IEquatable<Bounds>
 	{
+		[SerializeField]
 		private Vector3 _center;
+		[SerializeField]
 		private Vector3 _extents;
 
 		public Bounds(Vector3 center, Vector3 size)

@@ -32,7 +32,9 @@ namespace UnityEngine
 	[Serializable]
 	public class Gradient
 	{
+		[SerializeField]
 		private GradientColorKey[] _colorKeys = { new GradientColorKey(Color.white, 0f), new GradientColorKey(Color.white, 1f) };
+		[SerializeField]
 		private GradientAlphaKey[] _alphaKeys = { new GradientAlphaKey(1f, 0f), new GradientAlphaKey(1f, 1f) };
 
 		public GradientColorKey[] colorKeys

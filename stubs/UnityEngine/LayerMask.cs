@@ -15,6 +15,7 @@ namespace UnityEngine
 			"", "", "", "", "", "", "", "", "", "", "", "", "", "", ""
 		};
 
+		[SerializeField]
 		private int _mask;
 
 		public int value { get { return _mask; } set { _mask = value; } }

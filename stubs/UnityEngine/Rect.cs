@@ -6,9 +6,13 @@ namespace UnityEngine
 	[Serializable]
 	public struct Rect : IEquatable<Rect>
 	{
+		[SerializeField]
 		private float _x;
+		[SerializeField]
 		private float _y;
+		[SerializeField]
 		private float _width;
+		[SerializeField]
 		private float _height;
 
 		public Rect(float x, float y, float width, float height)

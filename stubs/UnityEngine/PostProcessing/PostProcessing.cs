@@ -10,90 +10,97 @@ namespace UnityEngine.PostProcessing
 
 	public class PostProcessingProfile : ScriptableObject
 	{
-		public FogModel fog = new FogModel();
-		public AntialiasingModel antialiasing = new AntialiasingModel();
-		public AmbientOcclusionModel ambientOcclusion = new AmbientOcclusionModel();
-		public ScreenSpaceReflectionModel screenSpaceReflection = new ScreenSpaceReflectionModel();
-		public DepthOfFieldModel depthOfField = new DepthOfFieldModel();
-		public MotionBlurModel motionBlur = new MotionBlurModel();
-		public EyeAdaptationModel eyeAdaptation = new EyeAdaptationModel();
-		public BloomModel bloom = new BloomModel();
-		public ColorGradingModel colorGrading = new ColorGradingModel();
-		public UserLutModel userLut = new UserLutModel();
-		public ChromaticAberrationModel chromaticAberration = new ChromaticAberrationModel();
-		public GrainModel grain = new GrainModel();
-		public VignetteModel vignette = new VignetteModel();
+		public FogModel fog;
+		public AntialiasingModel antialiasing;
+		public AmbientOcclusionModel ambientOcclusion;
+		public ScreenSpaceReflectionModel screenSpaceReflection;
+		public DepthOfFieldModel depthOfField;
+		public MotionBlurModel motionBlur;
+		public EyeAdaptationModel eyeAdaptation;
+		public BloomModel bloom;
+		public ColorGradingModel colorGrading;
+		public UserLutModel userLut;
+		public ChromaticAberrationModel chromaticAberration;
+		public GrainModel grain;
+		public VignetteModel vignette;
 	}
 
 	[Serializable]
-	public abstract class PostProcessingModel
+	public struct FogModel
 	{
 		public bool enabled;
 	}
 
 	[Serializable]
-	public class FogModel : PostProcessingModel
+	public struct ScreenSpaceReflectionModel
 	{
+		public bool enabled;
 	}
 
 	[Serializable]
-	public class ScreenSpaceReflectionModel : PostProcessingModel
+	public struct DepthOfFieldModel
 	{
+		public bool enabled;
 	}
 
 	[Serializable]
-	public class DepthOfFieldModel : PostProcessingModel
+	public struct EyeAdaptationModel
 	{
+		public bool enabled;
 	}
 
 	[Serializable]
-	public class EyeAdaptationModel : PostProcessingModel
+	public struct ColorGradingModel
 	{
+		public bool enabled;
 	}
 
 	[Serializable]
-	public class ColorGradingModel : PostProcessingModel
+	public struct UserLutModel
 	{
+		public bool enabled;
 	}
 
 	[Serializable]
-	public class UserLutModel : PostProcessingModel
+	public struct AmbientOcclusionModel
 	{
+		public bool enabled;
 	}
 
 	[Serializable]
-	public class AmbientOcclusionModel : PostProcessingModel
+	public struct MotionBlurModel
 	{
+		public bool enabled;
 	}
 
 	[Serializable]
-	public class MotionBlurModel : PostProcessingModel
+	public struct BloomModel
 	{
+		public bool enabled;
 	}
 
 	[Serializable]
-	public class BloomModel : PostProcessingModel
+	public struct ChromaticAberrationModel
 	{
+		public bool enabled;
 	}
 
 	[Serializable]
-	public class ChromaticAberrationModel : PostProcessingModel
+	public struct GrainModel
 	{
+		public bool enabled;
 	}
 
 	[Serializable]
-	public class GrainModel : PostProcessingModel
+	public struct VignetteModel
 	{
+		public bool enabled;
 	}
 
 	[Serializable]
-	public class VignetteModel : PostProcessingModel
+	public struct AntialiasingModel
 	{
-	}
-
-	[Serializable]
-	public class AntialiasingModel : PostProcessingModel
-	{
+		public bool enabled;
 		public Settings settings;
 
 		public enum Method
