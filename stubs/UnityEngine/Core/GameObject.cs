@@ -12,6 +12,7 @@ namespace UnityEngine
 		private bool _activeSelf = true;
 		private string _tag = "Untagged";
 		internal int _sceneHandle;
+		internal bool _isAsset;
 
 		public GameObject() : this("New Game Object")
 		{
@@ -101,7 +102,7 @@ namespace UnityEngine
 		{
 			get
 			{
-				if (!_activeSelf || _destroyed)
+				if (!_activeSelf || _destroyed || _isAsset)
 				{
 					return false;
 				}
@@ -310,6 +311,16 @@ namespace UnityEngine
 			{
 				Debug.LogError("SendMessage " + methodName + " has no receiver!");
 			}
+		}
+
+		/// The code makes cubes only: a mesh, a renderer and a box collider, as the engine's cube has.
+		public static GameObject CreatePrimitive(PrimitiveType type)
+		{
+			GameObject go = new GameObject(type.ToString());
+			go.AddComponent<MeshFilter>();
+			go.AddComponent<MeshRenderer>();
+			go.AddComponent<BoxCollider>();
+			return go;
 		}
 
 		internal override void DestroyNow()
