@@ -1,0 +1,170 @@
+// Stands in for the AssetBundle Manager sample's AssetBundleManager: loads the asset <asset> of bundle <bundle> from
+// assets/<bundle>/<asset>.json (its fields as JSON) and scenes through the scene manager.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Object = UnityEngine.Object;
+
+namespace AssetBundles
+{
+	public static class AssetBundleManager
+	{
+		private const string AssetsPathSetting = "GAME_ASSETS_PATH";
+		private const string AssetsFolderName = "assets";
+
+		private class LoadedBundle
+		{
+			public bool Persistent;
+			public readonly Dictionary<string, Object> Assets = new Dictionary<string, Object>();
+		}
+
+		private static readonly Dictionary<string, LoadedBundle> _loadedBundles = new Dictionary<string, LoadedBundle>();
+		private static string _assetsPath;
+
+		/// <summary>
+		/// The folder the bundles live in: the setting GAME_ASSETS_PATH, else the first assets/ folder found
+		/// from the current directory upwards.
+		/// </summary>
+		public static string AssetsPath
+		{
+			get
+			{
+				if (_assetsPath == null)
+				{
+					_assetsPath = FindAssetsPath();
+				}
+				return _assetsPath;
+			}
+		}
+
+		/// <summary>
+		/// Finds the bundles' folder; logs an error when there is none.
+		/// </summary>
+		public static AssetBundleLoadManifestOperation Initialize()
+		{
+			_assetsPath = FindAssetsPath();
+			if (!Directory.Exists(_assetsPath))
+			{
+				Debug.LogError("AssetBundleManager: no asset bundle folder at " + _assetsPath + " (set " + AssetsPathSetting + ")");
+			}
+			return new AssetBundleLoadManifestOperation();
+		}
+
+		/// <summary>
+		/// Loads the asset as the given type; a second load of it from a bundle still loaded gives the same object.
+		/// A persistent bundle stays loaded when asked to unload. Priority and async pace the loading of real
+		/// bundles; files here are read at once, so the operation is done when it is returned.
+		/// </summary>
+		public static AssetBundleLoadAssetOperation LoadAssetAsync(string assetBundleName, string assetName, Type type, bool persistent = false, int priority = 0, bool async = true)
+		{
+			LoadedBundle bundle;
+			if (!_loadedBundles.TryGetValue(assetBundleName, out bundle))
+			{
+				bundle = new LoadedBundle();
+				_loadedBundles.Add(assetBundleName, bundle);
+			}
+			bundle.Persistent |= persistent;
+			Object asset;
+			if (!bundle.Assets.TryGetValue(assetName, out asset) || asset == null)
+			{
+				asset = LoadAsset(assetBundleName, assetName, type);
+				if (asset != null)
+				{
+					bundle.Assets[assetName] = asset;
+				}
+			}
+			return new AssetBundleLoadAssetOperation(asset);
+		}
+
+		/// <summary>
+		/// Loads the scene named levelName; this repo holds no scene content, so the scene manager makes it.
+		/// </summary>
+		public static AssetBundleLoadOperation LoadLevelAsync(string assetBundleName, string levelName, bool isAdditive)
+		{
+			AsyncOperation operation = SceneManager.LoadSceneAsync(levelName, isAdditive ? LoadSceneMode.Additive : LoadSceneMode.Single);
+			return new AssetBundleLoadLevelOperation(operation);
+		}
+
+		/// <summary>
+		/// Forgets a bundle that is not persistent; with unloadAllLoadedObjects its loaded assets are destroyed too.
+		/// </summary>
+		public static void UnloadAssetBundle(string assetBundleName, bool unloadAllLoadedObjects = false)
+		{
+			LoadedBundle bundle;
+			if (!_loadedBundles.TryGetValue(assetBundleName, out bundle) || bundle.Persistent)
+			{
+				return;
+			}
+			_loadedBundles.Remove(assetBundleName);
+			if (unloadAllLoadedObjects)
+			{
+				foreach (Object asset in bundle.Assets.Values)
+				{
+					if (asset != null)
+					{
+						Object.Destroy(asset);
+					}
+				}
+			}
+		}
+
+		private static Object LoadAsset(string assetBundleName, string assetName, Type type)
+		{
+			string path = Path.Combine(Path.Combine(AssetsPath, assetBundleName.Replace('/', Path.DirectorySeparatorChar)), assetName + ".json");
+			if (!File.Exists(path))
+			{
+				Debug.LogError("AssetBundleManager: there is no asset '" + assetName + "' in bundle '" + assetBundleName + "' (" + path + ")");
+				return null;
+			}
+			string json = File.ReadAllText(path);
+			Object asset;
+			if (type == typeof(GameObject))
+			{
+				// A prefab: an object of its name that outlives scene changes, as assets do.
+				GameObject prefab = new GameObject(assetName);
+				Object.DontDestroyOnLoad(prefab);
+				return prefab;
+			}
+			if (typeof(ScriptableObject).IsAssignableFrom(type))
+			{
+				asset = ScriptableObject.CreateInstance(type);
+			}
+			else
+			{
+				asset = (Object)Activator.CreateInstance(type);
+			}
+			try
+			{
+				JsonUtility.FromJsonOverwrite(json, asset);
+			}
+			catch (Exception e)
+			{
+				Debug.LogError("AssetBundleManager: cannot read asset '" + assetName + "' of bundle '" + assetBundleName + "' as " + type.Name + ": " + e.Message);
+				return null;
+			}
+			asset.name = assetName;
+			return asset;
+		}
+
+		private static string FindAssetsPath()
+		{
+			string setting = Environment.GetEnvironmentVariable(AssetsPathSetting);
+			if (!string.IsNullOrEmpty(setting))
+			{
+				return Path.GetFullPath(setting);
+			}
+			string start = Directory.GetCurrentDirectory();
+			for (DirectoryInfo dir = new DirectoryInfo(start); dir != null; dir = dir.Parent)
+			{
+				string candidate = Path.Combine(dir.FullName, AssetsFolderName);
+				if (Directory.Exists(candidate))
+				{
+					return candidate;
+				}
+			}
+			return Path.Combine(start, AssetsFolderName);
+		}
+	}
+}
