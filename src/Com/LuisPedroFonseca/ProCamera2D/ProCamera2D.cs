@@ -23,6 +23,11 @@ namespace Com.LuisPedroFonseca.ProCamera2D
 		// so offsets that others add (shakes) stay on it.
 		private Vector2 _followPoint;
 		private bool _following;
+		private float _verticalOffset;
+		// Left and right (x, y) and bottom and top (x, y) that the view keeps within.
+		private bool _hasLimits;
+		private Vector2 _horizontalLimits;
+		private Vector2 _verticalLimits;
 
 		public Transform XForm
 		{
@@ -148,6 +153,32 @@ namespace Com.LuisPedroFonseca.ProCamera2D
 			_following = false;
 		}
 
+		/// <summary>
+		/// Raises the followed point by offset world units.
+		/// </summary>
+		public void ChangeVerticalOffset(float offset)
+		{
+			_verticalOffset = offset;
+		}
+
+		/// <summary>
+		/// Keeps the view between the left and right bounds (x, y of horizontal) and the bottom and top bounds
+		/// (x, y of vertical); a view wider than the bounds stays centred on them.
+		/// </summary>
+		public void SetCameraLimits(Vector2 horizontal, Vector2 vertical)
+		{
+			_hasLimits = true;
+			_horizontalLimits = horizontal;
+			_verticalLimits = vertical;
+		}
+
+		private static float Limit(float center, float halfSize, Vector2 limits)
+		{
+			float min = Mathf.Min(limits.x, limits.y) + halfSize;
+			float max = Mathf.Max(limits.x, limits.y) - halfSize;
+			return min > max ? (min + max) / 2f : Mathf.Clamp(center, min, max);
+		}
+
 		private CameraTarget FindTarget(Transform targetTransform)
 		{
 			for (int i = 0; i < CameraTargets.Count; i++)
@@ -215,7 +246,12 @@ namespace Com.LuisPedroFonseca.ProCamera2D
 				_followPoint = new Vector2(XForm.position.x, XForm.position.y);
 				_following = true;
 			}
-			Vector2 mean = new Vector2(weightH > 0f ? sum.x / weightH : _followPoint.x, weightV > 0f ? sum.y / weightV : _followPoint.y);
+			Vector2 mean = new Vector2(weightH > 0f ? sum.x / weightH : _followPoint.x, weightV > 0f ? sum.y / weightV + _verticalOffset : _followPoint.y);
+			if (_hasLimits)
+			{
+				Vector2 size = CurrentCameraSize;
+				mean = new Vector2(Limit(mean.x, size.x / 2f, _horizontalLimits), Limit(mean.y, size.y / 2f, _verticalLimits));
+			}
 			XForm.position += new Vector3(mean.x - _followPoint.x, mean.y - _followPoint.y, 0f);
 			_followPoint = mean;
 		}
