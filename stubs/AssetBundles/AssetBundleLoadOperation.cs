@@ -15,11 +15,19 @@ namespace AssetBundles
 		/// </summary>
 		public bool MoveNext()
 		{
-			return !IsDone();
+			return Update();
 		}
 
 		public void Reset()
 		{
+		}
+
+		/// <summary>
+		/// Advances the load; true while it still runs.
+		/// </summary>
+		public virtual bool Update()
+		{
+			return !IsDone();
 		}
 
 		public abstract bool IsDone();
