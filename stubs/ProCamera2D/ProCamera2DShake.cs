@@ -31,7 +31,22 @@ namespace Com.LuisPedroFonseca.ProCamera2D
 			public float IgnoreTimeScaleThreshold;
 		}
 
-		public static ProCamera2DShake Instance { get; private set; }
+		private static ProCamera2DShake _instance;
+
+		/// <summary>
+		/// The shake on the scene's camera, found on first use.
+		/// </summary>
+		public static ProCamera2DShake Instance
+		{
+			get
+			{
+				if (_instance == null)
+				{
+					_instance = FindObjectOfType<ProCamera2DShake>();
+				}
+				return _instance;
+			}
+		}
 
 		public List<ShakePreset> ShakePresets = new List<ShakePreset>();
 
@@ -42,15 +57,7 @@ namespace Com.LuisPedroFonseca.ProCamera2D
 
 		private void Awake()
 		{
-			Instance = this;
-		}
-
-		private void OnDestroy()
-		{
-			if (Instance == this)
-			{
-				Instance = null;
-			}
+			_instance = this;
 		}
 
 		/// <summary>

@@ -7,7 +7,22 @@ namespace Com.LuisPedroFonseca.ProCamera2D
 {
 	public class ProCamera2D : MonoBehaviour
 	{
-		public static ProCamera2D Instance { get; private set; }
+		private static ProCamera2D _instance;
+
+		/// <summary>
+		/// The scene's camera, found on first use.
+		/// </summary>
+		public static ProCamera2D Instance
+		{
+			get
+			{
+				if (_instance == null)
+				{
+					_instance = FindObjectOfType<ProCamera2D>();
+				}
+				return _instance;
+			}
+		}
 
 		public UpdateType UpdateType = UpdateType.LateUpdate;
 
@@ -73,20 +88,12 @@ namespace Com.LuisPedroFonseca.ProCamera2D
 
 		private void Awake()
 		{
-			Instance = this;
+			_instance = this;
 			_xform = transform;
 			_camera = GetComponent<Camera>();
 			if (dof == null)
 			{
 				dof = GetComponent<UnityStandardAssets.ImageEffects.DepthOfField>();
-			}
-		}
-
-		private void OnDestroy()
-		{
-			if (Instance == this)
-			{
-				Instance = null;
 			}
 		}
 
