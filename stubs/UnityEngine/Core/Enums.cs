@@ -1,22 +1,6 @@
-// Stand-in for small engine enums: HideFlags, SendMessageOptions, Space, RuntimePlatform, SystemLanguage, PrimitiveType.
-using System;
-
+// Stand-in for small engine enums: SendMessageOptions, Space, RuntimePlatform, SystemLanguage, PrimitiveType.
 namespace UnityEngine
 {
-	[Flags]
-	public enum HideFlags
-	{
-		None = 0,
-		HideInHierarchy = 1,
-		HideInInspector = 2,
-		DontSaveInEditor = 4,
-		NotEditable = 8,
-		DontSaveInBuild = 16,
-		DontUnloadUnusedAsset = 32,
-		DontSave = 52,
-		HideAndDontSave = 61
-	}
-
 	public enum SendMessageOptions
 	{
 		RequireReceiver = 0,

@@ -30,8 +30,6 @@ namespace UnityEngine
 			set { SetName(value); }
 		}
 
-		public HideFlags hideFlags { get; set; }
-
 		internal virtual string GetName()
 		{
 			return _name;

@@ -132,51 +132,11 @@ namespace UnityEngine
 
 	public class AsyncOperation : YieldInstruction
 	{
-		private bool _isDone;
-
-		public bool isDone
-		{
-			get { return _isDone; }
-		}
-
-		public float progress { get; internal set; }
-
-		public bool allowSceneActivation { get; set; } = true;
-
-		public int priority { get; set; }
-
-		public event Action<AsyncOperation> completed
-		{
-			add
-			{
-				if (_isDone)
-				{
-					value(this);
-				}
-				else
-				{
-					_completed += value;
-				}
-			}
-			remove { _completed -= value; }
-		}
-
-		private Action<AsyncOperation> _completed;
+		public bool isDone { get; private set; }
 
 		internal void Complete()
 		{
-			if (_isDone)
-			{
-				return;
-			}
-			_isDone = true;
-			progress = 1f;
-			Action<AsyncOperation> handler = _completed;
-			_completed = null;
-			if (handler != null)
-			{
-				handler(this);
-			}
+			isDone = true;
 		}
 	}
 }

@@ -26,20 +26,6 @@ namespace UnityEngine.SceneManagement
 			}
 		}
 
-		public string path
-		{
-			get
-			{
-				SceneManager.SceneData data = SceneManager.DataOf(_handle);
-				return data == null ? null : "Assets/Scenes/" + data.Name + ".unity";
-			}
-		}
-
-		public int buildIndex
-		{
-			get { return -1; }
-		}
-
 		public bool isLoaded
 		{
 			get
@@ -47,16 +33,6 @@ namespace UnityEngine.SceneManagement
 				SceneManager.SceneData data = SceneManager.DataOf(_handle);
 				return data != null && data.Loaded;
 			}
-		}
-
-		public bool IsValid()
-		{
-			return SceneManager.DataOf(_handle) != null;
-		}
-
-		public int rootCount
-		{
-			get { return GetRootGameObjects().Length; }
 		}
 
 		public GameObject[] GetRootGameObjects()

@@ -33,8 +33,6 @@ namespace UnityEngine.SceneManagement
 
 		public static event Action<Scene, LoadSceneMode> sceneLoaded;
 
-		public static event Action<Scene> sceneUnloaded;
-
 		/// Stand-in only: the start registers what creates a scene's objects; it runs when that scene loads.
 		/// Objects made by it get Awake and OnEnable after it returns, as a loaded scene's objects do.
 		public static void RegisterSceneContent(string sceneName, Action<Scene> createObjects)
@@ -56,22 +54,7 @@ namespace UnityEngine.SceneManagement
 			return new Scene(_loaded[index].Handle);
 		}
 
-		public static Scene GetActiveScene()
-		{
-			return new Scene(_activeHandle);
-		}
-
-		public static bool SetActiveScene(Scene scene)
-		{
-			if (!scene.isLoaded || scene.handle == DontDestroyOnLoadHandle)
-			{
-				return false;
-			}
-			_activeHandle = scene.handle;
-			return true;
-		}
-
-		public static Scene GetSceneByName(string name)
+		private static Scene GetSceneByName(string name)
 		{
 			foreach (SceneData data in _loaded)
 			{
@@ -94,11 +77,6 @@ namespace UnityEngine.SceneManagement
 			_pending.Add(new PendingLoad { Name = sceneName, Mode = mode, Operation = new AsyncOperation() });
 		}
 
-		public static AsyncOperation LoadSceneAsync(string sceneName)
-		{
-			return LoadSceneAsync(sceneName, LoadSceneMode.Single);
-		}
-
 		public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode)
 		{
 			AsyncOperation op = new AsyncOperation();
@@ -108,11 +86,7 @@ namespace UnityEngine.SceneManagement
 
 		public static AsyncOperation UnloadSceneAsync(string sceneName)
 		{
-			return UnloadSceneAsync(GetSceneByName(sceneName));
-		}
-
-		public static AsyncOperation UnloadSceneAsync(Scene scene)
-		{
+			Scene scene = GetSceneByName(sceneName);
 			if (!scene.isLoaded || _loaded.Count <= 1)
 			{
 				Debug.LogWarning("Cannot unload scene '" + scene.name + "': not loaded, or the only loaded scene.");
@@ -171,19 +145,8 @@ namespace UnityEngine.SceneManagement
 		/// Called by the frame loop at the start of a frame: does the loads and unloads asked for since the last one.
 		internal static void ProcessPending()
 		{
-			List<PendingLoad> ready = new List<PendingLoad>();
-			foreach (PendingLoad p in _pending.ToArray())
-			{
-				if (p.Unload || p.Operation.allowSceneActivation)
-				{
-					_pending.Remove(p);
-					ready.Add(p);
-				}
-				else
-				{
-					p.Operation.progress = 0.9f;
-				}
-			}
+			PendingLoad[] ready = _pending.ToArray();
+			_pending.Clear();
 			foreach (PendingLoad p in ready)
 			{
 				if (p.Unload)
@@ -266,11 +229,6 @@ namespace UnityEngine.SceneManagement
 			if (_activeHandle == data.Handle)
 			{
 				_activeHandle = _loaded.Count > 0 ? _loaded[0].Handle : 0;
-			}
-			Action<Scene> handler = sceneUnloaded;
-			if (handler != null)
-			{
-				handler(scene);
 			}
 		}
 	}
