@@ -17,10 +17,5 @@ namespace AForge.Fuzzy
 		{
 			return Label.GetMembership(Variable.NumericInput);
 		}
-
-		public override string ToString()
-		{
-			return Variable.Name + " IS " + Label.Name;
-		}
 	}
 }

@@ -17,11 +17,6 @@ namespace AForge.Fuzzy
 			_variables.Add(variable.Name, variable);
 		}
 
-		public void ClearVariables()
-		{
-			_variables.Clear();
-		}
-
 		public bool HasVariable(string variableName)
 		{
 			return _variables.ContainsKey(variableName);

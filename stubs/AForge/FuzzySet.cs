@@ -13,16 +13,6 @@ namespace AForge.Fuzzy
 
 		public string Name { get; private set; }
 
-		public float LeftLimit
-		{
-			get { return _function.LeftLimit; }
-		}
-
-		public float RightLimit
-		{
-			get { return _function.RightLimit; }
-		}
-
 		public float GetMembership(float x)
 		{
 			return _function.GetMembership(x);

@@ -3,10 +3,6 @@ namespace AForge.Fuzzy
 {
 	public interface IMembershipFunction
 	{
-		float LeftLimit { get; }
-
-		float RightLimit { get; }
-
 		float GetMembership(float x);
 	}
 }

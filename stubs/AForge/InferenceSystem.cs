@@ -37,19 +37,9 @@ namespace AForge.Fuzzy
 			return newRule;
 		}
 
-		public Rule GetRule(string name)
-		{
-			return _rules[name];
-		}
-
 		public bool HasVariable(string variableName)
 		{
 			return _database.HasVariable(variableName);
-		}
-
-		public LinguisticVariable GetLinguisticVariable(string variableName)
-		{
-			return _database.GetVariable(variableName);
 		}
 
 		public LinguisticVariable GetInputVariable(string variableName)
@@ -81,11 +71,6 @@ namespace AForge.Fuzzy
 				}
 			}
 			return output;
-		}
-
-		public float Evaluate(string variableName)
-		{
-			return Defuzzify(ExecuteInference(variableName));
 		}
 
 		public float Defuzzify(FuzzyOutput fuzzyOutput)

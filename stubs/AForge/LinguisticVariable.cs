@@ -32,11 +32,6 @@ namespace AForge.Fuzzy
 			_labels.Add(label.Name, label);
 		}
 
-		public void ClearLabels()
-		{
-			_labels.Clear();
-		}
-
 		public FuzzySet GetLabel(string labelName)
 		{
 			FuzzySet label;

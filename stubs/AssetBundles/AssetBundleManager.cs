@@ -27,7 +27,7 @@ namespace AssetBundles
 		/// The folder the bundles live in: the setting GAME_ASSETS_PATH, else the first assets/ folder found
 		/// from the current directory upwards.
 		/// </summary>
-		public static string AssetsPath
+		private static string AssetsPath
 		{
 			get
 			{

@@ -3,8 +3,6 @@ using UnityEngine;
 
 public class CableComponent : MonoBehaviour
 {
-	public Transform endPoint;
-
 	public float cableLength = 0.5f;
 
 	public int totalSegments = 5;

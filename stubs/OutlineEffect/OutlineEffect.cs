@@ -6,6 +6,4 @@ public class OutlineEffect : MonoBehaviour
 	public Color lineColor0 = Color.red;
 
 	public Color lineColor1 = Color.green;
-
-	public Color lineColor2 = Color.blue;
 }

@@ -11,8 +11,6 @@ namespace Com.LuisPedroFonseca.ProCamera2D
 
 		public float TargetInfluenceV = 1f;
 
-		public Vector2 TargetOffset;
-
 		/// <summary>
 		/// The fighter behind this target; null for other objects the camera follows.
 		/// </summary>
@@ -36,11 +34,6 @@ namespace Com.LuisPedroFonseca.ProCamera2D
 				}
 				return BrawlerCharacter.Movement.HeadHeight - BrawlerCharacter.Movement.CurrentPosition.y;
 			}
-		}
-
-		public Vector3 TargetPosition
-		{
-			get { return TargetTransform.position + new Vector3(TargetOffset.x, TargetOffset.y, 0f); }
 		}
 	}
 }

@@ -101,7 +101,7 @@ namespace Com.LuisPedroFonseca.ProCamera2D
 		/// With a duration the target's influence fades in over that many seconds. A transform already followed
 		/// keeps its target, which stops fading out.
 		/// </summary>
-		public CameraTarget AddCameraTarget(BrawlerCharacter brawlerCharacter, Transform targetTransform, float targetInfluenceH = 1f, float targetInfluenceV = 1f, float duration = 0f, Vector2 targetOffset = default(Vector2))
+		public CameraTarget AddCameraTarget(BrawlerCharacter brawlerCharacter, Transform targetTransform, float targetInfluenceH = 1f, float targetInfluenceV = 1f, float duration = 0f)
 		{
 			CameraTarget target = FindTarget(targetTransform);
 			if (target == null)
@@ -112,7 +112,6 @@ namespace Com.LuisPedroFonseca.ProCamera2D
 			target.BrawlerCharacter = brawlerCharacter;
 			target.TargetInfluenceH = targetInfluenceH;
 			target.TargetInfluenceV = targetInfluenceV;
-			target.TargetOffset = targetOffset;
 			target.Removing = false;
 			target.FadeRate = duration > 0f ? 1f / duration : 0f;
 			if (duration <= 0f)
@@ -236,7 +235,7 @@ namespace Com.LuisPedroFonseca.ProCamera2D
 				{
 					continue;
 				}
-				Vector3 position = target.TargetPosition;
+				Vector3 position = target.TargetTransform.position;
 				float influenceH = target.TargetInfluenceH * target.Fade;
 				float influenceV = target.TargetInfluenceV * target.Fade;
 				sum.x += position.x * influenceH;
