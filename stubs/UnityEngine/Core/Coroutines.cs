@@ -63,6 +63,7 @@ namespace UnityEngine
 					if (co.Stack.Count == 0)
 					{
 						Stop(co);
+						ResumeWaitersOf(co);
 						return;
 					}
 					continue;
@@ -88,6 +89,19 @@ namespace UnityEngine
 					continue;
 				}
 				return;
+			}
+		}
+
+		/// A coroutine that yielded this one goes on as soon as it ends.
+		private static void ResumeWaitersOf(Coroutine finished)
+		{
+			foreach (Coroutine co in _running.ToArray())
+			{
+				if (!co.Done && ReferenceEquals(co.Waiting, finished) && co.YieldedFrame < Time.frameCount
+					&& !co.Owner.IsDead && co.Owner.gameObject.activeInHierarchy)
+				{
+					Advance(co);
+				}
 			}
 		}
 
