@@ -160,13 +160,17 @@ namespace UnityEngine
 		/// Game classes: serialized fields as the engine copies them. Stand-in classes: all their fields, as the engine copies native state.
 		private static void CopyObjectFields(object src, object dst, Dictionary<object, object> map)
 		{
-			bool standIn = src.GetType().Assembly == typeof(Object).Assembly;
-			if (!standIn)
+			if (src.GetType().Assembly != typeof(Object).Assembly)
 			{
 				CopySerialized(src, dst, map, 0);
 				return;
 			}
-			for (Type t = src.GetType(); t != null && !SerializationRules.IsEngineBase(t); t = t.BaseType)
+			CopyAllFields(src, dst, map, 0);
+		}
+
+		private static void CopyAllFields(object src, object dst, Dictionary<object, object> map, int depth)
+		{
+			for (Type t = src.GetType(); t != null && t != typeof(object) && !SerializationRules.IsEngineBase(t); t = t.BaseType)
 			{
 				foreach (FieldInfo f in t.GetFields(AnyInstance))
 				{
@@ -174,7 +178,11 @@ namespace UnityEngine
 					{
 						continue;
 					}
-					f.SetValue(dst, CopyAll(f.GetValue(src), map));
+					object value = CopyAll(f.GetValue(src), map, depth);
+					if (!ReferenceEquals(value, Skip))
+					{
+						f.SetValue(dst, value);
+					}
 				}
 			}
 		}
@@ -238,60 +246,112 @@ namespace UnityEngine
 				CopySerialized(value, value, map, depth + 1);
 				return value;
 			}
+			if (IsStandInData(t))
+			{
+				return CopyAll(value, map, depth);
+			}
 			if (!SerializationRules.IsSerializableType(t, false))
 			{
 				return Skip;
 			}
-			object instance = t.GetConstructor(AnyInstance, null, Type.EmptyTypes, null) != null
-				? Activator.CreateInstance(t, true)
-				: RuntimeHelpers.GetUninitializedObject(t);
+			object instance = NewInstance(t);
 			CopySerialized(value, instance, map, depth + 1);
 			return instance;
 		}
 
-		/// A stand-in's field: objects remapped, collections copied one level, anything else kept.
-		private static object CopyAll(object value, Dictionary<object, object> map)
+		/// A stand-in's field: objects remapped, delegates left out (the engine does not copy them), stand-in data
+		/// copied deeply with shared references kept shared, game data by the engine's rules, anything else kept.
+		private static object CopyAll(object value, Dictionary<object, object> map, int depth)
 		{
 			if (value == null)
 			{
 				return null;
 			}
-			Object o = value as Object;
-			if (!ReferenceEquals(o, null))
+			object mapped;
+			if (map.TryGetValue(value, out mapped))
 			{
-				object mapped;
-				return map.TryGetValue(o, out mapped) ? mapped : o;
+				return mapped;
+			}
+			Type t = value.GetType();
+			if (value is Object || t.IsPrimitive || t.IsEnum || value is string || t.IsValueType)
+			{
+				return value;
+			}
+			if (value is Delegate)
+			{
+				return Skip;
+			}
+			if (depth >= MaxDepth)
+			{
+				return value;
 			}
 			Array array = value as Array;
 			if (array != null)
 			{
-				Array copy = (Array)array.Clone();
-				for (int i = 0; i < copy.Length; i++)
+				Array copy = Array.CreateInstance(t.GetElementType(), array.Length);
+				map[value] = copy;
+				for (int i = 0; i < array.Length; i++)
 				{
-					copy.SetValue(CopyAll(copy.GetValue(i), map), i);
+					object element = CopyAll(array.GetValue(i), map, depth + 1);
+					copy.SetValue(ReferenceEquals(element, Skip) ? null : element, i);
 				}
 				return copy;
 			}
-			Type t = value.GetType();
 			if (t.IsGenericType && (t.GetGenericTypeDefinition() == typeof(List<>) || t.GetGenericTypeDefinition() == typeof(Dictionary<,>)))
 			{
 				if (value is IList)
 				{
 					IList list = (IList)Activator.CreateInstance(t);
+					map[value] = list;
 					foreach (object item in (IList)value)
 					{
-						list.Add(CopyAll(item, map));
+						object element = CopyAll(item, map, depth + 1);
+						list.Add(ReferenceEquals(element, Skip) ? null : element);
 					}
 					return list;
 				}
 				IDictionary dict = (IDictionary)Activator.CreateInstance(t);
+				map[value] = dict;
 				foreach (DictionaryEntry e in (IDictionary)value)
 				{
-					dict[e.Key] = CopyAll(e.Value, map);
+					object element = CopyAll(e.Value, map, depth + 1);
+					dict[e.Key] = ReferenceEquals(element, Skip) ? null : element;
 				}
 				return dict;
 			}
+			if (IsStandInData(t))
+			{
+				object instance = NewInstance(t);
+				map[value] = instance;
+				CopyAllFields(value, instance, map, depth + 1);
+				return instance;
+			}
+			if (SerializationRules.IsSerializableType(t, false))
+			{
+				object copy = CopyValue(value, map, depth + 1);
+				return ReferenceEquals(copy, Skip) ? value : copy;
+			}
 			return value;
+		}
+
+		/// A class of the stand-ins, or a game class that derives from one (as a state machine's actions do).
+		private static bool IsStandInData(Type t)
+		{
+			for (Type b = t; b != null; b = b.BaseType)
+			{
+				if (b.Assembly == typeof(Object).Assembly)
+				{
+					return true;
+				}
+			}
+			return false;
+		}
+
+		private static object NewInstance(Type t)
+		{
+			return t.GetConstructor(AnyInstance, null, Type.EmptyTypes, null) != null
+				? Activator.CreateInstance(t, true)
+				: RuntimeHelpers.GetUninitializedObject(t);
 		}
 	}
 }

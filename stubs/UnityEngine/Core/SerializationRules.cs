@@ -83,7 +83,16 @@ namespace UnityEngine
 			{
 				return allowCollection && IsSerializableType(t.GetGenericArguments()[0], false);
 			}
-			if (t.IsAbstract || t.IsInterface || typeof(Delegate).IsAssignableFrom(t) || t == typeof(object))
+			if (typeof(Delegate).IsAssignableFrom(t))
+			{
+				return false;
+			}
+			if (t.Assembly == typeof(Object).Assembly)
+			{
+				// The stand-ins' data classes are serializable as the libraries they stand for mark theirs.
+				return true;
+			}
+			if (t.IsAbstract || t.IsInterface || t == typeof(object))
 			{
 				return false;
 			}

@@ -12,11 +12,6 @@ namespace UnityEngine
 			return (T)Load(path, typeof(T));
 		}
 
-		public static Object Load(string path)
-		{
-			return Load(path, typeof(Object));
-		}
-
 		/// Null, as for a missing resource, unless a JSON file holds the fields of a type that can be made from it.
 		public static Object Load(string path, Type systemTypeInstance)
 		{
