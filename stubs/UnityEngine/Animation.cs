@@ -254,7 +254,5 @@ namespace UnityEngine
 	// Stand-in for UnityEngine.AnimationEvent: the argument of an animation event message.
 	public class AnimationEvent
 	{
-		public string functionName { get; set; }
-		public float time { get; set; }
 	}
 }

@@ -6,7 +6,6 @@ namespace UnityEngine
 	public class Animator : Behaviour
 	{
 		private readonly Dictionary<int, float> _floats = new Dictionary<int, float>();
-		private readonly Dictionary<int, int> _ints = new Dictionary<int, int>();
 		private readonly Dictionary<int, bool> _bools = new Dictionary<int, bool>();
 		private readonly Dictionary<int, bool> _triggers = new Dictionary<int, bool>();
 		private int _stateHash;
@@ -44,16 +43,6 @@ namespace UnityEngine
 			return _floats.TryGetValue(id, out value) ? value : 0f;
 		}
 
-		public void SetInteger(string name, int value) { SetInteger(StringToHash(name), value); }
-		public void SetInteger(int id, int value) { _ints[id] = value; }
-		public int GetInteger(string name) { return GetInteger(StringToHash(name)); }
-
-		public int GetInteger(int id)
-		{
-			int value;
-			return _ints.TryGetValue(id, out value) ? value : 0;
-		}
-
 		public void SetBool(string name, bool value) { SetBool(StringToHash(name), value); }
 		public void SetBool(int id, bool value) { _bools[id] = value; }
 		public bool GetBool(string name) { return GetBool(StringToHash(name)); }
@@ -66,8 +55,6 @@ namespace UnityEngine
 
 		public void SetTrigger(string name) { SetTrigger(StringToHash(name)); }
 		public void SetTrigger(int id) { _triggers[id] = true; }
-		public void ResetTrigger(string name) { ResetTrigger(StringToHash(name)); }
-		public void ResetTrigger(int id) { _triggers.Remove(id); }
 
 		public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity)
 		{
@@ -90,21 +77,10 @@ namespace UnityEngine
 			_stateHash = stateNameHash;
 		}
 
-		// Transitions are not blended: the target state starts at once.
-		public void CrossFade(string stateName, float normalizedTransitionDuration, int layer = -1, float normalizedTimeOffset = float.NegativeInfinity)
-		{
-			Play(StringToHash(stateName), layer, normalizedTimeOffset);
-		}
-
 		public void CrossFadeInFixedTime(int stateHashName, float fixedTransitionDuration, int layer = -1, float fixedTimeOffset = 0f)
 		{
 			_stateHash = stateHashName;
 			_normalizedTime = fixedTimeOffset / StateLength(stateHashName);
-		}
-
-		public void CrossFadeInFixedTime(string stateName, float fixedTransitionDuration, int layer = -1, float fixedTimeOffset = 0f)
-		{
-			CrossFadeInFixedTime(StringToHash(stateName), fixedTransitionDuration, layer, fixedTimeOffset);
 		}
 
 		public void StopPlayback()
@@ -119,8 +95,7 @@ namespace UnityEngine
 
 		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
 		{
-			AnimationClip clip = FindClip(_stateHash);
-			return new AnimatorStateInfo(_stateHash, _normalizedTime, StateLength(_stateHash), 1f, speed, clip != null && clip.wrapMode == WrapMode.Loop);
+			return new AnimatorStateInfo(_stateHash, _normalizedTime, StateLength(_stateHash), 1f);
 		}
 
 		// Transitions complete at once, so there is never a next state.
@@ -166,31 +141,19 @@ namespace UnityEngine
 		private readonly float _normalizedTime;
 		private readonly float _length;
 		private readonly float _speed;
-		private readonly float _speedMultiplier;
-		private readonly bool _loop;
 
-		public AnimatorStateInfo(int hash, float normalizedTime, float length, float speed, float speedMultiplier, bool loop)
+		public AnimatorStateInfo(int hash, float normalizedTime, float length, float speed)
 		{
 			_hash = hash;
 			_normalizedTime = normalizedTime;
 			_length = length;
 			_speed = speed;
-			_speedMultiplier = speedMultiplier;
-			_loop = loop;
 		}
 
 		public int shortNameHash { get { return _hash; } }
-		public int fullPathHash { get { return _hash; } }
 		public float normalizedTime { get { return _normalizedTime; } }
 		public float length { get { return _length; } }
 		public float speed { get { return _speed; } }
-		public float speedMultiplier { get { return _speedMultiplier; } }
-		public bool loop { get { return _loop; } }
-
-		public bool IsName(string name)
-		{
-			return Animator.StringToHash(name) == _hash;
-		}
 	}
 
 	// Stand-in for UnityEngine.AnimatorClipInfo: a clip and its blend weight.
@@ -219,10 +182,6 @@ namespace UnityEngine
 	public abstract class StateMachineBehaviour : ScriptableObject
 	{
 		public virtual void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
-		{
-		}
-
-		public virtual void OnStateUpdate(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
 		{
 		}
 

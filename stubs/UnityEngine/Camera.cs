@@ -9,7 +9,6 @@ namespace UnityEngine
 		public float nearClipPlane { get; set; } = 0.3f;
 		public float farClipPlane { get; set; } = 1000f;
 		public int cullingMask { get; set; } = -1;
-		public float depth { get; set; }
 		public RenderingPath renderingPath { get; set; } = RenderingPath.UsePlayerSettings;
 		public DepthTextureMode depthTextureMode { get; set; }
 		public RenderTexture targetTexture { get; set; }

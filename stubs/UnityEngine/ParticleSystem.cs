@@ -28,7 +28,6 @@ namespace UnityEngine
 		public float startSize { get; set; } = 1f;
 		public float gravityModifier { get; set; }
 		public bool isPlaying { get; private set; }
-		public bool isEmitting { get; private set; }
 
 		public ShapeModule shape { get { return new ShapeModule(this); } }
 		public EmissionModule emission { get { return new EmissionModule(this); } }
@@ -40,7 +39,6 @@ namespace UnityEngine
 			foreach (ParticleSystem system in Systems(withChildren))
 			{
 				system.isPlaying = true;
-				system.isEmitting = true;
 			}
 		}
 
@@ -49,7 +47,6 @@ namespace UnityEngine
 			foreach (ParticleSystem system in Systems(withChildren))
 			{
 				system.isPlaying = false;
-				system.isEmitting = false;
 			}
 		}
 

@@ -4,7 +4,6 @@ namespace UnityEngine
 	public class Collider : Component
 	{
 		public bool enabled { get; set; } = true;
-		public bool isTrigger { get; set; }
 
 		// World-space box around the collider; a bare collider is a point at its transform.
 		public virtual Bounds bounds
@@ -56,7 +55,6 @@ namespace UnityEngine
 		public Vector3 velocity { get; set; }
 		public Vector3 angularVelocity { get; set; }
 		public float mass { get; set; } = 1f;
-		public bool useGravity { get; set; } = true;
 		public bool isKinematic { get; set; }
 
 		// Changes the velocities as the force mode says; nothing moves the body afterwards.
@@ -95,7 +93,6 @@ namespace UnityEngine
 		public float distance { get; set; }
 		public Collider collider { get; set; }
 		public Transform transform { get { return collider != null ? collider.transform : null; } }
-		public Rigidbody rigidbody { get { return collider != null ? collider.GetComponent<Rigidbody>() : null; } }
 	}
 
 	public static class Physics
