@@ -29,6 +29,21 @@ namespace UnityEngine
 			_center = min + _extents;
 		}
 
+		public void Encapsulate(Vector3 point)
+		{
+			Vector3 lo = min;
+			Vector3 hi = max;
+			SetMinMax(
+				new Vector3(Math.Min(lo.x, point.x), Math.Min(lo.y, point.y), Math.Min(lo.z, point.z)),
+				new Vector3(Math.Max(hi.x, point.x), Math.Max(hi.y, point.y), Math.Max(hi.z, point.z)));
+		}
+
+		public void Encapsulate(Bounds bounds)
+		{
+			Encapsulate(bounds.min);
+			Encapsulate(bounds.max);
+		}
+
 		public bool Contains(Vector3 point)
 		{
 			Vector3 lo = min;
