@@ -44,6 +44,12 @@ namespace UnityEngine
 			Encapsulate(bounds.max);
 		}
 
+		public void Expand(float amount)
+		{
+			amount *= 0.5f;
+			_extents += new Vector3(amount, amount, amount);
+		}
+
 		public bool Contains(Vector3 point)
 		{
 			Vector3 lo = min;
