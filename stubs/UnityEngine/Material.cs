@@ -11,6 +11,12 @@ namespace UnityEngine
 
 		private readonly Dictionary<int, object> _properties;
 
+		// A blank placeholder, as made for missing art.
+		private Material()
+			: this((Shader)null)
+		{
+		}
+
 		public Material(Shader shader)
 		{
 			this.shader = shader;

@@ -11,6 +11,12 @@ namespace UnityEngine
 	{
 		private Color[] _pixels;
 
+		// A blank placeholder, as made for missing art.
+		private Texture2D()
+			: this(0, 0)
+		{
+		}
+
 		public Texture2D(int width, int height)
 			: this(width, height, TextureFormat.RGBA32, true)
 		{
@@ -28,12 +34,15 @@ namespace UnityEngine
 
 		public Color GetPixel(int x, int y)
 		{
-			return _pixels[Index(x, y)];
+			return _pixels.Length > 0 ? _pixels[Index(x, y)] : Color.clear;
 		}
 
 		public void SetPixel(int x, int y, Color color)
 		{
-			_pixels[Index(x, y)] = color;
+			if (_pixels.Length > 0)
+			{
+				_pixels[Index(x, y)] = color;
+			}
 		}
 
 		// Raw RGBA32 bytes, row by row from the bottom.
