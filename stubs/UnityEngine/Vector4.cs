@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Vector4: a 4D vector (shader parameters, matrix columns).
+// Stand-in for UnityEngine.Vector4: a 4D vector (shader parameters, colours).
 using System;
 
 namespace UnityEngine
