@@ -50,11 +50,6 @@ namespace UnityEngine
 			_extents += new Vector3(amount, amount, amount);
 		}
 
-		public void Expand(Vector3 amount)
-		{
-			_extents += amount * 0.5f;
-		}
-
 		public bool Contains(Vector3 point)
 		{
 			Vector3 lo = min;
