@@ -1,0 +1,32 @@
+// Stand-in for NGUI's Localization: keeps the current language; this repo ships no texts, so Get returns the key.
+
+public static class Localization
+{
+	private static string _language = "English";
+
+	/// <summary>Setting a new language tells every UILocalize to fetch its text again.</summary>
+	public static string language
+	{
+		get { return _language; }
+		set
+		{
+			if (_language == value)
+			{
+				return;
+			}
+			_language = value;
+			UILocalize.RelocalizeAll();
+		}
+	}
+
+	public static string Get(string key)
+	{
+		return Get(key, true);
+	}
+
+	/// <summary>No text table is loaded here, so every key answers as itself (the warning is not logged).</summary>
+	public static string Get(string key, bool warnIfMissing)
+	{
+		return key;
+	}
+}
