@@ -9,7 +9,7 @@ public class UIButtonOffset : MonoBehaviour
 	public float duration = 0.2f;
 
 	private Vector3 _position;
-	private bool _started;
+	private bool _ready;
 	private bool _hovered;
 
 	private void Start()
@@ -19,12 +19,12 @@ public class UIButtonOffset : MonoBehaviour
 			tweenTarget = transform;
 		}
 		_position = tweenTarget.localPosition;
-		_started = true;
+		_ready = true;
 	}
 
 	private void OnDisable()
 	{
-		if (_started && tweenTarget != null)
+		if (_ready && tweenTarget != null)
 		{
 			tweenTarget.localPosition = _position;
 		}
@@ -43,7 +43,7 @@ public class UIButtonOffset : MonoBehaviour
 
 	private void Apply(Vector3 position)
 	{
-		if (!enabled || !_started)
+		if (!enabled || !_ready)
 		{
 			return;
 		}

@@ -9,7 +9,7 @@ public class UIButtonScale : MonoBehaviour
 	public float duration = 0.2f;
 
 	private Vector3 _scale;
-	private bool _started;
+	private bool _ready;
 	private bool _hovered;
 
 	private void Start()
@@ -19,12 +19,12 @@ public class UIButtonScale : MonoBehaviour
 			tweenTarget = transform;
 		}
 		_scale = tweenTarget.localScale;
-		_started = true;
+		_ready = true;
 	}
 
 	private void OnDisable()
 	{
-		if (_started && tweenTarget != null)
+		if (_ready && tweenTarget != null)
 		{
 			tweenTarget.localScale = _scale;
 		}
@@ -43,7 +43,7 @@ public class UIButtonScale : MonoBehaviour
 
 	private void Apply(Vector3 scale)
 	{
-		if (!enabled || !_started)
+		if (!enabled || !_ready)
 		{
 			return;
 		}
