@@ -6,7 +6,9 @@ namespace UnityEngine
 	[Serializable]
 	public struct Bounds : IEquatable<Bounds>
 	{
+		[SerializeField]
 		private Vector3 _center;
+		[SerializeField]
 		private Vector3 _extents;
 
 		public Bounds(Vector3 center, Vector3 size)
@@ -46,11 +48,6 @@ namespace UnityEngine
 		{
 			amount *= 0.5f;
 			_extents += new Vector3(amount, amount, amount);
-		}
-
-		public void Expand(Vector3 amount)
-		{
-			_extents += amount * 0.5f;
 		}
 
 		public bool Contains(Vector3 point)

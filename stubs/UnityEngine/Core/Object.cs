@@ -30,8 +30,6 @@ namespace UnityEngine
 			set { SetName(value); }
 		}
 
-		public HideFlags hideFlags { get; set; }
-
 		internal virtual string GetName()
 		{
 			return _name;
@@ -145,6 +143,10 @@ namespace UnityEngine
 				return;
 			}
 			Transform root = go.transform.root;
+			if (root.gameObject._isAsset)
+			{
+				return;
+			}
 			if (root != go.transform)
 			{
 				Debug.LogWarning("DontDestroyOnLoad only works for root GameObjects or components on root GameObjects.");
