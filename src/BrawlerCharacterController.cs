@@ -1999,7 +1999,7 @@ public abstract class BrawlerCharacterController : RageDamageReceiver
                               // is processed, so all attackers' hits on a frame are collected
                               // first.
                               opponent.Controller.RegisterHit(hit, collisionInfo, Character);
-                              if (hit.pullSelfIn.enemyBodyPart != BodyPart.None && hit.pullSelfIn.characterBodyPart != BodyPart.None)
+                              if (hit.pullSelfIn.enemyBodyPart != BodyPart.none && hit.pullSelfIn.characterBodyPart != BodyPart.none)
                               {
                                  Vector3 enemyPartPos = opponent.HitBoxesScript.GetBodyPartPosition(hit.pullSelfIn.enemyBodyPart);
                                  // Vector3.zero is taken as the body part not being found, and
@@ -2776,8 +2776,8 @@ public abstract class BrawlerCharacterController : RageDamageReceiver
          // Any previous pull is dropped on every hit from a character, even if this hit has no
          // pull.
          activePullIn = null;
-         if (hit.pullEnemyIn.enemyBodyPart != BodyPart.None &&
-             hit.pullEnemyIn.characterBodyPart != BodyPart.None)
+         if (hit.pullEnemyIn.enemyBodyPart != BodyPart.none &&
+             hit.pullEnemyIn.characterBodyPart != BodyPart.none)
          {
             Vector3 padding = Character.HitBoxesScript.GetBodyPartPosition(hit.pullEnemyIn.enemyBodyPart);
             if (padding!=Vector3.zero)

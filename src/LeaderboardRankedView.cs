@@ -128,7 +128,7 @@ public class LeaderboardRankedView : MonoBehaviour
             {
                 var view = BaseMenuController<MainMenuController>.Instance.GetActiveView();
                 // Only a static view gets its selection moved to the first new row.
-                if (view.viewType == BaseMenuView.ViewType.Static)
+                if (view.viewType == MenuViewType.PageView)
                     view.SetSelectedObject(BaseMenuView.mainPlayerIndex, firstEntry);
             }
         }

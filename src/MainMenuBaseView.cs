@@ -18,7 +18,7 @@ public abstract class MainMenuBaseView : BaseMenuView
 
         // Only main-type views run the tip loop. Any earlier coroutine is stopped first so two
         // loops never overlap.
-        if(viewType == BaseHistoryGriddedMenu.SubMenuType.MAIN)
+        if(viewType == MenuViewType.PageView)
         {
             if(_showTipCoroutine != null)
             {

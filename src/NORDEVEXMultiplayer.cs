@@ -1099,7 +1099,7 @@ public class NORDEVEXMultiplayer : Singleton<NORDEVEXMultiplayer>
 
 	public void StartGameplay()
 	{
-		if (gameState == MultiplayerGameState.Nothing)
+		if (gameState == MultiplayerGameState.Disconnected)
 		{
 			EntryPoint.Instance.LoadMainMenu(false, GetMessageByStopReason(stopReason));
 			return;
@@ -1215,13 +1215,13 @@ public class NORDEVEXMultiplayer : Singleton<NORDEVEXMultiplayer>
 				}
 			}
 
-			if (playersLoaded || gameState == MultiplayerGameState.Nothing)
+			if (playersLoaded || gameState == MultiplayerGameState.Disconnected)
 			{
 				if (!waitForServer)
 				{
 					StartPlayingMessage startPlaying = new StartPlayingMessage { delaySeconds = 0, matchId = matchId };
 					StartPlaying(startPlaying);
-					if (gameState != MultiplayerGameState.Nothing)
+					if (gameState != MultiplayerGameState.Disconnected)
 					{
 						for (int i = 0; i < connectionCount; i++)
 						{
@@ -1242,7 +1242,7 @@ public class NORDEVEXMultiplayer : Singleton<NORDEVEXMultiplayer>
 	{
 		while (true)
 		{
-			if (gameState == MultiplayerGameState.Nothing)
+			if (gameState == MultiplayerGameState.Disconnected)
 			{
 				StartPlayingMessage startPlaying = new StartPlayingMessage
 				{

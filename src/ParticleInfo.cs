@@ -26,7 +26,7 @@ public class ParticleInfo : ICloneable
 	public bool stickToGround;
 	public UnityEngine.Vector3 offSet;
 	public float angleOffset;
-	public BodyPart bodyPart = BodyPart.NONE;
+	public BodyPart bodyPart = BodyPart.none;
 	
 	public object Clone()
 	{

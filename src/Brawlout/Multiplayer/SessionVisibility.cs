@@ -1,0 +1,9 @@
+namespace Brawlout.Multiplayer
+{
+	public enum SessionVisibility
+	{
+		Public,
+		Friends,
+		Private
+	}
+}

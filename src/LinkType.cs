@@ -1,0 +1,7 @@
+public enum LinkType
+{
+	NoConditions = 0,
+	Strike,
+	DummyPointDistance,
+	CustomScriptCondition
+}

@@ -1,0 +1,5 @@
+public enum MenuViewType
+{
+	PageView,
+	DialogWindow
+}

@@ -1,0 +1,5 @@
+public enum MoveAnimationType
+{
+	Animation,
+	BlendTree1D
+}

@@ -1,0 +1,10 @@
+public enum MultiplayerGameState
+{
+	Disconnected = 0,
+	Connecting,
+	Lobby,
+	StageSelect,
+	LoadingGameplay,
+	InGameplay,
+	MatchResults
+}

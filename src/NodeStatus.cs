@@ -1,0 +1,5 @@
+public enum NodeStatus
+{
+	Open,
+	Closed
+}

@@ -1,0 +1,8 @@
+public enum PS4AvailabilityCheckResponse
+{
+	AgeOk,
+	NetworkError,
+	NewPatchAvailable,
+	UserNotSignedIn,
+	UserNotSignedUp
+}

@@ -1,0 +1,8 @@
+public enum PS4CheckUGCRestrictionsResponse
+{
+	UGCEnabled,
+	NetworkError,
+	NewPatchAvailable,
+	UserNotSignedIn,
+	UserNotSignedUp
+}

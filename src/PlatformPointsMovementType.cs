@@ -1,0 +1,5 @@
+public enum PlatformPointsMovementType
+{
+	Loop,
+	PingPong
+}

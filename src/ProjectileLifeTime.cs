@@ -1,0 +1,7 @@
+public enum ProjectileLifeTime
+{
+	ControlledByValue,
+	ControlledByCollision,
+	ControlledByForceCharge,
+	ControlledByTimeAndForceCharge
+}

@@ -1,0 +1,6 @@
+public enum ProjectileMovementIncreaseType
+{
+	OnDiagonal,
+	OnX,
+	OnY
+}

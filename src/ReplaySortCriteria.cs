@@ -1,0 +1,11 @@
+public enum ReplaySortCriteria
+{
+	ByDate,
+	ByAccuracy,
+	ByStarred,
+	ByLength,
+	ByHitsPerMin,
+	ByGameMode,
+	ByStage,
+	ByCharactersNumber
+}

@@ -1,0 +1,6 @@
+public enum SaveType
+{
+	PlayerProgress,
+	FilePrefs,
+	Replay
+}

@@ -1,0 +1,6 @@
+public enum ThreeStateBool
+{
+	DontCare = 0,
+	No,
+	Yes
+}
