@@ -327,7 +327,7 @@ public class AchievementsManager
 
 	public static void CheckFrogLickingAchievement(BrawlerCharacter bc, int lickCount)
 	{
-		if ((GameplayController.Instance.MatchReplay == null || GameplayController.Instance.MatchReplay.IsRecording) && bc.Player.PlayerSetup.ControlledBy == PlayerSetup.PlayerControlledBy.Player)
+		if ((GameplayController.Instance.MatchReplay == null || GameplayController.Instance.MatchReplay.IsRecording) && bc.Player.PlayerSetup.ControlledBy == CharacterControllerType.Player)
 		{
 			AchievementBase achievement = AchievementsList.GetAchievement("ACH_TONGUE_TIED");
 			if (achievement != null && !achievement.IsCompleted(bc.Player.PlayerSetup.platformData))
@@ -344,7 +344,7 @@ public class AchievementsManager
 			return;
 		}
 		// A player's fighter being KO'd in arcade ends the flawless run, except on the HARD tower.
-		if (victim.Player.PlayerSetup.ControlledBy == PlayerSetup.PlayerControlledBy.Player && ArcadeModeManager.PlayingArcadeModeInThisSession && ProgressionData.ArcadeModeTower != ArcadeModeManager.Tower.HARD)
+		if (victim.Player.PlayerSetup.ControlledBy == CharacterControllerType.Player && ArcadeModeManager.PlayingArcadeModeInThisSession && ProgressionData.ArcadeModeTower != ArcadeModeManager.Tower.HARD)
 		{
 			ProgressionData.ArcadeModeFlawless = false;
 		}
@@ -385,7 +385,7 @@ public class AchievementsManager
 		if ((GameplayController.Instance.MatchReplay == null || GameplayController.Instance.MatchReplay.IsRecording) && !(grabber.Player.PlayerSetup.CharacterId != "monkey"))
 		{
 			PlayerSetup playerSetup = victim.Player.PlayerSetup;
-			if (playerSetup.ControlledBy == PlayerSetup.PlayerControlledBy.Player)
+			if (playerSetup.ControlledBy == CharacterControllerType.Player)
 			{
 				AchievementBase achievement = AchievementsList.GetAchievement("ACH_APU_BREAK_CHAIN_GRAB");
 				if (achievement != null && !achievement.IsCompleted(victim.Player.PlayerSetup.platformData))
@@ -403,7 +403,7 @@ public class AchievementsManager
 			return;
 		}
 		PlayerSetup playerSetup = Singleton<MenuSelections>.Instance.GetPlayerSetup(bc.Player.index);
-		if (playerSetup.ControlledBy == PlayerSetup.PlayerControlledBy.Player)
+		if (playerSetup.ControlledBy == CharacterControllerType.Player)
 		{
 			AchievementBase achievement = AchievementsList.GetAchievement("ACH_DRIFTER_REFLECT");
 			if (achievement != null && !achievement.IsCompleted(bc.Player.PlayerSetup.platformData))
@@ -420,7 +420,7 @@ public class AchievementsManager
 			return;
 		}
 		PlayerSetup playerSetup = Singleton<MenuSelections>.Instance.GetPlayerSetup(bc.Player.index);
-		if (playerSetup.ControlledBy == PlayerSetup.PlayerControlledBy.Player)
+		if (playerSetup.ControlledBy == CharacterControllerType.Player)
 		{
 			AchievementBase achievement = AchievementsList.GetAchievement("ACH_OLAF_BRIDGE");
 			if (achievement != null && !achievement.IsCompleted(bc.Player.PlayerSetup.platformData))
@@ -438,7 +438,7 @@ public class AchievementsManager
 			PlayerSetup playerSetup2 = Singleton<MenuSelections>.Instance.GetPlayerSetup(attacker.Player.index);
 			// The attacker and the victim must both be hawk fighters in a fire-bird move, with at
 			// least one of them player-controlled.
-			if ((playerSetup.ControlledBy == PlayerSetup.PlayerControlledBy.Player || playerSetup2.ControlledBy == PlayerSetup.PlayerControlledBy.Player) && victim is HawkCharacter && attacker is HawkCharacter && victim != null && attacker != null && IsMoveHawkFireBird(victim.CurrentMove.Move) && IsMoveHawkFireBird(attacker.CurrentMove.Move))
+			if ((playerSetup.ControlledBy == CharacterControllerType.Player || playerSetup2.ControlledBy == CharacterControllerType.Player) && victim is HawkCharacter && attacker is HawkCharacter && victim != null && attacker != null && IsMoveHawkFireBird(victim.CurrentMove.Move) && IsMoveHawkFireBird(attacker.CurrentMove.Move))
 			{
 				AchievementBase achievement = AchievementsList.GetAchievement("ACH_CHIEF_DBZ");
 				if (achievement != null && !achievement.IsCompleted(attacker.Player.PlayerSetup.platformData))

@@ -18,7 +18,7 @@ public class CameoSpawnNormalProjectile : SimpleCustomMoveLogic {
 	}
 
 	public override bool CustomEntryCondition (MoveInfo move) {
-		if(cameoCharacter && cameoCharacter.CapturedProjectileType == CapturedObjectType.None) {
+		if(cameoCharacter && cameoCharacter.CapturedProjectileType == CameoCapturedProjectileType.none) {
 			return true;
 		}
 		return false;

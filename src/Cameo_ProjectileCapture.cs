@@ -300,7 +300,7 @@ public class Cameo_ProjectileCapture : CustomMoveLogic {
 	}
 
 	float IsProjectileInRange(ProjectileController projectile) {
-		if(projectile.enabled && projectile.ProjectileActive && projectile.cameoCapturedType != CapturedObjectType.None && GameplayController.Instance.CanHit(_character, projectile.Owner, false)) {
+		if(projectile.enabled && projectile.ProjectileActive && projectile.cameoCapturedType != CameoCapturedProjectileType.none && GameplayController.Instance.CanHit(_character, projectile.Owner, false)) {
 			Vector3 enemyVector = projectile.transform.position - GetCurrentTonguePosition();
 			float angle = Vector3.Angle(_character.XFrom.forward, enemyVector);
 			// Vector3.Angle is never negative, so only the max bound actually limits.

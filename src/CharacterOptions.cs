@@ -96,7 +96,7 @@ public class CharacterOptions : MonoBehaviour
     {
         ClearGears();
         bool anyAdded = false;
-        if (!pSetup.RandomCharacter && pSetup.ControlledBy == CharacterControllerType.Human)
+        if (!pSetup.RandomCharacter && pSetup.ControlledBy == CharacterControllerType.Player)
         {
             for (int i = 0; i < EntryPoint.GLOBAL_CONFIG.store.gears.Length; i++)
             {
@@ -381,7 +381,7 @@ public class CharacterOptions : MonoBehaviour
     void UpdatePressToConfirmFont()
     {
         Rewired.Controller c = null;
-        if (pSetup.ControlledBy == CharacterControllerType.Human )
+        if (pSetup.ControlledBy == CharacterControllerType.Player )
         {
             c = pSetup.RewiredPlayer.controllers.GetLastActiveController();
         }

@@ -546,7 +546,7 @@ public class CharacterSelectMenuView : MainMenuBaseView
         PlayerSetup pSetup = Singleton<MenuSelections>.Instance.GetPlayerSetup(playerIndex);
 
         // AI and remote slots accept input only through the main player's controlled slot.
-        if (pSetup.ControlledBy != CharacterControllerType.Local && playerIndex != PlayerSlotControllerByMainPlayer)
+        if (pSetup.ControlledBy != CharacterControllerType.Player && playerIndex != PlayerSlotControllerByMainPlayer)
         {
             return;
         }

@@ -145,7 +145,7 @@ public class ControllerReconnectDialog : BaseMenuView
                         {
                             PlayerSetup setup = Singleton<MenuSelections>.Instance.GetPlayerSetup(i);
 
-                            if (setup.ControlledBy == PlayerSetup.InputControl.LocalController)
+                            if (setup.ControlledBy == CharacterControllerType.Player)
                             {
                                 if (setup.IsPlaying || setup.IsLoadingData)
                                 {

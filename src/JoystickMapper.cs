@@ -1086,7 +1086,7 @@ public class JoystickMapper : Singleton<JoystickMapper>
     for (int playerIndex = 0; playerIndex < 8; ++playerIndex)
     {
       PlayerSetup playerSetup = Singleton<MenuSelections>.Instance.GetPlayerSetup(playerIndex);
-      if (playerSetup.ControlledBy == PlayerSetup.LocalControlledBy.player)
+      if (playerSetup.ControlledBy == CharacterControllerType.Player)
       {
         if (list.Count > 0)
         {

@@ -294,7 +294,7 @@ public class MainMenuView : MainMenuBaseView
         // Set before the join so MultiplayerSession_OnStateChanged knows that the SessionJoined it
         // gets came from this invite.
         BaseMenuController<MainMenuController>.Instance.WaitingToJoinPrivateLobby = true;
-        LobbyAttributes privateLobbyAttributes = Singleton<OnlineHelper>.Instance.GetPrivateLobbyAttributes();
+        SessionAttribute[] privateLobbyAttributes = Singleton<OnlineHelper>.Instance.GetPrivateLobbyAttributes();
         MultiplayerSession.Instance.JoinSession(inviteInfo.sessionHandle, privateLobbyAttributes);
     }
 

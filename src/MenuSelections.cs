@@ -994,7 +994,7 @@ public class MenuSelections : Singleton<MenuSelections>
 			{
 				PlayerSetup playerSetup = GetPlayerSetup(i);
 				
-				if (playerSetup.ControlledBy == CharacterControllerType.Human && playerSetup.IsPlaying)
+				if (playerSetup.ControlledBy == CharacterControllerType.Player && playerSetup.IsPlaying)
 				{
 					if (playerSetup != MainPlayerSetup)
 					{
@@ -1019,7 +1019,7 @@ public class MenuSelections : Singleton<MenuSelections>
 			{
 				PlayerSetup playerSetup = GetPlayerSetup(i);
 				
-				if (playerSetup.ControlledBy == CharacterControllerType.Human && playerSetup.IsPlaying)
+				if (playerSetup.ControlledBy == CharacterControllerType.Player && playerSetup.IsPlaying)
 				{
 					if (playerSetup != MainPlayerSetup)
 					{

@@ -653,7 +653,7 @@ public class OnlineHelper : Singleton<OnlineHelper>
                 PlayerSetup pSetup = Singleton<MenuSelections>.Instance.GetPlayerSetup(i);
                 // Other local human players with their own online id also load progress for
                 // achievements. The main player and repeated ids are skipped.
-                if (pSetup != Singleton<MenuSelections>.Instance.MainPlayerSetup && pSetup.IsPlaying && pSetup.ControlledBy == PlayerControlType.Human && pSetup.OnlinePlayerID > 0 && pSetup.OnlinePlayerID != Singleton<MenuSelections>.Instance.MainPlayerSetup.OnlinePlayerID)
+                if (pSetup != Singleton<MenuSelections>.Instance.MainPlayerSetup && pSetup.IsPlaying && pSetup.ControlledBy == CharacterControllerType.Player && pSetup.OnlinePlayerID > 0 && pSetup.OnlinePlayerID != Singleton<MenuSelections>.Instance.MainPlayerSetup.OnlinePlayerID)
                 {
                     pSetup.platformData.LoadProgressFromServer((success, pData) =>
                     {
@@ -693,7 +693,7 @@ public class OnlineHelper : Singleton<OnlineHelper>
         {
             BrawlerCharacterController bcc = GameplayController.Instance.CharacterControllers[i];
             PlayerSetup pSetup = bcc.Player.PlayerSetup;
-            if (pSetup.ControlledBy == PlayerControlType.Human)
+            if (pSetup.ControlledBy == CharacterControllerType.Player)
             {
                 var player = new LocalGamePlayerInfo();
                 player.playerId = pSetup.OnlinePlayerIDString;
@@ -732,10 +732,10 @@ public class OnlineHelper : Singleton<OnlineHelper>
                          // request loop added them. The index guard stops a shorter server list
                          // from overrunning. Humans without a matching reward keep their old
                          // rewards.
-                         if (pSetup.ControlledBy == PlayerControlType.Human && index < rewardsList.Count)
+                         if (pSetup.ControlledBy == CharacterControllerType.Player && index < rewardsList.Count)
                          {
                              bcc.statistics.rewards = rewardsList[index++];
-                             CharacterProgress2 progress = pSetup.PlayerProgress.EnsureCharacter(pSetup.CharacterId);
+                             CharacterProgress progress = pSetup.PlayerProgress.EnsureCharacter(pSetup.CharacterId);
                              // Bonus XP is added locally to the played character so it shows
                              // before the next progress reload.
                              progress.xp += bcc.statistics.rewards.bonusXPperformance + bcc.statistics.rewards.bonusXPplacement;

@@ -102,7 +102,7 @@ public class OtherPlayerBrawlersSection : TabView
             // variation and the mastery bar is not updated.
             if (otherPlayerProgress.characters != null)
             {
-                CharacterProgress2 charProgress;
+                CharacterProgress charProgress;
                 // heroInfo is not null-checked here, unlike in UpdateCharacterStats.
                 otherPlayerProgress.characters.TryGetValue(heroInfo.CharacterId, out charProgress);
 

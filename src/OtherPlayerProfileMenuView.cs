@@ -175,7 +175,7 @@ public class OtherPlayerProfileMenuView : TabbedMenuView
         charactersSorted = new List<CharacterUsageInfo>(StoreManager.STORE.characters.Length);
 
         OnlinePlayerCharacterStats pCharStats;
-        CharacterProgress2 charProgress;
+        CharacterProgress charProgress;
         OnlineStats onlineStats = otherPlayerProgress.onlineStats;
 
         for (int i = 0, iMax = StoreManager.STORE.characters.Length; i < iMax; i++)

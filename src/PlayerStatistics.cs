@@ -24,7 +24,7 @@ public class PlayerStatistics
 		playerStats.IncrementKillCount();
 		// Only locally controlled players track streaks and achievements.
 		PlayerSetup playerSetup = Singleton<MenuSelections>.Instance.GetPlayerSetup(playerIndex);
-		if (playerSetup.ControlledBy == ControlledBy.LOCAL)
+		if (playerSetup.ControlledBy == CharacterControllerType.Player)
 		{
 			// The first kill, or one within 1 s of the previous, extends the streak; a later kill
 			// resets it to 0 rather than 1.

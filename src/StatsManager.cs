@@ -43,7 +43,7 @@ public static class StatsManager
 
 				// Only human-controlled characters count toward local players and can be the
 				// winner; with several first-place humans the last one found is kept.
-				if (bcc.Player.PlayerSetup.ControlledBy == ControlType.Player)
+				if (bcc.Player.PlayerSetup.ControlledBy == CharacterControllerType.Player)
 				{
 					if (bcc.statistics.playerStats.placement == 1)
 					{
@@ -65,7 +65,7 @@ public static class StatsManager
 				{
 					var bcc = GameplayController.Instance.CharacterControllers[i];
 
-					if (bcc.Player.PlayerSetup.ControlledBy == ControlType.Player)
+					if (bcc.Player.PlayerSetup.ControlledBy == CharacterControllerType.Player)
 					{
 						// A lone human is counted as playing against AI.
 						if(localHumanPlayers > 1)
@@ -109,7 +109,7 @@ public static class StatsManager
 					// the winner cancels the AI win.
 					if (winner != bcc && bcc.Player.PlayerSetup.TeamIndex != playerTeamIndex)
 					{
-						if (bcc.statistics.playerStats.placement > winner.statistics.playerStats.placement && bcc.Player.PlayerSetup.ControlledBy == ControlType.Player)
+						if (bcc.statistics.playerStats.placement > winner.statistics.playerStats.placement && bcc.Player.PlayerSetup.ControlledBy == CharacterControllerType.Player)
 						{
 							nordevexMatch = false;
 						}

@@ -172,11 +172,11 @@ public class StoreManager : Singleton<StoreManager>
         base.OnDestroy();
     }
 
-    private CharacterProgress2 GetCharacterProgress(string characterId)
+    private CharacterProgress GetCharacterProgress(string characterId)
     {
         CheckInitialized();
 
-        CharacterProgress2 characterProgress;
+        CharacterProgress characterProgress;
         if (Singleton<MenuSelections>.Instance.MainPlayerProgress.characters.TryGetValue(characterId, out characterProgress))
             return characterProgress;
         return null;
@@ -899,7 +899,7 @@ public class StoreManager : Singleton<StoreManager>
     /// <summary> Get the player xp in the character </summary>
     public int GetCharacterXP(PlayerProgressInfo progress, string characterId)
     {
-        CharacterProgress2 cp;
+        CharacterProgress cp;
         if (progress.characters.TryGetValue(characterId, out cp))
             return cp.xp;
         else
@@ -1358,7 +1358,7 @@ public class StoreManager : Singleton<StoreManager>
         for (int i = 0, len = count; i < len; i++)
         {
             BrawlerCharacterController bcc = GameplayController.Instance.CharacterControllers[i];
-            if (bcc.Player.PlayerSetup.ControlledBy == PlayerController.Human)
+            if (bcc.Player.PlayerSetup.ControlledBy == CharacterControllerType.Player)
             {
                 GetRewardForPlayerLocal(bcc, bcc.statistics.rewards, isOnlineMatch, seconds);
                 AddCoinsLocal(bcc.statistics.rewards);

@@ -407,7 +407,7 @@ public class UIGameplayManager : MonoBehaviour
         playerInfo.shareStockInputTip.transform.parent.gameObject.SetActive(activate);
 
         var playerSetup = Singleton<MenuSelections>.Instance.GetPlayerSetup(playerIndex);
-        if (playerSetup.IsPlaying && playerSetup.ControlledBy == CharacterControllerType.Human && playerIndex != BaseMenuView.mainPlayerIndex)
+        if (playerSetup.IsPlaying && playerSetup.ControlledBy == CharacterControllerType.Player && playerIndex != BaseMenuView.mainPlayerIndex)
         {
             // I'm not the player the info belongs to, set the UI to be of the right controller type
             playerInfo.shareStockInputTip.UpdateButtonInput(playerSetup.RewiredControllerType);

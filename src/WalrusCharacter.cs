@@ -1,4 +1,5 @@
 using UnityEngine;
+using EnvironmentManagement.Traps;
 
 public class WalrusCharacter : BrawlerCharacter
 {
