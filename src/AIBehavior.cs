@@ -13,5 +13,6 @@ public enum AIBehavior
     Run,
     Stand,
     ReturnToSpot,
-    GoldenBelt
+    GoldenBelt,
+    None
 }

@@ -339,7 +339,7 @@ public class ProjectileController : MonoBehaviour, IMovingPlatformReceiverInterf
 		if (_projectile.splashRadius > 0f && _projectile.splashDuration > 0f && _projectile.hurtBoxes.Length == 1)
 		{
 			HurtBox hurtBox = _projectile.hurtBoxes[0];
-			if (hurtBox.shape == HitBoxShape.Sphere)
+			if (hurtBox.shape == HitBoxShape.circle)
 			{
 				_splashHurtBox = new HurtBox(hurtBox);
 				_splashHurtBox.radius = _projectile.splashRadius;
@@ -1149,7 +1149,7 @@ public class ProjectileController : MonoBehaviour, IMovingPlatformReceiverInterf
 		{
 			if (ProjectileActive)
 			{
-				if (_projectile.hittable && _hitBox != null && _hitBox.shape == HitBoxShape.Sphere)
+				if (_projectile.hittable && _hitBox != null && _hitBox.shape == HitBoxShape.circle)
 				{
 					Gizmos.color = Color.yellow;
 					Gizmos.DrawWireSphere(_hitBox.GetPosition(), _hitBox.radius);
@@ -1175,7 +1175,7 @@ public class ProjectileController : MonoBehaviour, IMovingPlatformReceiverInterf
 		{
 			HurtBoxInstance hurtBoxInstance = _hurtBoxes[i];
 			Gizmos.color = Color.cyan;
-			if (hurtBoxInstance.HurtBox.shape == HitBoxShape.Sphere)
+			if (hurtBoxInstance.HurtBox.shape == HitBoxShape.circle)
 			{
 				Gizmos.DrawWireSphere(hurtBoxInstance.Position, hurtBoxInstance.HurtBox.radius);
 			}

@@ -7,6 +7,10 @@ public class ServerOptions
     [NonSerialized]
     public bool leaguesToggle;
     public LeagueInfo[] leagues = new LeagueInfo[0];
+    /// <summary>
+    /// Replay inputs are uploaded every this many input frames while an online match runs.
+    /// </summary>
+    public int uploadReplayInputsAfter = 60;
     
     /// <summary>
     /// The first league whose inclusive range holds elo wins, so overlapping ranges resolve by
