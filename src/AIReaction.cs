@@ -1,1 +1,91 @@
-public class AIReaction { }
+/// <summary>
+/// Names of the AI's fuzzy output variables (the reactions it can choose and the attack filters).
+/// FuzzyAI tells reactions apart by their first three characters (CompareAiReaction), so every
+/// name starts with its own code R00..R99; move names must not start like one.
+/// </summary>
+public static class AIReaction
+{
+	public const string Idle = "R00_Idle";
+	public const string Idle_OneFrame = "R01_Idle_OneFrame";
+	public const string Idle_TestGoToSafety = "R02_Idle_TestGoToSafety";
+	public const string MoveCloser = "R03_MoveCloser";
+	public const string MoveFurther = "R04_MoveFurther";
+	public const string WalkAround = "R05_WalkAround";
+	public const string GoToSafety = "R06_GoToSafety";
+	public const string GoToCustomPoint = "R07_GoToCustomPoint";
+	public const string JumpStraight = "R08_JumpStraight";
+	public const string JumpForward = "R09_JumpForward";
+	public const string JumpBackward = "R10_JumpBackward";
+	public const string Flip = "R11_Flip";
+	public const string DI = "R12_DI";
+	public const string ChangeBehaviour_Any = "R13_ChangeBehaviour_Any";
+	public const string ChangeBehaviour_VeryDefensive = "R14_ChangeBehaviour_VeryDefensive";
+	public const string ChangeBehaviour_Defensive = "R15_ChangeBehaviour_Defensive";
+	public const string ChangeBehaviour_Balanced = "R16_ChangeBehaviour_Balanced";
+	public const string ChangeBehaviour_Aggressive = "R17_ChangeBehaviour_Aggressive";
+	public const string ChangeBehaviour_VeryAggressive = "R18_ChangeBehaviour_VeryAggressive";
+	public const string PlayMove_Recover = "R19_PlayMove_Recover";
+	public const string PlayMove_Evade = "R20_PlayMove_Evade";
+	public const string PlayMove_ComboBreaker = "R21_PlayMove_ComboBreaker";
+	public const string PlayMove_AirDashTowardsTarget = "R22_PlayMove_AirDashTowardsTarget";
+	public const string PlayMove_EnterRage = "R23_PlayMove_EnterRage";
+	public const string PlayMove_RandomAttack = "R24_PlayMove_RandomAttack";
+	public const string Play_Specific_Move = "R25_Play_Specific_Move";
+	public const string PlayMove_AttackType_UpAttack = "R26_PlayMove_AttackType_UpAttack";
+	public const string PlayMove_AttackType_SmashDown = "R27_PlayMove_AttackType_SmashDown";
+	public const string PlayMove_AttackType_SmashUp = "R28_PlayMove_AttackType_SmashUp";
+	public const string PlayMove_AttackType_SmashSide = "R29_PlayMove_AttackType_SmashSide";
+	public const string PlayMove_AttackType_DownAttack = "R30_PlayMove_AttackType_DownAttack";
+	public const string PlayMove_AttackType_Neutral = "R31_PlayMove_AttackType_Neutral";
+	public const string PlayMove_AttackType_ForwardAttack = "R32_PlayMove_AttackType_ForwardAttack";
+	public const string PlayMove_AttackType_BackAttack = "R33_PlayMove_AttackType_BackAttack";
+	public const string PlayMove_AttackType_NeutralSpecial = "R34_PlayMove_AttackType_NeutralSpecial";
+	public const string PlayMove_Orientation_Forward = "R35_PlayMove_Orientation_Forward";
+	public const string PlayMove_Orientation_ForwardUp = "R36_PlayMove_Orientation_ForwardUp";
+	public const string PlayMove_Orientation_Up = "R37_PlayMove_Orientation_Up";
+	public const string PlayMove_Orientation_BackUp = "R38_PlayMove_Orientation_BackUp";
+	public const string PlayMove_Orientation_Back = "R39_PlayMove_Orientation_Back";
+	public const string PlayMove_Orientation_BackDown = "R40_PlayMove_Orientation_BackDown";
+	public const string PlayMove_Orientation_Down = "R41_PlayMove_Orientation_Down";
+	public const string PlayMove_Orientation_ForwardDown = "R42_PlayMove_Orientation_ForwardDown";
+	public const string PlayMove_Damage_Medium = "R43_PlayMove_Damage_Medium";
+	public const string PlayMove_Damage_Strong = "R44_PlayMove_Damage_Strong";
+	public const string PlayMove_Damage_VeryStrong = "R45_PlayMove_Damage_VeryStrong";
+	public const string PlayMove_Damage_VeryWeak = "R46_PlayMove_Damage_VeryWeak";
+	public const string PlayMove_Damage_Weak = "R47_PlayMove_Damage_Weak";
+	public const string PlayMove_HitConfirmType_Hit = "R48_PlayMove_HitConfirmType_Hit";
+	public const string PlayMove_HitConfirmType_Throw = "R49_PlayMove_HitConfirmType_Throw";
+	public const string PlayMove_StartupSpeed_VeryFast = "R50_PlayMove_StartupSpeed_VeryFast";
+	public const string PlayMove_StartupSpeed_Fast = "R51_PlayMove_StartupSpeed_Fast";
+	public const string PlayMove_StartupSpeed_Normal = "R52_PlayMove_StartupSpeed_Normal";
+	public const string PlayMove_StartupSpeed_Slow = "R53_PlayMove_StartupSpeed_Slow";
+	public const string PlayMove_StartupSpeed_VerySlow = "R54_PlayMove_StartupSpeed_VerySlow";
+	public const string PlayMove_RecoverySpeed_VeryFast = "R55_PlayMove_RecoverySpeed_VeryFast";
+	public const string PlayMove_RecoverySpeed_Fast = "R56_PlayMove_RecoverySpeed_Fast";
+	public const string PlayMove_RecoverySpeed_Normal = "R57_PlayMove_RecoverySpeed_Normal";
+	public const string PlayMove_RecoverySpeed_Slow = "R58_PlayMove_RecoverySpeed_Slow";
+	public const string PlayMove_RecoverySpeed_VerySlow = "R59_PlayMove_RecoverySpeed_VerySlow";
+	public const string PlayMove_HitType_HighKnockdown = "R60_PlayMove_HitType_HighKnockdown";
+	public const string PlayMove_HitType_HighLow = "R61_PlayMove_HitType_HighLow";
+	public const string PlayMove_HitType_KnockBack = "R62_PlayMove_HitType_KnockBack";
+	public const string PlayMove_HitType_Launcher = "R63_PlayMove_HitType_Launcher";
+	public const string PlayMove_HitType_Low = "R64_PlayMove_HitType_Low";
+	public const string PlayMove_HitType_MidKnockdown = "R65_PlayMove_HitType_MidKnockdown";
+	public const string PlayMove_HitType_Overhead = "R66_PlayMove_HitType_Overhead";
+	public const string PlayMove_HitType_Sweep = "R67_PlayMove_HitType_Sweep";
+	public const string PlayMove_PreferableDistance_H_VeryClose = "R68_PlayMove_PreferableDistance_H_VeryClose";
+	public const string PlayMove_PreferableDistance_H_Close = "R69_PlayMove_PreferableDistance_H_Close";
+	public const string PlayMove_PreferableDistance_H_Mid = "R70_PlayMove_PreferableDistance_H_Mid";
+	public const string PlayMove_PreferableDistance_H_Far = "R71_PlayMove_PreferableDistance_H_Far";
+	public const string PlayMove_PreferableDistance_H_VeryFar = "R72_PlayMove_PreferableDistance_H_VeryFar";
+	public const string PlayMove_PreferableDistance_V_Close = "R73_PlayMove_PreferableDistance_V_Close";
+	public const string PlayMove_PreferableDistance_V_Far = "R74_PlayMove_PreferableDistance_V_Far";
+	public const string PlayMove_PreferableDistance_V_Mid = "R75_PlayMove_PreferableDistance_V_Mid";
+	public const string PlayMove_PreferableDistance_V_VeryClose = "R76_PlayMove_PreferableDistance_V_VeryClose";
+	public const string PlayMove_PreferableDistance_V_VeryFar = "R77_PlayMove_PreferableDistance_V_VeryFar";
+	public const string PlayMove_RageUsage_All = "R78_PlayMove_RageUsage_All";
+	public const string PlayMove_RageUsage_Half = "R79_PlayMove_RageUsage_Half";
+	public const string PlayMove_RageUsage_None = "R80_PlayMove_RageUsage_None";
+	public const string PlayMove_RageUsage_Quarter = "R81_PlayMove_RageUsage_Quarter";
+	public const string PlayMove_RageUsage_ThreeQuarters = "R82_PlayMove_RageUsage_ThreeQuarters";
+}
