@@ -58,7 +58,7 @@ public class BaseInput : MonoBehaviour
     /// directions are read from the horizontal and vertical axes, and the C-stick buttons from
     /// action category 1.
     /// </summary>
-    public virtual void Initialize(Player p, Rewired.NordevexInputCategory inputCategory)
+    public virtual void Initialize(Player p, NordevexInputCategory inputCategory)
     {
         if (_initialized == false)
         {
@@ -283,6 +283,14 @@ public class BaseInput : MonoBehaviour
         return false;
     }
     public virtual bool GetButton_Real(RewiredInputReference inputReference)
+    {
+        return false;
+    }
+
+    /// <summary>
+    /// Only inputs that read touches see swipes.
+    /// </summary>
+    public virtual bool CheckSwipe(TouchInput.Direction direction)
     {
         return false;
     }

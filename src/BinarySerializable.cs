@@ -10,6 +10,11 @@ public abstract class BinarySerializable
 	public abstract int WriteToBuffer(byte[] buffer, int startIndex = 0);
 	public abstract int ReadFromBuffer(byte[] buffer, int startIndex);
 
+	/// <summary>
+	/// Bytes an int takes in a buffer.
+	/// </summary>
+	public const int INT_SIZE = 4;
+
 	protected BinarySerializable()
 	{ }
 
@@ -424,6 +429,37 @@ public abstract class BinarySerializable
 	#endregion
 
 	#region ~ String ~
+	/// <summary>
+	/// The mirror of Read(out string): a short count of UTF-16 chars (-1 for null), then the chars.
+	/// </summary>
+	public unsafe static int Write(string value, byte[] buffer, int startIndex = 0)
+	{
+		short strLen = -1;
+		int neededBufferSize = 2;
+		if (value != null)
+		{
+			strLen = (short)value.Length;
+			neededBufferSize += strLen * 2;
+		}
+		CheckBuffer(buffer, startIndex + neededBufferSize);
+
+		startIndex += Write(strLen, buffer, startIndex);
+		if (strLen > 0)
+		{
+			fixed (byte* bytePtr = &buffer[startIndex])
+			fixed (char* strPtr = value)
+			{
+				char* dst = (char*)bytePtr;
+				for (int i = 0; i < strLen; i++)
+				{
+					dst[i] = strPtr[i];
+				}
+			}
+		}
+
+		return neededBufferSize;
+	}
+
 	/// <summary>
 	/// Strings are a short count of UTF-16 chars followed by the chars themselves. A negative count
 	/// yields null, 0 yields an empty string. maxStrLen of 0 or less disables the cap.

@@ -330,10 +330,10 @@ public abstract class BrawlerCharacterController : RageDamageReceiver
       // hit types use their own shake range.
       if (_stunTime > 0 && freezeData.IsVictim)
       {
-         float max = LastHitData.hit.hitTypeDetail == HitTypeDetail.Standard
+         float max = LastHitData.hit.hitTypeDetail == HitTypeDetail.Normal
             ? GameplayController.GAMEPLAY_CONFIG.hitOptions.freezeShakeMax
             : GameplayController.GAMEPLAY_CONFIG.hitOptions.freezeShakeElectricMax;
-         float min = LastHitData.hit.hitTypeDetail == HitTypeDetail.Standard
+         float min = LastHitData.hit.hitTypeDetail == HitTypeDetail.Normal
             ? GameplayController.GAMEPLAY_CONFIG.hitOptions.freezeShakeMin
             : GameplayController.GAMEPLAY_CONFIG.hitOptions.freezeShakeElectricMin;
          // The shake offset is random in both size (between min and max) and direction (0 to 360
@@ -675,12 +675,12 @@ public abstract class BrawlerCharacterController : RageDamageReceiver
             return -1;
          }
 
-         if (a.storedMoveType == StoredMove.StoredMoveType.FrameLink && b.storedMoveType == StoredMove.StoredMoveType.NormalMove)
+         if (a.storedMoveType == StoredMove.StoredMoveType.FrameLink && b.storedMoveType == StoredMove.StoredMoveType.NoFrameLink)
          {
             return -1;
          }
 
-         if (b.storedMoveType == StoredMove.StoredMoveType.FrameLink && a.storedMoveType == StoredMove.StoredMoveType.NormalMove)
+         if (b.storedMoveType == StoredMove.StoredMoveType.FrameLink && a.storedMoveType == StoredMove.StoredMoveType.NoFrameLink)
          {
             return 1;
          }
@@ -1976,7 +1976,7 @@ public abstract class BrawlerCharacterController : RageDamageReceiver
                            Character.specialMoves = hit.grabMoves;
                            return;
                         }
-                        if (hit.hitConfirmType == HitConfirmType.Standard)
+                        if (hit.hitConfirmType == HitConfirmType.Hit)
                         {
                            if (hit.sweetSpotHit)
                            {
@@ -2051,7 +2051,7 @@ public abstract class BrawlerCharacterController : RageDamageReceiver
          // character check, which uses IsActiveForFrame.
          if (currentMove.currentFrame >= hit.activeFramesBegin && currentMove.currentFrame <= hit.activeFramesEnds)
          {
-            if (hit.hitConfirmType == HitConfirmType.Standard)
+            if (hit.hitConfirmType == HitConfirmType.Hit)
             {
                activeHurtboxesCurrent.Clear();
 
@@ -2109,7 +2109,7 @@ public abstract class BrawlerCharacterController : RageDamageReceiver
          HitInstance hitChange = currentMove.hitChanges[h];
          if (hit.hitProjectiles && (currentMove.currentFrame >= hit.activeFramesBegin && currentMove.currentFrame <= hit.activeFramesEnds))
          {
-            if (hit.hitConfirmType == HitConfirmType.Standard)
+            if (hit.hitConfirmType == HitConfirmType.Hit)
             {
                activeHurtboxesCurrent.Clear();
 
@@ -2450,7 +2450,7 @@ public abstract class BrawlerCharacterController : RageDamageReceiver
          
          if (opponent != null)
          {
-            if (hit.hitConfirmType == HitConfirmType.Standard && collisionInfo != null)
+            if (hit.hitConfirmType == HitConfirmType.Hit && collisionInfo != null)
             {
                SpawnHitParticles(hitEffects, collisionInfo.position, opponent.Movement.CurrentPosition, (opponent.DirectionSign < 0));
             }

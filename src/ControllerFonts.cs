@@ -14,5 +14,9 @@ public enum ControllerFonts
     SwitchMiniL,
     SwitchPro,
     SwitchMiniR,
-    SwitchDual
+    SwitchDual,
+    /// <summary>
+    /// No controller font applies (a keyboard being remapped).
+    /// </summary>
+    NA
 }

@@ -49,7 +49,7 @@ public class MasteryTitlesList
 		if (!heroInfoByID.placeholder && !heroInfoByID.HiddenInStore)
 		{
 			ItemRarity itemRarity = heroInfoByID.itemRarity;
-			if (itemRarity == ItemRarity.Normal)
+			if (itemRarity == ItemRarity.Common)
 			{
 				itemRarity = ItemRarity.Rare;
 			}

@@ -236,7 +236,7 @@ public class MovesHelper
                                 localFl.nextMoveStartupFrame,
                                 localFl.linkType,
                                 localFl.ignoreInputs
-                                    ? StoredMove.StoredMoveType.IgnoreButtons
+                                    ? StoredMove.StoredMoveType.FrameLinkAutoExecution
                                     : StoredMove.StoredMoveType.FrameLink, false, true, 0);
                             Character.CacheMove(storedMove, Character.Controller.GetHorizontalDirectionSign(storedMove),
                                 Character.Controller.GetVerticalDirectionSign(storedMove));
@@ -505,19 +505,19 @@ public class MovesHelper
                 bool eachButtonExec = false;
                 if (input.useBidirectionalAxes)
                 {
-                    // With bidirectional axes, LeftMove also accepts RightMove. In that case the
+                    // With bidirectional axes, Forward also accepts Back. In that case the
                     // move auto-orientates if it allows it.
-                    if (inputButton == InputButton.LeftMove)
+                    if (inputButton == InputButton.Forward)
                     {
                         for (int i = 0; i < buttonsPressed.Count; i++)
                         {
-                            if (buttonsPressed[i].engineRelatedButton == (int)InputButton.RightMove) {
+                            if (buttonsPressed[i].engineRelatedButton == (int)InputButton.Back) {
                                 eachButtonExec = true;
                                 if (move.autoOrientate)
                                     _autoOrientate = true;
                                 break;
                             }
-                            else if (buttonsPressed[i].engineRelatedButton == (int)InputButton.LeftMove)
+                            else if (buttonsPressed[i].engineRelatedButton == (int)InputButton.Forward)
                             {
                                 eachButtonExec = true;
                                 break;
@@ -641,7 +641,7 @@ public class MovesHelper
                         frameLink.nextMoveStartupFrame,
                         frameLink.linkType,
                         frameLink.ignoreInputs
-                            ? StoredMove.StoredMoveType.IgnoreButtons
+                            ? StoredMove.StoredMoveType.FrameLinkAutoExecution
                             : StoredMove.StoredMoveType.FrameLink, _autoOrientate, autoOrientate, f));
                 }
                 // An air move pressed during takeoff is buffered across the whole jump delay so

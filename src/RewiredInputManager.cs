@@ -75,7 +75,7 @@ public class RewiredInputReference
 
 			object act = null;
 
-			if (action.categoryId == (int)NordevexInputCategory.Fight)
+			if (action.categoryId == (int)NordevexInputCategory.Character)
 			{
 				// Fight and menu button action names must match an enum member exactly, or
 				// Enum.Parse throws.

@@ -8,6 +8,13 @@ public class TabView : MonoBehaviour {
     protected bool isVisible = false;
     protected BaseMenuView parentMenuView;
 
+    /// <summary>
+    /// The menu player, as BaseMenuView.mainPlayerIndex.
+    /// </summary>
+    protected static int mainPlayerIndex {
+        get { return BaseMenuView.mainPlayerIndex; }
+    }
+
     public bool IsVisible {
         get { return isVisible; }
     }

@@ -130,12 +130,12 @@ public class UIInputMappings : MonoBehaviour
         Clear();
         List<InputInfo> inputsList = new List<InputInfo>();
 
-        inputsList.Add(new InputInfo("Move", InputButtonType.Move, (P1 ? ControllerFonts.Keyboard1 : ControllerFonts.Keyboard2)));
-        inputsList.Add(new InputInfo("Attack", InputButtonType.Attack, (P1 ? ControllerFonts.Keyboard1 : ControllerFonts.Keyboard2)));
-        inputsList.Add(new InputInfo("Special", InputButtonType.Special, (P1 ? ControllerFonts.Keyboard1 : ControllerFonts.Keyboard2)));
-        inputsList.Add(new InputInfo("Jump", InputButtonType.Jump, (P1 ? ControllerFonts.Keyboard1 : ControllerFonts.Keyboard2)));
-        inputsList.Add(new InputInfo("Dodge", InputButtonType.Dash, (P1 ? ControllerFonts.Keyboard1 : ControllerFonts.Keyboard2)));
-        inputsList.Add(new InputInfo("ENTER_RAGE", InputButtonType.EnterRage, (P1 ? ControllerFonts.Keyboard1 : ControllerFonts.Keyboard2)));
+        inputsList.Add(new InputInfo("Move", InputButtonType.Move, (P1 ? ControllerFonts.Keyboard : ControllerFonts.KeyboardSecondary)));
+        inputsList.Add(new InputInfo("Attack", InputButtonType.Attack, (P1 ? ControllerFonts.Keyboard : ControllerFonts.KeyboardSecondary)));
+        inputsList.Add(new InputInfo("Special", InputButtonType.Special, (P1 ? ControllerFonts.Keyboard : ControllerFonts.KeyboardSecondary)));
+        inputsList.Add(new InputInfo("Jump", InputButtonType.Jump, (P1 ? ControllerFonts.Keyboard : ControllerFonts.KeyboardSecondary)));
+        inputsList.Add(new InputInfo("Dodge", InputButtonType.Dash, (P1 ? ControllerFonts.Keyboard : ControllerFonts.KeyboardSecondary)));
+        inputsList.Add(new InputInfo("ENTER_RAGE", InputButtonType.EnterRage, (P1 ? ControllerFonts.Keyboard : ControllerFonts.KeyboardSecondary)));
 
         AddEntries(inputsList);
     }
