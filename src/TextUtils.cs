@@ -6,7 +6,7 @@ public static class TextUtils
 	/// <summary>
 	/// Example: "Ranked wins" becomes "RANKED_WINS". A null input throws.
 	/// </summary>
-	public static string ToUpperUnderscored(string input)
+	public static string ToUpperUnderscored(this string input)
 	{
 		return input.ToUpper().Replace(" ", "_");
 	}
