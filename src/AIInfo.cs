@@ -245,17 +245,17 @@ public class AIInfo : ScriptableObject
 	/// </summary>
 	static string HorizontalPreference(CharacterDistance distance)
 	{
-		return FindReaction("_PlayMove_PreferableDistance_H_" + distance)
+		return FindReaction("_PlayMove_PreferableDistance_H_" + distance);
 	}
 
 	static string VerticalPreference(CharacterDistance distance)
 	{
-		return FindReaction("_PlayMove_PreferableDistance_V_" + distance)
+		return FindReaction("_PlayMove_PreferableDistance_V_" + distance);
 	}
 
 	static string OrientationPreference(Orientation orientation)
 	{
-		return FindReaction("_PlayMove_Orientation_" + orientation)
+		return FindReaction("_PlayMove_Orientation_" + orientation);
 	}
 
 	/// <summary>
