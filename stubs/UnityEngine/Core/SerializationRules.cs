@@ -1,7 +1,10 @@
 // Stand-in engine internals: which fields the engine serializes (used by Instantiate and JsonUtility).
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
+
+#pragma warning disable SYSLIB0050 // the engine's own serializer reads [Serializable] and [NonSerialized]
 
 namespace UnityEngine
 {
@@ -55,7 +58,7 @@ namespace UnityEngine
 
 		private static bool IsSerialized(FieldInfo f)
 		{
-			if (f.IsStatic || f.IsInitOnly || f.IsLiteral || f.IsNotSerialized)
+			if (f.IsStatic || f.IsInitOnly || f.IsLiteral || (f.Attributes & FieldAttributes.NotSerialized) != 0)
 			{
 				return false;
 			}
@@ -80,15 +83,16 @@ namespace UnityEngine
 			{
 				return allowCollection && IsSerializableType(t.GetGenericArguments()[0], false);
 			}
-			if (t.IsGenericType || t.IsAbstract || t.IsInterface || typeof(Delegate).IsAssignableFrom(t) || t == typeof(object))
+			if (t.IsAbstract || t.IsInterface || typeof(Delegate).IsAssignableFrom(t) || t == typeof(object))
 			{
 				return false;
 			}
-			if (t.IsValueType)
+			if (t.Namespace == "UnityEngine")
 			{
-				return t.IsSerializable || t.Namespace == "UnityEngine";
+				return true;
 			}
-			return t.IsSerializable || t.Namespace == "UnityEngine";
+			string ns = t.Namespace ?? string.Empty;
+			return (t.Attributes & TypeAttributes.Serializable) != 0 && !ns.StartsWith("System") && !typeof(IEnumerable).IsAssignableFrom(t);
 		}
 	}
 }

@@ -7,7 +7,22 @@ namespace Com.LuisPedroFonseca.ProCamera2D
 {
 	public class ProCamera2D : MonoBehaviour
 	{
-		public static ProCamera2D Instance { get; private set; }
+		private static ProCamera2D _instance;
+
+		/// <summary>
+		/// The scene's camera, found on first use.
+		/// </summary>
+		public static ProCamera2D Instance
+		{
+			get
+			{
+				if (_instance == null)
+				{
+					_instance = FindObjectOfType<ProCamera2D>();
+				}
+				return _instance;
+			}
+		}
 
 		public UpdateType UpdateType = UpdateType.LateUpdate;
 
@@ -23,6 +38,11 @@ namespace Com.LuisPedroFonseca.ProCamera2D
 		// so offsets that others add (shakes) stay on it.
 		private Vector2 _followPoint;
 		private bool _following;
+		private float _verticalOffset;
+		// Left and right (x, y) and bottom and top (x, y) that the view keeps within.
+		private bool _hasLimits;
+		private Vector2 _horizontalLimits;
+		private Vector2 _verticalLimits;
 
 		public Transform XForm
 		{
@@ -68,20 +88,12 @@ namespace Com.LuisPedroFonseca.ProCamera2D
 
 		private void Awake()
 		{
-			Instance = this;
+			_instance = this;
 			_xform = transform;
 			_camera = GetComponent<Camera>();
 			if (dof == null)
 			{
 				dof = GetComponent<UnityStandardAssets.ImageEffects.DepthOfField>();
-			}
-		}
-
-		private void OnDestroy()
-		{
-			if (Instance == this)
-			{
-				Instance = null;
 			}
 		}
 
@@ -146,6 +158,32 @@ namespace Com.LuisPedroFonseca.ProCamera2D
 		{
 			_owner = null;
 			_following = false;
+		}
+
+		/// <summary>
+		/// Raises the followed point by offset world units.
+		/// </summary>
+		public void ChangeVerticalOffset(float offset)
+		{
+			_verticalOffset = offset;
+		}
+
+		/// <summary>
+		/// Keeps the view between the left and right bounds (x, y of horizontal) and the bottom and top bounds
+		/// (x, y of vertical); a view wider than the bounds stays centred on them.
+		/// </summary>
+		public void SetCameraLimits(Vector2 horizontal, Vector2 vertical)
+		{
+			_hasLimits = true;
+			_horizontalLimits = horizontal;
+			_verticalLimits = vertical;
+		}
+
+		private static float Limit(float center, float halfSize, Vector2 limits)
+		{
+			float min = Mathf.Min(limits.x, limits.y) + halfSize;
+			float max = Mathf.Max(limits.x, limits.y) - halfSize;
+			return min > max ? (min + max) / 2f : Mathf.Clamp(center, min, max);
 		}
 
 		private CameraTarget FindTarget(Transform targetTransform)
@@ -215,7 +253,12 @@ namespace Com.LuisPedroFonseca.ProCamera2D
 				_followPoint = new Vector2(XForm.position.x, XForm.position.y);
 				_following = true;
 			}
-			Vector2 mean = new Vector2(weightH > 0f ? sum.x / weightH : _followPoint.x, weightV > 0f ? sum.y / weightV : _followPoint.y);
+			Vector2 mean = new Vector2(weightH > 0f ? sum.x / weightH : _followPoint.x, weightV > 0f ? sum.y / weightV + _verticalOffset : _followPoint.y);
+			if (_hasLimits)
+			{
+				Vector2 size = CurrentCameraSize;
+				mean = new Vector2(Limit(mean.x, size.x / 2f, _horizontalLimits), Limit(mean.y, size.y / 2f, _verticalLimits));
+			}
 			XForm.position += new Vector3(mean.x - _followPoint.x, mean.y - _followPoint.y, 0f);
 			_followPoint = mean;
 		}
