@@ -312,17 +312,13 @@ namespace Steamworks
 			ulong call = message.ReadUInt64();
 			int filterCount = message.ReadInt32();
 			string[] keys = new string[filterCount];
-			bool[] isString = new bool[filterCount];
 			ELobbyComparison[] comparisons = new ELobbyComparison[filterCount];
 			int[] numbers = new int[filterCount];
-			string[] texts = new string[filterCount];
 			for (int i = 0; i < filterCount; i++)
 			{
 				keys[i] = message.ReadString();
-				isString[i] = message.ReadBoolean();
 				comparisons[i] = (ELobbyComparison)message.ReadInt32();
 				numbers[i] = message.ReadInt32();
-				texts[i] = message.ReadString();
 			}
 
 			List<ulong> found = new List<ulong>();
@@ -340,10 +336,6 @@ namespace Steamworks
 					if (!lobby.Data.TryGetValue(keys[i], out value))
 					{
 						matches = false;
-					}
-					else if (isString[i])
-					{
-						matches = Compare(string.CompareOrdinal(value, texts[i]), comparisons[i]);
 					}
 					else
 					{

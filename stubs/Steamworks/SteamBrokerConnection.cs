@@ -25,7 +25,7 @@ namespace Steamworks
 		SetLobbyData = 10,     // to broker: ulong lobby, string key, string value
 		SetLobbyType = 11,     // to broker: ulong lobby, int type
 		SetLobbyJoinable = 12, // to broker: ulong lobby, bool joinable
-		RequestLobbyList = 13, // to broker: ulong call, int n, n x (string key, bool isString, int comparison, int number, string text)
+		RequestLobbyList = 13, // to broker: ulong call, int n, n x (string key, int comparison, int number)
 		LobbyList = 14,        // to client: ulong call, int n, n x ulong lobby (each sent as LobbyState first)
 		Invite = 15,           // to broker: ulong lobby, ulong user
 		LobbyInvite = 16,      // to client: ulong fromUser, ulong lobby, ulong gameId

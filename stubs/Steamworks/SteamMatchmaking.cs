@@ -13,10 +13,8 @@ namespace Steamworks
 		private struct Filter
 		{
 			public string Key;
-			public bool IsString;
 			public ELobbyComparison Comparison;
 			public int Number;
-			public string Text;
 		}
 
 		private static readonly Dictionary<ulong, SteamLobby> _lobbies = new Dictionary<ulong, SteamLobby>();
@@ -150,17 +148,6 @@ namespace Steamworks
 			filter.Key = pchKeyToMatch;
 			filter.Comparison = eComparisonType;
 			filter.Number = nValueToMatch;
-			filter.Text = string.Empty;
-			_filters.Add(filter);
-		}
-
-		public static void AddRequestLobbyListStringFilter(string pchKeyToMatch, string pchValueToMatch, ELobbyComparison eComparisonType)
-		{
-			Filter filter = new Filter();
-			filter.Key = pchKeyToMatch;
-			filter.IsString = true;
-			filter.Comparison = eComparisonType;
-			filter.Text = pchValueToMatch ?? string.Empty;
 			_filters.Add(filter);
 		}
 
@@ -177,10 +164,8 @@ namespace Steamworks
 			foreach (Filter filter in _filters)
 			{
 				message.Write(filter.Key);
-				message.Write(filter.IsString);
 				message.Write((int)filter.Comparison);
 				message.Write(filter.Number);
-				message.Write(filter.Text);
 			}
 			_filters.Clear();
 			if (!SteamBrokerClient.Send(message))
