@@ -20,7 +20,7 @@ public class DisableShadowsBasedOnGraphicsSettings : MonoBehaviour
 	{
 		// The EntryPoint check keeps this from reading GameSettings when it is not set up, such as
 		// a scene opened directly.
-		if ((bool)EntryPoint.Instance && (bool)lightComponent && GameSettings.CurrentSettings.GraphicsSettings.advancedGraphicsSettings.shadowQuality == ShadowQuality.Disable)
+		if ((bool)EntryPoint.Instance && (bool)lightComponent && GameSettings.CurrentSettings.GraphicsSettings.advancedGraphicsSettings.GetShadowQuality() == ShadowQuality.Disable)
 		{
 			lightComponent.shadows = LightShadows.None;
 		}
