@@ -30,13 +30,13 @@ namespace UnityEngine
 			get { return true; }
 		}
 
-		/// This program runs as it was built; nothing here alters it afterwards.
+		// This program runs as it was built; nothing here alters it afterwards.
 		public static bool genuine
 		{
 			get { return true; }
 		}
 
-		/// From the setting GAME_DATA_PATH, else a folder under the user's home.
+		// From the setting GAME_DATA_PATH, else a folder under the user's home.
 		public static string persistentDataPath
 		{
 			get
@@ -55,7 +55,7 @@ namespace UnityEngine
 			}
 		}
 
-		/// The repo's assets/ folder stands for the player's data folder.
+		// The repo's assets/ folder stands for the player's data folder.
 		public static string dataPath
 		{
 			get { return AssetsFolder.Path; }
@@ -109,20 +109,20 @@ namespace UnityEngine
 			}
 		}
 
-		/// No browser here: the URL is only logged.
+		// No browser here: the URL is only logged.
 		public static void OpenURL(string url)
 		{
 			Debug.Log("OpenURL: " + url);
 		}
 
-		/// Ends the frame loop after the current frame.
+		// Ends the frame loop after the current frame.
 		public static void Quit()
 		{
 			QuitRequested = true;
 		}
 	}
 
-	/// The repo's assets/ folder: the setting GAME_ASSETS_PATH, else the nearest assets/ above the program or the working directory.
+	// The repo's assets/ folder: the setting GAME_ASSETS_PATH, else the nearest assets/ above the program or the working directory.
 	internal static class AssetsFolder
 	{
 		private static string _path;

@@ -157,7 +157,7 @@ namespace UnityEngine
 			return copy;
 		}
 
-		/// Game classes: serialized fields as the engine copies them. Stand-in classes: all their fields, as the engine copies native state.
+		// Game classes: serialized fields as the engine copies them. Stand-in classes: all their fields, as the engine copies native state.
 		private static void CopyObjectFields(object src, object dst, Dictionary<object, object> map)
 		{
 			if (src.GetType().Assembly != typeof(Object).Assembly)
@@ -259,8 +259,8 @@ namespace UnityEngine
 			return instance;
 		}
 
-		/// A stand-in's field: objects remapped, delegates left out (the engine does not copy them), stand-in data
-		/// copied deeply with shared references kept shared, game data by the engine's rules, anything else kept.
+		// A stand-in's field: objects remapped, delegates left out (the engine does not copy them), stand-in data
+		// copied deeply with shared references kept shared, game data by the engine's rules, anything else kept.
 		private static object CopyAll(object value, Dictionary<object, object> map, int depth)
 		{
 			if (value == null)
@@ -334,7 +334,7 @@ namespace UnityEngine
 			return value;
 		}
 
-		/// A class of the stand-ins, or a game class that derives from one (as a state machine's actions do).
+		// A class of the stand-ins, or a game class that derives from one (as a state machine's actions do).
 		private static bool IsStandInData(Type t)
 		{
 			for (Type b = t; b != null; b = b.BaseType)

@@ -36,7 +36,7 @@ namespace UnityEngine
 			}
 		}
 
-		/// Runs the coroutine up to its next yield and notes what it waits for.
+		// Runs the coroutine up to its next yield and notes what it waits for.
 		private static void Advance(Coroutine co)
 		{
 			while (!co.Done)
@@ -92,7 +92,7 @@ namespace UnityEngine
 			}
 		}
 
-		/// A coroutine that yielded this one goes on as soon as it ends.
+		// A coroutine that yielded this one goes on as soon as it ends.
 		private static void ResumeWaitersOf(Coroutine finished)
 		{
 			foreach (Coroutine co in _running.ToArray())

@@ -47,12 +47,12 @@ namespace UnityEngine
 			Application.RaiseLog(text, exception.StackTrace ?? string.Empty, LogType.Exception);
 		}
 
-		/// Pauses the editor; a player has none, so nothing happens.
+		// Pauses the editor; a player has none, so nothing happens.
 		public static void Break()
 		{
 		}
 
-		/// Drawn in the editor's scene view only; this stand-in has no view.
+		// Drawn in the editor's scene view only; this stand-in has no view.
 		public static void DrawLine(Vector3 start, Vector3 end)
 		{
 		}

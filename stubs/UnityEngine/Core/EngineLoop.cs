@@ -27,8 +27,8 @@ namespace UnityEngine
 		private static readonly List<PendingInvoke> _invokes = new List<PendingInvoke>();
 		private static bool _shutDown;
 
-		/// A GameObject that is an asset, as a prefab is: in no scene, never active in the hierarchy, so its scripts get
-		/// no messages; Instantiate makes live copies. Parent children to it before adding their components.
+		// A GameObject that is an asset, as a prefab is: in no scene, never active in the hierarchy, so its scripts get
+		// no messages; Instantiate makes live copies. Parent children to it before adding their components.
 		public static GameObject CreatePrefab(string name)
 		{
 			GameObject go = new GameObject(name, false);
@@ -36,7 +36,7 @@ namespace UnityEngine
 			return go;
 		}
 
-		/// One frame: scene loads, Start, FixedUpdate steps, Update, coroutines and Invoke, LateUpdate, end of frame, destroys.
+		// One frame: scene loads, Start, FixedUpdate steps, Update, coroutines and Invoke, LateUpdate, end of frame, destroys.
 		public static void Step()
 		{
 			if (_shutDown)
@@ -89,7 +89,7 @@ namespace UnityEngine
 			RunDestroys();
 		}
 
-		/// Runs the given number of frames, or fewer if Application.Quit is called.
+		// Runs the given number of frames, or fewer if Application.Quit is called.
 		public static void Run(int frames)
 		{
 			for (int i = 0; i < frames && !Application.QuitRequested; i++)
@@ -102,7 +102,7 @@ namespace UnityEngine
 			}
 		}
 
-		/// Runs frames until Application.Quit.
+		// Runs frames until Application.Quit.
 		public static void Run()
 		{
 			while (!Application.QuitRequested)

@@ -30,7 +30,7 @@ namespace UnityEngine
 			}
 		}
 
-		/// Creates the object with its Transform; registered (and so findable and in a scene) only when asked.
+		// Creates the object with its Transform; registered (and so findable and in a scene) only when asked.
 		internal GameObject(string name, bool register)
 		{
 			this.name = name;
@@ -137,7 +137,7 @@ namespace UnityEngine
 			return c;
 		}
 
-		/// Adds a component (and what it requires) without running its messages.
+		// Adds a component (and what it requires) without running its messages.
 		internal Component AddComponentSilently(Type componentType)
 		{
 			if (componentType == typeof(Transform))
@@ -162,7 +162,7 @@ namespace UnityEngine
 			return AttachNew(componentType);
 		}
 
-		/// A component of that exact type, attached without what it requires and without messages (for Instantiate).
+		// A component of that exact type, attached without what it requires and without messages (for Instantiate).
 		internal Component AttachNew(Type componentType)
 		{
 			Component c = (Component)Activator.CreateInstance(componentType, true);
@@ -313,7 +313,7 @@ namespace UnityEngine
 			}
 		}
 
-		/// The code makes cubes only: a mesh, a renderer and a box collider, as the engine's cube has.
+		// The code makes cubes only: a mesh, a renderer and a box collider, as the engine's cube has.
 		public static GameObject CreatePrimitive(PrimitiveType type)
 		{
 			GameObject go = new GameObject(type.ToString());

@@ -6,7 +6,7 @@ using System.Reflection;
 
 namespace UnityEngine
 {
-	/// The messages one script type answers, found by name at any access level.
+	// The messages one script type answers, found by name at any access level.
 	internal sealed class MessageTable
 	{
 		private static readonly Dictionary<Type, MessageTable> _cache = new Dictionary<Type, MessageTable>();
@@ -44,12 +44,12 @@ namespace UnityEngine
 
 	internal static class Lifecycle
 	{
-		/// While above zero (a scene being built, a clone being made) Awake and OnEnable wait; the builder activates after.
+		// While above zero (a scene being built, a clone being made) Awake and OnEnable wait; the builder activates after.
 		public static int Suspended;
 
 		private const BindingFlags AnyInstance = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
 
-		/// A method of the script's classes (below MonoBehaviour) with that name and parameter count.
+		// A method of the script's classes (below MonoBehaviour) with that name and parameter count.
 		public static MethodInfo FindMethod(Type type, string name, int parameterCount)
 		{
 			for (Type t = type; t != null && t != typeof(MonoBehaviour) && t != typeof(object); t = t.BaseType)
@@ -65,7 +65,7 @@ namespace UnityEngine
 			return null;
 		}
 
-		/// A message for SendMessage/StartCoroutine/Invoke: one taking the value if given, else one with no parameter.
+		// A message for SendMessage/StartCoroutine/Invoke: one taking the value if given, else one with no parameter.
 		public static MethodInfo FindMessage(Type type, string name, object value)
 		{
 			MethodInfo m1 = null;
@@ -95,7 +95,7 @@ namespace UnityEngine
 			return m1;
 		}
 
-		/// Calls a message; an exception is logged and ends only this call.
+		// Calls a message; an exception is logged and ends only this call.
 		public static object Invoke(MonoBehaviour target, MethodInfo method, object[] args)
 		{
 			try
@@ -121,7 +121,7 @@ namespace UnityEngine
 			}
 		}
 
-		/// After AddComponent: Awake and OnEnable when the object is active.
+		// After AddComponent: Awake and OnEnable when the object is active.
 		public static void Activate(Component c)
 		{
 			MonoBehaviour mb = c as MonoBehaviour;
@@ -155,7 +155,7 @@ namespace UnityEngine
 			}
 		}
 
-		/// After SetActive or a change of parent: messages for the objects whose activeInHierarchy changed.
+		// After SetActive or a change of parent: messages for the objects whose activeInHierarchy changed.
 		public static void HierarchyChanged(GameObject go, bool wasActive)
 		{
 			bool nowActive = go.activeInHierarchy;

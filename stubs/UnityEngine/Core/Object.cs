@@ -18,7 +18,7 @@ namespace UnityEngine
 			_instanceId = Interlocked.Increment(ref _nextInstanceId);
 		}
 
-		/// For a copy made without a constructor.
+		// For a copy made without a constructor.
 		internal void TakeNewInstanceId()
 		{
 			_instanceId = Interlocked.Increment(ref _nextInstanceId);
@@ -45,7 +45,7 @@ namespace UnityEngine
 			return _instanceId;
 		}
 
-		/// True for a destroyed object, and for a component that never got a GameObject (made with new).
+		// True for a destroyed object, and for a component that never got a GameObject (made with new).
 		internal virtual bool IsDead
 		{
 			get { return _destroyed; }
@@ -124,7 +124,7 @@ namespace UnityEngine
 			obj.DestroyNow();
 		}
 
-		/// Runs the object's own teardown and marks it destroyed.
+		// Runs the object's own teardown and marks it destroyed.
 		internal virtual void DestroyNow()
 		{
 			_destroyed = true;
@@ -233,7 +233,7 @@ namespace UnityEngine
 			return new List<Object>(EnumerateLoaded(type)).ToArray();
 		}
 
-		/// Active loaded objects of a type: GameObjects and their components (active in hierarchy), and live ScriptableObjects.
+		// Active loaded objects of a type: GameObjects and their components (active in hierarchy), and live ScriptableObjects.
 		private static IEnumerable<Object> EnumerateLoaded(Type type)
 		{
 			foreach (GameObject go in EngineLoop.GameObjects.ToArray())

@@ -14,7 +14,7 @@ namespace UnityEngine
 
 		private static readonly Dictionary<Type, FieldInfo[]> _cache = new Dictionary<Type, FieldInfo[]>();
 
-		/// Public or [SerializeField] fields, not static, readonly or [NonSerialized], of a serializable type; base classes first.
+		// Public or [SerializeField] fields, not static, readonly or [NonSerialized], of a serializable type; base classes first.
 		public static FieldInfo[] SerializedFields(Type type)
 		{
 			FieldInfo[] fields;
@@ -49,7 +49,7 @@ namespace UnityEngine
 			return fields;
 		}
 
-		/// The engine's own object classes, whose state is not copied as fields.
+		// The engine's own object classes, whose state is not copied as fields.
 		public static bool IsEngineBase(Type t)
 		{
 			return t == typeof(Object) || t == typeof(Component) || t == typeof(Behaviour) || t == typeof(MonoBehaviour)

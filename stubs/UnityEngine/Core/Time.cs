@@ -47,7 +47,7 @@ namespace UnityEngine
 
 		public static int frameCount { get; internal set; }
 
-		/// Frame-based, as the rest of time here, so that runs are repeatable.
+		// Frame-based, as the rest of time here, so that runs are repeatable.
 		public static float realtimeSinceStartup
 		{
 			get { return (float)UnscaledTimeExact; }

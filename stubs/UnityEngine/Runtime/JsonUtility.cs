@@ -96,7 +96,7 @@ namespace UnityEngine
 			return json;
 		}
 
-		/// The engine writes a missing string as "", a missing list as [] and a missing class as its default fields.
+		// The engine writes a missing string as "", a missing list as [] and a missing class as its default fields.
 		private static object DefaultFor(Type t)
 		{
 			if (t == typeof(string))
@@ -118,7 +118,7 @@ namespace UnityEngine
 			return null;
 		}
 
-		/// Contracts that hold the engine-serialized fields of a type, nested types included.
+		// Contracts that hold the engine-serialized fields of a type, nested types included.
 		private sealed class EngineFieldsResolver : DefaultContractResolver
 		{
 			protected override List<MemberInfo> GetSerializableMembers(Type objectType)
@@ -159,7 +159,7 @@ namespace UnityEngine
 			}
 		}
 
-		/// An engine object is written by its instance id and, as it cannot be looked up, read back as none.
+		// An engine object is written by its instance id and, as it cannot be looked up, read back as none.
 		private sealed class ObjectReferenceConverter : JsonConverter
 		{
 			public override bool CanConvert(Type objectType)

@@ -77,7 +77,7 @@ namespace UnityEngine
 			Save();
 		}
 
-		/// The engine writes the prefs on quit too.
+		// The engine writes the prefs on quit too.
 		internal static void SaveIfLoaded()
 		{
 			if (_values != null)

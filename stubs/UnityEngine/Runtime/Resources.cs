@@ -12,7 +12,7 @@ namespace UnityEngine
 			return (T)Load(path, typeof(T));
 		}
 
-		/// Null, as for a missing resource, unless a JSON file holds the fields of a type that can be made from it.
+		// Null, as for a missing resource, unless a JSON file holds the fields of a type that can be made from it.
 		public static Object Load(string path, Type systemTypeInstance)
 		{
 			string file = Path.Combine(AssetsFolder.Path, "Resources", path + ".json");

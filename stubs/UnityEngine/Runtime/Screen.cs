@@ -31,7 +31,7 @@ namespace UnityEngine
 			get { return _height; }
 		}
 
-		/// Unknown without a display, which the engine reports as 0.
+		// Unknown without a display, which the engine reports as 0.
 		public static float dpi
 		{
 			get { return 0f; }

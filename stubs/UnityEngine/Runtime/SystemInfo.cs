@@ -11,7 +11,7 @@ namespace UnityEngine
 	{
 		private static string _deviceUniqueIdentifier;
 
-		/// Stable for this machine and user: a hash of their names.
+		// Stable for this machine and user: a hash of their names.
 		public static string deviceUniqueIdentifier
 		{
 			get
@@ -30,7 +30,7 @@ namespace UnityEngine
 			get { return RuntimeInformation.OSDescription; }
 		}
 
-		/// The CPU's model name where the system tells it (/proc/cpuinfo), else its architecture.
+		// The CPU's model name where the system tells it (/proc/cpuinfo), else its architecture.
 		public static string processorType
 		{
 			get
@@ -50,7 +50,7 @@ namespace UnityEngine
 			}
 		}
 
-		/// What the engine reports when it runs without graphics.
+		// What the engine reports when it runs without graphics.
 		public static string graphicsDeviceName
 		{
 			get { return "Null Device"; }

@@ -23,7 +23,7 @@ namespace UnityEngine
 			get { return !isDone; }
 		}
 
-		/// Nothing was downloaded, so the texture keeps what it holds.
+		// Nothing was downloaded, so the texture keeps what it holds.
 		public void LoadImageIntoTexture(Texture2D texture)
 		{
 		}

@@ -33,8 +33,8 @@ namespace UnityEngine.SceneManagement
 
 		public static event Action<Scene, LoadSceneMode> sceneLoaded;
 
-		/// Stand-in only: the start registers what creates a scene's objects; it runs when that scene loads.
-		/// Objects made by it get Awake and OnEnable after it returns, as a loaded scene's objects do.
+		// Stand-in only: the start registers what creates a scene's objects; it runs when that scene loads.
+		// Objects made by it get Awake and OnEnable after it returns, as a loaded scene's objects do.
 		public static void RegisterSceneContent(string sceneName, Action<Scene> createObjects)
 		{
 			_builders[sceneName] = createObjects;
@@ -66,7 +66,7 @@ namespace UnityEngine.SceneManagement
 			return new Scene(0);
 		}
 
-		/// Loads at the start of the next frame, as the engine does.
+		// Loads at the start of the next frame, as the engine does.
 		public static void LoadScene(string sceneName)
 		{
 			LoadScene(sceneName, LoadSceneMode.Single);
@@ -118,7 +118,7 @@ namespace UnityEngine.SceneManagement
 			return new Scene(handle);
 		}
 
-		/// The scene a new GameObject goes to: the one being built, else the active one (an empty "Untitled" scene if none is loaded).
+		// The scene a new GameObject goes to: the one being built, else the active one (an empty "Untitled" scene if none is loaded).
 		internal static int CreationSceneHandle
 		{
 			get
@@ -142,7 +142,7 @@ namespace UnityEngine.SceneManagement
 			return data;
 		}
 
-		/// Called by the frame loop at the start of a frame: does the loads and unloads asked for since the last one.
+		// Called by the frame loop at the start of a frame: does the loads and unloads asked for since the last one.
 		internal static void ProcessPending()
 		{
 			PendingLoad[] ready = _pending.ToArray();
