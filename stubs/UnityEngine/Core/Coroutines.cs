@@ -39,6 +39,7 @@ namespace UnityEngine
 		// Runs the coroutine up to its next yield and notes what it waits for.
 		private static void Advance(Coroutine co)
 		{
+			int finishedNested = 0;
 			while (!co.Done)
 			{
 				IEnumerator top = co.Stack.Peek();
@@ -64,6 +65,13 @@ namespace UnityEngine
 					{
 						Stop(co);
 						ResumeWaitersOf(co);
+						return;
+					}
+					if (++finishedNested > 10000)
+					{
+						// A loop over routines that end at once would never yield: it goes on next frame.
+						co.Waiting = null;
+						co.YieldedFrame = Time.frameCount;
 						return;
 					}
 					continue;
