@@ -1,12 +1,10 @@
 // Stand-in for NGUI's TypewriterEffect: reveals its label's text a few characters at a time while enabled.
-using System.Collections.Generic;
 using UnityEngine;
 
 [RequireComponent(typeof(UILabel))]
 public class TypewriterEffect : MonoBehaviour
 {
 	public int charsPerSecond = 20;
-	public List<EventDelegate> onFinished = new List<EventDelegate>();
 
 	private UILabel _label;
 	private string _fullText;
@@ -54,7 +52,6 @@ public class TypewriterEffect : MonoBehaviour
 		if (count >= _fullText.Length)
 		{
 			enabled = false;
-			EventDelegate.Execute(onFinished);
 		}
 	}
 }

@@ -23,11 +23,9 @@ public abstract class UITweener : MonoBehaviour
 	private bool _forward = true;
 	private float _delayLeft;
 
-	/// <summary>How far along the tween is, 0 (from) to 1 (to).</summary>
-	public float tweenFactor
+	protected virtual void Start()
 	{
-		get { return _factor; }
-		set { _factor = Mathf.Clamp01(value); }
+		_delayLeft = delay;
 	}
 
 	protected virtual void Update()
@@ -71,7 +69,7 @@ public abstract class UITweener : MonoBehaviour
 			}
 		}
 
-		if (style == Style.Once && (_factor >= 1f || _factor <= 0f))
+		if (style == Style.Once && (_forward ? _factor >= 1f : _factor <= 0f))
 		{
 			_factor = Mathf.Clamp01(_factor);
 			Sample(_factor, true);
@@ -85,26 +83,17 @@ public abstract class UITweener : MonoBehaviour
 	}
 
 	/// <summary>Sets the tweened value to the given point of the way.</summary>
-	public void Sample(float factor, bool isFinished)
+	private void Sample(float factor, bool isFinished)
 	{
 		OnUpdate(Mathf.Clamp01(factor), isFinished);
 	}
 
 	protected abstract void OnUpdate(float factor, bool isFinished);
 
+	/// <summary>Plays on from where the tween is towards 'to'.</summary>
 	public void PlayForward()
 	{
-		Play(true);
-	}
-
-	public void PlayReverse()
-	{
-		Play(false);
-	}
-
-	public void Play(bool forward)
-	{
-		_forward = forward;
+		_forward = true;
 		enabled = true;
 	}
 

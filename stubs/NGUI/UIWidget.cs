@@ -1,4 +1,4 @@
-// Stand-in for NGUI's UIWidget: a rectangle of the UI with colour, alpha, size and depth (nothing is drawn).
+// Stand-in for NGUI's UIWidget: a rectangle of the UI with colour, alpha, and size (nothing is drawn).
 using UnityEngine;
 
 public class UIWidget : UIRect
@@ -6,7 +6,6 @@ public class UIWidget : UIRect
 	[SerializeField] private Color _color = Color.white;
 	[SerializeField] private int _width = 100;
 	[SerializeField] private int _height = 100;
-	[SerializeField] private int _depth;
 
 	private UIPanel _panel;
 
@@ -37,12 +36,6 @@ public class UIWidget : UIRect
 	{
 		get { return _height; }
 		set { _height = value; }
-	}
-
-	public int depth
-	{
-		get { return _depth; }
-		set { _depth = value; }
 	}
 
 	/// <summary>The panel this widget belongs to: the nearest one on this object or above it.</summary>
