@@ -23,16 +23,25 @@ public class UIScrollView : MonoBehaviour
 		}
 	}
 
+	/// <summary>Only a clipped panel has a view to scroll.</summary>
+	private bool CanScroll
+	{
+		get { return panel != null && panel.hasClipping; }
+	}
+
 	/// <summary>Scrolls back to the top of the content.</summary>
 	public void ResetPosition()
 	{
-		MoveBy(-ContentBelowTop());
+		if (CanScroll)
+		{
+			MoveBy(-ContentBelowTop());
+		}
 	}
 
 	/// <summary>Scrolls by the delta (as a scroll wheel does: positive moves back up), within the content.</summary>
 	public void Scroll(float delta)
 	{
-		if (panel == null)
+		if (!CanScroll)
 		{
 			return;
 		}
@@ -47,10 +56,6 @@ public class UIScrollView : MonoBehaviour
 	/// <summary>How far the view is scrolled down from the top of the content.</summary>
 	private float ContentBelowTop()
 	{
-		if (panel == null)
-		{
-			return 0f;
-		}
 		Bounds content = NGUIMath.CalculateRelativeWidgetBounds(transform);
 		float viewTop = panel.baseClipRegion.y + panel.clipOffset.y + panel.baseClipRegion.w * 0.5f;
 		return content.size.y > 0f ? content.max.y - viewTop : 0f;
@@ -59,10 +64,6 @@ public class UIScrollView : MonoBehaviour
 	/// <summary>Moves the view down by the amount: the panel moves up and its clip offset down, so the clip stays put.</summary>
 	private void MoveBy(float down)
 	{
-		if (panel == null)
-		{
-			return;
-		}
 		Transform t = panel.cachedTransform;
 		t.localPosition = t.localPosition + new Vector3(0f, down, 0f);
 		Vector2 offset = panel.clipOffset;
