@@ -73,19 +73,13 @@ public class AssetBundleLoader : Singleton<AssetBundleLoader>
 	}
 
 	/// <summary>
-	/// Loads one of a character's bundles and its AssetBundleInfo. variant picks an alternative
-	/// build of the bundle ("..._2" and up); 1 is the standard one.
+	/// Loads one of a character's bundles and its AssetBundleInfo, with the given load priority.
 	/// </summary>
-	public AssetBundleLoadAssetOperation LoadCharacterAssetBundle(string characterId, CharacterAssetBundleType bundleType, int variant = 1)
+	public AssetBundleLoadAssetOperation LoadCharacterAssetBundle(string characterId, CharacterAssetBundleType bundleType, int priority = 0)
 	{
 		string bundleName = CharacterBundleName(characterId, bundleType);
-		if (variant > 1)
-		{
-			bundleName += "_" + variant;
-		}
-
 		_loadedBundles.Add(bundleName);
-		return AssetBundleManager.LoadAssetAsync(bundleName, characterId, typeof(AssetBundleInfo));
+		return AssetBundleManager.LoadAssetAsync(bundleName, characterId, typeof(AssetBundleInfo), false, priority);
 	}
 
 	/// <summary>
