@@ -42,7 +42,7 @@ public class AIInfo : ScriptableObject
 
 	public float GetDesirabilityScore(AIDesirability desirability)
 	{
-		DesirabilityDefinitions d = aiDefinitions.desirability;
+		DesirabilityDefinitions d = aiDefinitions.desirability ?? new DesirabilityDefinitions();
 		switch (desirability)
 		{
 			case AIDesirability.TheWorstOption: return d.theWorstOption;
@@ -60,7 +60,7 @@ public class AIInfo : ScriptableObject
 	/// </summary>
 	public float GetDistance(CharacterDistance distance)
 	{
-		DistanceDefinitions d = aiDefinitions.distance;
+		DistanceDefinitions d = aiDefinitions.distance ?? new DistanceDefinitions();
 		switch (distance)
 		{
 			case CharacterDistance.VeryClose: return d.veryClose;
@@ -308,7 +308,7 @@ public class AIInfo : ScriptableObject
 		AddEnum(database, "HorizontalMovement" + side, typeof(AIHorizontalMovement));
 		AddEnum(database, "VerticalMovement" + side, typeof(AIVerticalMovement));
 
-		DistanceDefinitions distance = aiDefinitions.distance;
+		DistanceDefinitions distance = aiDefinitions.distance ?? new DistanceDefinitions();
 		string[] distanceLabels = { "VeryClose", "Close", "Mid", "Far", "VeryFar" };
 		float[] distanceValues = { distance.veryClose, distance.close, distance.mid, distance.far, distance.veryFar };
 		AddScale(database, "Distance" + side, 0f, MAX_DISTANCE, distanceLabels, distanceValues);
@@ -317,12 +317,12 @@ public class AIInfo : ScriptableObject
 		AddScale(database, "Distance_ToCustomPoint" + side, 0f, MAX_DISTANCE, distanceLabels, distanceValues);
 
 		// Damage comes as a fraction of 300%, the remaining health as one minus it.
-		HealthDefinitions health = aiDefinitions.health;
+		HealthDefinitions health = aiDefinitions.health ?? new HealthDefinitions();
 		AddScale(database, "Damage" + side, 0f, MAX_DAMAGE_RATIO,
 			new[] { "Healthy", "Scratched", "LightlyWounded", "ModeratelyWounded", "SeriouslyWounded", "CriticallyWounded", "AlmostDead", "Dead" },
 			new[] { 1f - health.healthy, 1f - health.scratched, 1f - health.lightlyWounded, 1f - health.moderatelyWounded, 1f - health.seriouslyWounded, 1f - health.criticallyWounded, 1f - health.almostDead, 1f - health.dead });
 
-		DamageDefinitions damage = aiDefinitions.damage;
+		DamageDefinitions damage = aiDefinitions.damage ?? new DamageDefinitions();
 		AddScale(database, "Attacking_Damage" + side, 0f, MAX_ATTACK_DAMAGE,
 			new[] { "VeryWeak", "Weak", "Medium", "Strong", "VeryStrong" },
 			new[] { damage.veryWeak, damage.weak, damage.medium, damage.strong, damage.veryStrong });
@@ -332,13 +332,13 @@ public class AIInfo : ScriptableObject
 		AddScale(database, "Attacking_RageUsage" + side, 0f, RageDamageReceiver.MAX_RAGE, rageLabels, rageValues);
 		AddScale(database, "Rage" + side, 0f, RageDamageReceiver.MAX_RAGE, rageLabels, rageValues);
 
-		SpeedDefinitions speed = aiDefinitions.speed;
+		SpeedDefinitions speed = aiDefinitions.speed ?? new SpeedDefinitions();
 		string[] speedLabels = { "VerySlow", "Slow", "Normal", "Fast", "VeryFast" };
 		float[] speedValues = { speed.verySlow, speed.slow, speed.normal, speed.fast, speed.veryFast };
 		AddScale(database, "HorizontalMovementSpeed" + side, 0f, MAX_SPEED, speedLabels, speedValues);
 		AddScale(database, "VerticalMovementSpeed" + side, 0f, MAX_SPEED, speedLabels, speedValues);
 
-		OrientationDefinitions o = aiDefinitions.orientation;
+		OrientationDefinitions o = aiDefinitions.orientation ?? new OrientationDefinitions();
 		AddOrientation(database, "Relative_Orientation" + side, o);
 		AddOrientation(database, "Stage_Orientation" + side, o);
 	}
