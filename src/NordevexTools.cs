@@ -285,11 +285,7 @@ public static class NordevexTools
 
 	public static void DebugDrawRectangle(Rect rect)
 	{
-		DebugDrawRectangle(rect, Color.yellow);
-	}
-
-	public static void DebugDrawRectangle(Rect rect, Color color)
-	{
+		Color color = Color.yellow;
 		Vector3 bottomLeft = new Vector3(rect.xMin, rect.yMin);
 		Vector3 bottomRight = new Vector3(rect.xMax, rect.yMin);
 		Vector3 topLeft = new Vector3(rect.xMin, rect.yMax);
