@@ -309,7 +309,7 @@ public abstract class BaseMenuController : MonoBehaviour
 
 	public virtual void ShowMessageDialog(string message, bool showButton = true)
 	{
-		messageDialog.Setup(message, showButton, action: null);
+		messageDialog.Setup(message, showButton, callback: null);
 		OpenDialogWindow(messageDialog);
 	}
 

@@ -685,23 +685,23 @@ public class BrawlerCharacter : MonoBehaviour, IMovingPlatformReceiverInterface 
     /// <summary>
     /// For setting the character invincible properly
     /// </summary>
-    public void SetInvincibleState (bool value) {
+    public void SetInvincibleState (bool turnOn) {
         if (BehaviourState == null) {
             return;
         }
         
         // Not previously invincible. Setting invincibility.
-        if (value && !BehaviourState.IsInvincible) {
+        if (turnOn && !BehaviourState.IsInvincible) {
             if (HitBoxesScript) {
                 HitBoxesScript.HideHitBoxes(true);
             }
-        } else if (!value && BehaviourState.IsInvincible) {// Previously invincible. Setting not invincible.
+        } else if (!turnOn && BehaviourState.IsInvincible) {// Previously invincible. Setting not invincible.
             if (HitBoxesScript) {
                 HitBoxesScript.HideHitBoxes(false);
             }
         }
 
-        BehaviourState.IsInvincible = value;
+        BehaviourState.IsInvincible = turnOn;
     }
 
     /// <summary>

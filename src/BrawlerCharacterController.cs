@@ -3221,7 +3221,7 @@ public abstract class BrawlerCharacterController : RageDamageReceiver
                }
                if (op.resetAppliedForces)
                {
-                  opponent.Movement.ResetExternalForces();
+                  opponent.Movement.ResetExternalForces(true, true);
                }
                currentMove.opponentOverrideCasted[i] = true;
             }

@@ -25,7 +25,7 @@ public class ChangeCharacter : InputFrameFSMAction
 		BrawlerCharacterController bcc = player.Value as BrawlerCharacterController;
 
 		// The swap is keyed by the player index, not by this controller.
-		yield return StartCoroutine(GameModeHandler.Instance.SetCharacterForPlayer(bcc.Player.index, character.Value));
+		yield return StartCoroutine(GameModeHandler.Instance.SetCharacterForPlayer(bcc.Player.index, character.Value, 0));
 		Finish();
 	}
 }

@@ -67,9 +67,9 @@ public class CharacterMaterialFXSmear : CharacterMaterialFX
 	/// aFrameLag is handed to the smear controller only when turning on; with no controller
 	/// assigned, turning on does nothing at all.
 	/// </summary>
-	public void ToggleSmeared(bool value, int aFrameLag = 6)
+	public void ToggleSmeared(bool toggle, int aFrameLag = 6)
 	{
-		if (value)
+		if (toggle)
 		{
 			if (this.smearEffectController != null)
 			{

@@ -937,7 +937,7 @@ public class CharacterSelectMenuView : MainMenuBaseView
             if (!pSetup.IsPlaying && !pSetup.IsLoadingData)
             {
                 AddCPU(i);
-                pSetup.ColorIndex = PlayerSetup.ValidateColorIndex(i, pSetup.ColorIndex, 1, playerAssignment: true);
+                pSetup.ColorIndex = PlayerSetup.ValidateColorIndex(i, pSetup.ColorIndex, 1);
                 if (playerManageable)
                 {
                     // If the CPU's random character is already taken or has no button, its id is

@@ -249,7 +249,7 @@ public class CoinCollectorGameMode : TimedGameMode
         coin.transform.position = initialPos;
         coin.gameObject.SetActive(true);
         CollectCoin collectCoin = coin.GetComponent<CollectCoin>();
-        collectCoin.Initialize(this);
+        collectCoin.Initialize(this, -1);
         collectCoin.SetVelocity(velocity);
         collectCoin.TriggerFlyToNewPosition(isFallout, velocity == Vector3.zero);
         coinsSpawn.Add(collectCoin);

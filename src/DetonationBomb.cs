@@ -134,7 +134,7 @@ public class DetonationBomb : MonoBehaviour
 
 
 
-                    character.Controller.GetHit(hit, collisionInfo, _character);
+                    character.Controller.GetHit(hit, collisionInfo, _character, null);
                     // Credits the bomb's owner as a non-character hit source rather than as the
                     // last opponent.
                     character.Controller._lastOpponentHitBy = null;

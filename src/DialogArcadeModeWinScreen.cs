@@ -121,7 +121,7 @@ public class DialogArcadeModeWinScreen : BaseMenuView
 		Refresh();
 		base.gameObject.SetActive(value: true);
 		base.Show(fromHistory);
-		Singleton<UIPlayerProfile>.Instance.SetVisible(visible: false);
+		Singleton<UIPlayerProfile>.Instance.SetVisible(isVisible: false);
 	}
 
 	public override void Hide(bool isInHistory)

@@ -125,7 +125,7 @@ public class ElectricSpearProjectile : ProjectileController
         
         if (hitEnvironmentFX.gameObject.activeSelf)
         {
-            hitEnvironmentFX.StopEmission(allChildren:true);
+            hitEnvironmentFX.StopEmission();
         }
 
         // The loop is stopped only when the sound is set to auto-kill. Otherwise it is left to

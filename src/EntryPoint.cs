@@ -191,43 +191,43 @@ public class EntryPoint : MonoBehaviour
             bool changedLanguage = false;
             if( Input.GetKeyDown( KeyCode.F5 ) )
             {
-                GameSettings.CurrentSettings.GameplaySettings.language = GameplaySettings.Language.English;
+                GameSettings.CurrentSettings.GameplaySettings.language = (int)GameplaySettings.Language.English;
                 changedLanguage = true;
             }
             
             if( Input.GetKeyDown( KeyCode.F6 ) )
             {
-                GameSettings.CurrentSettings.GameplaySettings.language = GameplaySettings.Language.French;
+                GameSettings.CurrentSettings.GameplaySettings.language = (int)GameplaySettings.Language.French;
                 changedLanguage = true;
             }
     
             if( Input.GetKeyDown( KeyCode.F7 ) )
             {
-                GameSettings.CurrentSettings.GameplaySettings.language = GameplaySettings.Language.Spanish;
+                GameSettings.CurrentSettings.GameplaySettings.language = (int)GameplaySettings.Language.Spanish;
                 changedLanguage = true;
             }
             
             if( Input.GetKeyDown( KeyCode.F8 ) )
             {
-                GameSettings.CurrentSettings.GameplaySettings.language = GameplaySettings.Language.Italian;
+                GameSettings.CurrentSettings.GameplaySettings.language = (int)GameplaySettings.Language.Italian;
                 changedLanguage = true;
             }
             
             if( Input.GetKeyDown( KeyCode.F9 ) )
             {
-                GameSettings.CurrentSettings.GameplaySettings.language = GameplaySettings.Language.German;
+                GameSettings.CurrentSettings.GameplaySettings.language = (int)GameplaySettings.Language.German;
                 changedLanguage = true;
             }
 
             if( Input.GetKeyDown( KeyCode.F10 ) )
             {
-                GameSettings.CurrentSettings.GameplaySettings.language = GameplaySettings.Language.Japanese;
+                GameSettings.CurrentSettings.GameplaySettings.language = (int)GameplaySettings.Language.Japanese;
                 changedLanguage = true;
             }
             
             if( Input.GetKeyDown( KeyCode.F11 ) )
             {
-                GameSettings.CurrentSettings.GameplaySettings.language = GameplaySettings.Language.Chinese;
+                GameSettings.CurrentSettings.GameplaySettings.language = (int)GameplaySettings.Language.Chinese;
                 changedLanguage = true;
             }
             
@@ -384,7 +384,7 @@ public class EntryPoint : MonoBehaviour
 
             bool mainPlayerLoaded = false;
 
-            mainPlayer.LoadDataForPlayer(onStatsLoaded: delegate (PlayerSetup pSetup)
+            mainPlayer.LoadDataForPlayer(dataLoadedAction: delegate (PlayerSetup pSetup)
             {
                 mainPlayerLoaded = true;
                 MenuSelections.Instance.MainPlayerSetup = pSetup;
@@ -465,7 +465,7 @@ public class EntryPoint : MonoBehaviour
             if( GameplayController.Instance.State == GameplayState.Playing 
                     || GameplayController.Instance.State == GameplayState.Paused )
             {
-                GameplayController.Instance.EndGame();
+                GameplayController.Instance.EndGame(false);
             }
 
             loadingMainMenuFromGameplay = true;
@@ -570,7 +570,7 @@ public class EntryPoint : MonoBehaviour
             }
             else
             {
-                NORDEVEXMultiplayer.Instance.Stop(SessionFinishReason.LeftLobby, synchronous: true);
+                NORDEVEXMultiplayer.Instance.Stop(SessionFinishReason.LeftLobby, true);
             }
         }
         
@@ -811,7 +811,7 @@ public class EntryPoint : MonoBehaviour
 
         if (NORDEVEXMultiplayer.Instance.IsStarted && Matchmaking.Instance.IsMatchmaking)
         {
-            Matchmaking.Instance.StopMatchmaking(sendEvent: false);
+            Matchmaking.Instance.StopMatchmaking(silent: true);
         }
 
         if (NORDEVEXMultiplayer.Instance.IsStarted)

@@ -40,7 +40,7 @@ public class FontChangerByControls : MonoBehaviour
             // Apply the correct font
             if(labelFontButton)
             {
-                labelFontButton.bitmapFont = EntryPoint.GLOBAL_CONFIG.uiOptions.fontsPerPlatform.FontPerController(controllerFont);
+                labelFontButton.bitmapFont = EntryPoint.GLOBAL_CONFIG.uiOptions.fontsPerPlatform.FontPerController(controllerFont, false);
             }
 
             // Change UILabel for controller Characters

@@ -361,7 +361,7 @@ public class FuzzyAI
 		// The safe point is the ground cell under the respawn point, with one-way platforms forced
 		// to count. If none is found, it is searched again on each GoToSafety request, without
 		// forcing one-way.
-		gotoSafetyCell = ManagerBase<LevelSetup>.Instance.pathfinding.grid.GetGroundCellUnderPosition(ManagerBase<LevelSetup>.Instance.playerRespawnPoint.position, forceOneway: true);
+		gotoSafetyCell = ManagerBase<LevelSetup>.Instance.pathfinding.grid.GetGroundCellUnderPosition(ManagerBase<LevelSetup>.Instance.playerRespawnPoint.position, onlyGround: false);
 		if (gotoSafetyCell == null)
 		{
 			noStaticGoToSafety = true;
@@ -845,7 +845,7 @@ public class FuzzyAI
 				{
 					// Replaces the whole slot with a pressed event, so any axis value already in
 					// that slot is lost.
-					frame[j] = new InputEvents(isPressed: true);
+					frame[j] = new InputEvents(button: true);
 					break;
 				}
 			}
@@ -1071,7 +1071,7 @@ public class FuzzyAI
 					walkingLeft = !walkingLeft;
 					walkDestinationSet = false;
 				}
-				self.Input.PathFindingAgent.FindPath(walkingLeft ? self.Input.PathFindingAgent.GroundPlatformLeftEdge : self.Input.PathFindingAgent.GroundPlatformRightEdge, allowSuplementaryPath: true);
+				self.Input.PathFindingAgent.FindPath(walkingLeft ? self.Input.PathFindingAgent.GroundPlatformLeftEdge : self.Input.PathFindingAgent.GroundPlatformRightEdge, true);
 				if (self.Input.PathFindingAgent.PathReadyToFollow)
 				{
 					walkDestinationSet = true;
@@ -1080,7 +1080,7 @@ public class FuzzyAI
 			case AIReactionType.GoToSafety:
 				if (noStaticGoToSafety)
 				{
-					gotoSafetyCell = ManagerBase<LevelSetup>.Instance.pathfinding.grid.GetGroundCellUnderPosition(ManagerBase<LevelSetup>.Instance.playerRespawnPoint.position, forceOneway: false);
+					gotoSafetyCell = ManagerBase<LevelSetup>.Instance.pathfinding.grid.GetGroundCellUnderPosition(ManagerBase<LevelSetup>.Instance.playerRespawnPoint.position, onlyGround: true);
 				}
 				if (gotoSafetyCell != null)
 				{

@@ -344,7 +344,7 @@ public class FxActivator : MonoBehaviour
 		_stickyMirroring = false;
 	}
 
-	public virtual void StopEmission(bool returnToPool = true, bool isProjectileFx = false)
+	public virtual void StopEmission(bool returnToPool = true, bool forceParticlesToEnd = false)
 	{
 		if (_stopDelayed != null)
 		{
@@ -383,7 +383,7 @@ public class FxActivator : MonoBehaviour
 		}
 
 		//if it's a particle we don't need the lag
-		if (isProjectileFx)
+		if (forceParticlesToEnd)
 		{
 			//this will handle the remote fx well
 			PlayDeactivation();

@@ -2864,7 +2864,7 @@ public class GameplayController : UnityEngine.MonoBehaviour
     /// and 50% force gives 0.3. With no freeze frames, light hits shake 2 + round(4 * force%)
     /// frames at 30°. Otherwise the shake lasts 2 + freezeFrames.
     /// </summary>
-    public void ShakeCamera(UnityEngine.Vector2 hitForce, bool isBounce, int freezeFrames = 0)
+    public void ShakeCamera(UnityEngine.Vector2 hitForce, bool isBounce = false, int freezeFrames = 0)
     {
         float smoothness = 0.1f;
         float ignoreTimeScaleThreshold = 0.1f;

@@ -7,7 +7,7 @@ public class GoToTutorial : InputFrameFSMAction
 	/// </summary>
 	public override void InputOnEnter()
 	{
-		Singleton<MenuSelections>.Instance.InitializeTutorial();
+		Singleton<MenuSelections>.Instance.InitializeTutorial(false);
 		// Goes over player setups 0 to 7.
 		for(int i = 0; i < 8; i++)
 		{

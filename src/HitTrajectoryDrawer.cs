@@ -234,7 +234,7 @@ public class HitTrajectoryDrawer : MonoBehaviour
         //** We move the character by finding the current position and adding the necessary values to get to the
         //** next position. This works because velocity * deltaTime gives us position delta **//
 
-        int stunTime = Hit.StunTime(knockbackVector.magnitude);
+        int stunTime = Hit.StunTime(knockbackVector.magnitude, 1);
 
         while (CharacterPositionInLevelBounds(deltaPos) && currentFrame < 1000)
         {

@@ -73,7 +73,7 @@ public class InGameMenuController : BaseMenuController<InGameMenuController>
 					PlayerInput playerInput = (!brawlerCharacterController) ? null : (brawlerCharacterController.Input as PlayerInput);
 					if (playerInput)
 					{
-						int playerIndex = playerInput.Player.index;
+						int playerIndex = (int)playerInput.Player.index;
 						if (this.ReadInput(activeView, playerIndex))
 						{
 							return;
@@ -174,7 +174,7 @@ public class InGameMenuController : BaseMenuController<InGameMenuController>
 	{
 		// The flag is set before the base teardown so other code can tell the controller is going
 		// away.
-		BaseMenuController<InGameMenuController>.IsDestroying = true;
+		IsDestroying = true;
 		base.OnDestroy();
 	}
 

@@ -687,7 +687,7 @@ public class JoystickMapper : Singleton<JoystickMapper>
   /// Returns the first joystick currently driving the action. With buttonDown set, only a press in
   /// this frame counts. Otherwise holding the button is enough.
   /// </summary>
-  public Controller PoolForAnyController(MenuInputButton mInputButton, bool buttonDown)
+  public Controller PoolForAnyController(MenuInputButton mInputButton, bool buttonDown = true)
   {
     if (!buttonDown || ReInput.players.SystemPlayer.GetButtonDown(mInputButton.ToString()))
     {

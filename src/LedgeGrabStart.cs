@@ -37,7 +37,7 @@ public class LedgeGrabStart : SimpleCustomMoveLogic
 		grabPointOffsetX = currentMove.Move.GetCustomParameterAsFloat(0);
 		// Clears leftover velocity and momentum so the snap to the ledge is not fought by the
 		// approach speed.
-		base._character.Movement.ResetExternalForces(velocity: true, drift: true);
+		base._character.Movement.ResetExternalForces(true, true);
 		base._character.Movement.ResetMomentum();
 		_ledge = base._character.Movement.State.LedgeGrabPoint;
 		_ledge.OccupyLedge(base._character);

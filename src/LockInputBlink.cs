@@ -9,7 +9,7 @@ public class LockInputBlink : SimpleCustomMoveLogic
 		base.OnMoveStart(currentMove);
 		if (!base._character.CharacterMaterialFX.InputLockBlinking)
 		{
-			base._character.CharacterMaterialFX.ToggleInputLocked(toggled: true);
+			base._character.CharacterMaterialFX.ToggleInputLocked(value: true);
 		}
 	}
 
@@ -18,7 +18,7 @@ public class LockInputBlink : SimpleCustomMoveLogic
 		// Blinking stops only when the move ends with no follow-up or a differently named one.
 		if (!nextMove || nextMove.moveName != oldMove.moveName)
 		{
-			base._character.CharacterMaterialFX.ToggleInputLocked(toggled: false);
+			base._character.CharacterMaterialFX.ToggleInputLocked(value: false);
 		}
 		base.OnMoveEnd(oldMove, nextMove);
 	}

@@ -911,7 +911,7 @@ using Random = UnityEngine.Random;
                         {
                             GameModeHandler.ActiveMenuController.CloseAllDialogs();
                             GameModeHandler.ActiveMenuController.ShowMessageDialog(message, true);
-                        });
+                        }, 0f);
                     }
 
                     // Clear both pending flags only after the message is queued, since the

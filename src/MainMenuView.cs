@@ -80,7 +80,7 @@ public class MainMenuView : MainMenuBaseView
         }
         if (buttonTV.gameObject.activeInHierarchy)
         {
-            buttonTV.SetEnabled(is_enabled: true);
+            buttonTV.SetEnabled(isEnabled: true);
         }
         buttonTV.OnButtonClick += ButtonTV_OnButtonClick;
         Singleton<Matchmaking>.Instance.OnMatchmakingChanged += OnMatchmakingChanged;
@@ -245,7 +245,7 @@ public class MainMenuView : MainMenuBaseView
             Singleton<OnlineHelper>.Instance.PlayTogetherInfo.createLobbyProcessed = true;
             Singleton<OnlineHelper>.Instance.ClearInvitedSession();
             BaseMenuController<MainMenuController>.Instance.CloseAllDialogs();
-            BaseMenuController<MainMenuController>.Instance.ShowMessageDialog(Localization.Get("CREATING_PLAY_TOGETHER_LOBBY"), autoDestroyAfterHidden: false);
+            BaseMenuController<MainMenuController>.Instance.ShowMessageDialog(Localization.Get("CREATING_PLAY_TOGETHER_LOBBY"));
         }
     }
 
@@ -277,7 +277,7 @@ public class MainMenuView : MainMenuBaseView
             {
                 text = Localization.Get("JOINING_LOBBY");
             }
-            BaseMenuController<MainMenuController>.Instance.ShowMessageDialog(text, autoDestroyAfterHidden: false);
+            BaseMenuController<MainMenuController>.Instance.ShowMessageDialog(text);
         }
         // Stage two waits, across as many frames as needed, until the session layer is
         // Initialized, then clears the invite before joining so it is joined only once.
@@ -347,11 +347,11 @@ public class MainMenuView : MainMenuBaseView
         }
         if (available)
         {
-            buttonTV.SetEnabled(is_enabled: true, show_effects: false, locked_input: false);
+            buttonTV.SetEnabled(isEnabled: true, silent: true);
         }
         else
         {
-            buttonTV.SetEnabled(is_enabled: false, show_effects: true, locked_input: false);
+            buttonTV.SetEnabled(isEnabled: false, silent: false);
         }
     }
 

@@ -272,6 +272,15 @@ public class Matchmaking : Singleton<Matchmaking> {
     }
 
     /// <summary>
+    /// Stops and starts the running search again for the same game type, both silently, so the UI
+    /// keeps showing one search.
+    /// </summary>
+    public void RestartMatchmaking() {
+        StopMatchmaking(true);
+        StartMatchmaking(GameType, true);
+    }
+
+    /// <summary>
     /// Handlers are added on every join and removed only in StopMatchmaking; a second join without
     /// a stop would subscribe them twice.
     /// </summary>

@@ -139,7 +139,7 @@ public class MenuSelections : Singleton<MenuSelections>
 
 				pSetup.Prefs.CheckForResetSettingsCmgArg();
 					
-				Singleton<JoystickMapper>.Instance.AssignKeyboardToPlayer(pSetup.RewiredPlayer);
+				Singleton<JoystickMapper>.Instance.AssignKeyboardToPlayer(pSetup.RewiredPlayer, true);
 				Singleton<JoystickMapper>.Instance.LoadSaveKeyboardLayoutForSystemPlayer();
 
 				OnMainPlayerDataChanged.InvokeSafe(pSetup);
@@ -907,7 +907,7 @@ public class MenuSelections : Singleton<MenuSelections>
 	/// Silent replaces the whole object and fires no events. Otherwise each field goes through its
 	/// property, firing change events, and the object is kept.
 	/// </summary>
-	public void SetGameModeSettings(SyncedGameModeSettings gameModeSettings, bool silent)
+	public void SetGameModeSettings(SyncedGameModeSettings gameModeSettings, bool silent = false)
 	{
 		if (silent)
 		{

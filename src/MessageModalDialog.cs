@@ -124,7 +124,7 @@ public class MessageModalDialog : BaseMenuView
         _action = null;
     }
 
-    public virtual void Setup(string message, bool showButton, Action callback, bool withDelay)
+    public virtual void Setup(string message, bool showButton, Action callback, bool withDelay = false)
     {
         messageLabel.text = message;
         _showButton = showButton;

@@ -77,7 +77,7 @@ public class MeteorSpawnMove : SimpleCustomMoveLogic
 		_meteor.gameObject.SetLayerRecursively(base._character.gameObject.layer);
 		_meteor.StartFlying();
 		base._character.BehaviourState.InMeteor = true;
-		base._character.CharacterMaterialFX.ToggleCharacterMeshes(toggled: false);
+		base._character.CharacterMaterialFX.ToggleCharacterMeshes(show: false);
 		SoundEffect customParameterAsSoundEffect = currentMove.Move.GetCustomParameterAsSoundEffect(0);
 		// Each sound parameter is optional; an empty clip means nothing is played and no handle is
 		// kept.
@@ -127,7 +127,7 @@ public class MeteorSpawnMove : SimpleCustomMoveLogic
 			base._character.SetInvicibleTimed(GameplayController.GAMEPLAY_CONFIG.respawnInvincibility);
 		}
 		base._character.BehaviourState.InMeteor = false;
-		base._character.CharacterMaterialFX.ToggleCharacterMeshes(toggled: true);
+		base._character.CharacterMaterialFX.ToggleCharacterMeshes(show: true);
 		// The argument is true when the meteor breaks in the air.
 		_meteor.Break(!base._character.Movement.State.IsGrounded);
 		if ((bool)_spawnSoundFX)

@@ -931,7 +931,7 @@ public class PathfindingAgent : MonoBehaviour
 
 		// Walks out from the cell under the respawn point while there is ground below and the cell
 		// is Normal.
-		NavCell currentCell = grid.GetGroundCellUnderPosition(LevelSetup.Instance.playerRespawnPoint.position);
+		NavCell currentCell = grid.GetGroundCellUnderPosition(LevelSetup.Instance.playerRespawnPoint.position, true);
 
 		groundLeftEdge = groundRightEdge = currentCell;
 

@@ -19,7 +19,7 @@ public class PlayerProgressInfo
 
 	public Dictionary<string, CharacterProgress> characters;
 
-	public Dictionary<Pinata.PinataType, int> pinatas;
+	public Dictionary<int, int> pinatas;
 
 	[JsonProperty(PropertyName = "onlineStats")]
 	private OnlineStats onlineStats;
@@ -55,7 +55,7 @@ public class PlayerProgressInfo
 	{
 		items = new List<int>();
 		characters = new Dictionary<string, CharacterProgress>(30);
-		pinatas = new Dictionary<Pinata.PinataType, int>(3);
+		pinatas = new Dictionary<int, int>(3);
 		localStats = new LocalStats();
 		achievements = new Dictionary<string, AchievementData>();
 	}

@@ -14,7 +14,7 @@ public class SpawnController : InputFrameFSMAction
 		//Cache local variables;
 		Player player = GameModeHandler.Instance.GetPlayer(index);
 
-		GameplayController.Instance.SpawnController(player);
+		GameplayController.Instance.SpawnController(player, null);
 
 		Finish();
 	}

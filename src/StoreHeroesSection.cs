@@ -66,7 +66,7 @@ public class StoreHeroesSection : TabView {
 			}
 		}
 		// If no hero qualifies, allItemsCount is 0 and the fraction is NaN.
-		progressUnlocks.Show(unlockedHeroes, (float)unlockedHeroes / (float)allItemsCount, optionalUnlocksCount : allItemsCount);
+		progressUnlocks.Show(unlockedHeroes, (float)unlockedHeroes / (float)allItemsCount, displayTotal : allItemsCount);
 
 		gridItems.Reposition();
 		

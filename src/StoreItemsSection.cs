@@ -434,7 +434,7 @@ public class StoreItemsSection : TabView {
             }
 
             if (Singleton<StoreManager>.Instance.EquipStoreItemLocal(storeItem)) {
-                Singleton<OnlineHelper>.Instance.EquipStoreItem(storeItem);
+                Singleton<OnlineHelper>.Instance.EquipStoreItem(storeItem, null);
             }
 
             // For updating the gear selections
@@ -470,7 +470,7 @@ public class StoreItemsSection : TabView {
 
         // Hides any emoji that may have been spawned by previewing a taunt emoji.
         if (GameModeHandler.ActiveMenuController && GameModeHandler.ActiveMenuController.uiEmojiManager) {
-            GameModeHandler.ActiveMenuController.uiEmojiManager.HideEmoji();
+            GameModeHandler.ActiveMenuController.uiEmojiManager.HideEmoji(0);
         }
     }
 

@@ -174,7 +174,7 @@ public class TimedStockGameMode : ClassicGameMode
             if (blr.Lives > 0)
             {
                 var startPosition = PlayerStart.GetPlayerStart(blr.Player.index);
-                blr.Character.RespawnCharacter(startPosition.position, startPosition.rotation);
+                blr.Character.RespawnCharacter(startPosition.position, startPosition.rotation, false);
                 blr.ResetDamagePercent();
                 blr.Damage = 300;
             }

@@ -60,6 +60,11 @@ namespace Steamworks
 			return AccountType == TypeChat && (Instance & InstanceLobbyFlag) != 0;
 		}
 
+		public void Clear()
+		{
+			m_SteamID = 0;
+		}
+
 		public static bool operator ==(CSteamID a, CSteamID b)
 		{
 			return a.m_SteamID == b.m_SteamID;
