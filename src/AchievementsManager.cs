@@ -355,7 +355,7 @@ public class AchievementsManager
 		PlayerSetup playerSetup = killer.Player.PlayerSetup;
 		// Online, only the local player's KOs count. Offline, the killer must be
 		// player-controlled.
-		if ((Singleton<NORDEVEXMultiplayer>.Instance.IsStarted && Singleton<NORDEVEXMultiplayer>.Instance.PlayerIndex != killer.Player.index) || playerSetup.ControlledBy != 0)
+		if ((Singleton<NORDEVEXMultiplayer>.Instance.IsStarted && Singleton<NORDEVEXMultiplayer>.Instance.PlayerIndex != (int)killer.Player.index) || playerSetup.ControlledBy != 0)
 		{
 			return;
 		}

@@ -73,7 +73,7 @@ public class InGameMenuController : BaseMenuController<InGameMenuController>
 					PlayerInput playerInput = (!brawlerCharacterController) ? null : (brawlerCharacterController.Input as PlayerInput);
 					if (playerInput)
 					{
-						int playerIndex = playerInput.Player.index;
+						int playerIndex = (int)playerInput.Player.index;
 						if (this.ReadInput(activeView, playerIndex))
 						{
 							return;

@@ -28,7 +28,7 @@ public class PinataEnvDamageReceiver : EnvironmentDamageReceiver
 	{
 		OnHealthChanged += PinataEnvDamageReceiver_onHealthChanged;
 		pinataAnimator.SetFloat ("health", 1f);
-		bcc = GameplayController.Instance.GetController(BaseMenuView.mainPlayerIndex);
+		bcc = GameplayController.Instance.GetController((PlayerIndex)BaseMenuView.mainPlayerIndex);
 		if (bcc) 
 		{
 			playerTransform = bcc.Character.transform;

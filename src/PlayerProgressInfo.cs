@@ -4,8 +4,8 @@ using Newtonsoft.Json;
 
 /// <summary>
 /// The player's progress, saved as encrypted JSON and loaded from the server. Same layout as
-/// VersionUpgrader.PlayerProgressInfo1_1_0 plus the daily data; the JsonProperty names are the
-/// stored keys. A null in stored JSON overwrites what the constructor set, so the wrapped values
+/// VersionUpgrader.PlayerProgressInfo1_1_0 plus the daily data, with pinata counts keyed by
+/// (int)Pinata.PinataType2; the JsonProperty names are the stored keys. A null in stored JSON overwrites what the constructor set, so the wrapped values
 /// are created again on first access.
 /// </summary>
 [Serializable]
@@ -19,7 +19,7 @@ public class PlayerProgressInfo
 
 	public Dictionary<string, CharacterProgress> characters;
 
-	public Dictionary<Pinata.PinataType, int> pinatas;
+	public Dictionary<int, int> pinatas;
 
 	[JsonProperty(PropertyName = "onlineStats")]
 	private OnlineStats onlineStats;
@@ -55,7 +55,7 @@ public class PlayerProgressInfo
 	{
 		items = new List<int>();
 		characters = new Dictionary<string, CharacterProgress>(30);
-		pinatas = new Dictionary<Pinata.PinataType, int>(3);
+		pinatas = new Dictionary<int, int>(3);
 		localStats = new LocalStats();
 		achievements = new Dictionary<string, AchievementData>();
 	}
