@@ -5,8 +5,8 @@ using Newtonsoft.Json;
 /// <summary>
 /// The player's progress, saved as encrypted JSON and loaded from the server. Same layout as
 /// VersionUpgrader.PlayerProgressInfo1_1_0 plus the daily data, with pinata counts keyed by
-/// (int)Pinata.PinataType2; the JsonProperty names are the stored keys. A null in stored JSON overwrites what the constructor set, so the wrapped values
-/// are created again on first access.
+/// (int)Pinata.PinataType2; the JsonProperty names are the stored keys. A null in stored JSON
+/// overwrites what the constructor set, so the wrapped values are created again on first access.
 /// </summary>
 [Serializable]
 public class PlayerProgressInfo
