@@ -717,7 +717,7 @@ public class NORDEVEXMultiplayer : Singleton<NORDEVEXMultiplayer>
 					PlayerSetup playerSetup = MenuSelections.Instance.GetPlayerSetup(i);
 					ClientLobbyState playerState = serverLobbyState.players[i];
 
-					if (playerState.status != PlayerLobbyStatus.Nothing)
+					if (playerState.status != PlayerLobbyStatus.Waiting)
 					{
 						if (i != playerIndex) // Don't touch our player setup - it has been already initialized this frame
 						{
@@ -733,15 +733,15 @@ public class NORDEVEXMultiplayer : Singleton<NORDEVEXMultiplayer>
 
 					if (playerState.status != playerSetup.LobbyStatus)
 					{
-						if (playerState.status == PlayerLobbyStatus.Nothing)
+						if (playerState.status == PlayerLobbyStatus.Waiting)
 						{
 							playerSetup.Reset();
 						}
 						else
 						{
 							if (i != playerIndex &&
-								playerSetup.LobbyStatus == PlayerLobbyStatus.Nothing &&
-								playerState.status != PlayerLobbyStatus.Nothing)
+								playerSetup.LobbyStatus == PlayerLobbyStatus.Waiting &&
+								playerState.status != PlayerLobbyStatus.Waiting)
 							{
 								PlayerEquippedItems peI = new PlayerEquippedItems
 								{

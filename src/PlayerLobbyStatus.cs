@@ -1,10 +1,9 @@
 /// <summary>
-/// Sent as one byte in the lobby state messages; Nothing (zero) is an empty slot.
+/// Sent as one byte in the lobby state messages; Waiting (zero) is a slot with no player.
 /// </summary>
 public enum PlayerLobbyStatus
 {
-	Nothing = 0,
-	Waiting,
+	Waiting = 0,
 	Connecting,
 	SelectingCharacter,
 	SelectingOptions,
