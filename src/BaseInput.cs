@@ -287,6 +287,14 @@ public class BaseInput : MonoBehaviour
         return false;
     }
 
+    /// <summary>
+    /// Only inputs that read touches see swipes.
+    /// </summary>
+    public virtual bool CheckSwipe(TouchInput.Direction direction)
+    {
+        return false;
+    }
+
 
 
     /// <summary>
