@@ -153,6 +153,10 @@ namespace Backend
 					response["data"] = new JArray(_matches.Where(m => m.Players != null && m.Players.Any(p => (string)p["pId"] == historyOf)).Reverse().Skip(skip)
 						.Select(m => new JObject { { "_id", m.Id }, { "players", m.Players }, { "meta", m.Meta }, { "stats", m.Stats } }));
 					return null;
+				case "GetLiveMatches":
+					response["data"] = new JArray(_matches.Where(m => m.Live).Reverse().Skip((int?)request["skip"] ?? 0)
+						.Select(m => new JObject { { "_id", m.Id }, { "players", m.Players }, { "meta", m.Meta }, { "live", true } }));
+					return null;
 			}
 
 			if (match == null)
