@@ -133,7 +133,6 @@ namespace UnityEngine
 					go.DestroyNow();
 				}
 			}
-			PlayerPrefs.SaveIfLoaded();
 		}
 
 		private static void CallStarts()
