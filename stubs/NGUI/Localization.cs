@@ -1,10 +1,11 @@
 // Stand-in for NGUI's Localization: keeps the current language; this repo ships no texts, so Get returns the key.
+using UnityEngine;
 
 public static class Localization
 {
 	private static string _language = "English";
 
-	/// <summary>Setting a new language tells every UILocalize to fetch its text again.</summary>
+	/// <summary>Setting a new language sends OnLocalize to every active object, so that their texts are fetched again.</summary>
 	public static string language
 	{
 		get { return _language; }
@@ -15,7 +16,10 @@ public static class Localization
 				return;
 			}
 			_language = value;
-			UILocalize.RelocalizeAll();
+			foreach (GameObject go in Object.FindObjectsOfType<GameObject>())
+			{
+				go.SendMessage("OnLocalize", SendMessageOptions.DontRequireReceiver);
+			}
 		}
 	}
 
