@@ -28,8 +28,8 @@ public static class Localization
 		return Get(key, true);
 	}
 
-	/// <summary>No text table is loaded here, so every key answers as itself (the warning is not logged).</summary>
-	public static string Get(string key, bool warnIfMissing)
+	/// <summary>No text table is loaded here, so every key answers as itself (the warning is not logged, and there is no text to put the arguments in).</summary>
+	public static string Get(string key, bool warnIfMissing, params string[] args)
 	{
 		return key;
 	}
