@@ -1,25 +1,6 @@
 using UnityEngine;
 
 /// <summary>
-/// The ids must match:
-/// 0 is always none, nothing captured and thus clears the captured UI
-/// the rest represents captured projectile
-/// </summary>
-public enum CameoCapturedProjectileType
-{
-    /// <summary>
-    /// none must stay first, value 0, since it is the default and the state that hides the captured
-    /// icon.
-    /// </summary>
-    none,
-    SephiraSandSwarm, OlafIce,
-    FeathersBomb, VoltSpike, CondorStickyBomb, CondorSideRocket, CondorBouncingGrenade, SenatorFireworks,
-    YookaWater,
-    DruidSandSwarm, DrifterLaser, MexBoomerangHat, MexCircularSaw,
-    DemonSandSwarm, PostRatPoisonBall
-}
-
-/// <summary>
 /// Fighter that holds one captured projectile at a time, shown as an icon with a cooldown on its
 /// player's UI panel.
 /// </summary>
