@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
 namespace Backend
@@ -14,8 +15,7 @@ namespace Backend
 	{
 		private class PlayerRecord
 		{
-			public string Progress;
-			public string LocalStats;
+			public JObject Progress;
 			public JToken DailyObjectives;
 			public readonly HashSet<DateTime> LoginDays = new HashSet<DateTime>();
 			public readonly Dictionary<string, JToken> Achievements = new Dictionary<string, JToken>();
@@ -104,13 +104,13 @@ namespace Backend
 					{
 						return call == "GetPlayerProgress" ? null : "Player not found";
 					}
-					response["data"] = other.Progress;
+					response["data"] = other.Progress.ToString(Formatting.None);
 					return null;
 				case "UploadLocalProgress":
-					player.Progress = (string)request["progress"];
+					Progress(player).Merge(JObject.Parse((string)request["progress"]), new JsonMergeSettings { MergeArrayHandling = MergeArrayHandling.Replace });
 					return null;
 				case "UploadLocalStats":
-					player.LocalStats = (string)request["localStats"];
+					Progress(player)["localStats"] = JToken.Parse((string)request["localStats"]);
 					return null;
 				case "SetDailyObjectives":
 					player.DailyObjectives = request["obj"];
@@ -217,6 +217,16 @@ namespace Backend
 				_players[playerId] = player;
 			}
 			return player;
+		}
+
+		/// <summary>What the player uploaded so far, as one progress object: uploads replace the fields they carry.</summary>
+		private static JObject Progress(PlayerRecord player)
+		{
+			if (player.Progress == null)
+			{
+				player.Progress = new JObject();
+			}
+			return player.Progress;
 		}
 
 		private MatchRecord Match(string matchId)
