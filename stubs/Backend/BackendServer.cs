@@ -20,19 +20,18 @@ namespace Backend
 	public class BackendServer : IDisposable
 	{
 		public const int DEFAULT_PORT = 8088;
+		/// <summary>The game's Steam app id, as the Steam stand-in issues tickets for by default.</summary>
+		public const uint DEFAULT_APP_ID = 263720;
 
 		private readonly HttpListener _listener = new HttpListener();
 		private readonly RSA _rsa = RSA.Create(2048);
-		private readonly BackendStore _store = new BackendStore();
+		private readonly BackendStore _store;
 
-		public BackendServer(int port)
+		/// <summary>Signs in only tickets issued for appId.</summary>
+		public BackendServer(int port, uint appId = DEFAULT_APP_ID)
 		{
 			_listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
-		}
-
-		public BackendStore Store
-		{
-			get { return _store; }
+			_store = new BackendStore(appId);
 		}
 
 		public void Start()

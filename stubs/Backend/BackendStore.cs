@@ -32,8 +32,14 @@ namespace Backend
 			public bool Live = true;
 		}
 
+		private readonly uint _appId;
 		private readonly Dictionary<string, PlayerRecord> _players = new Dictionary<string, PlayerRecord>();
 		private readonly List<MatchRecord> _matches = new List<MatchRecord>();
+
+		public BackendStore(uint appId)
+		{
+			_appId = appId;
+		}
 
 		public JObject Answer(BackendSession session, JObject request)
 		{
@@ -192,15 +198,15 @@ namespace Backend
 			return null;
 		}
 
-		/// <summary>A base 64 ticket that the Steam stand-in issued names its owner's Steam id; else null.</summary>
-		private static string ReadSteamTicket(string ticket)
+		/// <summary>A base 64 ticket that the Steam stand-in issued for this game names its owner's Steam id; else null.</summary>
+		private string ReadSteamTicket(string ticket)
 		{
 			ulong steamId;
 			uint appId;
 			try
 			{
 				byte[] bytes = Convert.FromBase64String(ticket ?? string.Empty);
-				return Steamworks.SteamAuthTicket.TryDecode(bytes, bytes.Length, out steamId, out appId) ? steamId.ToString() : null;
+				return Steamworks.SteamAuthTicket.TryDecode(bytes, bytes.Length, out steamId, out appId) && appId == _appId ? steamId.ToString() : null;
 			}
 			catch (FormatException)
 			{

@@ -9,7 +9,8 @@ namespace Backend
 		public static void Main(string[] args)
 		{
 			int port = args.Length > 0 ? int.Parse(args[0]) : BackendServer.DEFAULT_PORT;
-			using (BackendServer server = new BackendServer(port))
+			string appId = Environment.GetEnvironmentVariable("STEAM_APP_ID");
+			using (BackendServer server = new BackendServer(port, string.IsNullOrEmpty(appId) ? BackendServer.DEFAULT_APP_ID : uint.Parse(appId)))
 			{
 				server.Start();
 				Console.WriteLine("Backend stand-in listening on ws://127.0.0.1:" + port + "/ (Ctrl+C stops it)");
