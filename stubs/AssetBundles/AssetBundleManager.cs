@@ -3,6 +3,8 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
+using Newtonsoft.Json.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Object = UnityEngine.Object;
@@ -138,6 +140,7 @@ namespace AssetBundles
 			try
 			{
 				JsonUtility.FromJsonOverwrite(json, asset);
+				ReadHeldAssets(asset, JObject.Parse(json), 0);
 			}
 			catch (Exception e)
 			{
@@ -146,6 +149,95 @@ namespace AssetBundles
 			}
 			asset.name = assetName;
 			return asset;
+		}
+
+		/// <summary>
+		/// The asset's fields that the engine's JSON cannot fill: a ScriptableObject the asset holds (a store item, say) is
+		/// written inline as its own fields (and "name"); arrays, lists and serializable classes left out of the JSON are
+		/// made empty, as the engine's serializer does for a loaded asset.
+		/// </summary>
+		private static void ReadHeldAssets(object target, JObject data, int depth)
+		{
+			foreach (FieldInfo field in SerializationRules.SerializedFields(target.GetType()))
+			{
+				JToken token = data != null ? data[field.Name] : null;
+				Type type = field.FieldType;
+				if (typeof(ScriptableObject).IsAssignableFrom(type))
+				{
+					if (token is JObject)
+					{
+						field.SetValue(target, ReadInlineAsset(type, (JObject)token, depth));
+					}
+					continue;
+				}
+				bool isList = type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>);
+				if (type.IsArray || isList)
+				{
+					Type elementType = type.IsArray ? type.GetElementType() : type.GetGenericArguments()[0];
+					JArray items = token as JArray;
+					System.Collections.IList list = (System.Collections.IList)field.GetValue(target);
+					if (typeof(ScriptableObject).IsAssignableFrom(elementType) && items != null)
+					{
+						list = type.IsArray ? (System.Collections.IList)Array.CreateInstance(elementType, items.Count) : (System.Collections.IList)Activator.CreateInstance(type);
+						for (int i = 0; i < items.Count; i++)
+						{
+							object item = items[i] is JObject ? ReadInlineAsset(elementType, (JObject)items[i], depth) : null;
+							if (type.IsArray)
+							{
+								list[i] = item;
+							}
+							else
+							{
+								list.Add(item);
+							}
+						}
+					}
+					else if (list == null)
+					{
+						list = type.IsArray ? (System.Collections.IList)Array.CreateInstance(elementType, 0) : (System.Collections.IList)Activator.CreateInstance(type);
+					}
+					else if (IsPlainClass(elementType) && depth < MaxDepth)
+					{
+						for (int i = 0; i < list.Count; i++)
+						{
+							if (list[i] != null)
+							{
+								ReadHeldAssets(list[i], items != null && i < items.Count ? items[i] as JObject : null, depth + 1);
+							}
+						}
+					}
+					field.SetValue(target, list);
+				}
+				else if (IsPlainClass(type) && depth < MaxDepth)
+				{
+					object value = field.GetValue(target);
+					if (value == null)
+					{
+						value = Activator.CreateInstance(type, true);
+						field.SetValue(target, value);
+					}
+					ReadHeldAssets(value, token as JObject, depth + 1);
+				}
+			}
+		}
+
+		// The engine's serializer goes no deeper than this into nested classes.
+		private const int MaxDepth = 10;
+
+		private static ScriptableObject ReadInlineAsset(Type type, JObject data, int depth)
+		{
+			ScriptableObject asset = ScriptableObject.CreateInstance(type);
+			JsonUtility.FromJsonOverwrite(data.ToString(), asset);
+			ReadHeldAssets(asset, data, depth + 1);
+			JToken name = data["name"];
+			asset.name = name != null ? (string)name : type.Name;
+			return asset;
+		}
+
+		private static bool IsPlainClass(Type type)
+		{
+			return type.IsClass && type != typeof(string) && !typeof(Object).IsAssignableFrom(type) && SerializationRules.IsSerializableType(type, false)
+				&& type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null;
 		}
 
 		private static string FindAssetsPath()
