@@ -135,7 +135,7 @@ public class MenuSelections : Singleton<MenuSelections>
 				// keyboard is assigned, so those steps see the new player's preferences.
 				GameSettings.CurrentSettings.LoadFormPrefs(pSetup.platformData);
 				GameSettings.CurrentSettings.ApplySettings();
-				EntryPoint.Instance.ResetAllPlayerSetups();
+				EntryPoint.Instance.ResetAllPlayerSetups(false, false);
 
 				pSetup.Prefs.CheckForResetSettingsCmgArg();
 					

@@ -152,9 +152,9 @@ namespace AssetBundles
 		}
 
 		/// <summary>
-		/// The asset's fields that the engine's JSON cannot fill: a ScriptableObject the asset holds (a store item, say) is
-		/// written inline as its own fields (and "name"); arrays, lists and serializable classes left out of the JSON are
-		/// made empty, as the engine's serializer does for a loaded asset.
+		/// The asset's fields that the engine's JSON cannot fill: an object the asset holds (a store item, say, or a blank
+		/// stand-in for art) is written inline as its own fields (and "name"); arrays, lists and serializable classes left
+		/// out of the JSON are made empty, as the engine's serializer does for a loaded asset.
 		/// </summary>
 		private static void ReadHeldAssets(object target, JObject data, int depth)
 		{
@@ -162,7 +162,7 @@ namespace AssetBundles
 			{
 				JToken token = data != null ? data[field.Name] : null;
 				Type type = field.FieldType;
-				if (typeof(ScriptableObject).IsAssignableFrom(type))
+				if (IsHeldAsset(type))
 				{
 					if (token is JObject)
 					{
@@ -176,7 +176,7 @@ namespace AssetBundles
 					Type elementType = type.IsArray ? type.GetElementType() : type.GetGenericArguments()[0];
 					JArray items = token as JArray;
 					System.Collections.IList list = (System.Collections.IList)field.GetValue(target);
-					if (typeof(ScriptableObject).IsAssignableFrom(elementType) && items != null)
+					if (IsHeldAsset(elementType) && items != null)
 					{
 						list = type.IsArray ? (System.Collections.IList)Array.CreateInstance(elementType, items.Count) : (System.Collections.IList)Activator.CreateInstance(type);
 						for (int i = 0; i < items.Count; i++)
@@ -224,14 +224,21 @@ namespace AssetBundles
 		// The engine's serializer goes no deeper than this into nested classes.
 		private const int MaxDepth = 10;
 
-		private static ScriptableObject ReadInlineAsset(Type type, JObject data, int depth)
+		private static Object ReadInlineAsset(Type type, JObject data, int depth)
 		{
-			ScriptableObject asset = ScriptableObject.CreateInstance(type);
+			Object asset = typeof(ScriptableObject).IsAssignableFrom(type) ? ScriptableObject.CreateInstance(type) : (Object)Activator.CreateInstance(type);
 			JsonUtility.FromJsonOverwrite(data.ToString(), asset);
 			ReadHeldAssets(asset, data, depth + 1);
 			JToken name = data["name"];
 			asset.name = name != null ? (string)name : type.Name;
 			return asset;
+		}
+
+		// A ScriptableObject, or an engine object with nothing to build it from (a shader variant collection, say).
+		private static bool IsHeldAsset(Type type)
+		{
+			return typeof(ScriptableObject).IsAssignableFrom(type)
+				|| (typeof(Object).IsAssignableFrom(type) && !typeof(Component).IsAssignableFrom(type) && type != typeof(GameObject) && type.GetConstructor(Type.EmptyTypes) != null);
 		}
 
 		private static bool IsPlainClass(Type type)

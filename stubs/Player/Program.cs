@@ -1,10 +1,13 @@
 // The start: does the Unity player's part. It creates the boot scene's objects, and AlwaysLoaded's when the game loads
 // that scene, then runs frames until Application.Quit or the frame count given as the first argument.
 using System;
+using System.Diagnostics;
 using System.Globalization;
 using System.IO;
+using System.Threading;
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using Debug = UnityEngine.Debug;
 
 public static class Program
 {
@@ -13,15 +16,31 @@ public static class Program
 	public static int Main(string[] args)
 	{
 		int frames = args.Length > 0 ? int.Parse(args[0], CultureInfo.InvariantCulture) : 0;
+		bool quit = false;
+		Application.quitting += () => quit = true;
 		Boot();
-		if (frames > 0)
+		// Frames are paced in real time, as the player paces them, so the game's own threads (storage, network) keep up.
+		Stopwatch clock = Stopwatch.StartNew();
+		double due = 0;
+		for (int frame = 0; !quit && (frames <= 0 || frame < frames); frame++)
 		{
-			EngineLoop.Run(frames);
+			EngineLoop.Run(1);
+			due += Application.targetFrameRate > 0 ? 1.0 / Application.targetFrameRate : 1.0 / 60;
+			int wait = (int)((due - clock.Elapsed.TotalSeconds) * 1000);
+			if (wait > 0)
+			{
+				Thread.Sleep(wait);
+			}
 		}
-		else
+		if (!quit)
 		{
-			EngineLoop.Run();
+			LogStartUp();
+			Application.Quit();
+			EngineLoop.Run(0);
 		}
+		Debug.Log("Saved in " + Application.persistentDataPath + ": " + string.Join(", ", Array.ConvertAll(Directory.GetFiles(Application.persistentDataPath), Path.GetFileName)));
+		// The player's process ends with its last frame, whatever threads the game left running.
+		Environment.Exit(0);
 		return 0;
 	}
 
@@ -32,7 +51,7 @@ public static class Program
 	{
 		SceneManager.RegisterSceneContent(BootScene, CreateBootScene);
 		SceneManager.RegisterSceneContent("AlwaysLoaded", CreateAlwaysLoadedScene);
-		SceneManager.sceneLoaded += (scene, mode) => Debug.Log("Scene '" + scene.name + "' loaded (" + mode + ")");
+		SceneManager.sceneLoaded += (scene, mode) => Debug.Log("Scene '" + scene.name + "' loaded (" + mode + ") at frame " + Time.frameCount);
 		SceneManager.LoadScene(BootScene);
 	}
 
@@ -56,9 +75,17 @@ public static class Program
 		platform.splashScreen = splash;
 	}
 
-	// EntryPoint with its loading screen and the prefab of the Rewired input manager.
+	// EntryPoint with its loading screen and the prefab of the Rewired input manager, and the AudioManager with its mixer.
 	private static void CreateAlwaysLoadedScene(Scene scene)
 	{
+		AudioManager audio = new GameObject("AudioManager").AddComponent<AudioManager>();
+		audio.audioMixer = new UnityEngine.Audio.AudioMixer { name = "Master" };
+		audio.voiceMixerGroup = new UnityEngine.Audio.AudioMixerGroup { name = "Voice", audioMixer = audio.audioMixer };
+		audio.defaultSnapshot = new UnityEngine.Audio.AudioMixerSnapshot { name = "Default", audioMixer = audio.audioMixer };
+		audio.pausedSnapshot = new UnityEngine.Audio.AudioMixerSnapshot { name = "Paused", audioMixer = audio.audioMixer };
+		audio.soundtrackAudioSource = Child(audio.gameObject, "Soundtrack").AddComponent<AudioSource>();
+		audio.announcersAudioSource = Child(audio.gameObject, "Announcers").AddComponent<AudioSource>();
+
 		EntryPoint entryPoint = new GameObject("EntryPoint").AddComponent<EntryPoint>();
 		entryPoint.rewiredPrefab = CreateRewiredPrefab();
 
@@ -92,6 +119,26 @@ public static class Program
 		}
 		prefab.AddComponent<RewiredInputManager>();
 		return prefab;
+	}
+
+	// What the start-up has set going, for the log.
+	private static void LogStartUp()
+	{
+		Debug.Log("Start-up: configs " + (EntryPoint.GLOBAL_CONFIG != null ? "Global_Config" : "no Global_Config") + ", "
+			+ (GameplayController.GAMEPLAY_CONFIG != null ? "Gameplay_Config" : "no Gameplay_Config") + "; Rewired "
+			+ (Rewired.ReInput.isReady ? Rewired.ReInput.mapping.Actions.Count + " actions" : "not running"));
+		string running = "";
+		foreach (Type type in new[] { typeof(PlatformHelper), typeof(EntryPoint), typeof(MenuSelections), typeof(AudioManager), typeof(RewiredInputManager), typeof(JoystickMapper), typeof(StoreManager), typeof(OnlineHelper), typeof(Brawlout.Multiplayer.MultiplayerTransport), typeof(Brawlout.Multiplayer.MultiplayerSession), typeof(StorageHelper) })
+		{
+			running += (UnityEngine.Object.FindObjectOfType(type) != null ? " " : " no ") + type.Name + ",";
+		}
+		Debug.Log("Start-up:" + running.TrimEnd(','));
+		string scenes = "";
+		for (int i = 0; i < SceneManager.sceneCount; i++)
+		{
+			scenes += " " + SceneManager.GetSceneAt(i).name;
+		}
+		Debug.Log("Start-up: scenes" + scenes);
 	}
 
 	private static T ReadBootConfig<T>(string name) where T : ScriptableObject

@@ -14,6 +14,9 @@ namespace UnityEngine
 
 		public static event LogCallback logMessageReceived;
 
+		// Raised as the player shuts down, after OnApplicationQuit.
+		public static event Action quitting;
+
 		internal static bool QuitRequested;
 
 		internal static void RaiseLog(string condition, string stackTrace, LogType type)
@@ -22,6 +25,15 @@ namespace UnityEngine
 			if (handler != null)
 			{
 				handler(condition, stackTrace, type);
+			}
+		}
+
+		internal static void RaiseQuitting()
+		{
+			Action handler = quitting;
+			if (handler != null)
+			{
+				handler();
 			}
 		}
 

@@ -126,6 +126,7 @@ namespace UnityEngine
 					Lifecycle.Call(mb, mb.Messages.OnApplicationQuit);
 				}
 			}
+			Application.RaiseQuitting();
 			foreach (GameObject go in GameObjects.ToArray())
 			{
 				if (!go._destroyed && ReferenceEquals(go.transform.parent, null))
