@@ -134,7 +134,6 @@ namespace UnityEngine
 					go.DestroyNow();
 				}
 			}
-			PlayerPrefs.SaveIfLoaded();
 		}
 
 		private static void CallStarts()
