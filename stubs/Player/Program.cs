@@ -124,15 +124,20 @@ public static class Program
 	// What the start-up has set going, for the log.
 	private static void LogStartUp()
 	{
-		Debug.Log("Start-up: configs " + (EntryPoint.GLOBAL_CONFIG != null ? "Global_Config" : "no Global_Config") + ", "
-			+ (GameplayController.GAMEPLAY_CONFIG != null ? "Gameplay_Config" : "no Gameplay_Config") + "; Rewired "
-			+ (Rewired.ReInput.isReady ? Rewired.ReInput.mapping.Actions.Count + " actions" : "not running"));
+		StoreManager store = UnityEngine.Object.FindObjectOfType<StoreManager>();
+		Debug.Log("Start-up: configs " + (EntryPoint.GLOBAL_CONFIG != null ? "Global_Config" : "no Global_Config")
+			+ (store != null && store.AllItems != null ? " (store of " + store.AllItems.Count + " items)" : "")
+			+ (GameplayController.GAMEPLAY_CONFIG != null ? ", Gameplay_Config" : ", no Gameplay_Config")
+			+ "; Rewired " + (Rewired.ReInput.isReady ? Rewired.ReInput.mapping.Actions.Count + " actions" : "not running"));
 		string running = "";
 		foreach (Type type in new[] { typeof(PlatformHelper), typeof(EntryPoint), typeof(MenuSelections), typeof(AudioManager), typeof(RewiredInputManager), typeof(JoystickMapper), typeof(StoreManager), typeof(OnlineHelper), typeof(Brawlout.Multiplayer.MultiplayerTransport), typeof(Brawlout.Multiplayer.MultiplayerSession), typeof(StorageHelper) })
 		{
 			running += (UnityEngine.Object.FindObjectOfType(type) != null ? " " : " no ") + type.Name + ",";
 		}
 		Debug.Log("Start-up:" + running.TrimEnd(','));
+		MenuSelections selections = UnityEngine.Object.FindObjectOfType<MenuSelections>();
+		PlayerSetup mainPlayer = selections != null ? selections.MainPlayerSetup : null;
+		Debug.Log("Start-up: " + (mainPlayer != null ? "main player '" + mainPlayer.PlayerName + "' (" + mainPlayer.OnlinePlayerID + "), settings " + (GameSettings.CurrentSettings != null ? "loaded" : "not loaded") : "no main player"));
 		string scenes = "";
 		for (int i = 0; i < SceneManager.sceneCount; i++)
 		{
