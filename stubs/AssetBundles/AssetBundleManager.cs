@@ -15,6 +15,8 @@ namespace AssetBundles
 	{
 		private const string AssetsPathSetting = "GAME_ASSETS_PATH";
 		private const string AssetsFolderName = "assets";
+		// The engine's serializer goes no deeper than this into nested classes.
+		private const int MaxDepth = 10;
 
 		private class LoadedBundle
 		{
@@ -220,9 +222,6 @@ namespace AssetBundles
 				}
 			}
 		}
-
-		// The engine's serializer goes no deeper than this into nested classes.
-		private const int MaxDepth = 10;
 
 		private static Object ReadInlineAsset(Type type, JObject data, int depth)
 		{
