@@ -14,7 +14,6 @@ namespace AssetBundles
 	public static class AssetBundleManager
 	{
 		private const string AssetsPathSetting = "GAME_ASSETS_PATH";
-		private const string AssetsFolderName = "assets";
 		// The engine's serializer goes no deeper than this into nested classes.
 		private const int MaxDepth = 10;
 
@@ -28,8 +27,8 @@ namespace AssetBundles
 		private static string _assetsPath;
 
 		/// <summary>
-		/// The folder the bundles live in: the setting GAME_ASSETS_PATH, else the first assets/ folder found
-		/// from the current directory upwards.
+		/// The folder the bundles live in: the setting GAME_ASSETS_PATH, else the nearest assets/ folder above the
+		/// program or the working directory.
 		/// </summary>
 		private static string AssetsPath
 		{
@@ -246,23 +245,10 @@ namespace AssetBundles
 				&& type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null;
 		}
 
+		// The engine's data folder: the setting GAME_ASSETS_PATH, else the nearest assets/ above the program or the working directory.
 		private static string FindAssetsPath()
 		{
-			string setting = Environment.GetEnvironmentVariable(AssetsPathSetting);
-			if (!string.IsNullOrEmpty(setting))
-			{
-				return Path.GetFullPath(setting);
-			}
-			string start = Directory.GetCurrentDirectory();
-			for (DirectoryInfo dir = new DirectoryInfo(start); dir != null; dir = dir.Parent)
-			{
-				string candidate = Path.Combine(dir.FullName, AssetsFolderName);
-				if (Directory.Exists(candidate))
-				{
-					return candidate;
-				}
-			}
-			return Path.Combine(start, AssetsFolderName);
+			return Path.GetFullPath(Application.dataPath);
 		}
 	}
 }
