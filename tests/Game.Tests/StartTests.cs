@@ -34,6 +34,12 @@ public class StartTests
 		Assert.NotNull(Rewired.ReInput.mapping.GetMapCategory("CharacterController"));
 		Assert.NotNull(RewiredInputManager.Instance);
 		Assert.True(RewiredInputManager.Instance.Initialized);
+		// The main player's keyboard layouts, loaded from the input manager's default maps.
+		foreach (string layout in new[] { "Player1", "Player2" })
+		{
+			Assert.NotNull(Rewired.ReInput.players.SystemPlayer.controllers.maps.GetMap(Rewired.ControllerType.Keyboard, 0, "CharacterController", layout));
+			Assert.NotNull(Rewired.ReInput.players.SystemPlayer.controllers.maps.GetMap(Rewired.ControllerType.Keyboard, 0, "MenuController", layout));
+		}
 
 		Assert.Equal(EntryPoint.GLOBAL_CONFIG.store.characters.Length + EntryPoint.GLOBAL_CONFIG.store.levels.Length, StoreManager.Instance.AllItems.Count);
 		Assert.NotNull(MultiplayerTransport.Instance);
