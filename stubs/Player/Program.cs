@@ -137,7 +137,7 @@ public static class Program
 		Debug.Log("Start-up:" + running.TrimEnd(','));
 		MenuSelections selections = UnityEngine.Object.FindObjectOfType<MenuSelections>();
 		PlayerSetup mainPlayer = selections != null ? selections.MainPlayerSetup : null;
-		Debug.Log("Start-up: " + (mainPlayer != null ? "main player '" + mainPlayer.PlayerName + "' (" + mainPlayer.OnlinePlayerID + "), settings " + (GameSettings.CurrentSettings != null ? "loaded" : "not loaded") : "no main player"));
+		Debug.Log("Start-up: " + (mainPlayer != null ? "main player '" + mainPlayer.PlayerName + "' (" + mainPlayer.OnlinePlayerID + "), settings " + (GameSettings.CurrentSettings != null ? "loaded" : "not loaded") + " from prefs " + mainPlayer.Prefs.GetFileName(0) : "no main player"));
 		string scenes = "";
 		for (int i = 0; i < SceneManager.sceneCount; i++)
 		{
