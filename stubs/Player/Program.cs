@@ -1,5 +1,4 @@
-// The start: does the Unity player's part. It creates the boot scene's objects, and AlwaysLoaded's when the game loads
-// that scene, then runs frames until Application.Quit or the frame count given as the first argument.
+// The start: does the Unity player's part (the boot and AlwaysLoaded scenes' objects, the frame loop).
 using System;
 using System.Diagnostics;
 using System.Globalization;
@@ -9,6 +8,10 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Debug = UnityEngine.Debug;
 
+/// <summary>
+/// Creates the boot scene's objects, and AlwaysLoaded's when the game loads that scene, then runs frames until
+/// Application.Quit or the frame count given as the first argument.
+/// </summary>
 public static class Program
 {
 	public const string BootScene = "Boot";
