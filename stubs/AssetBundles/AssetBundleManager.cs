@@ -3,6 +3,8 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
+using Newtonsoft.Json.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Object = UnityEngine.Object;
@@ -12,7 +14,8 @@ namespace AssetBundles
 	public static class AssetBundleManager
 	{
 		private const string AssetsPathSetting = "GAME_ASSETS_PATH";
-		private const string AssetsFolderName = "assets";
+		// The engine's serializer goes no deeper than this into nested classes.
+		private const int MaxDepth = 10;
 
 		private class LoadedBundle
 		{
@@ -24,8 +27,8 @@ namespace AssetBundles
 		private static string _assetsPath;
 
 		/// <summary>
-		/// The folder the bundles live in: the setting GAME_ASSETS_PATH, else the first assets/ folder found
-		/// from the current directory upwards.
+		/// The folder the bundles live in: the setting GAME_ASSETS_PATH, else the nearest assets/ folder above the
+		/// program or the working directory.
 		/// </summary>
 		private static string AssetsPath
 		{
@@ -138,6 +141,7 @@ namespace AssetBundles
 			try
 			{
 				JsonUtility.FromJsonOverwrite(json, asset);
+				ReadHeldAssets(asset, JObject.Parse(json), 0);
 			}
 			catch (Exception e)
 			{
@@ -148,23 +152,103 @@ namespace AssetBundles
 			return asset;
 		}
 
-		private static string FindAssetsPath()
+		/// <summary>
+		/// The asset's fields that the engine's JSON cannot fill: an object the asset holds (a store item, say, or a blank
+		/// stand-in for art) is written inline as its own fields (and "name"); arrays, lists and serializable classes left
+		/// out of the JSON are made empty, as the engine's serializer does for a loaded asset.
+		/// </summary>
+		private static void ReadHeldAssets(object target, JObject data, int depth)
 		{
-			string setting = Environment.GetEnvironmentVariable(AssetsPathSetting);
-			if (!string.IsNullOrEmpty(setting))
+			foreach (FieldInfo field in SerializationRules.SerializedFields(target.GetType()))
 			{
-				return Path.GetFullPath(setting);
-			}
-			string start = Directory.GetCurrentDirectory();
-			for (DirectoryInfo dir = new DirectoryInfo(start); dir != null; dir = dir.Parent)
-			{
-				string candidate = Path.Combine(dir.FullName, AssetsFolderName);
-				if (Directory.Exists(candidate))
+				JToken token = data != null ? data[field.Name] : null;
+				Type type = field.FieldType;
+				if (IsHeldAsset(type))
 				{
-					return candidate;
+					if (token is JObject)
+					{
+						field.SetValue(target, ReadInlineAsset(type, (JObject)token, depth));
+					}
+					continue;
+				}
+				bool isList = type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>);
+				if (type.IsArray || isList)
+				{
+					Type elementType = type.IsArray ? type.GetElementType() : type.GetGenericArguments()[0];
+					JArray items = token as JArray;
+					System.Collections.IList list = (System.Collections.IList)field.GetValue(target);
+					if (IsHeldAsset(elementType) && items != null)
+					{
+						list = type.IsArray ? (System.Collections.IList)Array.CreateInstance(elementType, items.Count) : (System.Collections.IList)Activator.CreateInstance(type);
+						for (int i = 0; i < items.Count; i++)
+						{
+							object item = items[i] is JObject ? ReadInlineAsset(elementType, (JObject)items[i], depth) : null;
+							if (type.IsArray)
+							{
+								list[i] = item;
+							}
+							else
+							{
+								list.Add(item);
+							}
+						}
+					}
+					else if (list == null)
+					{
+						list = type.IsArray ? (System.Collections.IList)Array.CreateInstance(elementType, 0) : (System.Collections.IList)Activator.CreateInstance(type);
+					}
+					else if (IsPlainClass(elementType) && depth < MaxDepth)
+					{
+						for (int i = 0; i < list.Count; i++)
+						{
+							if (list[i] != null)
+							{
+								ReadHeldAssets(list[i], items != null && i < items.Count ? items[i] as JObject : null, depth + 1);
+							}
+						}
+					}
+					field.SetValue(target, list);
+				}
+				else if (IsPlainClass(type) && depth < MaxDepth)
+				{
+					object value = field.GetValue(target);
+					if (value == null)
+					{
+						value = Activator.CreateInstance(type, true);
+						field.SetValue(target, value);
+					}
+					ReadHeldAssets(value, token as JObject, depth + 1);
 				}
 			}
-			return Path.Combine(start, AssetsFolderName);
+		}
+
+		private static Object ReadInlineAsset(Type type, JObject data, int depth)
+		{
+			Object asset = typeof(ScriptableObject).IsAssignableFrom(type) ? ScriptableObject.CreateInstance(type) : (Object)Activator.CreateInstance(type);
+			JsonUtility.FromJsonOverwrite(data.ToString(), asset);
+			ReadHeldAssets(asset, data, depth + 1);
+			JToken name = data["name"];
+			asset.name = name != null ? (string)name : type.Name;
+			return asset;
+		}
+
+		// A ScriptableObject, or an engine object with nothing to build it from (a shader variant collection, say).
+		private static bool IsHeldAsset(Type type)
+		{
+			return typeof(ScriptableObject).IsAssignableFrom(type)
+				|| (typeof(Object).IsAssignableFrom(type) && !typeof(Component).IsAssignableFrom(type) && type != typeof(GameObject) && type.GetConstructor(Type.EmptyTypes) != null);
+		}
+
+		private static bool IsPlainClass(Type type)
+		{
+			return type.IsClass && type != typeof(string) && !typeof(Object).IsAssignableFrom(type) && SerializationRules.IsSerializableType(type, false)
+				&& type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null;
+		}
+
+		// The engine's data folder: the setting GAME_ASSETS_PATH, else the nearest assets/ above the program or the working directory.
+		private static string FindAssetsPath()
+		{
+			return Path.GetFullPath(Application.dataPath);
 		}
 	}
 }
