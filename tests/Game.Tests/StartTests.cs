@@ -1,9 +1,6 @@
-using System;
 using System.IO;
-using System.Threading;
 using Brawlout.Multiplayer;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using Xunit;
 
 public class StartTests
@@ -11,16 +8,7 @@ public class StartTests
 	[Fact]
 	public void TheStartRunsTheStartUpThroughToTheMainMenuLoad()
 	{
-		Environment.SetEnvironmentVariable("GAME_DATA_PATH", Path.Combine(Path.GetTempPath(), "start-tests-" + Guid.NewGuid().ToString("N")));
-		Program.Boot();
-
-		// Frames with a little real time in each, so that the game's storage thread reads and writes as it would.
-		for (int frame = 0; frame < 600 && !(SceneManager.sceneCount == 1 && SceneManager.GetSceneAt(0).name == "MainMenu"); frame++)
-		{
-			EngineLoop.Step();
-			Thread.Sleep(5);
-		}
-		Assert.Equal("MainMenu", SceneManager.GetSceneAt(0).name);
+		StartedGame.EnsureStarted();
 
 		Assert.NotNull(PlatformHelper.Instance);
 		Assert.NotNull(EntryPoint.Instance);
@@ -53,12 +41,7 @@ public class StartTests
 
 		// The first run's prefs are saved by the storage thread.
 		string prefsFile = Path.Combine(Application.persistentDataPath, MenuSelections.Instance.MainPrefs.GetFileName(0));
-		for (int frame = 0; frame < 600 && !File.Exists(prefsFile); frame++)
-		{
-			EngineLoop.Step();
-			Thread.Sleep(5);
-		}
-		Assert.True(File.Exists(prefsFile), prefsFile);
+		StartedGame.RunUntil(() => File.Exists(prefsFile));
 		Assert.True(new FileInfo(prefsFile).Length > 0);
 	}
 }
