@@ -141,6 +141,9 @@ public static class Program
 		MenuSelections selections = UnityEngine.Object.FindObjectOfType<MenuSelections>();
 		PlayerSetup mainPlayer = selections != null ? selections.MainPlayerSetup : null;
 		Debug.Log("Start-up: " + (mainPlayer != null ? "main player '" + mainPlayer.PlayerName + "' (" + mainPlayer.OnlinePlayerID + "), settings " + (GameSettings.CurrentSettings != null ? "loaded" : "not loaded") + " from prefs " + mainPlayer.Prefs.GetFileName(0) : "no main player"));
+		Debug.Log("Start-up: online service " + (BeldeTec.Core.BeldeTecApi.Platform == null ? "not started (terms not accepted yet)"
+			: BeldeTec.Core.BeldeTecApi.IsAvailable ? "signed in at " + BeldeTec.Core.BeldeTecApi.Platform.ServiceUrl + (mainPlayer != null && mainPlayer.platformData.IsLoadingOnlineProgressFor == null ? ", progress load answered" : "")
+			: "not signed in" + (BeldeTec.Core.BeldeTecApi.AuthenticationError ? ": " + BeldeTec.Core.BeldeTecApi.LastServerError : "")));
 		string scenes = "";
 		for (int i = 0; i < SceneManager.sceneCount; i++)
 		{
