@@ -8,7 +8,6 @@ public class UIGrid : MonoBehaviour
 	public enum Arrangement
 	{
 		Horizontal,
-		Vertical,
 	}
 
 	public enum Sorting

@@ -6,7 +6,6 @@ public class UIPanel : UIRect
 	public enum Clipping
 	{
 		None,
-		SoftClip,
 	}
 
 	public Clipping clipping = Clipping.None;

@@ -4,10 +4,4 @@ using UnityEngine;
 public class UISprite : UIBasicSprite
 {
 	[SerializeField] private string _spriteName;
-
-	public string spriteName
-	{
-		get { return _spriteName; }
-		set { _spriteName = value; }
-	}
 }

@@ -4,7 +4,6 @@ namespace Com.LuisPedroFonseca.ProCamera2D
 	public enum UpdateType
 	{
 		LateUpdate,
-		FixedUpdate,
-		ManualUpdate
+		FixedUpdate
 	}
 }

@@ -27,11 +27,6 @@ namespace Rewired
 			get { return controller != null ? controller.id : -1; }
 		}
 
-		public ControllerType controllerType
-		{
-			get { return controller != null ? controller.type : ControllerType.Keyboard; }
-		}
-
 		public ControllerElementType elementType
 		{
 			get { return elementIdentifier != null ? elementIdentifier.elementType : ControllerElementType.Button; }

@@ -62,11 +62,6 @@ namespace Rewired
 			_motorEnds[motorIndex] = duration > 0f ? Time.unscaledTime + duration : float.MaxValue;
 		}
 
-		public float GetVibration(int motorIndex)
-		{
-			return Time.unscaledTime < _motorEnds[motorIndex] ? _motorLevels[motorIndex] : 0f;
-		}
-
 		/// <summary>
 		/// Platform extensions (Xbox One pads and such) do not exist on this host.
 		/// </summary>

@@ -23,11 +23,6 @@ namespace Steamworks
 			m_SteamID = steamId;
 		}
 
-		internal static CSteamID Individual(uint accountNumber)
-		{
-			return new CSteamID(UniversePublic << 56 | TypeIndividual << 52 | InstanceDesktop << 32 | accountNumber);
-		}
-
 		internal static CSteamID Lobby(uint accountNumber)
 		{
 			return new CSteamID(UniversePublic << 56 | TypeChat << 52 | InstanceLobbyFlag << 32 | accountNumber);

@@ -4,7 +4,6 @@ namespace Steamworks
 	public enum EResult
 	{
 		k_EResultOK = 1,
-		k_EResultFail = 2,
 		k_EResultNoConnection = 3,
 		k_EResultTimeout = 16,
 	}

@@ -17,21 +17,6 @@ namespace UnityEngine
 			get { return GetState(name); }
 		}
 
-		public bool isPlaying
-		{
-			get
-			{
-				foreach (AnimationState state in States)
-				{
-					if (state.playing)
-					{
-						return true;
-					}
-				}
-				return false;
-			}
-		}
-
 		public void AddClip(AnimationClip clip, string newName)
 		{
 			AnimationState state = States.Find(s => s.name == newName);

@@ -15,11 +15,6 @@ namespace UnityEngine
 		[SerializeField]
 		private float _outTangent;
 
-		public Keyframe(float time, float value)
-			: this(time, value, 0f, 0f)
-		{
-		}
-
 		public Keyframe(float time, float value, float inTangent, float outTangent)
 		{
 			_time = time;
@@ -40,11 +35,6 @@ namespace UnityEngine
 		[SerializeField]
 		private Keyframe[] _keys;
 
-		public AnimationCurve(params Keyframe[] keys)
-		{
-			this.keys = keys;
-		}
-
 		public AnimationCurve()
 		{
 			_keys = new Keyframe[0];
@@ -60,10 +50,6 @@ namespace UnityEngine
 				Array.Sort(_keys, (a, b) => a.time.CompareTo(b.time));
 			}
 		}
-
-		public int length { get { return _keys.Length; } }
-
-		public Keyframe this[int index] { get { return _keys[index]; } }
 
 		public float Evaluate(float time)
 		{

@@ -13,7 +13,6 @@ namespace UnityEngine
 
 		public RuntimeAnimatorController runtimeAnimatorController { get; set; }
 		public float speed { get; set; } = 1f;
-		public bool applyRootMotion { get; set; }
 
 		// No root motion is computed: the animated root never moves.
 		public Vector3 deltaPosition { get { return Vector3.zero; } }
@@ -35,7 +34,6 @@ namespace UnityEngine
 
 		public void SetFloat(string name, float value) { SetFloat(StringToHash(name), value); }
 		public void SetFloat(int id, float value) { _floats[id] = value; }
-		public float GetFloat(string name) { return GetFloat(StringToHash(name)); }
 
 		public float GetFloat(int id)
 		{
@@ -45,7 +43,6 @@ namespace UnityEngine
 
 		public void SetBool(string name, bool value) { SetBool(StringToHash(name), value); }
 		public void SetBool(int id, bool value) { _bools[id] = value; }
-		public bool GetBool(string name) { return GetBool(StringToHash(name)); }
 
 		public bool GetBool(int id)
 		{
@@ -151,7 +148,6 @@ namespace UnityEngine
 		}
 
 		public int shortNameHash { get { return _hash; } }
-		public float normalizedTime { get { return _normalizedTime; } }
 		public float length { get { return _length; } }
 		public float speed { get { return _speed; } }
 	}

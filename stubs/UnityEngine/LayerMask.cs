@@ -32,11 +32,6 @@ namespace UnityEngine
 			return Array.IndexOf(Names, layerName);
 		}
 
-		public static string LayerToName(int layer)
-		{
-			return layer >= 0 && layer < Names.Length ? Names[layer] : "";
-		}
-
 		public static int GetMask(params string[] layerNames)
 		{
 			int mask = 0;

@@ -70,9 +70,6 @@ namespace UnityEngine
 		public float GetFloat(string name) { return GetFloat(Shader.PropertyToID(name)); }
 		public float GetFloat(int nameID) { return Get(nameID, 0f); }
 
-		public void SetInt(string name, int value) { SetFloat(name, value); }
-		public int GetInt(string name) { return (int)GetFloat(name); }
-
 		public void SetColor(string name, Color value) { SetColor(Shader.PropertyToID(name), value); }
 		public void SetColor(int nameID, Color value) { _properties[nameID] = value; }
 		public Color GetColor(string name) { return GetColor(Shader.PropertyToID(name)); }
@@ -80,7 +77,6 @@ namespace UnityEngine
 
 		public void SetVector(string name, Vector4 value) { SetVector(Shader.PropertyToID(name), value); }
 		public void SetVector(int nameID, Vector4 value) { _properties[nameID] = value; }
-		public Vector4 GetVector(string name) { return GetVector(Shader.PropertyToID(name)); }
 		public Vector4 GetVector(int nameID) { return nameID == MainTexStId ? Get(nameID, new Vector4(1f, 1f, 0f, 0f)) : Get(nameID, Vector4.zero); }
 
 		public void SetTexture(string name, Texture value) { SetTexture(Shader.PropertyToID(name), value); }
@@ -88,7 +84,6 @@ namespace UnityEngine
 		public Texture GetTexture(string name) { return GetTexture(Shader.PropertyToID(name)); }
 		public Texture GetTexture(int nameID) { return Get<Texture>(nameID, null); }
 
-		public void SetMatrix(string name, Matrix4x4 value) { SetMatrix(Shader.PropertyToID(name), value); }
 		public void SetMatrix(int nameID, Matrix4x4 value) { _properties[nameID] = value; }
 
 		private T Get<T>(int nameID, T fallback)
@@ -146,18 +141,6 @@ namespace UnityEngine
 				}
 				return id;
 			}
-		}
-
-		// Shaders are not built here: each name gets one blank placeholder.
-		public static Shader Find(string name)
-		{
-			Shader shader;
-			if (!Found.TryGetValue(name, out shader))
-			{
-				shader = new Shader { name = name };
-				Found[name] = shader;
-			}
-			return shader;
 		}
 	}
 

@@ -172,9 +172,6 @@ namespace UnityEngine
 			return m;
 		}
 
-		public static bool operator ==(Matrix4x4 a, Matrix4x4 b) { return a.Equals(b); }
-		public static bool operator !=(Matrix4x4 a, Matrix4x4 b) { return !a.Equals(b); }
-
 		public bool Equals(Matrix4x4 other)
 		{
 			for (int i = 0; i < 16; i++)

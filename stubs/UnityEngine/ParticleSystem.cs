@@ -156,12 +156,6 @@ namespace UnityEngine
 
 		public struct Burst
 		{
-			public Burst(float time, short minCount, short maxCount)
-			{
-				this.time = time;
-				this.minCount = minCount;
-				this.maxCount = maxCount;
-			}
 
 			public float time { get; set; }
 			public short minCount { get; set; }

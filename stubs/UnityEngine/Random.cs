@@ -13,12 +13,6 @@ namespace UnityEngine
 			InitState(Environment.TickCount);
 		}
 
-		public static int seed
-		{
-			get { return _seed; }
-			set { InitState(value); }
-		}
-
 		public static void InitState(int seed)
 		{
 			_seed = seed;

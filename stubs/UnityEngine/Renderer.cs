@@ -111,7 +111,6 @@ namespace UnityEngine
 
 	public class SkinnedMeshRenderer : Renderer
 	{
-		public Mesh sharedMesh { get; set; }
 	}
 
 	public class ParticleSystemRenderer : Renderer
@@ -150,11 +149,6 @@ namespace UnityEngine
 			_positions[index] = position;
 		}
 
-		public Vector3 GetPosition(int index)
-		{
-			return _positions[index];
-		}
-
 		public void SetPositions(Vector3[] positions)
 		{
 			for (int i = 0; i < positions.Length && i < _positions.Count; i++)
@@ -175,12 +169,6 @@ namespace UnityEngine
 	public class MeshFilter : Component
 	{
 		public Mesh sharedMesh { get; set; }
-
-		public Mesh mesh
-		{
-			get { return sharedMesh; }
-			set { sharedMesh = value; }
-		}
 	}
 
 	public class Mesh : Object
@@ -191,7 +179,6 @@ namespace UnityEngine
 	{
 		public float intensity { get; set; } = 1f;
 		public Color color { get; set; } = Color.white;
-		public float range { get; set; } = 10f;
 		public LightShadows shadows { get; set; }
 	}
 }

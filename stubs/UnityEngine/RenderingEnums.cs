@@ -5,41 +5,30 @@ namespace UnityEngine
 	public enum DepthTextureMode
 	{
 		None = 0,
-		Depth = 1,
-		DepthNormals = 2,
-		MotionVectors = 4
+		Depth = 1
 	}
 
 	public enum RenderingPath
 	{
 		UsePlayerSettings = -1,
 		VertexLit = 0,
-		Forward = 1,
-		DeferredLighting = 2,
 		DeferredShading = 3
 	}
 
 	public enum RenderTextureFormat
 	{
 		ARGB32 = 0,
-		Depth = 1,
-		ARGBHalf = 2,
 		Default = 7
 	}
 
 	public enum TextureFormat
 	{
-		Alpha8 = 1,
-		RGB24 = 3,
-		RGBA32 = 4,
-		ARGB32 = 5
+		RGBA32 = 4
 	}
 
 	public enum LightShadows
 	{
-		None = 0,
-		Hard = 1,
-		Soft = 2
+		None = 0
 	}
 
 	public enum MotionVectorGenerationMode
@@ -53,7 +42,6 @@ namespace UnityEngine
 	{
 		Force = 0,
 		Impulse = 1,
-		VelocityChange = 2,
 		Acceleration = 5
 	}
 
@@ -63,19 +51,13 @@ namespace UnityEngine
 		Loop = 2,
 		PingPong = 4,
 		Default = 0,
-		ClampForever = 8,
-		Clamp = 1
+		ClampForever = 8
 	}
 
 	public enum ParticleSystemShapeType
 	{
 		Sphere = 0,
-		Hemisphere = 2,
 		Cone = 4,
-		Box = 5,
-		Mesh = 6,
-		Circle = 10,
-		Edge = 12,
 		MeshRenderer = 13,
 		SkinnedMeshRenderer = 14
 	}
@@ -83,7 +65,6 @@ namespace UnityEngine
 	public enum ParticleSystemMeshShapeType
 	{
 		Vertex = 0,
-		Edge = 1,
 		Triangle = 2
 	}
 
@@ -106,8 +87,6 @@ namespace UnityEngine.Rendering
 	public enum ShadowCastingMode
 	{
 		Off = 0,
-		On = 1,
-		TwoSided = 2,
-		ShadowsOnly = 3
+		On = 1
 	}
 }

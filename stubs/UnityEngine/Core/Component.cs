@@ -40,17 +40,6 @@ namespace UnityEngine
 			}
 		}
 
-		public string tag
-		{
-			get { return _gameObject.tag; }
-			set { _gameObject.tag = value; }
-		}
-
-		public bool CompareTag(string tag)
-		{
-			return _gameObject.CompareTag(tag);
-		}
-
 		public T GetComponent<T>()
 		{
 			return _gameObject.GetComponent<T>();
@@ -59,16 +48,6 @@ namespace UnityEngine
 		public Component GetComponent(Type type)
 		{
 			return _gameObject.GetComponent(type);
-		}
-
-		public T[] GetComponents<T>()
-		{
-			return _gameObject.GetComponents<T>();
-		}
-
-		public T GetComponentInChildren<T>()
-		{
-			return _gameObject.GetComponentInChildren<T>(false);
 		}
 
 		public T GetComponentInChildren<T>(bool includeInactive)
@@ -94,16 +73,6 @@ namespace UnityEngine
 		public void SendMessage(string methodName)
 		{
 			_gameObject.SendMessage(methodName);
-		}
-
-		public void SendMessage(string methodName, object value)
-		{
-			_gameObject.SendMessage(methodName, value);
-		}
-
-		public void SendMessage(string methodName, object value, SendMessageOptions options)
-		{
-			_gameObject.SendMessage(methodName, value, options);
 		}
 
 		internal override void DestroyNow()

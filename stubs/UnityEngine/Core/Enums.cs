@@ -19,11 +19,7 @@ namespace UnityEngine
 		OSXPlayer = 1,
 		WindowsPlayer = 2,
 		WindowsEditor = 7,
-		IPhonePlayer = 8,
-		Android = 11,
 		LinuxPlayer = 13,
-		LinuxEditor = 16,
-		PS4 = 25,
 		XboxOne = 27,
 		Switch = 32
 	}

@@ -22,14 +22,6 @@ namespace UnityEngine
 		{
 		}
 
-		public GameObject(string name, params Type[] components) : this(name, true)
-		{
-			foreach (Type t in components)
-			{
-				AddComponent(t);
-			}
-		}
-
 		// Creates the object with its Transform; registered (and so findable and in a scene) only when asked.
 		internal GameObject(string name, bool register)
 		{
@@ -77,11 +69,6 @@ namespace UnityEngine
 		public bool CompareTag(string tag)
 		{
 			return _tag == tag;
-		}
-
-		public SceneManagement.Scene scene
-		{
-			get { return SceneManagement.SceneManager.SceneOf(transform.root.gameObject._sceneHandle); }
 		}
 
 		internal void SetSceneRecursive(int handle)
@@ -232,11 +219,6 @@ namespace UnityEngine
 					child.gameObject.CollectComponents(found, true, includeInactive);
 				}
 			}
-		}
-
-		public T GetComponentInChildren<T>()
-		{
-			return GetComponentInChildren<T>(false);
 		}
 
 		public T GetComponentInChildren<T>(bool includeInactive)

@@ -24,11 +24,6 @@ namespace UnityEngine
 			}
 		}
 
-		public static void print(object message)
-		{
-			Debug.Log(message);
-		}
-
 		public Coroutine StartCoroutine(IEnumerator routine)
 		{
 			if (routine == null)
@@ -72,11 +67,6 @@ namespace UnityEngine
 			{
 				Coroutines.Stop(routine);
 			}
-		}
-
-		public void StopCoroutine(IEnumerator routine)
-		{
-			Coroutines.StopWhere(this, c => c.Routine == routine);
 		}
 
 		public void StopCoroutine(string methodName)

@@ -174,19 +174,9 @@ namespace UnityEngine
 			return (T)Instantiate((Object)original, position, rotation);
 		}
 
-		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object
-		{
-			return (T)Instantiate((Object)original, position, rotation, parent);
-		}
-
 		public static Object Instantiate(Object original)
 		{
 			return Cloner.Clone(original, null, false, null, null);
-		}
-
-		public static Object Instantiate(Object original, Transform parent)
-		{
-			return Cloner.Clone(original, parent, false, null, null);
 		}
 
 		public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace)

@@ -46,12 +46,6 @@ namespace UnityEngine
 			set { _localRotation = ReferenceEquals(_parent, null) ? value : Quaternion.Inverse(_parent.rotation) * value; }
 		}
 
-		public Vector3 eulerAngles
-		{
-			get { return rotation.eulerAngles; }
-			set { rotation = Quaternion.Euler(value); }
-		}
-
 		public Vector3 localEulerAngles
 		{
 			get { return _localRotation.eulerAngles; }
@@ -93,12 +87,6 @@ namespace UnityEngine
 		public Matrix4x4 worldToLocalMatrix
 		{
 			get { return localToWorldMatrix.inverse; }
-		}
-
-		public void SetPositionAndRotation(Vector3 position, Quaternion rotation)
-		{
-			this.position = position;
-			this.rotation = rotation;
 		}
 
 		public Vector3 TransformPoint(Vector3 point)
@@ -206,11 +194,6 @@ namespace UnityEngine
 				}
 				return t;
 			}
-		}
-
-		public void SetParent(Transform parent)
-		{
-			SetParent(parent, true);
 		}
 
 		public void SetParent(Transform parent, bool worldPositionStays)

@@ -100,36 +100,6 @@ namespace UnityEngine
 		}
 	}
 
-	public sealed class WaitUntil : CustomYieldInstruction
-	{
-		private readonly Func<bool> _predicate;
-
-		public WaitUntil(Func<bool> predicate)
-		{
-			_predicate = predicate;
-		}
-
-		public override bool keepWaiting
-		{
-			get { return !_predicate(); }
-		}
-	}
-
-	public sealed class WaitWhile : CustomYieldInstruction
-	{
-		private readonly Func<bool> _predicate;
-
-		public WaitWhile(Func<bool> predicate)
-		{
-			_predicate = predicate;
-		}
-
-		public override bool keepWaiting
-		{
-			get { return _predicate(); }
-		}
-	}
-
 	public class AsyncOperation : YieldInstruction
 	{
 		public bool isDone { get; private set; }

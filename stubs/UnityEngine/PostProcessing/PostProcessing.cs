@@ -105,8 +105,7 @@ namespace UnityEngine.PostProcessing
 
 		public enum Method
 		{
-			Fxaa,
-			Taa
+			Fxaa
 		}
 
 		public enum FxaaPreset
@@ -114,8 +113,7 @@ namespace UnityEngine.PostProcessing
 			ExtremePerformance,
 			Performance,
 			Default,
-			Quality,
-			ExtremeQuality
+			Quality
 		}
 
 		[Serializable]

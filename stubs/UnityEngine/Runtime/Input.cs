@@ -29,21 +29,13 @@ namespace UnityEngine
 	public enum KeyCode
 	{
 		None = 0,
-		Return = 13,
-		Escape = 27,
-		Space = 32,
-		F1 = 282,
-		F2 = 283,
-		F3 = 284,
-		F4 = 285,
 		F5 = 286,
 		F6 = 287,
 		F7 = 288,
 		F8 = 289,
 		F9 = 290,
 		F10 = 291,
-		F11 = 292,
-		F12 = 293
+		F11 = 292
 	}
 
 	public struct Touch

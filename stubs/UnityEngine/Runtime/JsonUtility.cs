@@ -40,11 +40,6 @@ namespace UnityEngine
 			return json.ToString(prettyPrint ? Formatting.Indented : Formatting.None);
 		}
 
-		public static T FromJson<T>(string json)
-		{
-			return (T)FromJson(json, typeof(T));
-		}
-
 		public static object FromJson(string json, Type type)
 		{
 			if (typeof(Object).IsAssignableFrom(type))
