@@ -15,14 +15,6 @@ namespace UnityEngine
 		[SerializeField]
 		private float _outTangent;
 
-		public Keyframe(float time, float value, float inTangent, float outTangent)
-		{
-			_time = time;
-			_value = value;
-			_inTangent = inTangent;
-			_outTangent = outTangent;
-		}
-
 		public float time { get { return _time; } set { _time = value; } }
 		public float value { get { return _value; } set { _value = value; } }
 		public float inTangent { get { return _inTangent; } set { _inTangent = value; } }
@@ -38,17 +30,6 @@ namespace UnityEngine
 		public AnimationCurve()
 		{
 			_keys = new Keyframe[0];
-		}
-
-		// Kept sorted by time, as the real curve does.
-		public Keyframe[] keys
-		{
-			get { return (Keyframe[])_keys.Clone(); }
-			set
-			{
-				_keys = value == null ? new Keyframe[0] : (Keyframe[])value.Clone();
-				Array.Sort(_keys, (a, b) => a.time.CompareTo(b.time));
-			}
 		}
 
 		public float Evaluate(float time)

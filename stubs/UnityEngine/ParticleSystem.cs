@@ -156,8 +156,6 @@ namespace UnityEngine
 
 		public struct Burst
 		{
-
-			public float time { get; set; }
 			public short minCount { get; set; }
 			public short maxCount { get; set; }
 		}

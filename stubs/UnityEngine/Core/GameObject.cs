@@ -192,13 +192,6 @@ namespace UnityEngine
 			return null;
 		}
 
-		public T[] GetComponents<T>()
-		{
-			List<T> found = new List<T>();
-			CollectComponents(found, false, true);
-			return found.ToArray();
-		}
-
 		private void CollectComponents<T>(List<T> found, bool children, bool includeInactive)
 		{
 			if (!includeInactive && !activeInHierarchy)
@@ -259,11 +252,6 @@ namespace UnityEngine
 		public void SendMessage(string methodName)
 		{
 			SendMessage(methodName, null, SendMessageOptions.RequireReceiver);
-		}
-
-		public void SendMessage(string methodName, object value)
-		{
-			SendMessage(methodName, value, SendMessageOptions.RequireReceiver);
 		}
 
 		public void SendMessage(string methodName, SendMessageOptions options)

@@ -113,11 +113,6 @@ namespace UnityEngine.SceneManagement
 			return null;
 		}
 
-		internal static Scene SceneOf(int handle)
-		{
-			return new Scene(handle);
-		}
-
 		// The scene a new GameObject goes to: the one being built, else the active one (an empty "Untitled" scene if none is loaded).
 		internal static int CreationSceneHandle
 		{
