@@ -1,10 +1,9 @@
 // Stand-in for UnityEngine.Transform: local position, rotation and scale in a parent hierarchy.
-using System.Collections;
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public class Transform : Component, IEnumerable
+	public class Transform : Component
 	{
 		private Vector3 _localPosition = Vector3.zero;
 		private Quaternion _localRotation = Quaternion.identity;
@@ -244,11 +243,6 @@ namespace UnityEngine
 		public Transform GetChild(int index)
 		{
 			return Children[index];
-		}
-
-		public IEnumerator GetEnumerator()
-		{
-			return Children.ToArray().GetEnumerator();
 		}
 	}
 }

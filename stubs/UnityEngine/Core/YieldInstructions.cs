@@ -1,5 +1,4 @@
 // Stand-in for the engine's coroutine types: Coroutine, YieldInstruction and the Wait* instructions.
-using System;
 using System.Collections;
 using System.Collections.Generic;
 
