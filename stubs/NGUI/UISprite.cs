@@ -3,5 +3,4 @@ using UnityEngine;
 
 public class UISprite : UIBasicSprite
 {
-	[SerializeField] private string _spriteName;
 }

@@ -1,4 +1,4 @@
-// Stand-in for PlayMaker's action attributes (editor hints kept as data) and the enums they take.
+// Stand-in for PlayMaker's action attributes (editor hints, which nothing reads here) and the enums they take.
 using System;
 
 namespace HutongGames.PlayMaker
@@ -45,10 +45,7 @@ namespace HutongGames.PlayMaker
 	{
 		public ObjectTypeAttribute(Type objectType)
 		{
-			ObjectType = objectType;
 		}
-
-		public Type ObjectType { get; private set; }
 	}
 
 	[AttributeUsage(AttributeTargets.Field)]
@@ -56,10 +53,7 @@ namespace HutongGames.PlayMaker
 	{
 		public UIHintAttribute(UIHint hint)
 		{
-			Hint = hint;
 		}
-
-		public UIHint Hint { get; private set; }
 	}
 
 	[AttributeUsage(AttributeTargets.Class)]
@@ -67,10 +61,7 @@ namespace HutongGames.PlayMaker
 	{
 		public ActionCategoryAttribute(string category)
 		{
-			Category = category;
 		}
-
-		public string Category { get; private set; }
 	}
 
 	[AttributeUsage(AttributeTargets.Field)]
@@ -78,22 +69,7 @@ namespace HutongGames.PlayMaker
 	{
 		public ArrayEditorAttribute(VariableType variableType, string elementName = "", int fixedSize = 0, int minSize = 0, int maxSize = 65536)
 		{
-			VariableType = variableType;
-			ElementName = elementName;
-			FixedSize = fixedSize;
-			MinSize = minSize;
-			MaxSize = maxSize;
 		}
-
-		public VariableType VariableType { get; private set; }
-
-		public string ElementName { get; private set; }
-
-		public int FixedSize { get; private set; }
-
-		public int MinSize { get; private set; }
-
-		public int MaxSize { get; private set; }
 	}
 
 	[AttributeUsage(AttributeTargets.All)]
@@ -101,9 +77,6 @@ namespace HutongGames.PlayMaker
 	{
 		public TooltipAttribute(string text)
 		{
-			Text = text;
 		}
-
-		public string Text { get; private set; }
 	}
 }

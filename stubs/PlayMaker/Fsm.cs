@@ -22,8 +22,6 @@ namespace HutongGames.PlayMaker
 
 		public List<FsmTransition> Transitions = new List<FsmTransition>();
 
-		public Fsm Fsm { get; internal set; }
-
 		public FsmState AddTransition(FsmEvent fsmEvent, string toState)
 		{
 			Transitions.Add(new FsmTransition { FsmEvent = fsmEvent, ToState = toState });
@@ -181,7 +179,6 @@ namespace HutongGames.PlayMaker
 			Owner = owner;
 			for (int i = 0; i < States.Count; i++)
 			{
-				States[i].Fsm = this;
 				for (int j = 0; j < States[i].Actions.Count; j++)
 				{
 					States[i].Actions[j].Fsm = this;

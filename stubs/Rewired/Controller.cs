@@ -43,7 +43,6 @@ namespace Rewired
 			this.name = name;
 			this.hardwareIdentifier = hardwareIdentifier;
 			this.type = type;
-			isConnected = true;
 			lastActiveStamp = -1;
 		}
 
@@ -54,8 +53,6 @@ namespace Rewired
 		public string hardwareIdentifier { get; private set; }
 
 		public ControllerType type { get; private set; }
-
-		public bool isConnected { get; internal set; }
 
 		public abstract IList<ControllerElementIdentifier> ElementIdentifiers { get; }
 

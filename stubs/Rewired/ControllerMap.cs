@@ -8,20 +8,15 @@ namespace Rewired
 {
 	public class ControllerMap
 	{
-		private static int _nextId;
-
 		private readonly List<ActionElementMap> _elementMaps = new List<ActionElementMap>();
 
 		internal ControllerMap(ControllerType controllerType, int categoryId, int layoutId)
 		{
-			id = ++_nextId;
 			this.controllerType = controllerType;
 			this.categoryId = categoryId;
 			this.layoutId = layoutId;
 			enabled = true;
 		}
-
-		public int id { get; private set; }
 
 		public ControllerType controllerType { get; private set; }
 

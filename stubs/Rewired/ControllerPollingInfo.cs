@@ -74,14 +74,11 @@ namespace Rewired
 		{
 			this.controller = controller;
 			this.controllerMap = controllerMap;
-			this.actionElementMap = actionElementMap;
 		}
 
 		public Controller controller { get; private set; }
 
 		public ControllerMap controllerMap { get; private set; }
-
-		public ActionElementMap actionElementMap { get; private set; }
 
 		public ControllerType controllerType
 		{

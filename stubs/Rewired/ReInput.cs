@@ -218,7 +218,6 @@ namespace Rewired
 					player.controllers.RemoveController(joystick);
 				}
 				_joysticks.Remove(joystick);
-				joystick.isConnected = false;
 				joystick.ClearValues();
 				Raise(ControllerDisconnectedEvent, joystick);
 			}

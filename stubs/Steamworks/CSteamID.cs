@@ -13,7 +13,6 @@ namespace Steamworks
 		private const ulong UniversePublic = 1;
 		private const ulong TypeIndividual = 1;
 		private const ulong TypeChat = 8;
-		private const ulong InstanceDesktop = 1;
 		private const ulong InstanceLobbyFlag = 0x20000;
 
 		public ulong m_SteamID;

@@ -109,7 +109,7 @@ namespace Steamworks
 						SteamAPICall_t call = new SteamAPICall_t(message.ReadUInt64());
 						LobbyCreated_t created = new LobbyCreated_t();
 						created.m_eResult = (EResult)message.ReadInt32();
-						created.m_ulSteamIDLobby = message.ReadUInt64();
+						message.ReadUInt64();
 						CallbackDispatcher.Dispatch(created);
 						CallbackDispatcher.DispatchResult(call, created, false);
 						break;
@@ -132,7 +132,7 @@ namespace Steamworks
 						LobbyChatUpdate_t update = new LobbyChatUpdate_t();
 						update.m_ulSteamIDLobby = message.ReadUInt64();
 						update.m_ulSteamIDUserChanged = message.ReadUInt64();
-						update.m_ulSteamIDMakingChange = message.ReadUInt64();
+						message.ReadUInt64();
 						update.m_rgfChatMemberStateChange = (uint)message.ReadInt32();
 						CallbackDispatcher.Dispatch(update);
 						break;

@@ -4,7 +4,6 @@ namespace Steamworks
 	public struct LobbyCreated_t
 	{
 		public EResult m_eResult;
-		public ulong m_ulSteamIDLobby;
 	}
 
 	public struct LobbyEnter_t
@@ -17,7 +16,6 @@ namespace Steamworks
 	{
 		public ulong m_ulSteamIDLobby;
 		public ulong m_ulSteamIDUserChanged;
-		public ulong m_ulSteamIDMakingChange;
 		public uint m_rgfChatMemberStateChange;
 	}
 
@@ -88,7 +86,6 @@ namespace Steamworks
 
 	public struct LeaderboardScoresDownloaded_t
 	{
-		public SteamLeaderboard_t m_hSteamLeaderboard;
 		public SteamLeaderboardEntries_t m_hSteamLeaderboardEntries;
 		public int m_cEntryCount;
 	}

@@ -183,7 +183,6 @@ namespace Steamworks
 			}
 
 			LeaderboardScoresDownloaded_t result = new LeaderboardScoresDownloaded_t();
-			result.m_hSteamLeaderboard = leaderboard;
 			result.m_hSteamLeaderboardEntries = new SteamLeaderboardEntries_t(handle);
 			result.m_cEntryCount = indices.Count;
 			bool failure = board == null;

@@ -156,7 +156,6 @@ namespace UnityEngine
 		public string name { get; set; }
 		public float speed { get; set; }
 		public int layer { get; set; }
-		public float weight { get; set; }
 		public WrapMode wrapMode { get { return _wrapMode; } set { _wrapMode = value; } }
 		public float length { get { return clip != null ? clip.length : 0f; } }
 
@@ -213,7 +212,6 @@ namespace UnityEngine
 		internal void Start()
 		{
 			time = 0f;
-			weight = 1f;
 			enabled = true;
 		}
 

@@ -129,14 +129,12 @@ namespace UnityEngine
 	public struct AnimatorStateInfo
 	{
 		private readonly int _hash;
-		private readonly float _normalizedTime;
 		private readonly float _length;
 		private readonly float _speed;
 
 		public AnimatorStateInfo(int hash, float normalizedTime, float length, float speed)
 		{
 			_hash = hash;
-			_normalizedTime = normalizedTime;
 			_length = length;
 			_speed = speed;
 		}

@@ -58,8 +58,6 @@ namespace UnityEngine.Audio
 	{
 		private readonly Dictionary<string, float> _parameters = new Dictionary<string, float>();
 
-		public AudioMixerSnapshot currentSnapshot { get; internal set; }
-
 		public bool SetFloat(string name, float value)
 		{
 			_parameters[name] = value;
@@ -81,13 +79,9 @@ namespace UnityEngine.Audio
 	{
 		public AudioMixer audioMixer { get; set; }
 
-		// Makes this the mixer's snapshot at once (no blending over time).
+		// No sound is mixed here, so there is nothing to blend to.
 		public void TransitionTo(float timeToReach)
 		{
-			if (audioMixer != null)
-			{
-				audioMixer.currentSnapshot = this;
-			}
 		}
 	}
 }

@@ -125,7 +125,6 @@ namespace UnityEngine
 	public class Shader : Object
 	{
 		private static readonly Dictionary<string, int> Ids = new Dictionary<string, int>();
-		private static readonly Dictionary<string, Shader> Found = new Dictionary<string, Shader>();
 
 		public static int globalMaximumLOD { get; set; } = int.MaxValue;
 
@@ -146,11 +145,8 @@ namespace UnityEngine
 
 	public class ShaderVariantCollection : Object
 	{
-		public bool isWarmedUp { get; private set; }
-
 		public void WarmUp()
 		{
-			isWarmedUp = true;
 		}
 	}
 }

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.ParticleSystem: play state and module settings kept; no particles are simulated.
+// Stand-in for UnityEngine.ParticleSystem: module settings kept; no particles are simulated.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -27,7 +27,6 @@ namespace UnityEngine
 		public float startSpeed { get; set; } = 5f;
 		public float startSize { get; set; } = 1f;
 		public float gravityModifier { get; set; }
-		public bool isPlaying { get; private set; }
 
 		public ShapeModule shape { get { return new ShapeModule(this); } }
 		public EmissionModule emission { get { return new EmissionModule(this); } }
@@ -36,18 +35,10 @@ namespace UnityEngine
 
 		public void Play(bool withChildren = true)
 		{
-			foreach (ParticleSystem system in Systems(withChildren))
-			{
-				system.isPlaying = true;
-			}
 		}
 
 		public void Stop(bool withChildren = true, ParticleSystemStopBehavior stopBehavior = ParticleSystemStopBehavior.StopEmitting)
 		{
-			foreach (ParticleSystem system in Systems(withChildren))
-			{
-				system.isPlaying = false;
-			}
 		}
 
 		// No particles are alive here, so there is nothing to clear.

@@ -6,7 +6,6 @@ namespace UnityEngine
 	public static class Random
 	{
 		private static uint _x, _y, _z, _w;
-		private static int _seed;
 
 		static Random()
 		{
@@ -15,7 +14,6 @@ namespace UnityEngine
 
 		public static void InitState(int seed)
 		{
-			_seed = seed;
 			_x = (uint)seed;
 			_y = _x * 1812433253u + 1u;
 			_z = _y * 1812433253u + 1u;

@@ -26,11 +26,8 @@ namespace UnityEngine
 		{
 			base.width = width;
 			base.height = height;
-			format = textureFormat;
 			_pixels = new Color[width * height];
 		}
-
-		public TextureFormat format { get; private set; }
 
 		public Color GetPixel(int x, int y)
 		{
@@ -83,23 +80,15 @@ namespace UnityEngine
 		{
 			base.width = width;
 			base.height = height;
-			this.depth = depth;
-			this.format = format;
 		}
-
-		public int depth { get; set; }
-		public RenderTextureFormat format { get; set; }
-		public bool isCreated { get; private set; }
 
 		public bool Create()
 		{
-			isCreated = true;
 			return true;
 		}
 
 		public void Release()
 		{
-			isCreated = false;
 		}
 	}
 

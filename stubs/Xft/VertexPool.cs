@@ -36,16 +36,11 @@ namespace Xft
 		public bool UVChanged;
 
 		public bool IndiceChanged;
-
-		private readonly Mesh _mesh;
-		private readonly Material _material;
 		private int _vertexUsed;
 		private int _indexUsed;
 
 		public VertexPool(Mesh mesh, Material material)
 		{
-			_mesh = mesh;
-			_material = material;
 		}
 
 		/// <summary>

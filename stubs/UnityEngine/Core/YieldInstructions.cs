@@ -11,7 +11,6 @@ namespace UnityEngine
 	public sealed class Coroutine : YieldInstruction
 	{
 		internal readonly MonoBehaviour Owner;
-		internal readonly IEnumerator Routine;
 		internal readonly string MethodName;
 		internal readonly Stack<IEnumerator> Stack = new Stack<IEnumerator>();
 		internal object Waiting;
@@ -22,7 +21,6 @@ namespace UnityEngine
 		internal Coroutine(MonoBehaviour owner, IEnumerator routine, string methodName)
 		{
 			Owner = owner;
-			Routine = routine;
 			MethodName = methodName;
 			Stack.Push(routine);
 		}

@@ -1,17 +1,11 @@
-// Stand-in for UnityEngine.WWW: a web request that this engine does not make; it is done at once, with an error.
+// Stand-in for UnityEngine.WWW: a web request that this engine does not make; it is done at once.
 namespace UnityEngine
 {
 	public class WWW : CustomYieldInstruction
 	{
 		public WWW(string url)
 		{
-			this.url = url;
-			error = "No web requests in this engine stand-in: " + url;
 		}
-
-		public string url { get; private set; }
-
-		public string error { get; private set; }
 
 		public bool isDone
 		{
