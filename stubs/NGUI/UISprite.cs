@@ -1,6 +1,4 @@
-// Stand-in for NGUI's UISprite: a widget showing one sprite of an atlas, by name.
-using UnityEngine;
-
+// Stand-in for NGUI's UISprite: a widget showing one sprite of an atlas.
 public class UISprite : UIBasicSprite
 {
 }

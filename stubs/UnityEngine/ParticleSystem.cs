@@ -55,15 +55,6 @@ namespace UnityEngine
 		{
 		}
 
-		private IEnumerable<ParticleSystem> Systems(bool withChildren)
-		{
-			if (withChildren)
-			{
-				return GetComponentsInChildren<ParticleSystem>(true);
-			}
-			return new[] { this };
-		}
-
 		// Modules are views on their system: a copy writes through, as in the engine.
 		public struct ShapeModule
 		{
