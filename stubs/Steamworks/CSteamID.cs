@@ -13,7 +13,6 @@ namespace Steamworks
 		private const ulong UniversePublic = 1;
 		private const ulong TypeIndividual = 1;
 		private const ulong TypeChat = 8;
-		private const ulong InstanceDesktop = 1;
 		private const ulong InstanceLobbyFlag = 0x20000;
 
 		public ulong m_SteamID;
@@ -21,11 +20,6 @@ namespace Steamworks
 		public CSteamID(ulong steamId)
 		{
 			m_SteamID = steamId;
-		}
-
-		internal static CSteamID Individual(uint accountNumber)
-		{
-			return new CSteamID(UniversePublic << 56 | TypeIndividual << 52 | InstanceDesktop << 32 | accountNumber);
 		}
 
 		internal static CSteamID Lobby(uint accountNumber)

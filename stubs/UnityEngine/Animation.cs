@@ -17,21 +17,6 @@ namespace UnityEngine
 			get { return GetState(name); }
 		}
 
-		public bool isPlaying
-		{
-			get
-			{
-				foreach (AnimationState state in States)
-				{
-					if (state.playing)
-					{
-						return true;
-					}
-				}
-				return false;
-			}
-		}
-
 		public void AddClip(AnimationClip clip, string newName)
 		{
 			AnimationState state = States.Find(s => s.name == newName);
@@ -171,7 +156,6 @@ namespace UnityEngine
 		public string name { get; set; }
 		public float speed { get; set; }
 		public int layer { get; set; }
-		public float weight { get; set; }
 		public WrapMode wrapMode { get { return _wrapMode; } set { _wrapMode = value; } }
 		public float length { get { return clip != null ? clip.length : 0f; } }
 
@@ -228,7 +212,6 @@ namespace UnityEngine
 		internal void Start()
 		{
 			time = 0f;
-			weight = 1f;
 			enabled = true;
 		}
 

@@ -13,7 +13,6 @@ namespace UnityEngine
 
 		public RuntimeAnimatorController runtimeAnimatorController { get; set; }
 		public float speed { get; set; } = 1f;
-		public bool applyRootMotion { get; set; }
 
 		// No root motion is computed: the animated root never moves.
 		public Vector3 deltaPosition { get { return Vector3.zero; } }
@@ -35,7 +34,6 @@ namespace UnityEngine
 
 		public void SetFloat(string name, float value) { SetFloat(StringToHash(name), value); }
 		public void SetFloat(int id, float value) { _floats[id] = value; }
-		public float GetFloat(string name) { return GetFloat(StringToHash(name)); }
 
 		public float GetFloat(int id)
 		{
@@ -45,13 +43,6 @@ namespace UnityEngine
 
 		public void SetBool(string name, bool value) { SetBool(StringToHash(name), value); }
 		public void SetBool(int id, bool value) { _bools[id] = value; }
-		public bool GetBool(string name) { return GetBool(StringToHash(name)); }
-
-		public bool GetBool(int id)
-		{
-			bool value;
-			return _bools.TryGetValue(id, out value) && value;
-		}
 
 		public void SetTrigger(string name) { SetTrigger(StringToHash(name)); }
 		public void SetTrigger(int id) { _triggers[id] = true; }
@@ -138,20 +129,17 @@ namespace UnityEngine
 	public struct AnimatorStateInfo
 	{
 		private readonly int _hash;
-		private readonly float _normalizedTime;
 		private readonly float _length;
 		private readonly float _speed;
 
 		public AnimatorStateInfo(int hash, float normalizedTime, float length, float speed)
 		{
 			_hash = hash;
-			_normalizedTime = normalizedTime;
 			_length = length;
 			_speed = speed;
 		}
 
 		public int shortNameHash { get { return _hash; } }
-		public float normalizedTime { get { return _normalizedTime; } }
 		public float length { get { return _length; } }
 		public float speed { get { return _speed; } }
 	}

@@ -6,22 +6,14 @@ namespace UnityEngine
 	public static class Random
 	{
 		private static uint _x, _y, _z, _w;
-		private static int _seed;
 
 		static Random()
 		{
 			InitState(Environment.TickCount);
 		}
 
-		public static int seed
-		{
-			get { return _seed; }
-			set { InitState(value); }
-		}
-
 		public static void InitState(int seed)
 		{
-			_seed = seed;
 			_x = (uint)seed;
 			_y = _x * 1812433253u + 1u;
 			_z = _y * 1812433253u + 1u;

@@ -1,10 +1,9 @@
 // Stand-in for UnityEngine.Transform: local position, rotation and scale in a parent hierarchy.
-using System.Collections;
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public class Transform : Component, IEnumerable
+	public class Transform : Component
 	{
 		private Vector3 _localPosition = Vector3.zero;
 		private Quaternion _localRotation = Quaternion.identity;
@@ -44,12 +43,6 @@ namespace UnityEngine
 		{
 			get { return ReferenceEquals(_parent, null) ? _localRotation : _parent.rotation * _localRotation; }
 			set { _localRotation = ReferenceEquals(_parent, null) ? value : Quaternion.Inverse(_parent.rotation) * value; }
-		}
-
-		public Vector3 eulerAngles
-		{
-			get { return rotation.eulerAngles; }
-			set { rotation = Quaternion.Euler(value); }
 		}
 
 		public Vector3 localEulerAngles
@@ -93,12 +86,6 @@ namespace UnityEngine
 		public Matrix4x4 worldToLocalMatrix
 		{
 			get { return localToWorldMatrix.inverse; }
-		}
-
-		public void SetPositionAndRotation(Vector3 position, Quaternion rotation)
-		{
-			this.position = position;
-			this.rotation = rotation;
 		}
 
 		public Vector3 TransformPoint(Vector3 point)
@@ -208,11 +195,6 @@ namespace UnityEngine
 			}
 		}
 
-		public void SetParent(Transform parent)
-		{
-			SetParent(parent, true);
-		}
-
 		public void SetParent(Transform parent, bool worldPositionStays)
 		{
 			if (ReferenceEquals(parent, _parent))
@@ -261,11 +243,6 @@ namespace UnityEngine
 		public Transform GetChild(int index)
 		{
 			return Children[index];
-		}
-
-		public IEnumerator GetEnumerator()
-		{
-			return Children.ToArray().GetEnumerator();
 		}
 	}
 }
