@@ -63,7 +63,7 @@ public class CoinCollectorGameMode : TimedGameMode
             for (int k = cells.Length, i = 0; i < k; i++)
             {
                 if (cells[i].position.y > 0 
-                    && cells[i].celType == NavCellType.Air
+                    && cells[i].celType == NavCellType.Blocked
                     && cells[i].position.x >= LevelSetup.Instance.horizontalBounds.x + _gameModeHolder.CameraBoundsOffsetX && cells[i].position.x <= LevelSetup.Instance.horizontalBounds.y - _gameModeHolder.CameraBoundsOffsetX
                     && cells[i].position.y >= LevelSetup.Instance.verticalBounds.x + _gameModeHolder.CameraBoundsOffsetY && cells[i].position.y <= LevelSetup.Instance.verticalBounds.y - _gameModeHolder.CameraBoundsOffsetY )
                 {
@@ -72,11 +72,11 @@ public class CoinCollectorGameMode : TimedGameMode
                     if (i >= width)
                     {
                         var cellUnder = cells[i - width];
-                        if (cellUnder.celType == NavCellType.Ground && cellUnder.celType != NavCellType.TrueOneWay && cellUnder.celType != NavCellType.OneWay && cellUnder.celType != NavCellType.Air)
+                        if (cellUnder.celType == NavCellType.Ground && cellUnder.celType != NavCellType.TrueOneWay && cellUnder.celType != NavCellType.OneWay && cellUnder.celType != NavCellType.Blocked)
                         {
                             _airSpawnpoints.Addpoint(cells[i].position);
                         }
-                        else if (cellUnder.celType == NavCellType.Air)
+                        else if (cellUnder.celType == NavCellType.Blocked)
                         {
                             _airSpawnpoints.Addpoint(cells[i].position);
                         }

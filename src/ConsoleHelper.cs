@@ -119,9 +119,9 @@ public class ConsoleHelper : Singleton<ConsoleHelper>
         }
 
         // These comparisons depend on SessionState members being declared in connection order.
-        if (Brawlout.Multiplayer.MultiplayerSession.Instance.State > Brawlout.Multiplayer.SessionState.Initializing)
+        if (Brawlout.Multiplayer.MultiplayerSession.Instance.State > Brawlout.Multiplayer.SessionState.Connecting)
         {
-            if (Brawlout.Multiplayer.MultiplayerSession.Instance.State > Brawlout.Multiplayer.SessionState.Initialized)
+            if (Brawlout.Multiplayer.MultiplayerSession.Instance.State > Brawlout.Multiplayer.SessionState.Connected)
             {
                 Brawlout.Multiplayer.MultiplayerSession.Instance.Reinitialize(Brawlout.Multiplayer.SessionLeftReason.NoReason, string.Empty, true);
             }

@@ -461,7 +461,7 @@ public class Matchmaking : Singleton<Matchmaking> {
     private void Multiplayer_OnGameStateChangedAfterStart(MultiplayerGameState oldState, MultiplayerGameState newState) {
         // One-shot handler: it unsubscribes on the first state change it receives.
         NORDEVEXMultiplayer.Instance.OnGameStateChanged -= Multiplayer_OnGameStateChangedAfterStart;
-        if (newState == MultiplayerGameState.Disconnected && oldState == MultiplayerGameState.Connecting) {
+        if (newState == MultiplayerGameState.NotConnected && oldState == MultiplayerGameState.Connecting) {
             BaseMenuController<MainMenuController>.Instance.CloseAllDialogs();
             BaseMenuController<MainMenuController>.Instance.ShowMessageDialog("Connection failed!", true);
         }

@@ -717,7 +717,7 @@ public class NORDEVEXMultiplayer : Singleton<NORDEVEXMultiplayer>
 					PlayerSetup playerSetup = MenuSelections.Instance.GetPlayerSetup(i);
 					ClientLobbyState playerState = serverLobbyState.players[i];
 
-					if (playerState.status != PlayerLobbyStatus.Waiting)
+					if (playerState.status != PlayerLobbyStatus.Nothing)
 					{
 						if (i != playerIndex) // Don't touch our player setup - it has been already initialized this frame
 						{
@@ -733,15 +733,15 @@ public class NORDEVEXMultiplayer : Singleton<NORDEVEXMultiplayer>
 
 					if (playerState.status != playerSetup.LobbyStatus)
 					{
-						if (playerState.status == PlayerLobbyStatus.Waiting)
+						if (playerState.status == PlayerLobbyStatus.Nothing)
 						{
 							playerSetup.Reset();
 						}
 						else
 						{
 							if (i != playerIndex &&
-								playerSetup.LobbyStatus == PlayerLobbyStatus.Waiting &&
-								playerState.status != PlayerLobbyStatus.Waiting)
+								playerSetup.LobbyStatus == PlayerLobbyStatus.Nothing &&
+								playerState.status != PlayerLobbyStatus.Nothing)
 							{
 								PlayerEquippedItems peI = new PlayerEquippedItems
 								{
@@ -1099,7 +1099,7 @@ public class NORDEVEXMultiplayer : Singleton<NORDEVEXMultiplayer>
 
 	public void StartGameplay()
 	{
-		if (gameState == MultiplayerGameState.Disconnected)
+		if (gameState == MultiplayerGameState.Nothing)
 		{
 			EntryPoint.Instance.LoadMainMenu(false, GetMessageByStopReason(stopReason));
 			return;
@@ -1215,13 +1215,13 @@ public class NORDEVEXMultiplayer : Singleton<NORDEVEXMultiplayer>
 				}
 			}
 
-			if (playersLoaded || gameState == MultiplayerGameState.Disconnected)
+			if (playersLoaded || gameState == MultiplayerGameState.Nothing)
 			{
 				if (!waitForServer)
 				{
 					StartPlayingMessage startPlaying = new StartPlayingMessage { delaySeconds = 0, matchId = matchId };
 					StartPlaying(startPlaying);
-					if (gameState != MultiplayerGameState.Disconnected)
+					if (gameState != MultiplayerGameState.Nothing)
 					{
 						for (int i = 0; i < connectionCount; i++)
 						{
@@ -1242,7 +1242,7 @@ public class NORDEVEXMultiplayer : Singleton<NORDEVEXMultiplayer>
 	{
 		while (true)
 		{
-			if (gameState == MultiplayerGameState.Disconnected)
+			if (gameState == MultiplayerGameState.Nothing)
 			{
 				StartPlayingMessage startPlaying = new StartPlayingMessage
 				{

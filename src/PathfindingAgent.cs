@@ -945,7 +945,7 @@ public class PathfindingAgent : MonoBehaviour
 			if (checkerCell != null)
 			{
 				if (grid.IsGround (checkerCell.posX, checkerCell.posY - 1) && 
-				    checkerCell.celType == NavCellType.Air)
+				    checkerCell.celType == NavCellType.Normal)
                 {
 					groundLeftEdge = checkerCell;
 				}
@@ -963,7 +963,7 @@ public class PathfindingAgent : MonoBehaviour
 			if (checkerCell != null)
 			{
 				if (grid.IsGround (checkerCell.posX, checkerCell.posY - 1) && 
-				    checkerCell.celType == NavCellType.Air)
+				    checkerCell.celType == NavCellType.Normal)
                 {
 					groundRightEdge = checkerCell;
 				}
@@ -1123,10 +1123,10 @@ public class PathfindingAgent : MonoBehaviour
         NavCell bellowCell = LevelSetup.Instance.pathfinding.grid.GetNeighbour(path[currentCellIndex].navCell, NavDir.Down);
 		
 		// y is reached once passed in the direction of travel. Being within half a cell also
-		// counts, but only when the cell below is Air.
+		// counts, but only when the cell below is Normal.
 		return (previousCell.y <= currentCell.y && pathPosition.y >= currentCell.y ||
 				previousCell.y >= currentCell.y && pathPosition.y <= currentCell.y) || 
-			(bellowCell != null && bellowCell.celType == NavCellType.Air &&
+			(bellowCell != null && bellowCell.celType == NavCellType.Normal &&
             Mathf.Abs(currentCell.y - pathPosition.y) < LevelSetup.Instance.pathfinding.grid.cellSize/2);
 
 		

@@ -623,7 +623,7 @@ public class UIWinScreenManager : BaseMenuView
 
     private void Multiplayer_OnGameStateChanged(MultiplayerGameState oldState, MultiplayerGameState newState)
     {
-        if (newState == MultiplayerGameState.Disconnected)
+        if (newState == MultiplayerGameState.None)
         {
             DisableRematch();
         }

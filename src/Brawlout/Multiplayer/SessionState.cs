@@ -13,6 +13,9 @@ namespace Brawlout.Multiplayer
 		CreatingSession,
 		JoiningSession,
 		SessionJoined,
-		LeavingSession
+		LeavingSession,
+		// The console code's names for the first two steps.
+		Connecting = Initializing,
+		Connected = Initialized
 	}
 }
