@@ -167,7 +167,7 @@ public class ControllerMappingTests
 			// The remap button on the primary keyboard layout: ButtonA on K.
 			primary.ReplaceOrCreateElementMap(new ElementAssignment(ControllerType.Keyboard, ControllerElementType.Button, 107, AxisRange.Positive, KeyCode.None, ModifierKeyFlags.None, InputData.ButtonA, Pole.Positive, false)
 			{
-				elementMapId = primary.AllMaps.First().id
+				elementMapId = primary.AllMaps.First(m => m.actionId == InputData.ButtonA).id
 			});
 			mapper.SaveKeyboardMap(true, "CharacterController", primary);
 			mapper.LoadSaveKeyboardLayoutForSystemPlayer();
@@ -179,6 +179,42 @@ public class ControllerMappingTests
 			mapper.ClearSaveKeyboardMaps();
 			mapper.LoadSaveKeyboardLayoutForSystemPlayer();
 			Assert.Equal(97, InputData.ElementFor(system.controllers.maps.GetMap(ControllerType.Keyboard, 0, "CharacterController", "Player1"), InputData.ButtonA));
+		}
+	}
+
+	[Fact]
+	public void APadPulledOutMidMatchGoesBackToItsPlayerWhenPluggedInAgain()
+	{
+		using (SaveWorld world = new SaveWorld(true))
+		{
+			JoystickMapper mapper = world.Make<JoystickMapper>("JoystickMapper");
+			PlayerSetup main = world.LoadMainPlayer();
+			mapper.Initialize();
+			mapper.AssignKeyboardToPlayer(main.RewiredPlayer, true);
+
+			// Character select: Confirm on a new pad takes the first free player, the one after
+			// the keyboard's.
+			Joystick pad = ReInput.controllers.ConnectJoystick("Pad", "pad-model-1");
+			pad.SetElementValue(6, 1f);
+			EngineLoop.Step();
+			Assert.Equal(1, mapper.PoolForNewControllerCharacterSelect());
+			pad.SetElementValue(6, 0f);
+			PlayerSetup second = world.Menus.GetPlayerSetup(1);
+			Assert.Contains(pad, second.RewiredPlayer.controllers.Joysticks);
+			Assert.NotNull(second.RewiredPlayer.controllers.maps.GetMap(ControllerType.Joystick, pad.id, "CharacterController", "Default"));
+			second.LobbyStatus = PlayerLobbyStatus.CharacterSelectReady;
+
+			ReInput.controllers.DisconnectJoystick(pad);
+			Assert.Equal(0, second.RewiredPlayer.controllers.joystickCount);
+			Joystick again = ReInput.controllers.ConnectJoystick("Pad", "pad-model-1");
+			Assert.Contains(again, second.RewiredPlayer.controllers.Joysticks);
+			Assert.Contains(again, ReInput.players.SystemPlayer.controllers.Joysticks);
+
+			// That player has its pad back: a further pad is the menus' only.
+			Joystick another = ReInput.controllers.ConnectJoystick("Pad", "pad-model-1");
+			Assert.Equal(1, second.RewiredPlayer.controllers.joystickCount);
+			Assert.Equal(0, world.Menus.GetPlayerSetup(2).RewiredPlayer.controllers.joystickCount);
+			Assert.Contains(another, ReInput.players.SystemPlayer.controllers.Joysticks);
 		}
 	}
 }

@@ -53,12 +53,15 @@ internal sealed class SaveWorld : IDisposable
 			InputData.Fill(manager);
 			_made.Add(go);
 			go.SetActive(true);
+			// Ours runs, not one left by another test.
+			Assert.Equal(5, Rewired.ReInput.mapping.Actions.Count);
 		}
 	}
 
 	public static string PrefsFile
 	{
-		get { return Path.Combine(Application.persistentDataPath, "FilePrefs"); }
+		// The game's own name for it (a Steam user's is their id).
+		get { return Path.Combine(Application.persistentDataPath, new FilePrefs().GetFileName(0)); }
 	}
 
 	public PlayerSetup Main
@@ -138,6 +141,18 @@ internal sealed class SaveWorld : IDisposable
 			UnityEngine.Object.DestroyImmediate(_made[i]);
 		}
 		UnityEngine.Object.DestroyImmediate(Debug);
+		// A destroyed singleton answers null until a new one wakes; the next test starts as the
+		// program does, with none made yet.
+		Forget<StorageHelper>();
+		Forget<MenuSelections>();
+		Forget<JoystickMapper>();
+		Forget<AudioManager>();
+		Forget<OnlineHelper>();
+	}
+
+	private static void Forget<T>() where T : MonoBehaviour
+	{
+		typeof(Singleton<T>).GetField("_isDestroying", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
 	}
 
 	private static void RemoveAll<T>() where T : Component
