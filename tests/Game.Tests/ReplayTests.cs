@@ -111,9 +111,12 @@ public class ReplayTests
 				replay.AfterAllInputsAddedForCurrentFrame();
 			}
 			replay.SetPlayerDataChange(new MatchReplayPlayerDataChange { frame = 12, playerIndex = 2, characterChanged = true, characterId = "frog", colorIndex = 3 });
-			replay.FinishRound();
+			// As FinishEndGame ends a match: saved on the storage thread.
 			replay.OnGameplayFinished();
-			Assert.Null(replay.Save(true));
+			replay.FinishRound();
+			Assert.Null(replay.Save());
+			replay.Dispose();
+			match.World.WaitForWrites();
 
 			string file = Assert.Single(match.SavedReplays);
 			Assert.StartsWith("1_1_0 ", Path.GetFileName(file));
