@@ -1,5 +1,4 @@
 // Stand-in for the engine's coroutine types: Coroutine, YieldInstruction and the Wait* instructions.
-using System;
 using System.Collections;
 using System.Collections.Generic;
 
@@ -97,36 +96,6 @@ namespace UnityEngine
 		public override void Reset()
 		{
 			_waitUntil = -1f;
-		}
-	}
-
-	public sealed class WaitUntil : CustomYieldInstruction
-	{
-		private readonly Func<bool> _predicate;
-
-		public WaitUntil(Func<bool> predicate)
-		{
-			_predicate = predicate;
-		}
-
-		public override bool keepWaiting
-		{
-			get { return !_predicate(); }
-		}
-	}
-
-	public sealed class WaitWhile : CustomYieldInstruction
-	{
-		private readonly Func<bool> _predicate;
-
-		public WaitWhile(Func<bool> predicate)
-		{
-			_predicate = predicate;
-		}
-
-		public override bool keepWaiting
-		{
-			get { return _predicate(); }
 		}
 	}
 
