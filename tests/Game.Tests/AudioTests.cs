@@ -57,16 +57,16 @@ public class AudioTests
 			settings.musicVolume = 10f;
 			settings.MarkedChanged(true);
 
-			audio.gameObject.SendMessage("OnApplicationFocus", false);
+			audio.gameObject.SendMessage("OnApplicationFocus", false, SendMessageOptions.RequireReceiver);
 			Assert.Equal(-80f, Mixer(audio, "MusicVolume"));
 			Assert.Equal(-80f, Mixer(audio, "EnvFXVolume"));
 			Assert.Equal(0f, Mixer(audio, "MasterVolume"));
-			audio.gameObject.SendMessage("OnApplicationFocus", true);
+			audio.gameObject.SendMessage("OnApplicationFocus", true, SendMessageOptions.RequireReceiver);
 			Assert.Equal(-20f, Mixer(audio, "MusicVolume"), 3);
 			Assert.Equal(0f, Mixer(audio, "EnvFXVolume"));
 
 			settings.playMusicInBackground = true;
-			audio.gameObject.SendMessage("OnApplicationFocus", false);
+			audio.gameObject.SendMessage("OnApplicationFocus", false, SendMessageOptions.RequireReceiver);
 			Assert.Equal(-20f, Mixer(audio, "MusicVolume"), 3);
 		}
 	}

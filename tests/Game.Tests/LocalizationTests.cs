@@ -61,7 +61,7 @@ public class LocalizationTests
 				GameObject german = new GameObject("German");
 				foreach (GameObject go in new[] { localize.defaultActiveGO, japanese, german })
 				{
-					go.transform.SetParent(page.transform);
+					go.transform.SetParent(page.transform, false);
 				}
 				localize.activeGameObjectPerLanguage = new List<LocalizeEnableGameObject.LanguagePair>
 				{
