@@ -281,12 +281,19 @@ public class TabViewSettingsVideo : TabViewApplyChanges
     }
 
     /// <summary>
-    /// After this the tab edits the old copy itself, which is now the object on which ApplySettings
-    /// runs.
+    /// The values copied on Show go back into the live settings, which GameSettings shares and
+    /// saves, and a fresh copy is taken.
     /// </summary>
     public override void RevertChanges()
     {
-        graphicsSettings = oldGraphicsSettings;
+        foreach (System.Reflection.FieldInfo field in typeof(GraphicsSettings).GetFields(System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Instance))
+        {
+            if (!field.IsDefined(typeof(SkipAttribute), false))
+            {
+                field.SetValue(graphicsSettings, field.GetValue(oldGraphicsSettings));
+            }
+        }
+        MakeCurrentSettingsActual();
 
         UpdateDisplayValues();
         ApplyChanges();

@@ -310,4 +310,56 @@ public class SettingsTests
 			Assert.Equal(GraphicsSettings.AntialiasingQuality._8x, graphics.advancedGraphicsSettings.antialiasingQuality);
 		}
 	}
+
+	[Fact]
+	public void AVideoChangeRevertedInTheTabIsNotSavedLater()
+	{
+		using (SaveWorld world = new SaveWorld())
+		{
+			PlayerSetup main = world.LoadMainPlayer();
+			world.WaitForWrites();
+			GameObject root = new GameObject("Video tab");
+			try
+			{
+				// The tab as the settings scene holds it: a toggle per option, a slider for the cap.
+				TabViewSettingsVideo tab = root.AddComponent<TabViewSettingsVideo>();
+				foreach (FieldInfo field in typeof(TabViewSettingsVideo).GetFields())
+				{
+					GameObject child = new GameObject(field.Name);
+					child.transform.SetParent(root.transform, false);
+					if (field.FieldType == typeof(UIOptionsButton))
+					{
+						UIOptionsButton toggle = child.AddComponent<UIOptionsButton>();
+						toggle.options = new List<string> { "Off", "On" };
+						field.SetValue(tab, toggle);
+					}
+					else if (field.FieldType == typeof(UISelectableSlider))
+					{
+						child.AddComponent<UISlider>();
+						field.SetValue(tab, child.AddComponent<UISelectableSlider>());
+					}
+				}
+				tab.Init(null);
+				tab.Show();
+
+				// Shadows changed, applied, then reverted (the countdown ran out).
+				GraphicsSettings.ShadowQuality saved = GameSettings.CurrentSettings.GraphicsSettings.advancedGraphicsSettings.shadowQuality;
+				tab.toggleShadowQuality.SetCurrentOption(saved == GraphicsSettings.ShadowQuality.Low ? 3 : 0);
+				Assert.True(tab.NeedsApplyChanged());
+				tab.ApplyChanges();
+				tab.RevertChanges();
+				Assert.Equal(saved, GameSettings.CurrentSettings.GraphicsSettings.advancedGraphicsSettings.shadowQuality);
+
+				// A later change is kept, and the tab saves it.
+				tab.toggleDisplayFramerate.SetCurrentOption(1);
+				tab.SaveChanges();
+				Assert.Equal(1, main.Prefs.GetInt("SETTINGS_GRAPHICS_displayFramerate", 0));
+				Assert.Equal((int)saved, main.Prefs.GetInt("SETTINGS_GRAPHICS_advancedGraphicsSettings_shadowQuality", -1));
+			}
+			finally
+			{
+				UnityEngine.Object.DestroyImmediate(root);
+			}
+		}
+	}
 }
