@@ -18,12 +18,15 @@ internal sealed class SaveWorld : IDisposable
 	public readonly MenuSelections Menus;
 	public readonly DebugInfo Debug;
 	private readonly List<GameObject> _made = new List<GameObject>();
+	private static bool _dataPathSet;
 
 	public SaveWorld(bool withInput = false, bool keepPrefs = false)
 	{
-		if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("GAME_DATA_PATH")))
+		// A folder of the test run's own, whatever the setting says outside (the engine reads it once).
+		if (!_dataPathSet)
 		{
 			Environment.SetEnvironmentVariable("GAME_DATA_PATH", Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N")));
+			_dataPathSet = true;
 		}
 		if (!keepPrefs)
 		{
