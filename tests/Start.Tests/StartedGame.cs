@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
 using System.Threading;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -15,9 +17,20 @@ public static class StartedGame
 		if (EntryPoint.Instance == null)
 		{
 			Environment.SetEnvironmentVariable("GAME_DATA_PATH", Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N")));
+			// A Steam broker of this run's own, so that no other process on the machine takes part.
+			Environment.SetEnvironmentVariable("STEAM_BROKER_PORT", FreePort().ToString());
 			Program.Boot();
 		}
 		RunUntil(() => SceneManager.sceneCount == 1 && SceneManager.GetSceneAt(0).name == "MainMenu" && MenuSelections.Instance.MainPlayerSetup != null);
+	}
+
+	public static int FreePort()
+	{
+		TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+		listener.Start();
+		int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+		listener.Stop();
+		return port;
 	}
 
 	/// <summary>Frames with a little real time in each, for the game's storage and network threads.</summary>

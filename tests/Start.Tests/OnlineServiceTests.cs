@@ -1,7 +1,4 @@
 using System;
-using System.IO;
-using System.Net;
-using System.Net.Sockets;
 using Backend;
 using BeldeTec.Core;
 using UnityEngine;
@@ -12,7 +9,7 @@ public class OnlineServiceTests
 	[Fact]
 	public void ARefusedTicketTakesTheErrorPathThenSignInLoadsAndUploadsProgress()
 	{
-		int port = FreePort();
+		int port = StartedGame.FreePort();
 		Environment.SetEnvironmentVariable("GAME_SERVICE_URL", "ws://127.0.0.1:" + port + "/");
 		StartedGame.EnsureStarted();
 		PlayerSetup mainPlayer = MenuSelections.Instance.MainPlayerSetup;
@@ -49,14 +46,5 @@ public class OnlineServiceTests
 			StartedGame.RunUntil(() => !OnlineHelper.Instance.NeedToRefreshPlayerProgress);
 			Assert.Equal(couchPlays, MenuSelections.Instance.MainPlayerProgress.LocalStats.CouchPlayCount);
 		}
-	}
-
-	private static int FreePort()
-	{
-		TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
-		listener.Start();
-		int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-		listener.Stop();
-		return port;
 	}
 }

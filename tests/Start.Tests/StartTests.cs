@@ -41,7 +41,6 @@ public class StartTests
 
 		// The first run's prefs are saved by the storage thread.
 		string prefsFile = Path.Combine(Application.persistentDataPath, MenuSelections.Instance.MainPrefs.GetFileName(0));
-		StartedGame.RunUntil(() => File.Exists(prefsFile));
-		Assert.True(new FileInfo(prefsFile).Length > 0);
+		StartedGame.RunUntil(() => File.Exists(prefsFile) && new FileInfo(prefsFile).Length > 0);
 	}
 }
