@@ -194,9 +194,7 @@ public partial class SinglePlayerManager : Singleton<SinglePlayerManager>
         _currentDifficulty++;
         if (_currentDifficulty <= _config.MaxDifficultyLevel)
         {
-            // The field is raised a second time here, so each call advances difficulty by two when
-            // below the max.
-            ProgressionData.SinglePlayerDifficultyLevel = _currentDifficulty+=1;
+            ProgressionData.SinglePlayerDifficultyLevel = _currentDifficulty;
         }else
         {
             SinglePlayerCompleted();
