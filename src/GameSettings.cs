@@ -766,12 +766,13 @@ public class GameModeSettings : SaveSettings {
 
 	/// <summary>
 	/// The menu's mode buttons as GameMode values: free-for-all is stock and time, blast is KOs
-	/// against the clock, soul crystal is stock only; the party button picks party modes.
+	/// against the clock, soul crystal is stock only; the party button picks party modes. Skipped
+	/// by the save walk, which cannot load into a constant.
 	/// </summary>
-	public const int GAME_MODE_FFA = (int)GameMode.TimedStock;
-	public const int GAME_MODE_FFA_BLAST = (int)GameMode.Timed;
-	public const int GAME_MODE_SOULCRYSTAL = (int)GameMode.Stock;
-	public const int GAME_MODE_TANK_WAR = (int)GameMode.Party;
+	[Skip] public const int GAME_MODE_FFA = (int)GameMode.TimedStock;
+	[Skip] public const int GAME_MODE_FFA_BLAST = (int)GameMode.Timed;
+	[Skip] public const int GAME_MODE_SOULCRYSTAL = (int)GameMode.Stock;
+	[Skip] public const int GAME_MODE_TANK_WAR = (int)GameMode.Party;
 
 	[DefaultValue(Value = false)]
 	public bool isCompetitive = false;

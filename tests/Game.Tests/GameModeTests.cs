@@ -84,14 +84,23 @@ sealed class MatchWorld : IDisposable
 	/// </summary>
 	public Pathfinding Level(NavGrid grid)
 	{
-		GameObject entry = Make("EntryPoint");
-		entry.AddComponent<EntryPoint>().enabled = false;
+		Entry();
 		GameObject level = Make("Level");
 		Pathfinding pathfinding = level.AddComponent<Pathfinding>();
 		pathfinding.grid = grid;
 		level.AddComponent<LevelSetup>().pathfinding = pathfinding;
 		pathfinding.Initialize();
 		return pathfinding;
+	}
+
+	/// <summary>
+	/// The boot scene's entry point, kept from starting its scene loads.
+	/// </summary>
+	public EntryPoint Entry()
+	{
+		EntryPoint entry = Make("EntryPoint").AddComponent<EntryPoint>();
+		entry.enabled = false;
+		return entry;
 	}
 
 	/// <summary>
