@@ -45,7 +45,7 @@ public class DistanceDefinitions
 
     public float close = 2.5f;
 
-    public float mid = 2.0f;
+    public float mid = 5.0f;
     
     public float far = 7.5f;
     

@@ -89,7 +89,8 @@ sealed class MatchWorld : IDisposable
 		Pathfinding pathfinding = level.AddComponent<Pathfinding>();
 		pathfinding.grid = grid;
 		level.AddComponent<LevelSetup>().pathfinding = pathfinding;
-		pathfinding.Initialize();
+		// The level's first frame starts its pathfinding.
+		EngineLoop.Step();
 		return pathfinding;
 	}
 
