@@ -61,6 +61,10 @@ sealed class MatchWorld : IDisposable
 	/// </summary>
 	public T Single<T>() where T : Singleton<T>
 	{
+		foreach (T left in UnityEngine.Object.FindObjectsOfType<T>())
+		{
+			UnityEngine.Object.DestroyImmediate(left.gameObject);
+		}
 		T single = Make(typeof(T).Name).AddComponent<T>();
 		Assert.Same(single, Singleton<T>.Instance);
 		return single;
