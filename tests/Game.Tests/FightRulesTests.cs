@@ -154,13 +154,7 @@ public class RageRulesTests : IDisposable
 		_rage.damageTakenMultiplier = 1.5f;
 		_rage.staleMoveRageIntakeMultiplier = 0.5f;
 		_rage.rageLength = 10f;
-		// The boot scene's input: Rewired's manager and the game's input references.
-		_world.Entry();
-		if (!Rewired.ReInput.isReady)
-		{
-			_world.Make("Rewired").AddComponent<Rewired.InputManager>();
-		}
-		_world.Make("Input").AddComponent<RewiredInputManager>();
+		_world.Input();
 		_fighter = _world.Make("Controller").AddComponent<PlayerController>();
 		_fighter.Initialize(new Player { index = PlayerIndex.Player1 });
 	}

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using Xunit;
@@ -109,6 +110,20 @@ sealed class MatchWorld : IDisposable
 	}
 
 	/// <summary>
+	/// The boot scene's input, which controllers read their input references from: Rewired's
+	/// manager (unless one already runs) and the game's input references.
+	/// </summary>
+	public void Input()
+	{
+		Entry();
+		if (!Rewired.ReInput.isReady)
+		{
+			Make("Rewired").AddComponent<Rewired.InputManager>();
+		}
+		Make("Input").AddComponent<RewiredInputManager>();
+	}
+
+	/// <summary>
 	/// The Gameplay scene's controller with its camera, kept from running frames of its own.
 	/// </summary>
 	public GameplayController Gameplay()
@@ -180,6 +195,32 @@ public class GameModeHandlerTests : IDisposable
 		Assert.IsType<TimedGameMode>(_handler.GetGameMode(GameMode.Timed));
 		Assert.IsType<TimedStockGameMode>(_handler.GetGameMode(GameMode.TimedStock));
 		Assert.IsType<PracticeGameMode>(_handler.GetGameMode(GameMode.Practice));
+	}
+
+	[Fact]
+	public void AtTheEndEqualScoresShareAPlaceAndTheNextPlaceFollowsOn()
+	{
+		_world.Input();
+		BaseGameMode mode = Initialize(GameMode.Stock);
+		_world.Menu.Teams = false;
+
+		int[] scores = { 5, 2, 5 };
+		List<BrawlerCharacterController> fighters = new List<BrawlerCharacterController>();
+		for (int i = 0; i < scores.Length; i++)
+		{
+			BrawlerCharacterController bcc = _world.Make("Player" + i).AddComponent<PlayerController>();
+			bcc.Initialize(_handler.GetPlayer(i));
+			mode.AddController(bcc);
+			bcc.statistics.playerStats.gameScore = scores[i];
+			fighters.Add(bcc);
+		}
+
+		// As GameModeHandler.EndGame does before the results show.
+		mode.CalculateTeamScores();
+		mode.CalculatePlacements(false);
+
+		Assert.Equal(new[] { 50, 20, 50 }, fighters.Select(f => f.statistics.playerStats.teamScore));
+		Assert.Equal(new byte[] { 1, 2, 1 }, fighters.Select(f => f.statistics.playerStats.placement));
 	}
 
 	[Fact]
