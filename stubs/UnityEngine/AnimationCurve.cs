@@ -15,19 +15,6 @@ namespace UnityEngine
 		[SerializeField]
 		private float _outTangent;
 
-		public Keyframe(float time, float value)
-			: this(time, value, 0f, 0f)
-		{
-		}
-
-		public Keyframe(float time, float value, float inTangent, float outTangent)
-		{
-			_time = time;
-			_value = value;
-			_inTangent = inTangent;
-			_outTangent = outTangent;
-		}
-
 		public float time { get { return _time; } set { _time = value; } }
 		public float value { get { return _value; } set { _value = value; } }
 		public float inTangent { get { return _inTangent; } set { _inTangent = value; } }
@@ -40,30 +27,10 @@ namespace UnityEngine
 		[SerializeField]
 		private Keyframe[] _keys;
 
-		public AnimationCurve(params Keyframe[] keys)
-		{
-			this.keys = keys;
-		}
-
 		public AnimationCurve()
 		{
 			_keys = new Keyframe[0];
 		}
-
-		// Kept sorted by time, as the real curve does.
-		public Keyframe[] keys
-		{
-			get { return (Keyframe[])_keys.Clone(); }
-			set
-			{
-				_keys = value == null ? new Keyframe[0] : (Keyframe[])value.Clone();
-				Array.Sort(_keys, (a, b) => a.time.CompareTo(b.time));
-			}
-		}
-
-		public int length { get { return _keys.Length; } }
-
-		public Keyframe this[int index] { get { return _keys[index]; } }
 
 		public float Evaluate(float time)
 		{
