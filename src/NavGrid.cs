@@ -32,7 +32,7 @@ public class NavGrid  {
 
     public bool IsOneWayPlatform(int posX, int posY)
     {
-        if (posY < 0 || posY >= width)
+        if (posY < 0 || posY >= height)
         {
             return false;
         }
@@ -41,7 +41,7 @@ public class NavGrid  {
 
 
     public bool IsAir(int posX, int posY) {
-		if(posY<0 || posY>= width)
+		if(posY<0 || posY>= height)
 			return false;
 		return cells[(posY << mGridWidthLog2) + posX].celType == NavCellType.Air;
 	}

@@ -187,6 +187,22 @@ public class PathfindingTests : IDisposable
 	}
 
 	[Fact]
+	public void CellQueriesReachTheTopOfATallGrid()
+	{
+		NavGrid tall = new NavGrid(4, 8, 1f);
+		tall.cells = new NavCell[4 * 8];
+		for (int i = 0; i < tall.cells.Length; i++)
+		{
+			tall.cells[i] = new NavCell(i % 4, i / 4, 1f, new Vector3(i % 4, i / 4, 0f));
+		}
+		tall.cells[(6 << tall.mGridWidthLog2) + 1].celType = NavCellType.OneWay;
+
+		Assert.True(tall.IsAir(2, 6));
+		Assert.True(tall.IsOneWayPlatform(1, 6));
+		Assert.False(tall.IsAir(2, 8));
+	}
+
+	[Fact]
 	public void AWallIsJumpedWhenHighEnoughElseThePathStopsShort()
 	{
 		Wall(8, 4);
