@@ -441,6 +441,7 @@ public class ArcadeModeManager : MonoBehaviour
             ProgressionData.ArcadeModePlayerCharacterGearId = gearId;
             ProgressionData.ArcadeModeDiedLastMatch = false;
             ProgressionData.ArcadeModeFlawless = true;
+            ProgressionData.ArcadeModeCurrentDifficulty = STARTING_OPPONENTS_DIFFICULTY_PER_TOWER[(int)tower];
         }
 
         public static void StartNewMatch()
@@ -473,10 +474,8 @@ public class ArcadeModeManager : MonoBehaviour
                 playerSetup.CharacterId = nextArcadeMatchData.cpuID[j].ToString();
                 playerSetup.ColorIndex = 0;
                 playerSetup.ControlledBy = CharacterControllerType.AI;
-                // currentTower is only set by WinMatch or GetArcadeTowerInProgressData, so the
-                // floor can come from the previous tower otherwise.
                 playerSetup.CpuDifficulty = Mathf.Clamp(ProgressionData.ArcadeModeCurrentDifficulty,
-                    MIN_OPPONENTS_DIFFICULTY_PER_TOWER[(int)currentTower], 8);
+                    MIN_OPPONENTS_DIFFICULTY_PER_TOWER[(int)ProgressionData.ArcadeModeTower], 8);
                 playerSetup.TeamIndex = 1;
                 playerSetup.LobbyStatus = PlayerLobbyStatus.CharacterSelectReady;
                 playerSetup.SetPlayerEquippedItemsFromProgress();

@@ -64,6 +64,36 @@ public class ArcadeModeManagerTests : IDisposable
 	}
 
 	[Fact]
+	public void ANewRunStartsAtItsTowersDifficultyWhateverTowerWasPlayedBefore()
+	{
+		_world.Input();
+		_world.Store();
+		_world.Single<JoystickMapper>();
+		_world.Single<NORDEVEXMultiplayer>();
+		GenerateAllTowers(CharacterID.hawk);
+		FilePrefs prefs = _world.Prefs;
+
+		// A hard climb won a fight earlier in this session.
+		prefs.SetInt("ARCADE_MODE_TOWER", (int)ArcadeModeManager.Tower.HARD);
+		prefs.SetInt("ARCADE_MODE_DIFFICULTY", 8);
+		ArcadeModeManager.WinMatch();
+
+		ArcadeModeManager.StartNewArcadeMode(CharacterID.hawk, 0, 0, ArcadeModeManager.Tower.EASY);
+		Assert.Equal(3, prefs.GetInt("ARCADE_MODE_DIFFICULTY", -1));
+
+		ArcadeModeManager.StartNewMatch();
+
+		Assert.True(ArcadeModeManager.PlayingArcadeModeInThisSession);
+		PlayerSetup cpu = _world.Menu.GetPlayerSetup(1);
+		Assert.Equal(ArcadeModeManager.TowersMatches[ArcadeModeManager.Tower.EASY][0].cpuID[0].ToString(), cpu.CharacterId);
+		Assert.Equal(CharacterControllerType.AI, cpu.ControlledBy);
+		Assert.Equal(1, cpu.TeamIndex);
+		Assert.Equal(3, cpu.CpuDifficulty);
+		Assert.Equal(GameMode.TimedStock, _world.Menu.GameMode);
+		Assert.Equal(3, _world.Menu.StockCount);
+	}
+
+	[Fact]
 	public void HiddenAndPlaceholderHeroesNeverFightAndTheBossFallsBackToTheBase()
 	{
 		// Only the cat family is offered, and of it the demon is a placeholder.

@@ -40,6 +40,8 @@ sealed class MatchWorld : IDisposable
 				HeroInfo hero = ScriptableObject.CreateInstance<HeroInfo>();
 				hero.characterID = id;
 				hero.arcadeModeStage = "Stage - Jungle";
+				hero.storeID = 100 + (int)id;
+				hero.colorVariations = new CharacterColorInfo[0];
 				heroes.Add(hero);
 			}
 		}
@@ -48,13 +50,30 @@ sealed class MatchWorld : IDisposable
 		stage.level = "Stage - Jungle";
 		stage.includedInBuild = true;
 		global.store.levels = new[] { stage };
+		// One default item of every other kind (avatar, KO effect, ...), as the store asset has.
+		int storeID = 1;
+		foreach (FieldInfo field in typeof(StoreAllItems).GetFields())
+		{
+			Array items = field.GetValue(global.store) as Array;
+			if (items != null && items.Length == 0 && typeof(StoreItem).IsAssignableFrom(field.FieldType.GetElementType()))
+			{
+				StoreItem item = (StoreItem)ScriptableObject.CreateInstance(field.FieldType.GetElementType());
+				item.storeID = storeID++;
+				Array one = Array.CreateInstance(field.FieldType.GetElementType(), 1);
+				one.SetValue(item, 0);
+				field.SetValue(global.store, one);
+			}
+		}
 		EntryPoint.GLOBAL_CONFIG = global;
 
-		// The boot's LoadDataForPlayer ends with this player as the main one; its prefs start empty.
+		// The boot's LoadDataForPlayer ends with this player as the main one; its prefs and progress
+		// start empty.
 		Menu = Single<MenuSelections>();
 		Menu.Initialize();
 		Menu.GetPlayerSetup(0).Prefs.SetCustomPrefs(new Dictionary<string, object>());
+		Menu.GetPlayerSetup(0).PlayerProgressHelper.SetCustomPlayerProgress(new PlayerProgressInfo());
 		typeof(MenuSelections).GetField("_mainPlayerSetupIndex", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(Menu, 0);
+		Menu.ClearPlayerSetups(false);
 	}
 
 	/// <summary>
@@ -97,6 +116,14 @@ sealed class MatchWorld : IDisposable
 		// The level's first frame starts its pathfinding.
 		EngineLoop.Step();
 		return pathfinding;
+	}
+
+	/// <summary>
+	/// The store as the boot initializes it from the config.
+	/// </summary>
+	public void Store()
+	{
+		Single<StoreManager>().Initialize(EntryPoint.GLOBAL_CONFIG.store);
 	}
 
 	/// <summary>

@@ -12,6 +12,7 @@ public class PracticeSettingsTests : IDisposable
 
 	public PracticeSettingsTests()
 	{
+		_world.Single<StorageHelper>();
 		_main = _world.Menu.MainPlayerSetup;
 		_main.GameSettings = new GameSettings(_main.platformData);
 
