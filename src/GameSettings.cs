@@ -766,8 +766,8 @@ public class GameModeSettings : SaveSettings {
 
 	/// <summary>
 	/// The menu's mode buttons as GameMode values: free-for-all is stock and time, blast is KOs
-	/// against the clock, soul crystal is stock only; the party button picks party modes. Skipped
-	/// by the save walk, which cannot load into a constant.
+	/// against the clock, soul crystal is stock only; the party button picks party modes. Skipped by the
+	/// prefs walk, which cannot set a constant.
 	/// </summary>
 	[Skip] public const int GAME_MODE_FFA = (int)GameMode.TimedStock;
 	[Skip] public const int GAME_MODE_FFA_BLAST = (int)GameMode.Timed;
