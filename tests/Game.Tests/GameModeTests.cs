@@ -18,6 +18,8 @@ sealed class MatchWorld : IDisposable
 	readonly GameplayInfo _oldGameplay = GameplayController.GAMEPLAY_CONFIG;
 	readonly DebugInfo _oldDebug = GameplayController.DEBUG;
 	readonly List<GameObject> _made = new List<GameObject>();
+	readonly List<Type> _singles = new List<Type>();
+	EntryPoint _entry;
 
 	public MatchWorld()
 	{
@@ -87,6 +89,7 @@ sealed class MatchWorld : IDisposable
 		}
 		T single = Make(typeof(T).Name).AddComponent<T>();
 		Assert.Same(single, Singleton<T>.Instance);
+		_singles.Add(typeof(Singleton<T>));
 		return single;
 	}
 
@@ -131,9 +134,9 @@ sealed class MatchWorld : IDisposable
 	/// </summary>
 	public EntryPoint Entry()
 	{
-		EntryPoint entry = Make("EntryPoint").AddComponent<EntryPoint>();
-		entry.enabled = false;
-		return entry;
+		_entry = Make("EntryPoint").AddComponent<EntryPoint>();
+		_entry.enabled = false;
+		return _entry;
 	}
 
 	/// <summary>
@@ -173,9 +176,9 @@ sealed class MatchWorld : IDisposable
 
 	public void Dispose()
 	{
-		if (EntryPoint.Instance && EntryPoint.Instance.PathfindingThreadPoolInitialized)
+		if (_entry && EntryPoint.Instance == _entry && _entry.PathfindingThreadPoolInitialized)
 		{
-			EntryPoint.Instance.PathfindingThreadPool.Dispose();
+			_entry.PathfindingThreadPool.Dispose();
 		}
 		for (int i = _made.Count - 1; i >= 0; i--)
 		{
@@ -183,6 +186,12 @@ sealed class MatchWorld : IDisposable
 			{
 				UnityEngine.Object.DestroyImmediate(_made[i]);
 			}
+		}
+		// A destroyed singleton answers null until a new one wakes; the next user should get one
+		// made on demand, as at start-up.
+		foreach (Type single in _singles)
+		{
+			single.GetField("_isDestroying", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
 		}
 		ArcadeModeManager.PlayingArcadeModeInThisSession = false;
 		EntryPoint.GLOBAL_CONFIG = _oldGlobal;
