@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Application: paths, platform, frame rate, Quit and the log callback.
+// Stand-in for UnityEngine.Application: paths, platform, frame rate, Quit.
 using System;
 using System.Globalization;
 using System.IO;
@@ -10,23 +10,10 @@ namespace UnityEngine
 	{
 		private static string _persistentDataPath;
 
-		public delegate void LogCallback(string condition, string stackTrace, LogType type);
-
-		public static event LogCallback logMessageReceived;
-
 		// Raised as the player shuts down, after OnApplicationQuit.
 		public static event Action quitting;
 
 		internal static bool QuitRequested;
-
-		internal static void RaiseLog(string condition, string stackTrace, LogType type)
-		{
-			LogCallback handler = logMessageReceived;
-			if (handler != null)
-			{
-				handler(condition, stackTrace, type);
-			}
-		}
 
 		internal static void RaiseQuitting()
 		{

@@ -42,9 +42,7 @@ namespace UnityEngine
 
 		public static void LogException(Exception exception, Object context)
 		{
-			string text = exception.GetType().FullName + ": " + exception.Message;
-			Console.Error.WriteLine(text + Environment.NewLine + exception.StackTrace);
-			Application.RaiseLog(text, exception.StackTrace ?? string.Empty, LogType.Exception);
+			Console.Error.WriteLine(exception.GetType().FullName + ": " + exception.Message + Environment.NewLine + exception.StackTrace);
 		}
 
 		// Pauses the editor; a player has none, so nothing happens.
@@ -76,7 +74,6 @@ namespace UnityEngine
 					Console.WriteLine(text);
 					break;
 			}
-			Application.RaiseLog(text, string.Empty, type);
 		}
 	}
 
@@ -84,7 +81,6 @@ namespace UnityEngine
 	{
 		Error = 0,
 		Warning = 2,
-		Log = 3,
-		Exception = 4
+		Log = 3
 	}
 }
