@@ -9,10 +9,11 @@ namespace Brawlout.Multiplayer
 		Initializing,
 		Initialized,
 		InitializingSession,
-		FindingSession,
 		CreatingSession,
 		JoiningSession,
 		SessionJoined,
+		// After SessionJoined: Matchmaking.StopMatchmaking stops a search only above it.
+		FindingSession,
 		LeavingSession
 	}
 }
