@@ -123,6 +123,7 @@ public class MasteryAndAchievementTests : IDisposable
 	[Fact]
 	public void UnlockingAHeroCompletesTheFirstVariantAchievementAndCountsTowardAll()
 	{
+		MasteryTitlesList.Init();
 		AchievementsList.Init();
 		PlatformPlayerData player = MenuSelections.Instance.MainPlayerSetup.platformData;
 
@@ -149,6 +150,7 @@ public class MasteryAndAchievementTests : IDisposable
 	[Fact]
 	public void UnlockingSkinsCountsOnlyPaidNonExclusiveOnes()
 	{
+		MasteryTitlesList.Init();
 		AchievementsList.Init();
 		PlatformPlayerData player = MenuSelections.Instance.MainPlayerSetup.platformData;
 		HeroInfo cat = _world.Hero(CharacterID.cat);
