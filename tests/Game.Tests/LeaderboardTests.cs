@@ -25,6 +25,7 @@ public class SteamLeaderboardTests : IDisposable
 		_steam.AddComponent<SteamManager>().Initialize();
 
 		// The scene's OnlineHelper with the boards its inspector names; the boot initializes it.
+		StoreWorld.DestroyAll(typeof(OnlineHelper));
 		_online = new GameObject("OnlineHelper");
 		_helper = _online.AddComponent<OnlineHelper>();
 		_helper.loadLeaderboards = new[] { "TopWins" + Guid.NewGuid().ToString("N"), "", "Ranked" + Guid.NewGuid().ToString("N") };

@@ -175,6 +175,7 @@ public sealed class SessionWorld : IDisposable
 		main.GameSettings.GameplaySettings.matchmakingRegion = (int)MatchmakingRegion.Europe;
 
 		// What the boot does once the main player is known.
+		StoreWorld.DestroyAll(typeof(MultiplayerSession), typeof(MultiplayerTransport), typeof(Matchmaking));
 		_online = new GameObject("Online");
 		_online.AddComponent<SteamMultiplayerTransport>().Initialize();
 		_online.AddComponent<SteamMultiplayerSession>().Initialize();

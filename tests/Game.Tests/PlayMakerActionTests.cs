@@ -31,6 +31,7 @@ public class TutorialFsmActionTests : IDisposable
 		_tip.progressBarTextCurrent = Make("Current", true).AddComponent<UILabel>();
 		_tip.progressBarTextTotal = Make("Total", true).AddComponent<UILabel>();
 
+		StoreWorld.DestroyAll(typeof(UIManager));
 		GameObject ui = Make("UI", false);
 		UIManager manager = ui.AddComponent<UIManager>();
 		manager.pauseMenuManager = Make("PauseMenu", false).AddComponent<PauseMenuManager>();

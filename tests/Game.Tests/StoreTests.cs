@@ -187,6 +187,8 @@ internal sealed class StoreWorld : IDisposable
 		global.store = Store;
 		EntryPoint.GLOBAL_CONFIG = global;
 
+		// One of each, as in the game: strays left by other tests would win the singletons' lookups.
+		DestroyAll(typeof(MenuSelections), typeof(StoreManager));
 		_menuSelections = new GameObject("MenuSelections");
 		MenuSelections menuSelections = _menuSelections.AddComponent<MenuSelections>();
 		menuSelections.GetPlayerSetup(0).PlayerProgressHelper.SetCustomPlayerProgress(Progress);
@@ -194,6 +196,17 @@ internal sealed class StoreWorld : IDisposable
 		typeof(MenuSelections).GetField("_mainPlayerSetupIndex", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(menuSelections, 0);
 		_storeManager = new GameObject("StoreManager");
 		_storeManager.AddComponent<StoreManager>().Initialize(Store);
+	}
+
+	public static void DestroyAll(params Type[] types)
+	{
+		foreach (Type type in types)
+		{
+			foreach (Object o in Object.FindObjectsOfType(type))
+			{
+				Object.DestroyImmediate(((Component)o).gameObject);
+			}
+		}
 	}
 
 	public HeroInfo Hero(CharacterID character)
