@@ -27,11 +27,6 @@ namespace Rewired
 			get { return controller != null ? controller.id : -1; }
 		}
 
-		public ControllerType controllerType
-		{
-			get { return controller != null ? controller.type : ControllerType.Keyboard; }
-		}
-
 		public ControllerElementType elementType
 		{
 			get { return elementIdentifier != null ? elementIdentifier.elementType : ControllerElementType.Button; }
@@ -79,14 +74,11 @@ namespace Rewired
 		{
 			this.controller = controller;
 			this.controllerMap = controllerMap;
-			this.actionElementMap = actionElementMap;
 		}
 
 		public Controller controller { get; private set; }
 
 		public ControllerMap controllerMap { get; private set; }
-
-		public ActionElementMap actionElementMap { get; private set; }
 
 		public ControllerType controllerType
 		{

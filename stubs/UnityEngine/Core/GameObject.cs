@@ -22,14 +22,6 @@ namespace UnityEngine
 		{
 		}
 
-		public GameObject(string name, params Type[] components) : this(name, true)
-		{
-			foreach (Type t in components)
-			{
-				AddComponent(t);
-			}
-		}
-
 		// Creates the object with its Transform; registered (and so findable and in a scene) only when asked.
 		internal GameObject(string name, bool register)
 		{
@@ -77,11 +69,6 @@ namespace UnityEngine
 		public bool CompareTag(string tag)
 		{
 			return _tag == tag;
-		}
-
-		public SceneManagement.Scene scene
-		{
-			get { return SceneManagement.SceneManager.SceneOf(transform.root.gameObject._sceneHandle); }
 		}
 
 		internal void SetSceneRecursive(int handle)
@@ -205,13 +192,6 @@ namespace UnityEngine
 			return null;
 		}
 
-		public T[] GetComponents<T>()
-		{
-			List<T> found = new List<T>();
-			CollectComponents(found, false, true);
-			return found.ToArray();
-		}
-
 		private void CollectComponents<T>(List<T> found, bool children, bool includeInactive)
 		{
 			if (!includeInactive && !activeInHierarchy)
@@ -232,11 +212,6 @@ namespace UnityEngine
 					child.gameObject.CollectComponents(found, true, includeInactive);
 				}
 			}
-		}
-
-		public T GetComponentInChildren<T>()
-		{
-			return GetComponentInChildren<T>(false);
 		}
 
 		public T GetComponentInChildren<T>(bool includeInactive)
@@ -277,11 +252,6 @@ namespace UnityEngine
 		public void SendMessage(string methodName)
 		{
 			SendMessage(methodName, null, SendMessageOptions.RequireReceiver);
-		}
-
-		public void SendMessage(string methodName, object value)
-		{
-			SendMessage(methodName, value, SendMessageOptions.RequireReceiver);
 		}
 
 		public void SendMessage(string methodName, SendMessageOptions options)

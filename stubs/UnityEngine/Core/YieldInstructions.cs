@@ -1,5 +1,4 @@
 // Stand-in for the engine's coroutine types: Coroutine, YieldInstruction and the Wait* instructions.
-using System;
 using System.Collections;
 using System.Collections.Generic;
 
@@ -12,7 +11,6 @@ namespace UnityEngine
 	public sealed class Coroutine : YieldInstruction
 	{
 		internal readonly MonoBehaviour Owner;
-		internal readonly IEnumerator Routine;
 		internal readonly string MethodName;
 		internal readonly Stack<IEnumerator> Stack = new Stack<IEnumerator>();
 		internal object Waiting;
@@ -23,7 +21,6 @@ namespace UnityEngine
 		internal Coroutine(MonoBehaviour owner, IEnumerator routine, string methodName)
 		{
 			Owner = owner;
-			Routine = routine;
 			MethodName = methodName;
 			Stack.Push(routine);
 		}
@@ -97,36 +94,6 @@ namespace UnityEngine
 		public override void Reset()
 		{
 			_waitUntil = -1f;
-		}
-	}
-
-	public sealed class WaitUntil : CustomYieldInstruction
-	{
-		private readonly Func<bool> _predicate;
-
-		public WaitUntil(Func<bool> predicate)
-		{
-			_predicate = predicate;
-		}
-
-		public override bool keepWaiting
-		{
-			get { return !_predicate(); }
-		}
-	}
-
-	public sealed class WaitWhile : CustomYieldInstruction
-	{
-		private readonly Func<bool> _predicate;
-
-		public WaitWhile(Func<bool> predicate)
-		{
-			_predicate = predicate;
-		}
-
-		public override bool keepWaiting
-		{
-			get { return _predicate(); }
 		}
 	}
 
