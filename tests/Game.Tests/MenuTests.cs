@@ -33,13 +33,13 @@ public class MainMenuNavigationTests : IDisposable
 		_friends = View<LobbyMenuView>("Friends", MenuViewType.PageView);
 		_friends.gameObject.SetActive(true);
 		_friendsNavigation = Make("FriendsButton", true).AddComponent<UINavigation>();
-		_friendsNavigation.transform.SetParent(_friends.transform);
+		_friendsNavigation.transform.SetParent(_friends.transform, false);
 		_message = View<MessageModalDialog>("Message", MenuViewType.DialogWindow);
 		_message.messageLabel = Make("Text", true).AddComponent<UILabel>();
 		_message.labelOk = Make("OkText", true).AddComponent<UILabel>();
 		_message.buttonOk = Make("Ok", false).AddComponent<UISelectableWidget>();
 		_message.buttonOk.playerSelections = new UIWidget[0];
-		_message.buttonOk.transform.SetParent(_message.transform);
+		_message.buttonOk.transform.SetParent(_message.transform, false);
 		_message.buttonOk.gameObject.SetActive(true);
 		_menu.tournamentsMenuView = _tournaments;
 		_menu.onlineFriendsMenuView = _friends;

@@ -24,7 +24,7 @@ public class TutorialFsmActionTests : IDisposable
 		_tip.labelDynamicFont = Make("Dynamic", true).AddComponent<UILabel>();
 		GameObject bar = Make("Bar", true);
 		_tip.progressBar = Make("Fill", true).AddComponent<ProgressBarHorseshoe>();
-		_tip.progressBar.transform.SetParent(bar.transform);
+		_tip.progressBar.transform.SetParent(bar.transform, false);
 		_tip.progressBar.progressFill = _tip.progressBar.gameObject.AddComponent<UITexture>();
 		_tip.progressBackground = Make("Background", true);
 		_tip.completedMarker = Make("Completed", true);
