@@ -1,7 +1,5 @@
 using System;
 using System.Collections;
-using System.Net;
-using System.Net.Sockets;
 using System.Reflection;
 using Steamworks;
 using UnityEngine;
@@ -17,12 +15,7 @@ public class SteamLeaderboardTests : IDisposable
 
 	public SteamLeaderboardTests()
 	{
-		TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-		probe.Start();
-		Environment.SetEnvironmentVariable("STEAM_BROKER_PORT", ((IPEndPoint)probe.LocalEndpoint).Port.ToString());
-		probe.Stop();
-		_steam = new GameObject("SteamManager");
-		_steam.AddComponent<SteamManager>().Initialize();
+		_steam = StoreWorld.StartSteam();
 
 		// The scene's OnlineHelper with the boards its inspector names; the boot initializes it.
 		StoreWorld.DestroyAll(typeof(OnlineHelper));

@@ -1,7 +1,5 @@
 using System;
 using System.Diagnostics;
-using System.Net;
-using System.Net.Sockets;
 using Brawlout.Multiplayer;
 using Rewired;
 using Steamworks;
@@ -160,14 +158,7 @@ public sealed class SessionWorld : IDisposable
 	public SessionWorld()
 	{
 		EntryPoint.PRELOADED_CONFIG = ScriptableObject.CreateInstance<PreloadedConfig>();
-		// A broker of this class's own on a port the system hands out.
-		TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-		probe.Start();
-		int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-		probe.Stop();
-		Environment.SetEnvironmentVariable("STEAM_BROKER_PORT", port.ToString());
-		_steam = new GameObject("SteamManager");
-		_steam.AddComponent<SteamManager>().Initialize();
+		_steam = StoreWorld.StartSteam();
 
 		PlayerSetup main = MenuSelections.Instance.MainPlayerSetup;
 		main.OnlinePlayerID = SteamUser.GetSteamID().m_SteamID;

@@ -123,6 +123,19 @@ public class MasteryAndAchievementTests : IDisposable
 	[Fact]
 	public void UnlockingAHeroCompletesTheFirstVariantAchievementAndCountsTowardAll()
 	{
+		GameObject steam = StoreWorld.StartSteam();
+		try
+		{
+			UnlockHeroes();
+		}
+		finally
+		{
+			UnityEngine.Object.DestroyImmediate(steam);
+		}
+	}
+
+	private void UnlockHeroes()
+	{
 		MasteryTitlesList.Init();
 		AchievementsList.Init();
 		PlatformPlayerData player = MenuSelections.Instance.MainPlayerSetup.platformData;
@@ -137,6 +150,9 @@ public class MasteryAndAchievementTests : IDisposable
 		AchievementsManager.ItemUnlockedCheck(_world.Hero(CharacterID.frog_shark));
 
 		Assert.True(_world.Progress.Achievements["ACH_UNLOCK_VARIANT"].completed);
+		bool onSteam;
+		Assert.True(Steamworks.SteamUserStats.GetAchievement("ACH_UNLOCK_VARIANT", out onSteam) && onSteam);
+		Assert.True(Steamworks.SteamUserStats.GetAchievement("ACH_ALL_CHARACTER_VARIANTS", out onSteam) && !onSteam);
 		AchievementBase all = AchievementsList.GetAchievement("ACH_ALL_CHARACTER_VARIANTS");
 		Assert.Equal(_world.Store.characters.Length - 2, all.TotalProgressCount);
 		Assert.Equal(2, all.GetCurrentProgressCount(player));

@@ -198,6 +198,18 @@ internal sealed class StoreWorld : IDisposable
 		_storeManager.AddComponent<StoreManager>().Initialize(Store);
 	}
 
+	// The Steam client, with a broker of its own on a port the system hands out.
+	public static GameObject StartSteam()
+	{
+		System.Net.Sockets.TcpListener probe = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+		probe.Start();
+		Environment.SetEnvironmentVariable("STEAM_BROKER_PORT", ((System.Net.IPEndPoint)probe.LocalEndpoint).Port.ToString());
+		probe.Stop();
+		GameObject steam = new GameObject("SteamManager");
+		steam.AddComponent<SteamManager>().Initialize();
+		return steam;
+	}
+
 	public static void DestroyAll(params Type[] types)
 	{
 		foreach (Type type in types)
