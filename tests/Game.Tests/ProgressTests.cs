@@ -179,3 +179,80 @@ public class MasteryAndAchievementTests : IDisposable
 		Assert.Equal(1, AchievementsList.GetAchievement("ACH_ALL_COLORS").GetCurrentProgressCount(player));
 	}
 }
+
+public class MatchEndStatsTests : IDisposable
+{
+	private readonly StoreWorld _world = new StoreWorld();
+	private readonly GameObject _camera;
+	private readonly GameObject _gameplay;
+
+	public MatchEndStatsTests()
+	{
+		_camera = new GameObject("Main Camera");
+		_camera.tag = "MainCamera";
+		_camera.AddComponent<Camera>();
+		GameplayController.GAMEPLAY_CONFIG = ScriptableObject.CreateInstance<GameplayInfo>();
+		GameplayController.GAMEPLAY_CONFIG.gameSpeed = 1f;
+		EntryPoint.PRELOADED_CONFIG = ScriptableObject.CreateInstance<PreloadedConfig>();
+		_gameplay = new GameObject("GameplayController");
+		// The match has ended: its controller is no longer stepped.
+		_gameplay.AddComponent<GameplayController>().enabled = false;
+	}
+
+	public void Dispose()
+	{
+		foreach (BrawlerCharacterController controller in _gameplay.GetComponent<GameplayController>().CharacterControllers)
+		{
+			UnityEngine.Object.DestroyImmediate(controller.gameObject);
+		}
+		UnityEngine.Object.DestroyImmediate(_gameplay);
+		UnityEngine.Object.DestroyImmediate(_camera);
+		GameplayController.GAMEPLAY_CONFIG = null;
+		EntryPoint.PRELOADED_CONFIG = null;
+		_world.Dispose();
+	}
+
+	// A fighter that took part, as SpawnController leaves it, with the place it finished in.
+	private void Fighter(PlayerIndex index, CharacterControllerType type, int team, byte placement)
+	{
+		PlayerSetup setup = MenuSelections.Instance.GetPlayerSetup(index);
+		setup.ControlledBy = type;
+		setup.TeamIndex = team;
+		GameObject go = new GameObject(index + " Controller");
+		go.SetActive(false);
+		BrawlerCharacterController controller = type == CharacterControllerType.AI ? (BrawlerCharacterController)go.AddComponent<AIController>() : go.AddComponent<PlayerController>();
+		Player player = new Player { index = index, controller = controller };
+		typeof(RageDamageReceiver).GetField("_player", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(controller, player);
+		controller.statistics = new PlayerStatistics();
+		controller.statistics.playerStats.placement = placement;
+		GameplayController.Instance.CharacterControllers.Add(controller);
+	}
+
+	[Fact]
+	public void ALoneHumanWhoBeatsTheCpusCountsAWinAgainstAI()
+	{
+		Fighter(PlayerIndex.Player1, CharacterControllerType.Player, 0, 1);
+		Fighter(PlayerIndex.Player2, CharacterControllerType.AI, 1, 2);
+		Fighter(PlayerIndex.Player3, CharacterControllerType.AI, 2, 3);
+
+		StatsManager.MatchEnded(false, MultiplayerGameType.QuickMatch);
+
+		Assert.Equal(1, _world.Progress.LocalStats.CouchPlayAgainstAIs);
+		Assert.Equal(0, _world.Progress.LocalStats.CouchPlayCount);
+		Assert.Equal(1, _world.Progress.LocalStats.WinAgainstAICount);
+	}
+
+	[Fact]
+	public void ACouchMatchWonOverAnotherHumanIsNoWinAgainstAI()
+	{
+		Fighter(PlayerIndex.Player1, CharacterControllerType.Player, 0, 1);
+		Fighter(PlayerIndex.Player2, CharacterControllerType.Player, 1, 3);
+		Fighter(PlayerIndex.Player3, CharacterControllerType.AI, 2, 2);
+
+		StatsManager.MatchEnded(false, MultiplayerGameType.QuickMatch);
+
+		Assert.Equal(1, _world.Progress.LocalStats.CouchPlayCount);
+		Assert.Equal(0, _world.Progress.LocalStats.CouchPlayAgainstAIs);
+		Assert.Equal(0, _world.Progress.LocalStats.WinAgainstAICount);
+	}
+}
