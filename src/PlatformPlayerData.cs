@@ -213,6 +213,7 @@ public class PlatformPlayerData
 						}
 
 						SaveProgress(true, null);
+						ProgressLoadedFromServer = true;
 
 						callback.InvokeSafe(true, this);
 					}

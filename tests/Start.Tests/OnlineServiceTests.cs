@@ -45,6 +45,7 @@ public class OnlineServiceTests
 			OnlineHelper.Instance.ReloadPlayerProgressFromServer();
 			StartedGame.RunUntil(() => !OnlineHelper.Instance.NeedToRefreshPlayerProgress);
 			Assert.Equal(couchPlays, MenuSelections.Instance.MainPlayerProgress.LocalStats.CouchPlayCount);
+			Assert.True(mainPlayer.platformData.ProgressLoadedFromServer);
 		}
 	}
 }
