@@ -24,6 +24,7 @@ namespace AssetBundles
 		}
 
 		private static readonly Dictionary<string, LoadedBundle> _loadedBundles = new Dictionary<string, LoadedBundle>();
+		private static readonly Dictionary<string, Type> _types = new Dictionary<string, Type>();
 		private static string _assetsPath;
 
 		/// <summary>
@@ -115,59 +116,190 @@ namespace AssetBundles
 
 		private static Object LoadAsset(string assetBundleName, string assetName, Type type)
 		{
-			string path = Path.Combine(Path.Combine(AssetsPath, assetBundleName.Replace('/', Path.DirectorySeparatorChar)), assetName + ".json");
+			string path = AssetPath(assetBundleName, assetName);
 			if (!File.Exists(path))
 			{
 				Debug.LogError("AssetBundleManager: there is no asset '" + assetName + "' in bundle '" + assetBundleName + "' (" + path + ")");
 				return null;
 			}
-			string json = File.ReadAllText(path);
-			Object asset;
-			if (type == typeof(GameObject))
-			{
-				// A prefab: an object of its name that outlives scene changes, as assets do.
-				GameObject prefab = new GameObject(assetName);
-				Object.DontDestroyOnLoad(prefab);
-				return prefab;
-			}
-			if (typeof(ScriptableObject).IsAssignableFrom(type))
-			{
-				asset = ScriptableObject.CreateInstance(type);
-			}
-			else
-			{
-				asset = (Object)Activator.CreateInstance(type);
-			}
 			try
 			{
-				JsonUtility.FromJsonOverwrite(json, asset);
-				ReadHeldAssets(asset, JObject.Parse(json), 0);
+				JObject data = ReadJson(path);
+				Object asset = IsSceneObject(type) ? BuildPrefab(type, data, assetName) : ReadInlineAsset(type, data, 0, null);
+				asset.name = assetName;
+				return asset;
 			}
 			catch (Exception e)
 			{
 				Debug.LogError("AssetBundleManager: cannot read asset '" + assetName + "' of bundle '" + assetBundleName + "' as " + type.Name + ": " + e.Message);
 				return null;
 			}
-			asset.name = assetName;
-			return asset;
+		}
+
+		private static string AssetPath(string assetBundleName, string assetName)
+		{
+			return Path.Combine(Path.Combine(AssetsPath, assetBundleName.Replace('/', Path.DirectorySeparatorChar)), assetName + ".json");
+		}
+
+		/// <summary>
+		/// The asset file's JSON, where an object that names a "base" ("bundle/asset") is that asset's JSON with the
+		/// object's own keys over it, and its "components" and "children" added to the base's, as a prefab variant is.
+		/// </summary>
+		private static JObject ReadJson(string path)
+		{
+			return (JObject)WithBases(JToken.Parse(File.ReadAllText(path)));
+		}
+
+		private static JToken WithBases(JToken token)
+		{
+			JObject data = token as JObject;
+			if (data == null)
+			{
+				JArray items = token as JArray;
+				for (int i = 0; items != null && i < items.Count; i++)
+				{
+					items[i] = WithBases(items[i]);
+				}
+				return token;
+			}
+			foreach (JProperty property in new List<JProperty>(data.Properties()))
+			{
+				property.Value = WithBases(property.Value);
+			}
+			JToken baseName = data["base"];
+			if (baseName == null)
+			{
+				return data;
+			}
+			string name = (string)baseName;
+			JObject merged = ReadJson(AssetPath(Path.GetDirectoryName(name).Replace(Path.DirectorySeparatorChar, '/'), Path.GetFileName(name)));
+			foreach (JProperty property in data.Properties())
+			{
+				JArray added = property.Value as JArray;
+				JArray own = merged[property.Name] as JArray;
+				if (property.Name == "base")
+				{
+					continue;
+				}
+				if ((property.Name == "components" || property.Name == "children") && added != null && own != null)
+				{
+					foreach (JToken item in added)
+					{
+						own.Add(item);
+					}
+				}
+				else
+				{
+					merged[property.Name] = property.Value;
+				}
+			}
+			return merged;
+		}
+
+		/// <summary>
+		/// A prefab from its JSON: a GameObject ("name", "active", "layer", "tag", "position", "rotation" as Euler angles,
+		/// "scale") with its "components" (each its "type" and serialized fields) and "children" (objects of the same
+		/// form). A field that holds an object of the prefab itself writes { "ref": "Child/Grandchild" } ("" for the
+		/// root). The prefab is an asset: it is in no scene, and Instantiate makes live copies. Asked for as a component,
+		/// the root gets that component where it has none, so { "name": "X" } is a blank placeholder.
+		/// </summary>
+		private static Object BuildPrefab(Type type, JObject data, string name)
+		{
+			GameObject root = EngineLoop.CreatePrefab(data["name"] != null ? (string)data["name"] : name);
+			List<Action> links = new List<Action>();
+			if (type != typeof(GameObject) && !typeof(Transform).IsAssignableFrom(type))
+			{
+				root.AddComponent(type);
+			}
+			BuildObject(root, data, root, links);
+			foreach (Action link in links)
+			{
+				link();
+			}
+			return type == typeof(GameObject) ? (Object)root : root.GetComponent(type);
+		}
+
+		private static void BuildObject(GameObject go, JObject data, GameObject root, List<Action> links)
+		{
+			go.layer = data["layer"] != null ? (int)data["layer"] : 0;
+			if (data["tag"] != null)
+			{
+				go.tag = (string)data["tag"];
+			}
+			Transform t = go.transform;
+			t.localPosition = data["position"] != null ? data["position"].ToObject<Vector3>() : Vector3.zero;
+			t.localEulerAngles = data["rotation"] != null ? data["rotation"].ToObject<Vector3>() : Vector3.zero;
+			t.localScale = data["scale"] != null ? data["scale"].ToObject<Vector3>() : Vector3.one;
+			foreach (JToken child in data["children"] ?? new JArray())
+			{
+				GameObject childObject = new GameObject((string)child["name"], false);
+				childObject.transform.SetParent(t, false);
+				BuildObject(childObject, (JObject)child, root, links);
+			}
+			List<Component> read = new List<Component>();
+			foreach (JToken item in data["components"] ?? new JArray())
+			{
+				JObject fields = (JObject)item;
+				Type componentType = FindType((string)fields["type"]);
+				// What a component requires is added with it; a listed one fills that one.
+				Component component = go.GetComponent(componentType);
+				if (component == null || component.GetType() != componentType)
+				{
+					component = go.AddComponent(componentType);
+				}
+				Read(component, fields, 0, root, links);
+				read.Add(component);
+			}
+			// The others (added as required, or as the placeholder's own) get the defaults a loaded prefab has.
+			foreach (Component component in go.ComponentList.ToArray())
+			{
+				if (!read.Contains(component) && !(component is Transform))
+				{
+					ReadHeldAssets(component, null, 0, root, links);
+				}
+			}
+			if (data["active"] != null && !(bool)data["active"])
+			{
+				go.SetActive(false);
+			}
+		}
+
+		// A serialized object's fields from JSON; an engine object's settable properties too, as its inspector shows them.
+		private static void Read(object target, JObject data, int depth, GameObject root, List<Action> links)
+		{
+			JsonUtility.FromJsonOverwrite(data.ToString(), target);
+			if (target.GetType().Assembly == typeof(Object).Assembly)
+			{
+				foreach (JProperty property in data.Properties())
+				{
+					PropertyInfo info = target.GetType().GetProperty(property.Name, BindingFlags.Instance | BindingFlags.Public);
+					if (info != null && info.CanWrite && info.DeclaringType != typeof(Object) && !typeof(Object).IsAssignableFrom(info.PropertyType))
+					{
+						info.SetValue(target, property.Value.ToObject(info.PropertyType));
+					}
+				}
+			}
+			ReadHeldAssets(target, data, depth, root, links);
 		}
 
 		/// <summary>
 		/// The asset's fields that the engine's JSON cannot fill: an object the asset holds (a store item, say, or a blank
-		/// stand-in for art) is written inline as its own fields (and "name"); arrays, lists and serializable classes left
-		/// out of the JSON are made empty, as the engine's serializer does for a loaded asset.
+		/// stand-in for art) is written inline as its own fields (and "name", and "type" where the field's type is a
+		/// base class); a prefab or a component of one as a prefab (see BuildPrefab); another asset of a bundle, shared,
+		/// as { "bundle": ..., "asset": ... }. Arrays, lists and serializable classes left out of the JSON are made
+		/// empty, as the engine's serializer does for a loaded asset.
 		/// </summary>
-		private static void ReadHeldAssets(object target, JObject data, int depth)
+		private static void ReadHeldAssets(object target, JObject data, int depth, GameObject root, List<Action> links)
 		{
 			foreach (FieldInfo field in SerializationRules.SerializedFields(target.GetType()))
 			{
 				JToken token = data != null ? data[field.Name] : null;
 				Type type = field.FieldType;
-				if (IsHeldAsset(type))
+				if (typeof(Object).IsAssignableFrom(type))
 				{
 					if (token is JObject)
 					{
-						field.SetValue(target, ReadInlineAsset(type, (JObject)token, depth));
+						ReadReference(type, (JObject)token, depth, root, links, delegate (Object value) { field.SetValue(target, value); });
 					}
 					continue;
 				}
@@ -177,19 +309,20 @@ namespace AssetBundles
 					Type elementType = type.IsArray ? type.GetElementType() : type.GetGenericArguments()[0];
 					JArray items = token as JArray;
 					System.Collections.IList list = (System.Collections.IList)field.GetValue(target);
-					if (IsHeldAsset(elementType) && items != null)
+					if (typeof(Object).IsAssignableFrom(elementType) && items != null)
 					{
 						list = type.IsArray ? (System.Collections.IList)Array.CreateInstance(elementType, items.Count) : (System.Collections.IList)Activator.CreateInstance(type);
 						for (int i = 0; i < items.Count; i++)
 						{
-							object item = items[i] is JObject ? ReadInlineAsset(elementType, (JObject)items[i], depth) : null;
-							if (type.IsArray)
+							if (!type.IsArray)
 							{
-								list[i] = item;
+								list.Add(null);
 							}
-							else
+							if (items[i] is JObject)
 							{
-								list.Add(item);
+								int index = i;
+								System.Collections.IList held = list;
+								ReadReference(elementType, (JObject)items[i], depth, root, links, delegate (Object value) { held[index] = value; });
 							}
 						}
 					}
@@ -203,7 +336,7 @@ namespace AssetBundles
 						{
 							if (list[i] != null)
 							{
-								ReadHeldAssets(list[i], items != null && i < items.Count ? items[i] as JObject : null, depth + 1);
+								ReadHeldAssets(list[i], items != null && i < items.Count ? items[i] as JObject : null, depth + 1, root, links);
 							}
 						}
 					}
@@ -217,26 +350,109 @@ namespace AssetBundles
 						value = Activator.CreateInstance(type, true);
 						field.SetValue(target, value);
 					}
-					ReadHeldAssets(value, token as JObject, depth + 1);
+					ReadHeldAssets(value, token as JObject, depth + 1, root, links);
 				}
 			}
 		}
 
-		private static Object ReadInlineAsset(Type type, JObject data, int depth)
+		// An engine object written in a field: an object of the prefab being built, another bundle's asset, a prefab or
+		// a held asset (inline).
+		private static void ReadReference(Type type, JObject data, int depth, GameObject root, List<Action> links, Action<Object> set)
 		{
-			Object asset = typeof(ScriptableObject).IsAssignableFrom(type) ? ScriptableObject.CreateInstance(type) : (Object)Activator.CreateInstance(type);
-			JsonUtility.FromJsonOverwrite(data.ToString(), asset);
-			ReadHeldAssets(asset, data, depth + 1);
+			if (data["ref"] != null)
+			{
+				string path = (string)data["ref"];
+				links.Add(delegate { set(FindInPrefab(root, path, type)); });
+			}
+			else if (data["bundle"] != null)
+			{
+				Type assetType = data["type"] != null ? FindType((string)data["type"]) : type;
+				set(LoadAssetAsync((string)data["bundle"], (string)data["asset"], assetType).GetAsset<Object>());
+			}
+			else if (IsSceneObject(type))
+			{
+				set(BuildPrefab(type, data, type.Name));
+			}
+			else if (data["type"] != null || IsHeldAsset(type))
+			{
+				set(ReadInlineAsset(data["type"] != null ? FindType((string)data["type"]) : type, data, depth, root));
+			}
+		}
+
+		private static Object ReadInlineAsset(Type type, JObject data, int depth, GameObject root)
+		{
+			if (IsSceneObject(type))
+			{
+				return BuildPrefab(type, data, type.Name);
+			}
+			Object asset = typeof(ScriptableObject).IsAssignableFrom(type) ? ScriptableObject.CreateInstance(type) : (Object)Activator.CreateInstance(type, true);
+			List<Action> links = new List<Action>();
+			Read(asset, data, depth + 1, root, links);
+			foreach (Action link in links)
+			{
+				link();
+			}
 			JToken name = data["name"];
 			asset.name = name != null ? (string)name : type.Name;
 			return asset;
+		}
+
+		private static Object FindInPrefab(GameObject root, string path, Type type)
+		{
+			Transform found = root.transform;
+			foreach (string part in path.Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries))
+			{
+				Transform next = null;
+				for (int i = 0; i < found.childCount && next == null; i++)
+				{
+					if (found.GetChild(i).name == part)
+					{
+						next = found.GetChild(i);
+					}
+				}
+				if (next == null)
+				{
+					throw new ArgumentException("no object '" + path + "' in prefab '" + root.name + "'");
+				}
+				found = next;
+			}
+			return type == typeof(GameObject) ? (Object)found.gameObject : found.GetComponent(type);
+		}
+
+		// A type of the game or of the stand-ins by its name.
+		private static Type FindType(string name)
+		{
+			Type found;
+			if (!_types.TryGetValue(name, out found))
+			{
+				foreach (Assembly assembly in AppDomain.CurrentDomain.GetAssemblies())
+				{
+					found = assembly.GetType(name) ?? assembly.GetType("UnityEngine." + name);
+					if (found != null)
+					{
+						break;
+					}
+				}
+				if (found == null)
+				{
+					throw new ArgumentException("no type '" + name + "'");
+				}
+				_types[name] = found;
+			}
+			return found;
+		}
+
+		// A GameObject, or a component of one: made as a prefab.
+		private static bool IsSceneObject(Type type)
+		{
+			return type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type);
 		}
 
 		// A ScriptableObject, or an engine object with nothing to build it from (a shader variant collection, say).
 		private static bool IsHeldAsset(Type type)
 		{
 			return typeof(ScriptableObject).IsAssignableFrom(type)
-				|| (typeof(Object).IsAssignableFrom(type) && !typeof(Component).IsAssignableFrom(type) && type != typeof(GameObject) && type.GetConstructor(Type.EmptyTypes) != null);
+				|| (typeof(Object).IsAssignableFrom(type) && !IsSceneObject(type) && type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null);
 		}
 
 		private static bool IsPlainClass(Type type)

@@ -1,4 +1,7 @@
-// Stand-in for the engine's 3D physics: colliders and bodies keep what is set; no simulation, queries hit nothing.
+// Stand-in for the engine's 3D physics: colliders and bodies keep what is set; no simulation; rays and boxes are tested
+// against the enabled box and sphere colliders of the loaded scenes.
+using System.Collections.Generic;
+
 namespace UnityEngine
 {
 	public class Collider : Component
@@ -9,6 +12,19 @@ namespace UnityEngine
 		public virtual Bounds bounds
 		{
 			get { return new Bounds(transform.position, Vector3.zero); }
+		}
+
+		// Where a ray from origin along the unit direction enters the collider; a bare collider is never entered.
+		internal virtual bool Raycast(Vector3 origin, Vector3 direction, out float distance, out Vector3 normal)
+		{
+			distance = 0f;
+			normal = Vector3.zero;
+			return false;
+		}
+
+		internal virtual bool OverlapsBox(Vector3 center, Vector3 halfExtents, Quaternion orientation)
+		{
+			return false;
 		}
 
 		protected Bounds WorldBounds(Vector3 localCenter, Vector3 localSize)
@@ -28,6 +44,83 @@ namespace UnityEngine
 		{
 			get { return WorldBounds(center, size); }
 		}
+
+		// The slab test in the box's own space, where the ray's parameter is still its world distance.
+		internal override bool Raycast(Vector3 origin, Vector3 direction, out float distance, out Vector3 normal)
+		{
+			Vector3 o = transform.InverseTransformPoint(origin) - center;
+			Vector3 d = transform.InverseTransformPoint(origin + direction) - center - o;
+			float enter = float.NegativeInfinity;
+			float exit = float.PositiveInfinity;
+			int axis = 0;
+			distance = 0f;
+			normal = Vector3.zero;
+			for (int i = 0; i < 3; i++)
+			{
+				float half = Mathf.Abs(size[i]) * 0.5f;
+				if (Mathf.Abs(d[i]) < 1e-9f)
+				{
+					if (o[i] < -half || o[i] > half)
+					{
+						return false;
+					}
+					continue;
+				}
+				float t1 = (-half - o[i]) / d[i];
+				float t2 = (half - o[i]) / d[i];
+				if (Mathf.Min(t1, t2) > enter)
+				{
+					enter = Mathf.Min(t1, t2);
+					axis = i;
+				}
+				exit = Mathf.Min(exit, Mathf.Max(t1, t2));
+			}
+			if (enter < 0f || enter > exit)
+			{
+				return false;
+			}
+			Vector3 local = Vector3.zero;
+			local[axis] = d[axis] > 0f ? -1f : 1f;
+			distance = enter;
+			normal = (transform.rotation * local).normalized;
+			return true;
+		}
+
+		// Separating axes of two oriented boxes: the faces of each and the cross products of their edges.
+		internal override bool OverlapsBox(Vector3 boxCenter, Vector3 halfExtents, Quaternion orientation)
+		{
+			Bounds own = bounds;
+			Quaternion rotation = transform.rotation;
+			Vector3[] axesA = { rotation * Vector3.right, rotation * Vector3.up, rotation * Vector3.forward };
+			Vector3[] axesB = { orientation * Vector3.right, orientation * Vector3.up, orientation * Vector3.forward };
+			Vector3 between = boxCenter - own.center;
+			List<Vector3> axes = new List<Vector3>(axesA);
+			axes.AddRange(axesB);
+			foreach (Vector3 a in axesA)
+			{
+				foreach (Vector3 b in axesB)
+				{
+					axes.Add(Vector3.Cross(a, b));
+				}
+			}
+			foreach (Vector3 axis in axes)
+			{
+				if (axis.sqrMagnitude < 1e-9f)
+				{
+					continue;
+				}
+				float reach = 0f;
+				for (int i = 0; i < 3; i++)
+				{
+					reach += own.extents[i] * Mathf.Abs(Vector3.Dot(axesA[i], axis)) + halfExtents[i] * Mathf.Abs(Vector3.Dot(axesB[i], axis));
+				}
+				if (Mathf.Abs(Vector3.Dot(between, axis)) > reach)
+				{
+					return false;
+				}
+			}
+			return true;
+		}
 	}
 
 	public class SphereCollider : Collider
@@ -38,6 +131,35 @@ namespace UnityEngine
 		public override Bounds bounds
 		{
 			get { return WorldBounds(center, Vector3.one * (radius * 2f)); }
+		}
+
+		private float WorldRadius
+		{
+			get
+			{
+				Vector3 scale = transform.lossyScale;
+				return radius * Mathf.Max(Mathf.Abs(scale.x), Mathf.Max(Mathf.Abs(scale.y), Mathf.Abs(scale.z)));
+			}
+		}
+
+		internal override bool Raycast(Vector3 origin, Vector3 direction, out float distance, out Vector3 normal)
+		{
+			Vector3 c = transform.TransformPoint(center);
+			Vector3 toOrigin = origin - c;
+			float r = WorldRadius;
+			float b = Vector3.Dot(toOrigin, direction);
+			float disc = b * b - (toOrigin.sqrMagnitude - r * r);
+			distance = -b - Mathf.Sqrt(Mathf.Max(disc, 0f));
+			normal = (origin + direction * distance - c).normalized;
+			return disc >= 0f && distance >= 0f;
+		}
+
+		// The box's nearest point to the sphere's centre lies within the radius.
+		internal override bool OverlapsBox(Vector3 boxCenter, Vector3 halfExtents, Quaternion orientation)
+		{
+			Vector3 local = Quaternion.Inverse(orientation) * (transform.TransformPoint(center) - boxCenter);
+			Vector3 nearest = new Vector3(Mathf.Clamp(local.x, -halfExtents.x, halfExtents.x), Mathf.Clamp(local.y, -halfExtents.y, halfExtents.y), Mathf.Clamp(local.z, -halfExtents.z, halfExtents.z));
+			return (local - nearest).sqrMagnitude <= WorldRadius * WorldRadius;
 		}
 	}
 
@@ -102,22 +224,53 @@ namespace UnityEngine
 
 		public static Vector3 gravity { get; set; } = new Vector3(0f, -9.81f, 0f);
 
-		// There are no physics scenes here: every query misses.
 		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
 		{
-			hitInfo = new RaycastHit();
-			return false;
+			return Raycast(ray.origin, ray.direction, out hitInfo, maxDistance, layerMask);
 		}
 
+		// The nearest collider the ray enters within maxDistance; one that holds the origin is not hit, as in the engine.
 		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
 		{
 			hitInfo = new RaycastHit();
-			return false;
+			direction = direction.normalized;
+			bool hit = false;
+			foreach (Collider collider in Colliders(layerMask))
+			{
+				float distance;
+				Vector3 normal;
+				if (collider.Raycast(origin, direction, out distance, out normal) && distance <= maxDistance && (!hit || distance < hitInfo.distance))
+				{
+					hitInfo = new RaycastHit { point = origin + direction * distance, normal = normal, distance = distance, collider = collider };
+					hit = true;
+				}
+			}
+			return hit;
 		}
 
 		public static Collider[] OverlapBox(Vector3 center, Vector3 halfExtents, Quaternion orientation, int layerMask = AllLayers)
 		{
-			return new Collider[0];
+			List<Collider> found = new List<Collider>();
+			foreach (Collider collider in Colliders(layerMask))
+			{
+				if (collider.OverlapsBox(center, halfExtents, orientation))
+				{
+					found.Add(collider);
+				}
+			}
+			return found.ToArray();
+		}
+
+		// The enabled colliders of active objects in the loaded scenes, on the mask's layers.
+		private static IEnumerable<Collider> Colliders(int layerMask)
+		{
+			foreach (Collider collider in Object.FindObjectsOfType<Collider>())
+			{
+				if (collider.enabled && (layerMask & (1 << collider.gameObject.layer)) != 0)
+				{
+					yield return collider;
+				}
+			}
 		}
 
 		public static void IgnoreCollision(Collider collider1, Collider collider2, bool ignore = true)

@@ -24,6 +24,26 @@ namespace UnityEngine
 			z = 0f;
 		}
 
+		public float this[int index]
+		{
+			get { return index == 0 ? x : index == 1 ? y : z; }
+			set
+			{
+				if (index == 0)
+				{
+					x = value;
+				}
+				else if (index == 1)
+				{
+					y = value;
+				}
+				else
+				{
+					z = value;
+				}
+			}
+		}
+
 		public static Vector3 zero { get { return new Vector3(0f, 0f, 0f); } }
 		public static Vector3 one { get { return new Vector3(1f, 1f, 1f); } }
 		public static Vector3 up { get { return new Vector3(0f, 1f, 0f); } }
