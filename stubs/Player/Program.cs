@@ -78,7 +78,8 @@ public static class Program
 		platform.splashScreen = splash;
 	}
 
-	// EntryPoint with its loading screen and the prefab of the Rewired input manager, and the AudioManager with its mixer.
+	// EntryPoint with its loading screen and the prefab of the Rewired input manager, the AudioManager with its mixer, and
+	// OnlineHelper with the leaderboards that the views ask for (LeaderboardRankedView's and TopWinsLeaderboardType's names).
 	private static void CreateAlwaysLoadedScene(Scene scene)
 	{
 		AudioManager audio = new GameObject("AudioManager").AddComponent<AudioManager>();
@@ -105,6 +106,9 @@ public static class Program
 		info.gameModeTexture = Child(info.gameObject, "GameModeTexture").AddComponent<UITexture>();
 		entryPoint.loadingscreenInfo = info;
 		loadingScreen.SetActive(false);
+
+		OnlineHelper online = new GameObject("OnlineHelper").AddComponent<OnlineHelper>();
+		online.loadLeaderboards = new[] { "RankedGlobalS2", TopWinsLeaderboardType.TopWins.ToString(), TopWinsLeaderboardType.TopWinsMonth.ToString() };
 	}
 
 	// Rewired's input manager filled with the game's input data (assets/rewired), and the game's RewiredInputManager.
@@ -144,6 +148,9 @@ public static class Program
 		Debug.Log("Start-up: online service " + (BeldeTec.Core.BeldeTecApi.Platform == null ? "not started (terms not accepted yet)"
 			: BeldeTec.Core.BeldeTecApi.IsAvailable ? "signed in at " + BeldeTec.Core.BeldeTecApi.Platform.ServiceUrl + (mainPlayer != null && mainPlayer.platformData.IsLoadingOnlineProgressFor == null ? ", progress load answered" : "")
 			: "not signed in" + (BeldeTec.Core.BeldeTecApi.AuthenticationError ? ": " + BeldeTec.Core.BeldeTecApi.LastServerError : "")));
+		OnlineHelper onlineHelper = UnityEngine.Object.FindObjectOfType<OnlineHelper>();
+		Debug.Log("Start-up: leaderboards " + (onlineHelper != null && onlineHelper.loadLeaderboards != null ? string.Join(", ", onlineHelper.loadLeaderboards) : "none named")
+			+ (onlineHelper != null && onlineHelper.LeaderboardsLoaded && Steamworks.SteamUser.BLoggedOn() ? " loaded" : " not loaded"));
 		string scenes = "";
 		for (int i = 0; i < SceneManager.sceneCount; i++)
 		{

@@ -1,4 +1,4 @@
-// Part of the Steam stand-in: the loopback broker that keeps users and lobbies and relays P2P packets between game processes.
+// Part of the Steam stand-in: the loopback broker that keeps users, lobbies and leaderboards and relays P2P packets between game processes.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -22,11 +22,21 @@ namespace Steamworks
 			public BinaryWriter Info;
 		}
 
+		private sealed class Score
+		{
+			public ulong User;
+			public int Value;
+			public int[] Details;
+		}
+
 		private readonly TcpListener _listener;
 		private readonly object _lock = new object();
 		private readonly List<Peer> _peers = new List<Peer>();
 		private readonly List<SteamLobby> _lobbies = new List<SteamLobby>();
 		private uint _lastLobby;
+		private readonly Dictionary<ulong, string> _names = new Dictionary<ulong, string>();
+		private readonly Dictionary<string, ulong> _leaderboardIds = new Dictionary<string, ulong>();
+		private readonly List<List<Score>> _leaderboards = new List<List<Score>>();
 
 		private SteamBroker(TcpListener listener)
 		{
@@ -189,6 +199,15 @@ namespace Steamworks
 						}
 						break;
 					}
+				case SteamBrokerMessage.FindLeaderboard:
+					OnFindLeaderboard(peer, message.ReadUInt64(), message.ReadString());
+					break;
+				case SteamBrokerMessage.UploadScore:
+					OnUploadScore(peer, message);
+					break;
+				case SteamBrokerMessage.DownloadEntries:
+					OnDownloadEntries(peer, message);
+					break;
 				case SteamBrokerMessage.P2P:
 					{
 						ulong target = message.ReadUInt64();
@@ -219,7 +238,7 @@ namespace Steamworks
 		{
 			bool first = peer.User == 0;
 			peer.User = message.ReadUInt64();
-			message.ReadString();
+			_names[peer.User] = message.ReadString();
 			peer.AppId = message.ReadUInt32();
 			peer.Info = SteamBrokerConnection.Begin(SteamBrokerMessage.UserInfo);
 			message.BaseStream.Position = 1;
@@ -357,6 +376,105 @@ namespace Steamworks
 				list.Write(id);
 			}
 			peer.Connection.Send(list);
+		}
+
+		/// <summary>
+		/// This stand-in has no app configuration, so every name but the empty one is a board, empty
+		/// when first found.
+		/// </summary>
+		private void OnFindLeaderboard(Peer peer, ulong call, string name)
+		{
+			ulong id = 0;
+			if (name.Length > 0 && !_leaderboardIds.TryGetValue(name, out id))
+			{
+				_leaderboards.Add(new List<Score>());
+				id = (ulong)_leaderboards.Count;
+				_leaderboardIds.Add(name, id);
+			}
+			BinaryWriter found = SteamBrokerConnection.Begin(SteamBrokerMessage.LeaderboardFound);
+			found.Write(call);
+			found.Write(id);
+			peer.Connection.Send(found);
+		}
+
+		/// <summary>
+		/// The score replaces the user's entry (ForceUpdate, the game's upload method). Boards rank
+		/// higher scores first, and a score after those equal to it.
+		/// </summary>
+		private void OnUploadScore(Peer peer, BinaryReader message)
+		{
+			List<Score> board = Board(message.ReadUInt64());
+			Score score = new Score();
+			score.User = peer.User;
+			score.Value = message.ReadInt32();
+			score.Details = new int[message.ReadInt32()];
+			for (int i = 0; i < score.Details.Length; i++)
+			{
+				score.Details[i] = message.ReadInt32();
+			}
+			if (board != null)
+			{
+				board.RemoveAll(delegate (Score s) { return s.User == peer.User; });
+				int index = board.FindIndex(delegate (Score s) { return s.Value < score.Value; });
+				board.Insert(index < 0 ? board.Count : index, score);
+			}
+		}
+
+		/// <summary>
+		/// Global: ranks start to end (from 1). GlobalAroundUser: the user's rank plus start to plus
+		/// end. Friends: the users listed (the user and their friends, or the users asked for). Each
+		/// entry goes with its user's persona name.
+		/// </summary>
+		private void OnDownloadEntries(Peer peer, BinaryReader message)
+		{
+			ulong call = message.ReadUInt64();
+			List<Score> board = Board(message.ReadUInt64());
+			ELeaderboardDataRequest request = (ELeaderboardDataRequest)message.ReadInt32();
+			int first = message.ReadInt32() - 1;
+			int last = message.ReadInt32() - 1;
+			List<ulong> users = new List<ulong>();
+			for (int n = message.ReadInt32(); n > 0; n--)
+			{
+				users.Add(message.ReadUInt64());
+			}
+			List<int> taken = new List<int>();
+			if (board != null && request == ELeaderboardDataRequest.k_ELeaderboardDataRequestGlobalAroundUser)
+			{
+				int user = board.FindIndex(delegate (Score s) { return s.User == peer.User; });
+				first = user < 0 ? 0 : user + first + 1;
+				last = user < 0 ? -1 : user + last + 1;
+			}
+			for (int i = 0; board != null && i < board.Count; i++)
+			{
+				if (request == ELeaderboardDataRequest.k_ELeaderboardDataRequestFriends ? users.Contains(board[i].User) : i >= first && i <= last)
+				{
+					taken.Add(i);
+				}
+			}
+
+			BinaryWriter entries = SteamBrokerConnection.Begin(SteamBrokerMessage.LeaderboardEntries);
+			entries.Write(call);
+			entries.Write(board != null);
+			entries.Write(taken.Count);
+			foreach (int i in taken)
+			{
+				Score score = board[i];
+				entries.Write(score.User);
+				entries.Write(_names[score.User]);
+				entries.Write(i + 1);
+				entries.Write(score.Value);
+				entries.Write(score.Details.Length);
+				foreach (int detail in score.Details)
+				{
+					entries.Write(detail);
+				}
+			}
+			peer.Connection.Send(entries);
+		}
+
+		private List<Score> Board(ulong id)
+		{
+			return id >= 1 && id <= (ulong)_leaderboards.Count ? _leaderboards[(int)id - 1] : null;
 		}
 
 		/// <summary>

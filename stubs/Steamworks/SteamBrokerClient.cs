@@ -159,6 +159,18 @@ namespace Steamworks
 				case SteamBrokerMessage.P2PFail:
 					SteamNetworking.OnConnectFail(message.ReadUInt64());
 					break;
+				case SteamBrokerMessage.LeaderboardFound:
+					{
+						SteamAPICall_t call = new SteamAPICall_t(message.ReadUInt64());
+						LeaderboardFindResult_t found = new LeaderboardFindResult_t();
+						found.m_hSteamLeaderboard = new SteamLeaderboard_t(message.ReadUInt64());
+						found.m_bLeaderboardFound = (byte)(found.m_hSteamLeaderboard.m_SteamLeaderboard != 0 ? 1 : 0);
+						CallbackDispatcher.DispatchResult(call, found, false);
+						break;
+					}
+				case SteamBrokerMessage.LeaderboardEntries:
+					SteamUserStats.OnLeaderboardEntries(message);
+					break;
 			}
 		}
 	}

@@ -31,6 +31,11 @@ namespace Steamworks
 		LobbyInvite = 16,      // to client: ulong fromUser, ulong lobby, ulong gameId
 		P2P = 17,              // both ways: ulong user (to: target, from: sender), int channel, int length, bytes
 		P2PFail = 18,          // to client: ulong user that could not be reached
+		FindLeaderboard = 19,  // to broker: ulong call, string name
+		LeaderboardFound = 20, // to client: ulong call, ulong board (0: none)
+		UploadScore = 21,      // to broker: ulong board, int score, int n, n x int detail
+		DownloadEntries = 22,  // to broker: ulong call, ulong board, int request, int start, int end, int n, n x ulong user (Friends: the users to take)
+		LeaderboardEntries = 23, // to client: ulong call, bool found, int n, n x (ulong user, string name, int rank, int score, int d, d x int detail)
 	}
 
 	internal sealed class SteamBrokerConnection

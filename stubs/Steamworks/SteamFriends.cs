@@ -5,20 +5,21 @@ using System.IO;
 namespace Steamworks
 {
 	/// <summary>
-	/// Other users are known while they are connected to the broker. The local user has no
-	/// friends unless AddFriend (a stand-in-only call) adds them. No user has an avatar or a
-	/// nickname, and there is no overlay.
+	/// Other users are online while they are connected to the broker; their names stay known, as do
+	/// those of the users of downloaded leaderboard entries. The local user has no friends unless
+	/// AddFriend (a stand-in-only call) adds them. No user has an avatar or a nickname, and there is
+	/// no overlay.
 	/// </summary>
 	public static class SteamFriends
 	{
 		private sealed class User
 		{
-			public string Name;
 			public uint AppId;
 			public readonly Dictionary<string, string> RichPresence = new Dictionary<string, string>();
 		}
 
 		private static readonly Dictionary<ulong, User> _users = new Dictionary<ulong, User>();
+		private static readonly Dictionary<ulong, string> _names = new Dictionary<ulong, string>();
 		private static readonly List<CSteamID> _friends = new List<CSteamID>();
 
 		internal static readonly Dictionary<string, string> LocalRichPresence = new Dictionary<string, string>();
@@ -42,8 +43,8 @@ namespace Steamworks
 			{
 				return SteamAPI.PersonaName;
 			}
-			User user;
-			return _users.TryGetValue(steamIDFriend.m_SteamID, out user) ? user.Name : "[unknown]";
+			string name;
+			return _names.TryGetValue(steamIDFriend.m_SteamID, out name) ? name : "[unknown]";
 		}
 
 		public static string GetPlayerNickname(CSteamID steamIDPlayer)
@@ -85,12 +86,12 @@ namespace Steamworks
 
 		/// <summary>
 		/// False when the user's name is already known. Else true, and PersonaStateChange_t follows
-		/// on the next RunCallbacks; the broker has already told this process of every user it knows,
+		/// on the next RunCallbacks; the broker has already told this process of every user online,
 		/// so the name then still reads "[unknown]".
 		/// </summary>
 		public static bool RequestUserInformation(CSteamID steamIDUser, bool bRequireNameOnly)
 		{
-			if (steamIDUser == SteamAPI.LocalUser || _users.ContainsKey(steamIDUser.m_SteamID))
+			if (steamIDUser == SteamAPI.LocalUser || _names.ContainsKey(steamIDUser.m_SteamID))
 			{
 				return false;
 			}
@@ -167,13 +168,18 @@ namespace Steamworks
 				user = new User();
 				_users.Add(id, user);
 			}
-			user.Name = message.ReadString();
+			_names[id] = message.ReadString();
 			user.AppId = message.ReadUInt32();
 			SteamBrokerConnection.ReadStrings(message, user.RichPresence);
 
 			PersonaStateChange_t change = new PersonaStateChange_t();
 			change.m_ulSteamID = id;
 			CallbackDispatcher.Dispatch(change);
+		}
+
+		internal static void OnUserName(ulong id, string name)
+		{
+			_names[id] = name;
 		}
 
 		internal static void OnUserLeft(ulong id)

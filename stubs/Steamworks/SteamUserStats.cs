@@ -1,31 +1,26 @@
-// Stand-in for Steamworks.NET's SteamUserStats: achievements and leaderboards kept in memory.
+// Stand-in for Steamworks.NET's SteamUserStats: achievements kept in memory, leaderboards at the broker.
 using System.Collections.Generic;
+using System.IO;
 
 namespace Steamworks
 {
 	/// <summary>
 	/// This stand-in has no app configuration, so every achievement and leaderboard name exists
-	/// (a leaderboard starts empty when first found). Leaderboards rank higher scores first.
+	/// (a leaderboard starts empty when first found). Leaderboards are kept at the broker, so that
+	/// every game process sees the same boards; they rank higher scores first.
 	/// </summary>
 	public static class SteamUserStats
 	{
 		private sealed class Entry
 		{
 			public ulong User;
+			public int Rank;
 			public int Score;
 			public int[] Details;
 		}
 
-		private sealed class Download
-		{
-			public Entry[] Entries;
-			public int[] Ranks;
-		}
-
 		private static readonly Dictionary<string, bool> _achievements = new Dictionary<string, bool>();
-		private static readonly Dictionary<string, ulong> _leaderboardIds = new Dictionary<string, ulong>();
-		private static readonly List<List<Entry>> _leaderboards = new List<List<Entry>>();
-		private static readonly Dictionary<ulong, Download> _downloads = new Dictionary<ulong, Download>();
+		private static readonly Dictionary<ulong, Entry[]> _downloads = new Dictionary<ulong, Entry[]>();
 		private static ulong _lastDownload;
 
 		public static bool GetAchievement(string pchName, out bool pbAchieved)
@@ -50,50 +45,36 @@ namespace Steamworks
 		}
 
 		/// <summary>
-		/// LeaderboardFindResult_t follows as the call's result.
+		/// LeaderboardFindResult_t follows as the call's result, from the broker.
 		/// </summary>
 		public static SteamAPICall_t FindLeaderboard(string pchLeaderboardName)
 		{
 			SteamAPICall_t call = CallbackDispatcher.NewCall();
-			LeaderboardFindResult_t result = new LeaderboardFindResult_t();
-			if (!string.IsNullOrEmpty(pchLeaderboardName))
-			{
-				ulong id;
-				if (!_leaderboardIds.TryGetValue(pchLeaderboardName, out id))
-				{
-					_leaderboards.Add(new List<Entry>());
-					id = (ulong)_leaderboards.Count;
-					_leaderboardIds.Add(pchLeaderboardName, id);
-				}
-				result.m_hSteamLeaderboard = new SteamLeaderboard_t(id);
-				result.m_bLeaderboardFound = 1;
-			}
-			CallbackDispatcher.PostResult(call, result, false);
-			return call;
+			BinaryWriter find = SteamBrokerConnection.Begin(SteamBrokerMessage.FindLeaderboard);
+			find.Write(call.m_SteamAPICall);
+			find.Write(pchLeaderboardName ?? "");
+			return Ask(call, find, new LeaderboardFindResult_t());
 		}
 
 		/// <summary>
-		/// Keeps score as the user's entry (ForceUpdate); LeaderboardScoreUploaded_t is not written.
+		/// The broker keeps score as the user's entry (ForceUpdate); LeaderboardScoreUploaded_t is not written.
 		/// </summary>
 		public static SteamAPICall_t UploadLeaderboardScore(SteamLeaderboard_t hSteamLeaderboard, ELeaderboardUploadScoreMethod eLeaderboardUploadScoreMethod, int nScore, int[] pScoreDetails, int cScoreDetailsCount)
 		{
-			List<Entry> board = Board(hSteamLeaderboard);
-			if (board == null)
+			if (hSteamLeaderboard.m_SteamLeaderboard == 0)
 			{
 				return SteamAPICall_t.Invalid;
 			}
-			ulong user = SteamAPI.LocalUser.m_SteamID;
-			board.RemoveAll(delegate (Entry e) { return e.User == user; });
-			Entry entry = new Entry();
-			entry.User = user;
-			entry.Score = nScore;
-			entry.Details = new int[pScoreDetails != null ? System.Math.Min(cScoreDetailsCount, pScoreDetails.Length) : 0];
-			if (entry.Details.Length > 0)
+			BinaryWriter upload = SteamBrokerConnection.Begin(SteamBrokerMessage.UploadScore);
+			upload.Write(hSteamLeaderboard.m_SteamLeaderboard);
+			upload.Write(nScore);
+			int count = pScoreDetails != null ? System.Math.Min(cScoreDetailsCount, pScoreDetails.Length) : 0;
+			upload.Write(count);
+			for (int i = 0; i < count; i++)
 			{
-				System.Array.Copy(pScoreDetails, entry.Details, entry.Details.Length);
+				upload.Write(pScoreDetails[i]);
 			}
-			int index = board.FindIndex(delegate (Entry e) { return e.Score < nScore; });
-			board.Insert(index < 0 ? board.Count : index, entry);
+			SteamBrokerClient.Send(upload);
 			return CallbackDispatcher.NewCall();
 		}
 
@@ -103,49 +84,26 @@ namespace Steamworks
 		/// </summary>
 		public static SteamAPICall_t DownloadLeaderboardEntries(SteamLeaderboard_t hSteamLeaderboard, ELeaderboardDataRequest eLeaderboardDataRequest, int nRangeStart, int nRangeEnd)
 		{
-			List<Entry> board = Board(hSteamLeaderboard);
-			List<int> indices = new List<int>();
-			if (board != null)
+			List<CSteamID> users = new List<CSteamID>();
+			if (eLeaderboardDataRequest == ELeaderboardDataRequest.k_ELeaderboardDataRequestFriends)
 			{
-				int first = nRangeStart - 1;
-				int last = nRangeEnd - 1;
-				if (eLeaderboardDataRequest == ELeaderboardDataRequest.k_ELeaderboardDataRequestGlobalAroundUser)
+				users.Add(SteamAPI.LocalUser);
+				for (int i = 0, count = SteamFriends.GetFriendCount(EFriendFlags.k_EFriendFlagImmediate); i < count; i++)
 				{
-					int user = board.FindIndex(delegate (Entry e) { return e.User == SteamAPI.LocalUser.m_SteamID; });
-					first = user < 0 ? 0 : user + nRangeStart;
-					last = user < 0 ? -1 : user + nRangeEnd;
-				}
-				for (int i = 0; i < board.Count; i++)
-				{
-					bool take = eLeaderboardDataRequest == ELeaderboardDataRequest.k_ELeaderboardDataRequestFriends
-						? board[i].User == SteamAPI.LocalUser.m_SteamID || IsFriend(board[i].User)
-						: i >= first && i <= last;
-					if (take)
-					{
-						indices.Add(i);
-					}
+					users.Add(SteamFriends.GetFriendByIndex(i, EFriendFlags.k_EFriendFlagImmediate));
 				}
 			}
-			return PostDownload(hSteamLeaderboard, board, indices);
+			return Download(hSteamLeaderboard, eLeaderboardDataRequest, nRangeStart, nRangeEnd, users);
 		}
 
 		public static SteamAPICall_t DownloadLeaderboardEntriesForUsers(SteamLeaderboard_t hSteamLeaderboard, CSteamID[] prgUsers, int cUsers)
 		{
-			List<Entry> board = Board(hSteamLeaderboard);
-			List<int> indices = new List<int>();
-			if (board != null && prgUsers != null)
+			List<CSteamID> users = new List<CSteamID>();
+			for (int i = 0; prgUsers != null && i < cUsers && i < prgUsers.Length; i++)
 			{
-				List<CSteamID> users = new List<CSteamID>(prgUsers);
-				for (int i = 0; i < board.Count; i++)
-				{
-					int at = users.IndexOf(new CSteamID(board[i].User));
-					if (at >= 0 && at < cUsers)
-					{
-						indices.Add(i);
-					}
-				}
+				users.Add(prgUsers[i]);
 			}
-			return PostDownload(hSteamLeaderboard, board, indices);
+			return Download(hSteamLeaderboard, ELeaderboardDataRequest.k_ELeaderboardDataRequestFriends, 0, 0, users);
 		}
 
 		/// <summary>
@@ -153,14 +111,14 @@ namespace Steamworks
 		/// </summary>
 		public static bool GetDownloadedLeaderboardEntry(SteamLeaderboardEntries_t hSteamLeaderboardEntries, int index, ref LeaderboardEntry_t pLeaderboardEntry, int[] pDetails, int cDetailsMax)
 		{
-			Download download;
-			if (!_downloads.TryGetValue(hSteamLeaderboardEntries.m_SteamLeaderboardEntries, out download) || index < 0 || index >= download.Entries.Length)
+			Entry[] entries;
+			if (!_downloads.TryGetValue(hSteamLeaderboardEntries.m_SteamLeaderboardEntries, out entries) || index < 0 || index >= entries.Length)
 			{
 				return false;
 			}
-			Entry entry = download.Entries[index];
+			Entry entry = entries[index];
 			pLeaderboardEntry.m_steamIDUser = new CSteamID(entry.User);
-			pLeaderboardEntry.m_nGlobalRank = download.Ranks[index];
+			pLeaderboardEntry.m_nGlobalRank = entry.Rank;
 			pLeaderboardEntry.m_nScore = entry.Score;
 			pLeaderboardEntry.m_cDetails = entry.Details.Length;
 			int copy = pDetails != null ? System.Math.Min(System.Math.Min(cDetailsMax, pDetails.Length), entry.Details.Length) : 0;
@@ -168,50 +126,65 @@ namespace Steamworks
 			return true;
 		}
 
-		private static SteamAPICall_t PostDownload(SteamLeaderboard_t leaderboard, List<Entry> board, List<int> indices)
+		/// <summary>
+		/// The broker's answer to a download: the entries, whose users' names SteamFriends then knows.
+		/// </summary>
+		internal static void OnLeaderboardEntries(BinaryReader message)
+		{
+			SteamAPICall_t call = new SteamAPICall_t(message.ReadUInt64());
+			bool found = message.ReadBoolean();
+			Entry[] entries = new Entry[message.ReadInt32()];
+			for (int i = 0; i < entries.Length; i++)
+			{
+				Entry entry = new Entry();
+				entry.User = message.ReadUInt64();
+				SteamFriends.OnUserName(entry.User, message.ReadString());
+				entry.Rank = message.ReadInt32();
+				entry.Score = message.ReadInt32();
+				entry.Details = new int[message.ReadInt32()];
+				for (int d = 0; d < entry.Details.Length; d++)
+				{
+					entry.Details[d] = message.ReadInt32();
+				}
+				entries[i] = entry;
+			}
+
+			_lastDownload++;
+			LeaderboardScoresDownloaded_t result = new LeaderboardScoresDownloaded_t();
+			result.m_hSteamLeaderboardEntries = new SteamLeaderboardEntries_t(_lastDownload);
+			result.m_cEntryCount = entries.Length;
+			_downloads.Add(_lastDownload, entries);
+			CallbackDispatcher.DispatchResult(call, result, !found);
+			_downloads.Remove(result.m_hSteamLeaderboardEntries.m_SteamLeaderboardEntries);
+		}
+
+		private static SteamAPICall_t Download(SteamLeaderboard_t leaderboard, ELeaderboardDataRequest request, int rangeStart, int rangeEnd, List<CSteamID> users)
 		{
 			SteamAPICall_t call = CallbackDispatcher.NewCall();
-			_lastDownload++;
-			ulong handle = _lastDownload;
-			Download download = new Download();
-			download.Entries = new Entry[indices.Count];
-			download.Ranks = new int[indices.Count];
-			for (int i = 0; i < indices.Count; i++)
+			BinaryWriter download = SteamBrokerConnection.Begin(SteamBrokerMessage.DownloadEntries);
+			download.Write(call.m_SteamAPICall);
+			download.Write(leaderboard.m_SteamLeaderboard);
+			download.Write((int)request);
+			download.Write(rangeStart);
+			download.Write(rangeEnd);
+			download.Write(users.Count);
+			foreach (CSteamID user in users)
 			{
-				download.Entries[i] = board[indices[i]];
-				download.Ranks[i] = indices[i] + 1;
+				download.Write(user.m_SteamID);
 			}
+			return Ask(call, download, new LeaderboardScoresDownloaded_t());
+		}
 
-			LeaderboardScoresDownloaded_t result = new LeaderboardScoresDownloaded_t();
-			result.m_hSteamLeaderboardEntries = new SteamLeaderboardEntries_t(handle);
-			result.m_cEntryCount = indices.Count;
-			bool failure = board == null;
-			CallbackDispatcher.Enqueue(delegate
+		/// <summary>
+		/// Sends a request whose answer comes back from the broker; without the broker the call fails.
+		/// </summary>
+		private static SteamAPICall_t Ask<T>(SteamAPICall_t call, BinaryWriter request, T failed)
+		{
+			if (!SteamBrokerClient.Send(request))
 			{
-				_downloads.Add(handle, download);
-				CallbackDispatcher.DispatchResult(call, result, failure);
-				_downloads.Remove(handle);
-			});
+				CallbackDispatcher.PostResult(call, failed, true);
+			}
 			return call;
-		}
-
-		private static List<Entry> Board(SteamLeaderboard_t leaderboard)
-		{
-			ulong id = leaderboard.m_SteamLeaderboard;
-			return id >= 1 && id <= (ulong)_leaderboards.Count ? _leaderboards[(int)id - 1] : null;
-		}
-
-		private static bool IsFriend(ulong user)
-		{
-			int count = SteamFriends.GetFriendCount(EFriendFlags.k_EFriendFlagImmediate);
-			for (int i = 0; i < count; i++)
-			{
-				if (SteamFriends.GetFriendByIndex(i, EFriendFlags.k_EFriendFlagImmediate).m_SteamID == user)
-				{
-					return true;
-				}
-			}
-			return false;
 		}
 	}
 }

@@ -1,5 +1,7 @@
 using System;
 using System.Collections;
+using System.Net;
+using System.Net.Sockets;
 using System.Reflection;
 using Steamworks;
 using UnityEngine;
@@ -36,15 +38,22 @@ public class SteamLeaderboardTests : IDisposable
 	// client, which these tests leave out.
 	private void LoadBoards()
 	{
-		MethodInfo load = typeof(OnlineHelper).GetMethod("SteamInitializeLeaderboards", BindingFlags.NonPublic | BindingFlags.Instance);
-		_helper.StartCoroutine((IEnumerator)load.Invoke(_helper, null));
+		LoadBoards(_helper);
 	}
 
-	private static void RunUntil(Func<bool> done)
+	internal static void LoadBoards(OnlineHelper helper)
 	{
-		for (int i = 0; i < 300 && !done(); i++)
+		MethodInfo load = typeof(OnlineHelper).GetMethod("SteamInitializeLeaderboards", BindingFlags.NonPublic | BindingFlags.Instance);
+		helper.StartCoroutine((IEnumerator)load.Invoke(helper, null));
+	}
+
+	// Frames with a little real time in each, for the broker's answers.
+	internal static void RunUntil(Func<bool> done)
+	{
+		for (int i = 0; i < 2000 && !done(); i++)
 		{
 			EngineLoop.Step();
+			System.Threading.Thread.Sleep(1);
 		}
 	}
 
@@ -103,5 +112,63 @@ public class SteamLeaderboardTests : IDisposable
 
 		Assert.Equal(12u, Assert.Single(gotWins).score);
 		Assert.Equal(1000u, Assert.Single(gotRanked).score);
+	}
+}
+
+/// <summary>
+/// Two players, each with a Steam id of their own, on one broker, as two game processes meet there; here they play one
+/// after the other in this process, and the broker, which the first game process would host, outlives each one's Steam.
+/// </summary>
+public class SharedLeaderboardTests
+{
+	[Fact]
+	public void TwoPlayersPostToTheRankedBoardAndEachReadsBothRankedUnderTheirNames()
+	{
+		TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+		probe.Start();
+		int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+		probe.Stop();
+		Environment.SetEnvironmentVariable("STEAM_BROKER_PORT", port.ToString());
+		object broker = typeof(SteamAPI).Assembly.GetType("Steamworks.SteamBroker").GetMethod("TryStart").Invoke(null, new object[] { port });
+		try
+		{
+			using (new StoreWorld())
+			{
+				Play("76561197960265801", "Ana", 1200, false);
+				// Ana has left: her entry comes with her name.
+				Assert.Equal(new[] { "1 Bo 2000", "2 Ana 1200" }, Play("76561197960265802", "Bo", 2000, true));
+				Assert.Equal(new[] { "1 Bo 2000", "2 Ana 1200" }, Play("76561197960265801", "Ana", 1200, true));
+			}
+		}
+		finally
+		{
+			broker.GetType().GetMethod("Stop").Invoke(broker, null);
+			Environment.SetEnvironmentVariable("STEAM_USER_ID", null);
+			Environment.SetEnvironmentVariable("STEAM_PERSONA_NAME", null);
+		}
+	}
+
+	// One player's game: Steam, the OnlineHelper of the AlwaysLoaded scene, the score posted and, when asked, the top ten read back.
+	private static string[] Play(string steamId, string name, int score, bool read)
+	{
+		Environment.SetEnvironmentVariable("STEAM_USER_ID", steamId);
+		Environment.SetEnvironmentVariable("STEAM_PERSONA_NAME", name);
+		GameObject steam = new GameObject("SteamManager");
+		steam.AddComponent<SteamManager>().Initialize();
+		StoreWorld.DestroyAll(typeof(OnlineHelper));
+		OnlineHelper helper = new GameObject("OnlineHelper").AddComponent<OnlineHelper>();
+		helper.loadLeaderboards = new[] { "RankedGlobalS2" };
+		helper.Initialize();
+		SteamLeaderboardTests.LoadBoards(helper);
+		SteamLeaderboardTests.RunUntil(() => helper.LeaderboardsLoaded);
+
+		Assert.True(helper.SteamSetLeaderboardScore("RankedGlobalS2", score, null, 0));
+		LeaderboardEntry[] entries = null;
+		Assert.True(!read || helper.SteamGetLeaderboardEntries("RankedGlobalS2", ELeaderboardDataRequest.k_ELeaderboardDataRequestGlobal, 1, 10, got => entries = got));
+		SteamLeaderboardTests.RunUntil(() => !read || entries != null);
+		string[] rows = read ? Array.ConvertAll(entries, e => e.rank + " " + SteamFriends.GetFriendPersonaName(new CSteamID(e.id)) + " " + e.score) : null;
+		Object.DestroyImmediate(helper.gameObject);
+		Object.DestroyImmediate(steam);
+		return rows;
 	}
 }

@@ -32,6 +32,7 @@ public class StartTests
 		Assert.Equal(EntryPoint.GLOBAL_CONFIG.store.characters.Length + EntryPoint.GLOBAL_CONFIG.store.levels.Length, StoreManager.Instance.AllItems.Count);
 		Assert.NotNull(MultiplayerTransport.Instance);
 		Assert.NotNull(MultiplayerSession.Instance);
+		Assert.Equal(new[] { "RankedGlobalS2", "TopWins", "TopWinsMonth" }, OnlineHelper.Instance.loadLeaderboards);
 
 		PlayerSetup mainPlayer = MenuSelections.Instance.MainPlayerSetup;
 		Assert.NotNull(mainPlayer);
