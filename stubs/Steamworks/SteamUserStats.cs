@@ -149,13 +149,13 @@ namespace Steamworks
 				entries[i] = entry;
 			}
 
-			_lastDownload++;
+			ulong handle = ++_lastDownload;
 			LeaderboardScoresDownloaded_t result = new LeaderboardScoresDownloaded_t();
-			result.m_hSteamLeaderboardEntries = new SteamLeaderboardEntries_t(_lastDownload);
+			result.m_hSteamLeaderboardEntries = new SteamLeaderboardEntries_t(handle);
 			result.m_cEntryCount = entries.Length;
-			_downloads.Add(_lastDownload, entries);
+			_downloads.Add(handle, entries);
 			CallbackDispatcher.DispatchResult(call, result, !found);
-			_downloads.Remove(result.m_hSteamLeaderboardEntries.m_SteamLeaderboardEntries);
+			_downloads.Remove(handle);
 		}
 
 		private static SteamAPICall_t Download(SteamLeaderboard_t leaderboard, ELeaderboardDataRequest request, int rangeStart, int rangeEnd, List<CSteamID> users)
