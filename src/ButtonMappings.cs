@@ -51,9 +51,11 @@ public static class ButtonMappings {
 		text = text.Replace("[A]", Button(InputButtonType.Special, controllerFont)[0]);
 		text = text.Replace("[B]", Button(InputButtonType.Attack, controllerFont)[0]);
 		text = text.Replace("[JUMP]", Button(InputButtonType.Jump, controllerFont)[0]);
-		// The combined trigger form has to be replaced before the lone [Dash] tag; it assumes the
-		// Dash mapping yields at least two entries, otherwise indexing [1] throws.
-		text = text.Replace("[LT]+[RT]", Button(InputButtonType.Dash, controllerFont)[0] + " + " + Button(InputButtonType.Dash, controllerFont)[1]);
+		// The combined trigger form has to be replaced before the lone [Dash] tag; it needs two
+		// Dash entries, so keyboard fonts (one Dash binding, see below) leave it untouched.
+		if (controllerFont != ControllerFonts.Keyboard && controllerFont != ControllerFonts.KeyboardSecondary) {
+			text = text.Replace("[LT]+[RT]", Button(InputButtonType.Dash, controllerFont)[0] + " + " + Button(InputButtonType.Dash, controllerFont)[1]);
+		}
 		text = text.Replace("[Dash]", Button(InputButtonType.Dash, controllerFont)[0]);
 		// Keyboard maps hold only the first Dash binding in practice, so "[Dash2]" is left
 		// untouched for keyboard fonts rather than risk indexing past the list.

@@ -36,4 +36,15 @@ namespace Rewired
 		public string name;
 		public ControllerType controllerType;
 	}
+
+	/// <summary>
+	/// A keyboard map a player holds from the moment the input manager starts (a player's default maps in Rewired).
+	/// </summary>
+	[Serializable]
+	public class PlayerKeyboardMap
+	{
+		public int playerId;
+		public string categoryName;
+		public string layoutName;
+	}
 }

@@ -18,6 +18,11 @@ namespace Rewired
 		public List<InputLayout> layouts = new List<InputLayout>();
 
 		/// <summary>
+		/// The default keyboard maps each player is given when the manager starts.
+		/// </summary>
+		public List<PlayerKeyboardMap> playerKeyboardMaps = new List<PlayerKeyboardMap>();
+
+		/// <summary>
 		/// The maps LoadMap copies, each as ControllerMap.ToXmlString writes it.
 		/// </summary>
 		public List<string> defaultMaps = new List<string>();

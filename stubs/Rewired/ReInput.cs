@@ -44,6 +44,10 @@ namespace Rewired
 			mapping = new MappingHelper(manager);
 			controllers = new ControllerHelper();
 			players = new PlayerHelper(manager.playerCount);
+			foreach (PlayerKeyboardMap map in manager.playerKeyboardMaps)
+			{
+				players.GetPlayer(map.playerId).controllers.maps.LoadMap(ControllerType.Keyboard, 0, map.categoryName, map.layoutName);
+			}
 			_frame = -1;
 		}
 
