@@ -9,28 +9,38 @@ namespace Backend
 {
 	/// <summary>
 	/// Keeps what players upload and reads it back; it decides no game rule (prices, rewards,
-	/// scores), so calls that need one get no answer fields or an error.
+	/// scores), so calls that need one get an error.
 	/// </summary>
 	public class BackendStore
 	{
 		private class PlayerRecord
 		{
-			public JObject Progress;
-			public JToken DailyObjectives;
+			public string Name;
+			/// <summary>What the client reads back as its progress, under the keys it reads.</summary>
+			public readonly JObject Progress = new JObject();
 			public readonly HashSet<DateTime> LoginDays = new HashSet<DateTime>();
-			public readonly Dictionary<string, JToken> Achievements = new Dictionary<string, JToken>();
-			public readonly Dictionary<string, JToken> Objectives = new Dictionary<string, JToken>();
 		}
 
 		private class MatchRecord
 		{
 			public string Id;
-			public JToken Meta;
+			public JObject Meta;
 			public JToken Players;
 			public JToken Stats = new JArray();
 			public readonly JArray Inputs = new JArray();
 			public bool Live = true;
 		}
+
+		/// <summary>The progress key of each kind of item the client equips for the player.</summary>
+		private static readonly Dictionary<string, string> EquipKeys = new Dictionary<string, string>
+		{
+			{ "avatar", "eqAvatar" }, { "ko", "eqKO" }, { "koTrail", "eqKTrail" }, { "koSuper", "eqKSuper" },
+		};
+		/// <summary>The character progress key of each kind of item the client equips for one character.</summary>
+		private static readonly Dictionary<string, string> CharacterEquipKeys = new Dictionary<string, string>
+		{
+			{ "winPose", "eqWinPose" }, { "taunt", "eqTaunt" }, { "charColor", "eqColor" },
+		};
 
 		private readonly uint _appId;
 		private readonly Dictionary<string, PlayerRecord> _players = new Dictionary<string, PlayerRecord>();
@@ -87,6 +97,7 @@ namespace Backend
 			lock (_players)
 			{
 				Player(playerId).LoginDays.Add(DateTime.UtcNow.Date);
+				Player(playerId).Name = (string)request["pN"];
 			}
 			response["time"] = Now();
 			// Where a loopback client is, is not known.
@@ -104,36 +115,55 @@ namespace Backend
 			switch (call)
 			{
 				case "GetPlayerProgress":
+					// A player with nothing kept yet gets an empty progress.
+					response["data"] = Player((string)request["pId"] ?? playerId).Progress.ToString(Formatting.None);
+					return null;
 				case "GetOtherPlayerProgress":
-					string requested = (string)request["pId"] ?? playerId;
-					if (!_players.TryGetValue(requested, out other) || other.Progress == null)
+					if (!_players.TryGetValue((string)request["pId"] ?? string.Empty, out other))
 					{
-						return call == "GetPlayerProgress" ? null : "Player not found";
+						return "Player not found";
 					}
-					response["data"] = other.Progress.ToString(Formatting.None);
+					response["data"] = Profile(other).ToString(Formatting.None);
 					return null;
 				case "UploadLocalProgress":
-					Progress(player).Merge(JObject.Parse((string)request["progress"]), new JsonMergeSettings { MergeArrayHandling = MergeArrayHandling.Replace });
+					player.Progress.Merge(JObject.Parse((string)request["progress"]), new JsonMergeSettings { MergeArrayHandling = MergeArrayHandling.Replace });
 					return null;
 				case "UploadLocalStats":
-					Progress(player)["localStats"] = JToken.Parse((string)request["localStats"]);
+					player.Progress["localStats"] = JToken.Parse((string)request["localStats"]);
 					return null;
 				case "SetDailyObjectives":
-					player.DailyObjectives = request["obj"];
-					response["nextDay"] = Now(DateTime.UtcNow.Date.AddDays(1));
+					// The day's objectives are the client's; the day boundary is this server's midnight (UTC).
+					long nextDay = Now(DateTime.UtcNow.Date.AddDays(1));
+					player.Progress["daily"] = new JObject
+					{
+						{ "nextDay", nextDay }, { "loginDay", player.LoginDays.Count }, { "receivedReward", false },
+						{ "objectives", JToken.Parse((string)request["obj"]) },
+					};
+					response["nextDay"] = nextDay;
 					response["loginDay"] = player.LoginDays.Count;
 					return null;
 				case "GetCurrentTime":
 					response["time"] = Now();
 					return null;
 				case "UpdateAchievement":
-					player.Achievements[(string)request["id"]] = request;
-					return null;
+					return KeepProgress(Child(Player((string)request["pId"] ?? playerId).Progress, "achievements"), (string)request["id"], request);
 				case "UpdateObjective":
-					player.Objectives[(string)request["idx"]] = request;
-					return null;
-				case "GetGameRewards":
-					response["rewards"] = "[]";
+					JArray objectives = player.Progress.SelectToken("daily.objectives") as JArray;
+					int index = (int)request["idx"];
+					return objectives == null || index < 0 || index >= objectives.Count ? "Objective not found" : KeepProgress(objectives, index, request);
+				case "EquipStoreItem":
+					return Equip(player.Progress, request);
+				case "UnlockItems":
+					JArray items = player.Progress["items"] as JArray ?? new JArray();
+					foreach (JToken id in request["ids"] ?? new JArray())
+					{
+						if (!items.Any(item => (int)item == (int)id))
+						{
+							items.Add((int)id);
+						}
+					}
+					player.Progress["items"] = items;
+					response["success"] = true;
 					return null;
 				case "RedeemItem":
 					response["success"] = false;
@@ -141,15 +171,15 @@ namespace Backend
 				case "BuyPinata":
 				case "BuyVariant":
 					return "Purchases are not kept by this stand-in";
-				case "EquipStoreItem":
 				case "OpenPinata":
 				case "ClaimDailyReward":
-				case "UnlockItems":
+				case "GetGameRewards":
 				case "GetMatchScore":
+					return "Rewards and scores are not decided by this stand-in";
 				case "NotifyStartMatch":
 					return null;
 				case "CreateMatch":
-					match = new MatchRecord { Id = Guid.NewGuid().ToString("N"), Meta = request["meta"], Players = request["players"] };
+					match = new MatchRecord { Id = Guid.NewGuid().ToString("N"), Meta = request["meta"] as JObject ?? new JObject(), Players = request["players"] };
 					_matches.Add(match);
 					response["matchId"] = match.Id;
 					return null;
@@ -174,7 +204,11 @@ namespace Backend
 				case "UploadMatchInputs":
 					match.Inputs.Add(request["inputs"]);
 					match.Stats = request["stats"] ?? match.Stats;
-					match.Live = (int?)request["fin"] != 1;
+					bool finished = (int?)request["fin"] == 1;
+					match.Live = !finished;
+					// The meta as the client reads it: the frames uploaded so far, and whether the match was played to its end.
+					match.Meta["f"] = request["fT"];
+					match.Meta["gF"] = finished;
 					return null;
 				case "NotifyEndMatch":
 					match.Live = false;
@@ -196,6 +230,82 @@ namespace Backend
 				response["live"] = true;
 			}
 			return null;
+		}
+
+		/// <summary>
+		/// Keeps an achievement's or objective's progress, completed and claimed flags as the client
+		/// sent them; a claim asks for rewards, which are not decided here.
+		/// </summary>
+		private static string KeepProgress(JContainer kept, object key, JObject request)
+		{
+			JObject entry = kept[key] as JObject ?? new JObject();
+			if ((bool?)request["cl"] == true && (bool?)entry["claimed"] != true)
+			{
+				return "Rewards and scores are not decided by this stand-in";
+			}
+			entry["progress"] = request["p"];
+			entry["completed"] = request["co"];
+			entry["claimed"] = request["cl"];
+			kept[key] = entry;
+			return null;
+		}
+
+		/// <summary>Keeps what the client equipped, where its progress has it.</summary>
+		private static string Equip(JObject progress, JObject request)
+		{
+			string type = (string)request["t"] ?? string.Empty;
+			string key;
+			if (type == "title")
+			{
+				progress["eqMastery"] = request["cId"];
+			}
+			else if (type == "tauntEmoji")
+			{
+				// All three positions, as the client's EnsureEmoji fills them.
+				if (progress["eqEmoji"] == null)
+				{
+					progress["eqEmoji"] = new JObject { { "1", 0 }, { "2", 0 }, { "3", 0 } };
+				}
+				progress["eqEmoji"][(string)request["emojiPos"]] = request["storeId"];
+			}
+			else if (EquipKeys.TryGetValue(type, out key))
+			{
+				progress[key] = request["storeId"];
+			}
+			else if (CharacterEquipKeys.TryGetValue(type, out key))
+			{
+				Child(Child(progress, "characters"), (string)request["cId"])[key] = request["storeId"];
+			}
+			else
+			{
+				return "Unknown item type";
+			}
+			return null;
+		}
+
+		/// <summary>What other players may see of a player: the profile's keys, empty where nothing is kept.</summary>
+		private static JObject Profile(PlayerRecord player)
+		{
+			JObject profile = new JObject { { "playerName", player.Name }, { "items", new JArray() }, { "characters", new JObject() }, { "onlineStats", new JObject() } };
+			foreach (string key in new[] { "items", "characters", "onlineStats", "eqAvatar", "eqMastery" })
+			{
+				if (player.Progress[key] != null)
+				{
+					profile[key] = player.Progress[key];
+				}
+			}
+			return profile;
+		}
+
+		private static JObject Child(JObject parent, string key)
+		{
+			JObject child = parent[key] as JObject;
+			if (child == null)
+			{
+				child = new JObject();
+				parent[key] = child;
+			}
+			return child;
 		}
 
 		/// <summary>A base 64 ticket that the Steam stand-in issued for this game names its owner's Steam id; else null.</summary>
@@ -223,16 +333,6 @@ namespace Backend
 				_players[playerId] = player;
 			}
 			return player;
-		}
-
-		/// <summary>What the player uploaded so far, as one progress object: uploads replace the fields they carry.</summary>
-		private static JObject Progress(PlayerRecord player)
-		{
-			if (player.Progress == null)
-			{
-				player.Progress = new JObject();
-			}
-			return player.Progress;
 		}
 
 		private MatchRecord Match(string matchId)

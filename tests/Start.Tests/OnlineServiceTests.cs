@@ -30,9 +30,10 @@ public class OnlineServiceTests
 		using (BackendServer backend = new BackendServer(port))
 		{
 			backend.Start();
+			mainPlayer.platformData.playerProgressHelper.SetCustomPlayerProgress(new PlayerProgressInfo());
 			OnlineHelper.Instance.StartOnline();
-			// Signed in (the game has the server's geo data), and the first progress load (nothing kept yet) is answered.
-			StartedGame.RunUntil(() => OnlineHelper.Instance.ServerGeo != null && mainPlayer.platformData.IsLoadingOnlineProgressFor == null);
+			// Signed in (the game has the server's geo data), and the first progress load (nothing kept yet) is answered: the daily check has run.
+			StartedGame.RunUntil(() => OnlineHelper.Instance.ServerGeo != null && MenuSelections.Instance.MainPlayerProgress.Daily.nextDay > 0);
 			Assert.True(BeldeTecApi.IsAvailable);
 
 			// After a match the game uploads the local stats; on a machine without them a reload reads them back.
