@@ -402,7 +402,7 @@ public abstract class BrawlerCharacterController : RageDamageReceiver
       // either way.
       if (_lastOpponentHitBy != null)
       {
-         _lastOpponentHitBy.Controller.statistics.IncrementKillCount(Character.Player.index);
+         _lastOpponentHitBy.Controller.statistics.IncrementKillCount(_lastOpponentHitBy.Player.index);
       }
       else
       {
@@ -2609,6 +2609,13 @@ public abstract class BrawlerCharacterController : RageDamageReceiver
          // Stun is stored in seconds. Hit.StunTime gives frames from the knockback length, and
          // these are scaled by the input frame time.
          SetStunTime(Hit.StunTime(knockback.magnitude, hit.overrideStunTimeMultiplier) * GameplayController.InputDeltaTime);
+         // The hit readout shows with the debug option, or in practice with its damage option.
+         bool showHitInfo = GameplayController.DEBUG.showHitInfo || (Singleton<MenuSelections>.Instance.GameMode == GameMode.Practice && GameSettings.CurrentSettings.PracticeSettings.displayDamageDone);
+         UIManager.Instance.uiGameplayManager.ToggleHitInfoForPlayer((int)Player.index, showHitInfo);
+         if (showHitInfo)
+         {
+            GameplayController.Instance.ShowHitInfo((int)Player.index, hit.knockbackForce.magnitude, knockback.magnitude, Vector2.Angle(Vector2.right, knockback), StunTime, frozenFrames, damage);
+         }
          
          // An airborne, stunned victim launched within meteorCancelAngle of straight down is
          // marked as meteor smashed. This allows a meteor cancel jump or a recovery move to end

@@ -83,7 +83,6 @@ public class DialogArcadeModeContinue : BaseMenuView
 		base.Show(fromHistory);
 		buttonYes.OnButtonClick += ButtonYes_OnButtonClick;
 		buttonNo.OnButtonClick += ButtonNo_OnButtonClick;
-		Refresh();
 	}
 
 	private void ButtonYes_OnButtonClick(UISelectableWidget arg1, int arg2)

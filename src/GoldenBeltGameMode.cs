@@ -48,7 +48,7 @@ public class GoldenBeltGameMode : TimedGameMode
         {        
             // Without a holder there is no flag, and every later method dereferences captureFlag,
             // so the mode returns to the main menu here.
-            EntryPoint.Instance.LoadMainMenu(true, "Error loading captureFlag");
+            EntryPoint.Instance.DoAfterLoading(() => EntryPoint.Instance.LoadMainMenu(true, "Error loading captureFlag"), 0f);
         }
     }
 

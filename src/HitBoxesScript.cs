@@ -26,6 +26,7 @@ public class HitBoxesScript : MonoBehaviour
 	private BrawlerCharacter _character;
 	private bool _allHidden;
 	private readonly HashSet<BodyPart> _hiddenParts = new HashSet<BodyPart>();
+	private readonly List<HitBoxDrawerHelper> _hurtBoxDrawers = new List<HitBoxDrawerHelper>();
 
 	public void Initialize(BrawlerCharacter character)
 	{
@@ -192,7 +193,14 @@ public class HitBoxesScript : MonoBehaviour
 			return;
 		}
 
-		bool show = ManagerBase<HitBoxDrawerManager>.Instance.ShowHitBoxes;
+		HitBoxDrawerManager manager = ManagerBase<HitBoxDrawerManager>.Instance;
+		bool show = manager.ShowHitBoxes;
+		bool showAttack = manager.ShowHurtBoxes;
+		// The level's hitbox camera is on while either kind of box is drawn.
+		if (manager.Initialized != (show || showAttack))
+		{
+			manager.DoInitialize();
+		}
 		for (int i = 0; i < hitBoxes.Length; i++)
 		{
 			HitBox hitBox = hitBoxes[i];
@@ -214,6 +222,20 @@ public class HitBoxesScript : MonoBehaviour
 				Destroy(hitBox.Drawer.gameObject);
 				hitBox.Drawer = null;
 			}
+		}
+
+		// The current attack's boxes; drawers past them are hidden until a larger attack.
+		for (int i = 0; showAttack && i < activeHurtBoxes.Count; i++)
+		{
+			if (i == _hurtBoxDrawers.Count)
+			{
+				_hurtBoxDrawers.Add(manager.InstantiateHitBoxDrawer(true));
+			}
+			UpdateHurtBoxDrawer(activeHurtBoxes[i], _hurtBoxDrawers[i], true);
+		}
+		for (int i = showAttack ? activeHurtBoxes.Count : 0; i < _hurtBoxDrawers.Count; i++)
+		{
+			_hurtBoxDrawers[i].gameObject.SetActive(false);
 		}
 	}
 

@@ -26,21 +26,20 @@ public class LocalizeEnableGameObject : MonoBehaviour
 	{
 		// With no main player setup, every pair object is left as it is and only the default is
 		// shown.
+		GameObject shown = this.defaultActiveGO;
 		if (Singleton<MenuSelections>.Instance.MainPlayerSetup != null)
 		{
 			foreach (LocalizeEnableGameObject.LanguagePair languagePair in this.activeGameObjectPerLanguage)
 			{
 				if (languagePair.language.ToString() == Localization.language)
 				{
-					languagePair.go.SetActive(true);
+					shown = languagePair.go;
 					this.defaultActiveGO.SetActive(false);
-					return;
+					continue;
 				}
-				// Only pairs before the match are turned off; later pairs keep their current
-				// state.
 				languagePair.go.SetActive(false);
 			}
 		}
-		this.defaultActiveGO.SetActive(true);
+		shown.SetActive(true);
 	}
 }

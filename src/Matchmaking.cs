@@ -261,9 +261,9 @@ public class Matchmaking : Singleton<Matchmaking> {
         if (_waitingToAcceptMatch) {
             ResetWaitingToAcceptMatch();
         }
-        // Leaving the session is requested only when the state is past SessionJoined, and the
-        // session is kept when both players accepted so the match can start in it.
-        if (Brawlout.Multiplayer.MultiplayerSession.Instance.State > Brawlout.Multiplayer.SessionState.SessionJoined) {
+        // A search or a hosted lobby is left, unless both players accepted so the match can start
+        // in it.
+        if (Brawlout.Multiplayer.MultiplayerSession.Instance.State > Brawlout.Multiplayer.SessionState.Initialized) {
             Brawlout.Multiplayer.MultiplayerSession.Instance.StopFindSession(!LobbyAccepted, Brawlout.Multiplayer.SessionLeftReason.NoReason, null);
         }
         if (!silent) {

@@ -13,7 +13,7 @@ public class OverPowerSPGameMode : SinglePlayerGameMode
     
     protected override int GetGameTimeSeconds()
     {
-        return Singleton<SinglePlayerManager>.Instance.CONFIG.SD_PlayTimeSeconds;
+        return Singleton<SinglePlayerManager>.Instance.CONFIG.OP_PlayTimeSeconds;
     }
 
     public override IEnumerator Initialize()

@@ -34,7 +34,7 @@ public class PinataBreakerMode : PracticeGameMode
         }
         else
         {
-            EntryPoint.Instance.LoadMainMenu(true, "Error loading pinata breaker FSM", false);
+            EntryPoint.Instance.DoAfterLoading(() => EntryPoint.Instance.LoadMainMenu(true, "Error loading pinata breaker FSM", false), 0f);
         }
     }
 }

@@ -46,7 +46,7 @@ public class PlagueGameMode : KillXToWinGameMode
         {
             // A missing aura prefab sends play back to the main menu instead of running the mode
             // without a poison.
-            EntryPoint.Instance.LoadMainMenu(true, "Error loading poision aura", false);
+            EntryPoint.Instance.DoAfterLoading(() => EntryPoint.Instance.LoadMainMenu(true, "Error loading poision aura", false), 0f);
         }
 
         // One sign for each of four player info slots, hidden until that player carries the

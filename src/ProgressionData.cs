@@ -11,8 +11,6 @@ public static class ProgressionData
     {
         get
         {
-            // Shares the key with SinglePlayerCharacterID, so setting either property changes
-            // both.
             return (CharacterID)Singleton<MenuSelections>.Instance.MainPrefs.GetInt("ARCADE_MODE_PLAYER_CHARACTER", 26);
         }
         set
@@ -246,17 +244,17 @@ public static class ProgressionData
     #endregion
 
     /// <summary>
-    /// Aliases ArcadeModePlayerCharacterID through the same key and default.
+    /// Stored as an int; with no saved value it returns character 26 (RANDOM, no run).
     /// </summary>
     public static CharacterID SinglePlayerCharacterID
     {
         get
         {
-            return (CharacterID)Singleton<MenuSelections>.Instance.MainPrefs.GetInt("ARCADE_MODE_PLAYER_CHARACTER", 26);
+            return (CharacterID)Singleton<MenuSelections>.Instance.MainPrefs.GetInt("SINGLE_PLAYER_MODE_CHARACTER", 26);
         }
         set
         {
-            Singleton<MenuSelections>.Instance.MainPrefs.SetInt("ARCADE_MODE_PLAYER_CHARACTER", (int)value);
+            Singleton<MenuSelections>.Instance.MainPrefs.SetInt("SINGLE_PLAYER_MODE_CHARACTER", (int)value);
         }
     }
 

@@ -34,7 +34,11 @@ public class SinglePlayerGameMode : TimedGameMode
     {
         if (!GameModeHandler.Instance.GameplayEnded)
         {
-            Debug.LogError("GameTimeOver WIN? " + IsWinConditionAccomplished());
+            // A won mode counts towards the run, each kill scoring the config's kill value.
+            if (IsWinConditionAccomplished())
+            {
+                Singleton<SinglePlayerManager>.Instance.CompleteCurrentGameMode(_killCount * Singleton<SinglePlayerManager>.Instance.CONFIG.KillScoreValue);
+            }
             GameplayController.UpdateGameSpeed(0.1f);
             EndGame();
         }

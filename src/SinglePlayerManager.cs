@@ -24,7 +24,7 @@ public partial class SinglePlayerManager : Singleton<SinglePlayerManager>
 
     private SinglePlayerModeType _allowedGameModes;
     private SinglePlayerModeType _gameModeProgress;
-    private List<SinglePlayerModeType> _gameModeOrder;
+    private List<SinglePlayerModeType> _gameModeOrder = new List<SinglePlayerModeType>();
     private int _currentScore;
     private int _currentDifficulty;
 
@@ -238,13 +238,18 @@ public partial class SinglePlayerManager : Singleton<SinglePlayerManager>
     }
 
     /// <summary>
-    /// Starts a fresh run: overwrites saved character and progress before loading gameplay.
+    /// Starts a fresh run, overwriting saved character and progress, or resumes the saved one; then
+    /// loads gameplay for the run's next mode.
     /// </summary>
-    public void StartNewMatch()
+    public void StartNewMatch(bool resume = false)
     {
         IsPlayingSinglePlayerThisSession = true;
         SaveInitialCharacterSetup();
-        SaveInitialProgressSetup();
+        if (!resume)
+        {
+            SaveInitialProgressSetup();
+        }
+        CacheGameModeSetup();
 
         Singleton<MenuSelections>.Instance.CurrentLevel =
             EntryPoint.GLOBAL_CONFIG.GetLevelInfo(GetNextLevelString());

@@ -21,10 +21,8 @@ public class SinglePlayerModeInProgress : BaseMenuView
     {
         base.Refresh();
 
-        // The portrait uses the colour index saved for arcade mode, so it shows whatever colour
-        // was last picked there.
         HeroInfo heroInfo = HeroInfo.GetHeroInfoByID(Singleton<SinglePlayerManager>.Instance.GetCurrentHero());
-        texturePlayerCharacter.mainTexture = heroInfo.colorVariations[ProgressionData.ArcadeModePlayerCharacterColorIndex].HUDTexture;
+        texturePlayerCharacter.mainTexture = heroInfo.colorVariations[ProgressionData.SinglePlayerCharacterColorIndex].HUDTexture;
         labelScore.text = "Score: " + Singleton<SinglePlayerManager>.Instance.GetCurrentScore();
         labelProgress.text = "Progress: " + Singleton<SinglePlayerManager>.Instance.GetCurrentDifficulityProgress() + " / " + Singleton<SinglePlayerManager>.Instance.GetTotalStagesOnLeve();
     }
@@ -48,21 +46,12 @@ public class SinglePlayerModeInProgress : BaseMenuView
         // this dialog.
         GameModeHandler.ActiveMenuController.PreviousView(); //hide and show this menu
 
-        int arcadeModeMatchIndex = ProgressionData.ArcadeModeCurrentMatchIndex;
-        ArcadeModeManager.Tower currentTower = ProgressionData.ArcadeModeTower;
-
-        // A match index at or past the tower's opponent count means every fight was won, so the
-        // win screen is shown instead of the tower.
-        if (arcadeModeMatchIndex >= ArcadeModeManager.MAX_OPPONENTS_PER_TOWER[(int)currentTower])
-        {
-            GameModeHandler.ActiveMenuController.OpenPage(BaseMenuController<MainMenuController>.Instance.localMenuView.dialogArcadeModeWinScreen);
-            // Stats are reset after the win screen is opened, so a later resume starts a fresh
-            // tower.
-            ArcadeModeManager.ResetArcadeModeStatsAfterWinningTheWholeThingOrSelectingNoOnContinueScreen();
-        } else
-        {
-            GameModeHandler.ActiveMenuController.OpenPage(BaseMenuController<MainMenuController>.Instance.localMenuView.arcadeTowersInProgress);
-        }
+        // The saved hero plays the saved run's next mode.
+        PlayerSetup playerOne = Singleton<MenuSelections>.Instance.GetPlayerSetup(0);
+        playerOne.CharacterId = ProgressionData.SinglePlayerCharacterID.ToString();
+        playerOne.ColorIndex = ProgressionData.SinglePlayerCharacterColorIndex;
+        playerOne.GearId = ProgressionData.SinglePlayerCharacterGearId;
+        Singleton<SinglePlayerManager>.Instance.StartNewMatch(true);
     }
 
     void ButtonStartNew_OnButtonClick(UISelectableWidget arg1, int arg2)

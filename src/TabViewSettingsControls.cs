@@ -391,6 +391,7 @@ public class TabViewSettingsControls : TabViewSaveChanges {
 			Controller c = playerSetup.RewiredPlayer.controllers.GetController (ControllerType.Joystick, currentController.id);
 			if (c != null) {
 				playerSetup.ControlPreset = GameSettings.CurrentSettings.ControlSettings.GetControllerPreset (currentController);
+				playerSetup.GameSettings.ControlSettings.SetControlPreset (currentController, playerSetup.ControlPreset);
                 JoystickMapper.Instance.LoadControllerMaps (playerSetup.Prefs, playerSetup.RewiredPlayer, c, playerSetup.GameSettings.ControlSettings.GetControllerPreset (currentController));
 			}
 		}

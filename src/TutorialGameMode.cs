@@ -32,7 +32,7 @@ public class TutorialGameMode : PracticeGameMode
 		{
 			// Without the holder there is no FSM to run, so the player is sent back to the main
 			// menu.
-			EntryPoint.Instance.LoadMainMenu(true, "Error loading tutorial");
+			EntryPoint.Instance.DoAfterLoading(() => EntryPoint.Instance.LoadMainMenu(true, "Error loading tutorial"), 0f);
 		}
 	}
 	

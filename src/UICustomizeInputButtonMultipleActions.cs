@@ -33,7 +33,7 @@ public class UICustomizeInputButtonMultipleActions : UICustomizeInputButton {
 
     protected override void OnPollingComplete(ControllerPollingInfo pollingInfo) {
         // If we are on preset B ;revert to preset A
-        if (this.controlsTab.toggleControllerPreset.GetCurrentOption() == "Preset B") {
+        if (this.controlsTab.toggleControllerPreset.GetCurrentOption() == "Preset_B") {
             Controller cntrlr = ReInput.players.SystemPlayer.controllers.GetController(ControllerType.Joystick, this.controller.id);
             Singleton<JoystickMapper>.Instance.LoadControllerMaps(Singleton<MenuSelections>.Instance.MainPrefs, ReInput.players.SystemPlayer, cntrlr, ControlSettings.SettingsControllerPreset.PresetA);
             GameSettings.CurrentSettings.ControlSettings.SetControlPreset(cntrlr, ControlSettings.SettingsControllerPreset.PresetA);

@@ -9,11 +9,10 @@ namespace Brawlout.Multiplayer
 		Initializing,
 		Initialized,
 		InitializingSession,
+		FindingSession,
 		CreatingSession,
 		JoiningSession,
 		SessionJoined,
-		// After SessionJoined: Matchmaking.StopMatchmaking stops a search only above it.
-		FindingSession,
 		LeavingSession,
 		// The console code's names for the first two steps.
 		Connecting = Initializing,
