@@ -229,3 +229,57 @@ public class RageRulesTests : IDisposable
 	{
 	}
 }
+
+public class KnockOutTests : IDisposable
+{
+	readonly MatchWorld _world = new MatchWorld();
+
+	public void Dispose()
+	{
+		_world.Dispose();
+	}
+
+	// A controller possessing a fighter, as the match spawns them (the fighter's body, its moves and
+	// movement, is art this repo lacks).
+	BrawlerCharacterController Fighter(PlayerIndex index, BrawlerCharacter body)
+	{
+		BrawlerCharacterController controller = _world.Make("Controller" + index).AddComponent<PlayerController>();
+		controller.Initialize(new Player { index = index });
+		body.OnPossessed(controller);
+		typeof(BrawlerCharacterController).GetProperty("Character").SetValue(controller, body);
+		return controller;
+	}
+
+	[Fact]
+	public void AKnockOutCountsForTheLastAttackerAndTheirKillStreak()
+	{
+		_world.Input();
+		_world.Gameplay();
+		_world.Store();
+		MasteryTitlesList.Init();
+		GameplayController.GAMEPLAY_CONFIG.rumbleOptions = new RumbleOptions();
+		AchievementsList.Init();
+		// The KO that ends the match, so no kill feed is shown (the in-game menu is scene content).
+		_world.Make("GameMode").AddComponent<GameModeHandler>().GameplayEnded = true;
+		// The victim is a second local player whose progress has not loaded.
+		BrawlerCharacterController killer = Fighter(PlayerIndex.Player1, _world.Make("Killer").AddComponent<BrawlerCharacter>());
+		BrawlerCharacterController victim = Fighter(PlayerIndex.Player2, _world.Make("Victim").AddComponent<FallenFighter>());
+		victim._lastOpponentHitBy = killer.Character;
+		int knockOuts = 0;
+		victim.OnCharacterFallout += receiver => knockOuts++;
+
+		victim.Fallout(false);
+
+		Assert.Equal(1, knockOuts);
+		Assert.Equal(1, AchievementsList.GetAchievement("ACH_KO_DOUBLE").GetCurrentProgressCount(killer.Player.PlayerSetup.platformData));
+	}
+
+	// Falling out resets the body's moves and movement, then puts it away.
+	sealed class FallenFighter : BrawlerCharacter
+	{
+		public override void Fallout()
+		{
+			enabled = false;
+		}
+	}
+}

@@ -276,6 +276,25 @@ public class GameModeHandlerTests : IDisposable
 	}
 
 	[Fact]
+	public void AModeWhoseBundleIsMissingGoesBackToTheMenuOnceTheMatchHasLoaded()
+	{
+		EntryPoint entry = _world.Entry();
+		PropertyInfo loading = typeof(EntryPoint).GetProperty("IsLoading");
+		foreach (GameMode mode in new[] { GameMode.Tutorial, GameMode.PinataBreaker })
+		{
+			// The gameplay load runs the mode's set-up; neither FSM bundle is in this repo.
+			loading.SetValue(entry, true);
+			_world.Menu.GameMode = mode;
+			_handler.StartCoroutine(_handler.Initialize());
+			EngineLoop.Run(3);
+			entry.StartCoroutine(entry.FinishedLoadingGameplay());
+
+			// The main menu load has started.
+			Assert.True(entry.IsLoading);
+		}
+	}
+
+	[Fact]
 	public void ArcadeTowersSwitchToDelayedSpawnsAndTheLastMatchToTheBoss()
 	{
 		ArcadeModeManager.PlayingArcadeModeInThisSession = true;

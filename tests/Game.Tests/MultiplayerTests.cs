@@ -144,6 +144,37 @@ public class LockstepMessageTests
 	}
 }
 
+public class LobbySlotTests : IDisposable
+{
+	private readonly MatchWorld _world = new MatchWorld();
+
+	public void Dispose()
+	{
+		_world.Dispose();
+	}
+
+	[Fact]
+	public void EmptySlotsAreOutOfTheLobbySoTheOthersCanStartAndComeBackToIt()
+	{
+		MenuSelections menu = _world.Menu;
+		PlayerSetup human = menu.GetPlayerSetup(0);
+		PlayerSetup cpu = menu.GetPlayerSetup(2);
+		human.LobbyStatus = PlayerLobbyStatus.SelectingCharacter;
+		cpu.ControlledBy = CharacterControllerType.AI;
+		cpu.LobbyStatus = PlayerLobbyStatus.SelectingCharacter;
+		Assert.False(menu.GetAllPlayersCharacterReady());
+
+		// A CPU counts as ready; the six slots nobody joined are not waited for.
+		human.LobbyStatus = PlayerLobbyStatus.CharacterSelectReady;
+		Assert.True(menu.GetAllPlayersCharacterReady());
+
+		// After the match the lobby is kept once everyone who played reached the results.
+		Assert.False(menu.AllPlayersInMatchResult());
+		menu.ResetLobbyStatusAndInputs(PlayerLobbyStatus.MatchResults, false);
+		Assert.True(menu.AllPlayersInMatchResult());
+	}
+}
+
 /// <summary>
 /// One game's Steam, main player and session for all of the matchmaking tests: a destroyed session's
 /// Steam callbacks stay registered (it unregisters them only when quitting inside a session), so
@@ -226,6 +257,11 @@ public class MatchmakingSessionTests : IClassFixture<SessionWorld>, IDisposable
 		Assert.Equal(2, SteamMatchmaking.GetLobbyMemberLimit(lobby));
 		Assert.Equal(((int)MultiplayerGameType.QuickMatch).ToString(), SteamMatchmaking.GetLobbyData(lobby, "gameType"));
 		Assert.Equal(((int)MatchmakingRegion.Europe).ToString(), SteamMatchmaking.GetLobbyData(lobby, "region"));
+
+		// Cancelling then leaves the lobby, so nobody can join it.
+		Matchmaking.Instance.StopMatchmaking();
+		Assert.True(RunUntil(() => session.State == SessionState.Initialized));
+		Assert.Equal(0, SteamMatchmaking.GetNumLobbyMembers(lobby));
 	}
 
 	[Fact]

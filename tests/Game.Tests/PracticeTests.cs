@@ -71,4 +71,39 @@ public class PracticeSettingsTests : IDisposable
 		_world.Menu.GameMode = GameMode.Stock;
 		Assert.False((bool)showHitBoxes.GetValue(manager));
 	}
+
+	[Fact]
+	public void TheLevelsHitboxCameraComesOnAndShowsAFightersAttackBoxes()
+	{
+		_world.Gameplay();
+		_world.Entry();
+		_world.Menu.GameMode = GameMode.Practice;
+		// The level's hitbox camera and the drawer with its prefab, as the scenes hold them.
+		GameObject hitBoxCamera = _world.Make("HitBoxCamera");
+		hitBoxCamera.SetActive(false);
+		_world.Make("Level").AddComponent<LevelSetup>().hitBoxCamera = hitBoxCamera;
+		Type managerType = typeof(PracticeSettings).Assembly.GetType("HitBoxDrawerManager");
+		Component manager = _world.Make("HitBoxDrawer").AddComponent(managerType);
+		HitBoxDrawerHelper prefab = _world.Make("DrawerPrefab").AddComponent<HitBoxDrawerHelper>();
+		prefab.materialsToChangeColor = new AnimateShader[0];
+		managerType.GetField("hurtboxDrawerPrefab").SetValue(manager, prefab);
+
+		// A fighter in the middle of an attack that reaches out with one box.
+		GameObject fighter = _world.Make("Fighter");
+		HitBoxesScript boxes = fighter.AddComponent<HitBoxesScript>();
+		boxes.Initialize(fighter.AddComponent<BrawlerCharacter>());
+		boxes.activeHurtBoxes.Add(new HurtBoxInstance(new HurtBox { bodyPart = BodyPart.rightHand, radius = 0.3f }, new Vector3(1f, 1f, 0f)));
+
+		_tab.toggleDisplayHurtBoxes.SetCurrentOption(1);
+		EngineLoop.Step();
+		Assert.True(hitBoxCamera.activeSelf);
+		HitBoxDrawerHelper drawn = Assert.Single(manager.GetComponentsInChildren<HitBoxDrawerHelper>());
+		Assert.Equal(new Vector3(1f, 1f, 0f), drawn.transform.position);
+
+		// Turned off, the box and the camera go.
+		_tab.toggleDisplayHurtBoxes.SetCurrentOption(0);
+		EngineLoop.Step();
+		Assert.False(hitBoxCamera.activeSelf);
+		Assert.Empty(manager.GetComponentsInChildren<HitBoxDrawerHelper>());
+	}
 }

@@ -58,6 +58,40 @@ public class SinglePlayerManagerTests : IDisposable
 	}
 
 	[Fact]
+	public void ANewRunLoadsItsFirstModeAndKeepsItsHeroApartFromTheArcadeRun()
+	{
+		_world.Input();
+		_world.Store();
+		_world.Single<JoystickMapper>();
+		_config.SD_PlayTimeSeconds = 30;
+		_config.OP_PlayTimeSeconds = 45;
+		PlayerSetup one = _world.Menu.GetPlayerSetup(0);
+		one.CharacterId = "walrus";
+
+		// What character select does once the hero is confirmed.
+		_manager.StartNewMatch();
+
+		Assert.True(EntryPoint.Instance.IsLoading);
+		Assert.Equal(GameMode.SinglePlayer, _world.Menu.GameMode);
+		SinglePlayerGameMode first = _manager.GetNextSinglePlayermode();
+		Assert.NotNull(first);
+		Assert.Equal(CharacterID.walrus, _manager.GetCurrentHero());
+		Assert.False(ArcadeModeManager.ArcadeModeInProgressBetweenMultipleGameSessions());
+
+		// Each mode plays for its own time.
+		GameModeHandler handler = _world.Make("GameMode").AddComponent<GameModeHandler>();
+		handler.StartCoroutine(new OverPowerSPGameMode().Initialize());
+		Assert.Equal(45, _world.Menu.GameTimeSeconds);
+
+		// The run resumes where it was left.
+		_manager.CompleteCurrentGameMode(10);
+		_manager.StartNewMatch(true);
+		Assert.Equal(1, _manager.GetCurrentDifficulityProgress());
+		Assert.Equal(10, _manager.GetCurrentScore());
+		Assert.IsNotType(first.GetType(), _manager.GetNextSinglePlayermode());
+	}
+
+	[Fact]
 	public void ASavedRunResumesWithTheModesStillToPlay()
 	{
 		FilePrefs prefs = _world.Prefs;
@@ -75,7 +109,7 @@ public class SinglePlayerManagerTests : IDisposable
 	public void ClearingTheHardestLevelEndsTheRun()
 	{
 		FilePrefs prefs = _world.Prefs;
-		prefs.SetInt("ARCADE_MODE_PLAYER_CHARACTER", (int)CharacterID.walrus);
+		prefs.SetInt("SINGLE_PLAYER_MODE_CHARACTER", (int)CharacterID.walrus);
 		prefs.SetInt("SINGLE_PLAYER_MODE_CURRENT_LEVEL_SETUP", (int)SinglePlayerModeType.OverPowered);
 		prefs.SetInt("SINGLE_PLAYER_MODE_DIFFICULTY_LEVEL", _config.MaxDifficultyLevel);
 		_manager.CacheGameModeSetup();
