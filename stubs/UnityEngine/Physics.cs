@@ -6,6 +6,14 @@ namespace UnityEngine
 {
 	public class Collider : Component
 	{
+		// Every collider made, for the queries; destroyed ones are dropped as the queries meet them.
+		internal static readonly List<Collider> All = new List<Collider>();
+
+		public Collider()
+		{
+			All.Add(this);
+		}
+
 		public bool enabled { get; set; } = true;
 
 		// World-space box around the collider; a bare collider is a point at its transform.
@@ -262,15 +270,24 @@ namespace UnityEngine
 		}
 
 		// The enabled colliders of active objects in the loaded scenes, on the mask's layers.
-		private static IEnumerable<Collider> Colliders(int layerMask)
+		private static List<Collider> Colliders(int layerMask)
 		{
-			foreach (Collider collider in Object.FindObjectsOfType<Collider>())
+			List<Collider> found = new List<Collider>();
+			for (int i = Collider.All.Count - 1; i >= 0; i--)
 			{
-				if (collider.enabled && (layerMask & (1 << collider.gameObject.layer)) != 0)
+				Collider collider = Collider.All[i];
+				if (collider.IsDead)
 				{
-					yield return collider;
+					Collider.All.RemoveAt(i);
+				}
+				else if (collider.enabled && (layerMask & (1 << collider.gameObject.layer)) != 0 && collider.gameObject.activeInHierarchy)
+				{
+					found.Add(collider);
 				}
 			}
+			// In the order they were made.
+			found.Reverse();
+			return found;
 		}
 
 		public static void IgnoreCollision(Collider collider1, Collider collider2, bool ignore = true)
