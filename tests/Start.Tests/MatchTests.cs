@@ -1,0 +1,168 @@
+using System;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+/// <summary>
+/// Matches started from the started game's main menu as character select leaves them (two players ready with their
+/// heroes, the second on the keyboard's second layout or a CPU), loaded through EntryPoint.LoadGamePlay with the
+/// match scenes' objects built around the game, and played with key presses through the game's keyboard maps.
+/// </summary>
+public class MatchTests : IDisposable
+{
+	// The keyboard keys of the two layouts' maps (Player1: D, A, J; Player2: right arrow).
+	const int KeyRight = 100, KeyLeft = 97, KeyAttack = 106, KeyRight2 = 275;
+
+	public MatchTests()
+	{
+		StartedGame.EnsureStarted();
+		MatchScenes.Register();
+		StartedGame.RunUntil(() => !EntryPoint.Instance.IsLoading);
+	}
+
+	public void Dispose()
+	{
+		Rewired.ReInput.controllers.Keyboard.SetElementValue(KeyRight, 0f);
+		Rewired.ReInput.controllers.Keyboard.SetElementValue(KeyRight2, 0f);
+		if (GameplayController.Instance != null)
+		{
+			StartedGame.RunUntil(() => !EntryPoint.Instance.IsLoading);
+			// Back to the title screen with the main player alone on the keyboard, as the start leaves the game.
+			MenuSelections.Instance.ResetLobbyStatusAndInputs(PlayerLobbyStatus.Waiting, true);
+			EntryPoint.Instance.LoadMainMenu(false, null, true);
+			StartedGame.RunUntil(() => !EntryPoint.Instance.IsLoading && SceneManager.GetSceneAt(0).name == "MainMenu");
+		}
+		EntryPoint.Instance.ResetAllPlayerSetups(false, false);
+	}
+
+	static BrawlerCharacterController Controller(int player)
+	{
+		return GameplayController.Instance.CharacterControllers.Find(c => (int)c.Player.index == player);
+	}
+
+	static void Frames(int count)
+	{
+		for (int i = 0; i < count; i++)
+		{
+			EngineLoop.Step();
+		}
+	}
+
+	static void Hold(int key, int frames)
+	{
+		Rewired.ReInput.controllers.Keyboard.SetElementValue(key, 1f);
+		Frames(frames);
+		Rewired.ReInput.controllers.Keyboard.SetElementValue(key, 0f);
+		Frames(2);
+	}
+
+	/// <summary>
+	/// Two players ready in the given mode, as character select leaves them, then the match loaded until play begins.
+	/// </summary>
+	static void StartMatch(GameMode mode, PartyGameMode party, bool secondIsCpu)
+	{
+		MenuSelections menu = MenuSelections.Instance;
+		if (mode == GameMode.Party)
+		{
+			menu.GameMode = GameMode.Party;
+			menu.SetPartyModes(party, 1);
+		}
+		else
+		{
+			menu.GameMode = mode;
+			menu.StockCount = 1;
+		}
+		string[] heroes = { "hawk", "monkey" };
+		for (int i = 0; i < 2; i++)
+		{
+			PlayerSetup player = menu.GetPlayerSetup(i);
+			if (player != menu.MainPlayerSetup)
+			{
+				bool loaded = false;
+				player.LoadDataForPlayer(delegate { loaded = true; });
+				StartedGame.RunUntil(() => loaded);
+			}
+			player.CharacterId = heroes[i];
+			player.ControlledBy = i == 1 && secondIsCpu ? CharacterControllerType.AI : CharacterControllerType.Player;
+			player.LobbyStatus = PlayerLobbyStatus.CharacterSelectReady;
+			player.SetPlayerEquippedItemsFromProgress();
+		}
+		// The players' keyboard layouts as character select gives them (the second player took the second layout), on
+		// their default keys.
+		JoystickMapper.Instance.AssignKeyboardToPlayer(menu.GetPlayerSetup(0).RewiredPlayer, true);
+		if (!secondIsCpu)
+		{
+			JoystickMapper.Instance.AssignKeyboardToPlayer(menu.GetPlayerSetup(1).RewiredPlayer, false);
+		}
+		JoystickMapper.Instance.RevertToDefaultKeyboardMaps();
+		EntryPoint.Instance.LoadGamePlay();
+		StartedGame.RunUntil(() => GameplayController.Instance != null && GameplayController.Instance.State == GameplayState.Playing && !GameplayController.GAMEPLAY_CONFIG.lockMovements);
+	}
+
+	[Fact]
+	public void AStockMatchGoesFromKeyPressesToAKnockOutAndPlacements()
+	{
+		StartMatch(GameMode.Stock, PartyGameMode.NONE, false);
+		BrawlerCharacter hawk = Controller(0).Character;
+		BrawlerCharacter monkey = Controller(1).Character;
+		Assert.IsType<HawkCharacter>(hawk);
+		// Both stand on the stage's ground, found by the movement's rays.
+		Assert.True(hawk.Movement.State.IsGrounded);
+		Assert.Equal(0f, hawk.transform.position.y, 2);
+		Assert.Equal(0f, monkey.transform.position.y, 2);
+
+		// The first player walks up to the second and jabs.
+		float start = hawk.transform.position.x;
+		Rewired.ReInput.controllers.Keyboard.SetElementValue(KeyRight, 1f);
+		StartedGame.RunUntil(() => monkey.transform.position.x - hawk.transform.position.x < 1.1f);
+		Rewired.ReInput.controllers.Keyboard.SetElementValue(KeyRight, 0f);
+		Assert.True(hawk.transform.position.x > start + 0.5f);
+		Frames(30);
+		float hit = monkey.transform.position.x;
+		Hold(KeyAttack, 4);
+		StartedGame.RunUntil(() => Controller(1).Damage > 0);
+		// The jab's base damage, and knockback that carries the victim away in its direction.
+		Assert.Equal(6, Controller(1).Damage);
+		StartedGame.RunUntil(() => Controller(1).StunTime <= 0f && monkey.Movement.State.IsGrounded);
+		Assert.True(monkey.transform.position.x > hit + 0.2f);
+
+		// The second player walks off the right edge: the fall ends in the blast zone and takes the only stock.
+		Rewired.ReInput.controllers.Keyboard.SetElementValue(KeyRight2, 1f);
+		StartedGame.RunUntil(() => GameModeHandler.Instance.GameplayEnded);
+		Rewired.ReInput.controllers.Keyboard.SetElementValue(KeyRight2, 0f);
+		Assert.Equal(0, Controller(1).Lives);
+		StartedGame.RunUntil(() => UIManager.Instance.uiWinScreen.IsVisible());
+		Assert.Equal(1, Controller(0).statistics.playerStats.placement);
+		Assert.Equal(2, Controller(1).statistics.playerStats.placement);
+	}
+
+	[Fact]
+	public void ACpuOpponentTurnsWalksAndAttacksWithItsAI()
+	{
+		StartMatch(GameMode.Stock, PartyGameMode.NONE, true);
+		Assert.IsType<AIController>(Controller(1));
+		BrawlerCharacter cpu = Controller(1).Character;
+		// The human walks away to the left; the CPU, which starts facing right, turns to them, walks and attacks.
+		Hold(KeyLeft, 50);
+		float start = cpu.transform.position.x;
+		bool attacked = false, walked = false;
+		StartedGame.RunUntil(() => (attacked |= cpu.CurrentMove.Move != null) & (walked |= Mathf.Abs(cpu.transform.position.x - start) > 0.2f) && !cpu.IsFacingRight);
+	}
+
+	[Theory]
+	[InlineData(PartyGameMode.SuddenDeath, typeof(SuddenDeathGameMode))]
+	[InlineData(PartyGameMode.SecretMove, typeof(SecretMoveGameMode))]
+	[InlineData(PartyGameMode.Plague, typeof(PlagueGameMode))]
+	[InlineData(PartyGameMode.GoldenBelt, typeof(GoldenBeltGameMode))]
+	[InlineData(PartyGameMode.CoinCollect, typeof(CoinCollectorGameMode))]
+	[InlineData(PartyGameMode.DetonationZone, typeof(DetonationZoneGameMode))]
+	public void EachPartyModeStartsFromItsBundleAndEndsWithTheWinScreen(PartyGameMode party, Type mode)
+	{
+		StartMatch(GameMode.Party, party, true);
+		Assert.IsType(mode, GameModeHandler.Instance.GM);
+		Assert.Equal(2, GameplayController.Instance.CharacterControllers.Count);
+		// The round's time passes at once, as a replay skips ahead.
+		GameplayController.Instance.SkipToGameplayFrame(MenuSelections.Instance.GameTimeSeconds * 60 + 600);
+		StartedGame.RunUntil(() => GameModeHandler.Instance.GameplayEnded && UIManager.Instance.uiWinScreen.IsVisible());
+	}
+}
