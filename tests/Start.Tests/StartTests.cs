@@ -1,4 +1,5 @@
 using System.IO;
+using System.Linq;
 using Brawlout.Multiplayer;
 using UnityEngine;
 using Xunit;
@@ -29,7 +30,9 @@ public class StartTests
 			Assert.NotNull(Rewired.ReInput.players.SystemPlayer.controllers.maps.GetMap(Rewired.ControllerType.Keyboard, 0, "MenuController", layout));
 		}
 
-		Assert.Equal(EntryPoint.GLOBAL_CONFIG.store.characters.Length + EntryPoint.GLOBAL_CONFIG.store.levels.Length, StoreManager.Instance.AllItems.Count);
+		StoreAllItems store = EntryPoint.GLOBAL_CONFIG.store;
+		Assert.Equal(store.characters.Sum(hero => 1 + hero.colorVariations.Length) + store.levels.Length + store.avatarIcons.Length + store.tauntEmojis.Length
+			+ store.effectsKnockbackFlyTrails.Length + store.effectsKO.Length + store.effectsSuperKnockback.Length, StoreManager.Instance.AllItems.Count);
 		Assert.NotNull(MultiplayerTransport.Instance);
 		Assert.NotNull(MultiplayerSession.Instance);
 		Assert.Equal(new[] { "RankedGlobalS2", "TopWins", "TopWinsMonth" }, OnlineHelper.Instance.loadLeaderboards);

@@ -19,7 +19,7 @@ public static class StartedGame
 			Environment.SetEnvironmentVariable("GAME_DATA_PATH", Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N")));
 			// A Steam broker of this run's own, so that no other process on the machine takes part.
 			Environment.SetEnvironmentVariable("STEAM_BROKER_PORT", FreePort().ToString());
-			SceneManager.RegisterSceneContent("MainMenu", InputMenuScene.Build);
+			SceneManager.RegisterSceneContent("MainMenu", MainMenuScene.Create);
 			Program.Boot();
 		}
 		RunUntil(() => SceneManager.sceneCount == 1 && SceneManager.GetSceneAt(0).name == "MainMenu" && MenuSelections.Instance.MainPlayerSetup != null);

@@ -1,0 +1,225 @@
+using System;
+using System.Collections;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+/// <summary>
+/// The MainMenu scene's objects as the scene holds them, for the jobs the tests open: the menu controller with its
+/// splash screen, main menu, store, character select, hero gallery, stats and arcade tower views, the tips bar and
+/// the player profile. Each object's own widgets are filled in as the scene sets them; the views and the arrays that
+/// the code indexes are set here.
+/// </summary>
+public static class MainMenuScene
+{
+	// How many levels of widgets under a view are filled in.
+	private const int WidgetDepth = 4;
+
+	/// <summary>
+	/// The started game at its main menu: the first time the player presses on the splash screen with the terms
+	/// accepted; later the menu is loaded again, as when the last player leaves a lobby.
+	/// </summary>
+	public static MainMenuController OpenMainMenu()
+	{
+		StartedGame.EnsureStarted();
+		StartedGame.RunUntil(() => !EntryPoint.Instance.IsLoading);
+		// A daily reward that an earlier test's sign-in offered is left for later.
+		OnlineHelper.Instance.NeedToShowDailyRewards = false;
+		if (!MainMenuController.Instance.ControllerInitialized)
+		{
+			MenuSelections.Instance.MainPrefs.SetInt("EULA_SHOWN", 1);
+			MainMenuController.Instance.eaSplashScreen.ExecuteAfterPunchAnimation(0, 0);
+		}
+		else
+		{
+			ArcadeModeManager.PlayingArcadeModeInThisSession = false;
+			EntryPoint.Instance.LoadMainMenu();
+		}
+		StartedGame.RunUntil(() => !EntryPoint.Instance.IsLoading && MainMenuController.Instance.ControllerInitialized);
+		return MainMenuController.Instance;
+	}
+
+	/// <summary>
+	/// The exceptions the game logged while the job ran (the engine logs one thrown in a message or coroutine and
+	/// goes on).
+	/// </summary>
+	public static string ExceptionsDuring(Action job)
+	{
+		TextWriter console = Console.Error;
+		StringWriter log = new StringWriter();
+		Console.SetError(log);
+		try
+		{
+			job();
+		}
+		finally
+		{
+			Console.SetError(console);
+			console.Write(log.ToString());
+		}
+		return string.Join(Environment.NewLine, log.ToString().Split('\n').Where(line => line.Contains("Exception")));
+	}
+
+	/// <summary>
+	/// The input tests' part of the scene (the title screen, main menu and settings of InputMenuScene) and these jobs'
+	/// views beside it.
+	/// </summary>
+	public static void Create(Scene scene)
+	{
+		// These views sit under a root that the scene holds before the controller's, so that they go first.
+		GameObject root = new GameObject("UI Root");
+		InputMenuScene.Build(scene);
+		MainMenuController menu = UnityEngine.Object.FindObjectOfType<MainMenuController>();
+		menu.pedestalsCamera = Child(root, "PedestalsCamera");
+		menu.characterShowcase = Filled(Add<CharacterStorePedestal>(menu, "CharacterShowcase"), WidgetDepth);
+		Filled(UnityEngine.Object.FindObjectOfType<UIPlayerProfile>(), 2);
+
+		menu.storeMenuView = View<StoreMenuView>(root, "StoreMenuView");
+		StoreFeaturedSection featured = Filled(Add<StoreFeaturedSection>(menu.storeMenuView, "Featured"), WidgetDepth);
+		featured.buttonsM = Widgets<StoreFeaturedButton>(featured, 5);
+		featured.featuredItems = AssetBundles.AssetBundleManager.LoadAssetAsync("scenes/mainmenu", "StoreFeaturedItems", typeof(StoreFeaturedItemsHolder)).GetAsset<StoreFeaturedItemsHolder>();
+		Tabs(menu.storeMenuView, featured, menu.storeMenuView.sectionHeroes, menu.storeMenuView.sectionItems, menu.storeMenuView.sectionPinatas,
+			Filled(Add<StoreRedeemSection>(menu.storeMenuView, "Redeem"), WidgetDepth));
+
+		menu.localMenuView = View<LocalMenuView>(root, "LocalMenuView");
+		ArcadeTowersMenuView towers = menu.localMenuView.arcadeTowersSelectView = View<ArcadeTowersMenuView>(root, "ArcadeTowersMenuView");
+		towers.towersButtons = Widgets<UISelectableWidget>(towers, 3);
+		towers.towers = Widgets<ArcadeTower>(towers, 3);
+		foreach (ArcadeTower tower in towers.towers)
+		{
+			tower.prefabArcadeMatch.texturesOpponent = Widgets<UITexture>(tower.prefabArcadeMatch, 3);
+		}
+
+		menu.characterSelectMenuView = View<CharacterSelectMenuView>(root, "CharacterSelectMenuView");
+		CharacterSelectMenuView characterSelect = menu.characterSelectMenuView;
+		// A button for each hero, those a new player has first.
+		characterSelect.characterButtons = EntryPoint.GLOBAL_CONFIG.store.characters.OrderBy(hero => !hero.unlockedByDefault).Select(hero =>
+		{
+			CharacterButton button = Filled(Add<CharacterButton>(characterSelect, hero.name), WidgetDepth);
+			button.characterID = hero.characterID;
+			return button;
+		}).ToArray();
+		characterSelect.characterPedestals = Widgets<CharacterPedestal>(characterSelect, 4);
+		characterSelect.playerSlotsUIs = new UIPlayerSlot[4];
+		for (int i = 0; i < 4; i++)
+		{
+			UIPlayerSlot slot = Add<UIPlayerSlot>(characterSelect, "PlayerSlot" + i);
+			slot.player = characterSelect.characterPedestals[i].player = (PlayerIndex)i;
+			slot.characterPedestal = characterSelect.characterPedestals[i];
+			characterSelect.playerSlotsUIs[i] = Filled(slot, WidgetDepth);
+			CharacterOptions options = slot.characterOptions;
+			foreach (UICharacterOption option in new[] { options.colorSlider, options.gearSlider, options.cpuDifficulty, options.teamSlide, options.controllerPresets })
+			{
+				options.options.Add(option);
+				option.elementsParent.gameObject.AddComponent<UIGrid>();
+			}
+			options.gameObject.SetActive(false);
+			characterSelect.characterPedestals[i].randomPrefab.AddComponent<Animator>();
+		}
+		characterSelect.uiPlayerRankProfile.gameObject.SetActive(false);
+
+		menu.heroGalleryMenuView = View<HeroGalleryMenuView>(root, "HeroGalleryMenuView");
+		menu.heroGalleryMenuView.characterButtons = EntryPoint.GLOBAL_CONFIG.store.characters.Select(hero =>
+		{
+			HeroDetailsButton button = Filled(Add<HeroDetailsButton>(menu.heroGalleryMenuView, hero.name), WidgetDepth);
+			button.characterID = hero.characterID;
+			return button;
+		}).ToArray();
+
+		menu.playerProfileView = View<StatsMenuView>(root, "StatsMenuView");
+		Tabs(menu.playerProfileView, Filled(Add<CharacterStatsSection>(menu.playerProfileView, "CharacterStats"), WidgetDepth));
+	}
+
+	private static T View<T>(GameObject parent, string name) where T : BaseMenuView
+	{
+		GameObject go = Child(parent, name);
+		go.SetActive(false);
+		T view = Filled(go.AddComponent<T>(), WidgetDepth);
+		view.viewType = MenuViewType.PageView;
+		return view;
+	}
+
+	// The view's tabs, each with its button; the first tab opens with the view.
+	private static void Tabs(TabbedMenuView view, params TabView[] tabs)
+	{
+		view.tabs = tabs;
+		view.tabButtons = Widgets<UISelectableWidget>(view.tabsTable, tabs.Length);
+		view.startSelectedList = new[] { view.tabButtons[0] };
+		foreach (TabView tab in tabs)
+		{
+			tab.gameObject.SetActive(false);
+		}
+	}
+
+	private static T[] Widgets<T>(Component parent, int count) where T : Component
+	{
+		T[] widgets = new T[count];
+		for (int i = 0; i < count; i++)
+		{
+			widgets[i] = Filled(Add<T>(parent, typeof(T).Name + i), WidgetDepth);
+		}
+		return widgets;
+	}
+
+	private static T Add<T>(Component parent, string name) where T : Component
+	{
+		return Child(parent.gameObject, name).AddComponent<T>();
+	}
+
+	/// <summary>
+	/// The component's serialized fields as the scene sets them: arrays and lists empty, not missing, and each
+	/// reference to an object or a widget a child of its own (a prefab where the field names one), itself filled in,
+	/// down to the given depth. Views, menu controllers and singletons are the scene's own objects: set by hand.
+	/// </summary>
+	private static T Filled<T>(T component, int depth) where T : Component
+	{
+		foreach (FieldInfo field in component.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+		{
+			Type type = field.FieldType;
+			if ((!field.IsPublic && !field.IsDefined(typeof(SerializeField), true)) || field.IsNotSerialized || field.IsDefined(typeof(HideInInspector), true)
+				|| field.GetValue(component) != null)
+			{
+				continue;
+			}
+			if (typeof(IList).IsAssignableFrom(type))
+			{
+				field.SetValue(component, type.IsArray ? Array.CreateInstance(type.GetElementType(), 0) : Activator.CreateInstance(type));
+			}
+			else if (depth > 0 && (type == typeof(GameObject) || (typeof(Component).IsAssignableFrom(type) && IsWidget(type))))
+			{
+				bool prefab = field.Name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0;
+				GameObject go = prefab ? EngineLoop.CreatePrefab(field.Name) : Child(component.gameObject, field.Name);
+				field.SetValue(component, type == typeof(GameObject) ? (object)go : type == typeof(Transform) ? go.transform : (object)Filled(go.AddComponent(type), depth - 1));
+			}
+		}
+		// An input tip has a glyph for each key of its action (two at most).
+		UIInputMappingEntry tip = component as UIInputMappingEntry;
+		if (tip != null && depth > 0)
+		{
+			tip.labelInputButtons.AddRange(Widgets<FontChangerByControls>(tip, 2));
+		}
+		return component;
+	}
+
+	private static bool IsWidget(Type type)
+	{
+		for (Type t = type; t != null; t = t.BaseType)
+		{
+			if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(Singleton<>))
+			{
+				return false;
+			}
+		}
+		return !type.IsAbstract && !typeof(BaseMenuView).IsAssignableFrom(type) && !typeof(BaseMenuController).IsAssignableFrom(type)
+			&& type != typeof(Component) && type != typeof(Behaviour) && type != typeof(MonoBehaviour);
+	}
+
+	private static GameObject Child(GameObject parent, string name)
+	{
+		GameObject child = new GameObject(name);
+		child.transform.SetParent(parent.transform, false);
+		return child;
+	}
+}

@@ -1,0 +1,100 @@
+using System.Linq;
+using Xunit;
+
+/// <summary>
+/// The menus of the started game, in the MainMenu scene's objects: each job runs from the main menu and logs no
+/// exception.
+/// </summary>
+public class MainMenuTests
+{
+	// The showcase and the pedestals instantiate the config's loading effect, a component field that the asset-bundle
+	// stand-in leaves null until its blank placeholders come (issue 18).
+	private const string WaitsOnPlaceholders = "the loading effect's blank placeholder (issue 18)";
+
+	private readonly MainMenuController _menu = MainMenuScene.OpenMainMenu();
+
+	[Fact]
+	public void TheMainMenuOpensWithItsMusic()
+	{
+		Assert.Same(_menu.mainMenuView, _menu.GetActiveView());
+		Assert.Contains(AudioManager.Instance.CurrentSoundtrack, EntryPoint.GLOBAL_CONFIG.uiOptions.mainMenu_Soundtracks);
+	}
+
+	[Fact(Skip = WaitsOnPlaceholders)]
+	public void TheStoreOffersEveryPinataWhileItHoldsLockedItems()
+	{
+		Assert.Equal("", MainMenuScene.ExceptionsDuring(() =>
+		{
+			_menu.ShowStoreMenu();
+			StartedGame.RunUntil(() => _menu.storeMenuView.tabs[0].IsVisible);
+			Assert.Same(StoreManager.Instance.GetDefaultAvatar().avatarTexture, UIPlayerProfile.Instance.textureProfile.mainTexture);
+			foreach (Pinata.PinataType2 pinata in new[] { Pinata.PinataType2.Effects, Pinata.PinataType2.Taunts, Pinata.PinataType2.Visuals })
+			{
+				_menu.storeMenuView.ShowPinatasTab(pinata);
+				StartedGame.RunUntil(() => _menu.storeMenuView.sectionPinatas.IsVisible);
+				Assert.True(_menu.storeMenuView.sectionPinatas.uiBuyPinata.activeSelf);
+			}
+		}));
+	}
+
+	[Fact(Skip = WaitsOnPlaceholders)]
+	public void InCharacterSelectTheMainPlayerJoinsAndACpuIsAdded()
+	{
+		Assert.Equal("", MainMenuScene.ExceptionsDuring(() =>
+		{
+			_menu.localMenuView.ButtonCouchPlay_OnButtonClick();
+			PlayerSetup human = MenuSelections.Instance.MainPlayerSetup;
+			StartedGame.RunUntil(() => human.IsPlaying);
+
+			_menu.characterSelectMenuView.HandleButtonPress(BaseMenuView.mainPlayerIndex, MenuInputButton.Toggle2);
+			PlayerSetup cpu = MenuSelections.Instance.GetPlayerSetup(1);
+			StartedGame.RunUntil(() => cpu.IsPlaying);
+			Assert.Equal(CharacterControllerType.AI, cpu.ControlledBy);
+			Assert.NotNull(cpu.Hero);
+			Assert.NotNull(human.Hero);
+		}));
+	}
+
+	[Fact]
+	public void TheGalleryCountsTheItemsOfEachOwnedHero()
+	{
+		Assert.Equal("", MainMenuScene.ExceptionsDuring(() =>
+		{
+			_menu.ShowHeroGallery();
+			StartedGame.RunUntil(() => _menu.heroGalleryMenuView.IsVisible());
+		}));
+		HeroDetailsButton hawk = _menu.heroGalleryMenuView.characterButtons.First(button => button.characterID == CharacterID.hawk);
+		Assert.Equal("1/2", hawk.labelCharacterItemsUnlocked.text);
+	}
+
+	[Fact(Skip = WaitsOnPlaceholders)]
+	public void TheStatsPageOpensOnTheCharacterStatsOverTheShowcase()
+	{
+		Assert.Equal("", MainMenuScene.ExceptionsDuring(() =>
+		{
+			_menu.ShowStats();
+			StartedGame.RunUntil(() => _menu.playerProfileView.tabs[0].IsVisible);
+		}));
+		Assert.True(_menu.characterShowcase.IsShowcaseVisible());
+	}
+
+	[Fact(Skip = WaitsOnPlaceholders)]
+	public void AnArcadeRunOpensTheTowersOfTheChosenHero()
+	{
+		Assert.Equal("", MainMenuScene.ExceptionsDuring(() =>
+		{
+			_menu.localMenuView.StartNewArcadeMode();
+			PlayerSetup player = MenuSelections.Instance.MainPlayerSetup;
+			StartedGame.RunUntil(() => player.IsPlaying);
+			// The hero on the pedestal, the player readies.
+			player.LobbyStatus = PlayerLobbyStatus.SelectingOptions;
+			_menu.characterSelectMenuView.HandleButtonPress(BaseMenuView.mainPlayerIndex, MenuInputButton.Confirm);
+			StartedGame.RunUntil(() => _menu.localMenuView.arcadeTowersSelectView.IsVisible());
+		}));
+		Assert.Equal(3, ArcadeModeManager.TowersMatches.Count);
+		// The hero's stage, where the run's fights take place.
+		Assert.NotNull(EntryPoint.GLOBAL_CONFIG.GetLevelInfo(MenuSelections.Instance.MainPlayerSetup.Hero.arcadeModeStage));
+		// The player leaves the run.
+		ArcadeModeManager.PlayingArcadeModeInThisSession = false;
+	}
+}
