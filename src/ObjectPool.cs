@@ -166,7 +166,8 @@ public class ObjectPool : Singleton<ObjectPool>
 	}
 
 	/// <summary>
-	/// Puts a pooled object back for reuse; an object that no pool made is destroyed.
+	/// Puts a pooled object back for reuse; an object that no pool made is only deactivated, as its owner may show it
+	/// again (the store showcase's loading effect).
 	/// </summary>
 	public static void ReturnObject(GameObject obj)
 	{
@@ -182,8 +183,7 @@ public class ObjectPool : Singleton<ObjectPool>
 		}
 		else
 		{
-			Debug.LogWarning("ObjectPool: " + obj.name + " was not made by the pool, destroying it.");
-			Destroy(obj);
+			obj.SetActive(false);
 		}
 	}
 
