@@ -108,6 +108,8 @@ public class InputMenuTests
 		MainMenuController old = MainMenuController.Instance;
 		if (old.GetActiveView() != old.eaSplashScreen)
 		{
+			// As at the start, no device is claimed for the main player before the press (the main menu polls for one).
+			JoystickMapper.Instance.EndPollingForPlayer(MenuSelections.Instance.MainPlayerSetup.RewiredPlayer);
 			EntryPoint.Instance.LoadMainMenu(false, null, true);
 			StartedGame.RunUntil(() => MainMenuController.Instance != old);
 		}

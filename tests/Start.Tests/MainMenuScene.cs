@@ -16,9 +16,10 @@ public static class MainMenuScene
 {
 	// How many levels of widgets under a view are filled in.
 	private const int WidgetDepth = 4;
+	private const int Return = 13;
 
 	/// <summary>
-	/// The started game at its main menu: the first time the player presses on the splash screen with the terms
+	/// The started game at its main menu: the first time the player presses Return on the title screen with the terms
 	/// accepted; later the menu is loaded again, as when the last player leaves a lobby.
 	/// </summary>
 	public static MainMenuController OpenMainMenu()
@@ -30,7 +31,9 @@ public static class MainMenuScene
 		if (!MainMenuController.Instance.ControllerInitialized)
 		{
 			MenuSelections.Instance.MainPrefs.SetInt("EULA_SHOWN", 1);
-			MainMenuController.Instance.eaSplashScreen.ExecuteAfterPunchAnimation(0, 0);
+			Rewired.ReInput.controllers.Keyboard.SetElementValue(Return, 1f);
+			EngineLoop.Step();
+			Rewired.ReInput.controllers.Keyboard.SetElementValue(Return, 0f);
 		}
 		else
 		{
