@@ -8,7 +8,7 @@ using UnityEngine.SceneManagement;
 
 /// <summary>
 /// The MainMenu scene's objects as the scene holds them, for the jobs the tests open: the menu controller with its
-/// splash screen, main menu, store, character select, hero gallery, stats and arcade tower views, the tips bar and
+/// splash screen, main menu, store, character select, hero gallery, stats, arcade tower and arcade ending views, and
 /// the player profile. Each object's own widgets are filled in as the scene sets them; the views and the arrays that
 /// the code indexes are set here.
 /// </summary>
@@ -82,11 +82,13 @@ public static class MainMenuScene
 		menu.storeMenuView = View<StoreMenuView>(root, "StoreMenuView");
 		StoreFeaturedSection featured = Filled(Add<StoreFeaturedSection>(menu.storeMenuView, "Featured"), WidgetDepth);
 		featured.buttonsM = Widgets<StoreFeaturedButton>(featured, 5);
-		featured.featuredItems = AssetBundles.AssetBundleManager.LoadAssetAsync("scenes/mainmenu", "StoreFeaturedItems", typeof(StoreFeaturedItemsHolder)).GetAsset<StoreFeaturedItemsHolder>();
+		featured.featuredItems = Asset<StoreFeaturedItemsHolder>("StoreFeaturedItems");
 		Tabs(menu.storeMenuView, featured, menu.storeMenuView.sectionHeroes, menu.storeMenuView.sectionItems, menu.storeMenuView.sectionPinatas,
 			Filled(Add<StoreRedeemSection>(menu.storeMenuView, "Redeem"), WidgetDepth));
 
 		menu.localMenuView = View<LocalMenuView>(root, "LocalMenuView");
+		DialogArcadeModeWinScreen ending = menu.localMenuView.dialogArcadeModeWinScreen = View<DialogArcadeModeWinScreen>(root, "ArcadeWinScreen");
+		ending.arcadeStoryEndings = Asset<ArcadeStoryEndings>("ArcadeStoryEndings");
 		ArcadeTowersMenuView towers = menu.localMenuView.arcadeTowersSelectView = View<ArcadeTowersMenuView>(root, "ArcadeTowersMenuView");
 		towers.towersButtons = Widgets<UISelectableWidget>(towers, 3);
 		towers.towers = Widgets<ArcadeTower>(towers, 3);
@@ -142,6 +144,12 @@ public static class MainMenuScene
 		T view = Filled(go.AddComponent<T>(), WidgetDepth);
 		view.viewType = MenuViewType.PageView;
 		return view;
+	}
+
+	// A data asset that the scene holds, from the scene's bundle.
+	private static T Asset<T>(string name) where T : UnityEngine.Object
+	{
+		return AssetBundles.AssetBundleManager.LoadAssetAsync("scenes/mainmenu", name, typeof(T)).GetAsset<T>();
 	}
 
 	// The view's tabs, each with its button; the first tab opens with the view.

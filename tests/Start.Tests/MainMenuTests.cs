@@ -79,7 +79,7 @@ public class MainMenuTests
 	}
 
 	[Fact(Skip = WaitsOnPlaceholders)]
-	public void AnArcadeRunOpensTheTowersOfTheChosenHero()
+	public void AnArcadeRunShowsTheTowersOfTheChosenHeroAndAWonTowerEndsWithItsStory()
 	{
 		Assert.Equal("", MainMenuScene.ExceptionsDuring(() =>
 		{
@@ -92,9 +92,27 @@ public class MainMenuTests
 			StartedGame.RunUntil(() => _menu.localMenuView.arcadeTowersSelectView.IsVisible());
 		}));
 		Assert.Equal(3, ArcadeModeManager.TowersMatches.Count);
-		// The hero's stage, where the run's fights take place.
-		Assert.NotNull(EntryPoint.GLOBAL_CONFIG.GetLevelInfo(MenuSelections.Instance.MainPlayerSetup.Hero.arcadeModeStage));
-		// The player leaves the run.
-		ArcadeModeManager.PlayingArcadeModeInThisSession = false;
+		CharacterID hero = MenuSelections.Instance.MainPlayerSetup.Hero.characterID;
+		// Each fight takes place on its opponent's stage.
+		HeroInfo firstOpponent = HeroInfo.GetHeroInfoByID(ArcadeModeManager.TowersMatches[ArcadeModeManager.Tower.EASY][0].cpuID[0]);
+		Assert.NotNull(EntryPoint.GLOBAL_CONFIG.GetLevelInfo(firstOpponent.arcadeModeStage));
+
+		Assert.Equal("", MainMenuScene.ExceptionsDuring(() =>
+		{
+			// The easy tower taken and each of its fights won, then the game back at its menu.
+			ArcadeModeManager.StartNewArcadeMode(hero, 0, 0, ArcadeModeManager.Tower.EASY);
+			for (int i = 0; i < ArcadeModeManager.MAX_OPPONENTS_PER_TOWER[(int)ArcadeModeManager.Tower.EASY]; i++)
+			{
+				ArcadeModeManager.WinMatch();
+			}
+			EntryPoint.Instance.LoadMainMenu();
+			StartedGame.RunUntil(() => !EntryPoint.Instance.IsLoading && MainMenuController.Instance.localMenuView.dialogArcadeModeWinScreen.IsVisible());
+		}));
+		DialogArcadeModeWinScreen ending = MainMenuController.Instance.localMenuView.dialogArcadeModeWinScreen;
+		string family = StoreManager.CharacterVariationBase(hero).ToString().ToUpperInvariant();
+		Assert.Equal("ARCADE_ENDING_" + family + "_1", ending.dialogueDefault.dialogueText.text);
+		ending.HandleButtonPress(BaseMenuView.mainPlayerIndex, MenuInputButton.Confirm);
+		Assert.Equal("ARCADE_ENDING_" + family + "_2", ending.dialogueDefault.dialogueText.text);
+		Assert.False(ArcadeModeManager.PlayingArcadeModeInThisSession);
 	}
 }
