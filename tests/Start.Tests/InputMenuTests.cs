@@ -92,17 +92,11 @@ public class InputMenuTests
 	}
 
 	/// <summary>
-	/// The title screen of a fresh main menu, the terms accepted (as the agreements view does); the glyph fonts are set
-	/// where the global config has none yet.
+	/// The title screen of a fresh main menu, the terms accepted (as the agreements view does).
 	/// </summary>
 	private static MainMenuController AtTitleScreen()
 	{
 		StartedGame.EnsureStarted();
-		if (EntryPoint.GLOBAL_CONFIG.uiOptions.fontsPerPlatform == null)
-		{
-			EntryPoint.GLOBAL_CONFIG.uiOptions.fontsPerPlatform = ScriptableObject.CreateInstance<FontsPerPlatformHolder>();
-			EntryPoint.GLOBAL_CONFIG.uiOptions.fontsPerPlatform.fonts = new NGUIFontPerPlatform[0];
-		}
 		MenuSelections.Instance.MainPrefs.SetInt("EULA_SHOWN", 1);
 		StartedGame.RunUntil(() => !EntryPoint.Instance.IsLoading);
 		MainMenuController old = MainMenuController.Instance;
