@@ -99,11 +99,12 @@ public class InputMenuTests
 		StartedGame.EnsureStarted();
 		MenuSelections.Instance.MainPrefs.SetInt("EULA_SHOWN", 1);
 		StartedGame.RunUntil(() => !EntryPoint.Instance.IsLoading);
+		// As at the start, no device is claimed for the main player before the press (a main menu, once opened, polls
+		// for one).
+		JoystickMapper.Instance.EndPollingForPlayer(MenuSelections.Instance.MainPlayerSetup.RewiredPlayer);
 		MainMenuController old = MainMenuController.Instance;
 		if (old.GetActiveView() != old.eaSplashScreen)
 		{
-			// As at the start, no device is claimed for the main player before the press (the main menu polls for one).
-			JoystickMapper.Instance.EndPollingForPlayer(MenuSelections.Instance.MainPlayerSetup.RewiredPlayer);
 			EntryPoint.Instance.LoadMainMenu(false, null, true);
 			StartedGame.RunUntil(() => MainMenuController.Instance != old);
 		}

@@ -78,6 +78,11 @@ public static class MainMenuScene
 		menu.pedestalsCamera = Child(root, "PedestalsCamera");
 		menu.characterShowcase = Filled(Add<CharacterStorePedestal>(menu, "CharacterShowcase"), WidgetDepth);
 		Filled(UnityEngine.Object.FindObjectOfType<UIPlayerProfile>(), 2);
+		// The notification of a completed achievement, hidden until one comes.
+		GameObject achievement = Child(menu.gameObject, "AchievementNotification");
+		achievement.SetActive(false);
+		menu.notificationSlidingNewAchievement = Filled(achievement.AddComponent<UINotificationSlidingAchievement>(), WidgetDepth);
+		menu.notificationSlidingNewAchievement.animationSlide.clip = new AnimationClip { length = 1f };
 
 		menu.storeMenuView = View<StoreMenuView>(root, "StoreMenuView");
 		StoreFeaturedSection featured = Filled(Add<StoreFeaturedSection>(menu.storeMenuView, "Featured"), WidgetDepth);

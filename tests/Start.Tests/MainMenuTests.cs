@@ -9,7 +9,6 @@ public class MainMenuTests
 {
 	// The showcase and the pedestals instantiate the config's loading effect, a component field that the asset-bundle
 	// stand-in leaves null until its blank placeholders come (issue 18).
-	private const string WaitsOnPlaceholders = "the loading effect's blank placeholder (issue 18)";
 
 	private readonly MainMenuController _menu = MainMenuScene.OpenMainMenu();
 
@@ -20,7 +19,7 @@ public class MainMenuTests
 		Assert.Contains(AudioManager.Instance.CurrentSoundtrack, EntryPoint.GLOBAL_CONFIG.uiOptions.mainMenu_Soundtracks);
 	}
 
-	[Fact(Skip = WaitsOnPlaceholders)]
+	[Fact]
 	public void TheStoreOffersEveryPinataWhileItHoldsLockedItems()
 	{
 		Assert.Equal("", MainMenuScene.ExceptionsDuring(() =>
@@ -37,7 +36,7 @@ public class MainMenuTests
 		}));
 	}
 
-	[Fact(Skip = WaitsOnPlaceholders)]
+	[Fact]
 	public void InCharacterSelectTheMainPlayerJoinsAndACpuIsAdded()
 	{
 		Assert.Equal("", MainMenuScene.ExceptionsDuring(() =>
@@ -67,7 +66,7 @@ public class MainMenuTests
 		Assert.Equal("1/2", hawk.labelCharacterItemsUnlocked.text);
 	}
 
-	[Fact(Skip = WaitsOnPlaceholders)]
+	[Fact]
 	public void TheStatsPageOpensOnTheCharacterStatsOverTheShowcase()
 	{
 		Assert.Equal("", MainMenuScene.ExceptionsDuring(() =>
@@ -78,7 +77,7 @@ public class MainMenuTests
 		Assert.True(_menu.characterShowcase.IsShowcaseVisible());
 	}
 
-	[Fact(Skip = WaitsOnPlaceholders)]
+	[Fact]
 	public void AnArcadeRunShowsTheTowersOfTheChosenHeroAndAWonTowerEndsWithItsStory()
 	{
 		Assert.Equal("", MainMenuScene.ExceptionsDuring(() =>

@@ -84,6 +84,10 @@ public class MatchTests : IDisposable
 			}
 			player.CharacterId = heroes[i];
 			player.ControlledBy = i == 1 && secondIsCpu ? CharacterControllerType.AI : CharacterControllerType.Player;
+			if (player.ControlledBy == CharacterControllerType.AI)
+			{
+				player.CpuDifficulty = 4;
+			}
 			player.LobbyStatus = PlayerLobbyStatus.CharacterSelectReady;
 			player.SetPlayerEquippedItemsFromProgress();
 		}
@@ -146,7 +150,7 @@ public class MatchTests : IDisposable
 		Hold(KeyLeft, 50);
 		float start = cpu.transform.position.x;
 		bool attacked = false, walked = false;
-		StartedGame.RunUntil(() => (attacked |= cpu.CurrentMove.Move != null) & (walked |= Mathf.Abs(cpu.transform.position.x - start) > 0.2f) && !cpu.IsFacingRight);
+		StartedGame.RunUntil(() => (attacked |= cpu.CurrentMove.Move != null) & (walked |= cpu.CurrentBasicMove == cpu.CharacterInfo.moveSet.basicMoves.bm_locomotion && Mathf.Abs(cpu.transform.position.x - start) > 0.1f) && !cpu.IsFacingRight);
 	}
 
 	[Theory]
