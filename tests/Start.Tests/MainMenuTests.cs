@@ -7,9 +7,6 @@ using Xunit;
 /// </summary>
 public class MainMenuTests
 {
-	// The showcase and the pedestals instantiate the config's loading effect, a component field that the asset-bundle
-	// stand-in leaves null until its blank placeholders come (issue 18).
-
 	private readonly MainMenuController _menu = MainMenuScene.OpenMainMenu();
 
 	[Fact]
