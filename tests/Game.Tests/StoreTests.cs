@@ -218,6 +218,12 @@ internal sealed class StoreWorld : IDisposable
 			{
 				Object.DestroyImmediate(((Component)o).gameObject);
 			}
+			// A destroyed singleton answers null until a new one wakes; the next user should get one
+			// made on demand, as at start-up.
+			if (type.BaseType.IsGenericType && type.BaseType.GetGenericTypeDefinition() == typeof(Singleton<>))
+			{
+				type.BaseType.GetField("_isDestroying", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
+			}
 		}
 	}
 
