@@ -66,10 +66,13 @@ public class ObjectPool : Singleton<ObjectPool>
 			_free.Push(CreateElement());
 		}
 
+		/// <summary>
+		/// Puts the element away inactive where it is: one that a match's scene holds (a radar dot on the HUD, say) goes
+		/// with that scene, and the next match makes its own.
+		/// </summary>
 		public void ReturnElement(GameObject element)
 		{
 			element.SetActive(false);
-			element.transform.parent = _root;
 			if (!_free.Contains(element))
 			{
 				_free.Push(element);
