@@ -185,11 +185,12 @@ public static class MainMenuScene
 	}
 
 	/// <summary>
-	/// The component's serialized fields as the scene sets them: arrays and lists empty, not missing, and each
-	/// reference to an object or a widget a child of its own (a prefab where the field names one), itself filled in,
-	/// down to the given depth. Views, menu controllers and singletons are the scene's own objects: set by hand.
+	/// The component's serialized fields as the scene sets them: arrays and lists not missing (with the given number of
+	/// parts where they hold objects or widgets), serializable classes made, and each reference to an object or a widget
+	/// a child of its own (a prefab where the field names one), itself filled in, down to the given depth. Views, menu
+	/// controllers and managers are the scenes' own objects: set by hand.
 	/// </summary>
-	private static T Filled<T>(T component, int depth) where T : Component
+	internal static T Filled<T>(T component, int depth, int parts = 0) where T : Component
 	{
 		foreach (FieldInfo field in component.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
 		{
@@ -201,13 +202,31 @@ public static class MainMenuScene
 			}
 			if (typeof(IList).IsAssignableFrom(type))
 			{
-				field.SetValue(component, type.IsArray ? Array.CreateInstance(type.GetElementType(), 0) : Activator.CreateInstance(type));
+				Type element = type.IsArray ? type.GetElementType() : type.GetGenericArguments()[0];
+				int count = depth > 0 && IsPart(element) ? parts : 0;
+				IList list = type.IsArray ? Array.CreateInstance(element, count) : (IList)Activator.CreateInstance(type);
+				for (int i = 0; i < count; i++)
+				{
+					object part = Part(component, element, field.Name + i, depth, parts);
+					if (type.IsArray)
+					{
+						list[i] = part;
+					}
+					else
+					{
+						list.Add(part);
+					}
+				}
+				field.SetValue(component, list);
 			}
-			else if (depth > 0 && (type == typeof(GameObject) || (typeof(Component).IsAssignableFrom(type) && IsWidget(type))))
+			else if (depth > 0 && IsPart(type))
 			{
-				bool prefab = field.Name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0;
-				GameObject go = prefab ? EngineLoop.CreatePrefab(field.Name) : Child(component.gameObject, field.Name);
-				field.SetValue(component, type == typeof(GameObject) ? (object)go : type == typeof(Transform) ? go.transform : (object)Filled(go.AddComponent(type), depth - 1));
+				field.SetValue(component, Part(component, type, field.Name, depth, parts));
+			}
+			else if (type.IsClass && type.IsSerializable && !typeof(UnityEngine.Object).IsAssignableFrom(type) && !typeof(Delegate).IsAssignableFrom(type)
+				&& type != typeof(string) && type.GetConstructor(Type.EmptyTypes) != null)
+			{
+				field.SetValue(component, Activator.CreateInstance(type));
 			}
 		}
 		// An input tip has a glyph for each key of its action (two at most).
@@ -219,17 +238,33 @@ public static class MainMenuScene
 		return component;
 	}
 
-	private static bool IsWidget(Type type)
+	// A child (or a prefab where the field names one) for the field, filled in; the art the scene's engine objects hold
+	// is blank (a material, a clip).
+	private static object Part(Component owner, Type type, string name, int depth, int parts)
 	{
-		for (Type t = type; t != null; t = t.BaseType)
+		GameObject go = name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0 ? EngineLoop.CreatePrefab(name) : Child(owner.gameObject, name);
+		if (type == typeof(GameObject) || type == typeof(Transform))
 		{
-			if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(Singleton<>))
-			{
-				return false;
-			}
+			return type == typeof(GameObject) ? (object)go : go.transform;
 		}
-		return !type.IsAbstract && !typeof(BaseMenuView).IsAssignableFrom(type) && !typeof(BaseMenuController).IsAssignableFrom(type)
-			&& type != typeof(Component) && type != typeof(Behaviour) && type != typeof(MonoBehaviour);
+		Component component = Filled(go.AddComponent(type), depth - 1, parts);
+		if (component is Renderer)
+		{
+			((Renderer)component).sharedMaterial = (Material)Activator.CreateInstance(typeof(Material), true);
+		}
+		if (component is Animation)
+		{
+			((Animation)component).clip = new AnimationClip { length = 1f };
+		}
+		return component;
+	}
+
+	private static bool IsPart(Type type)
+	{
+		// Managers and singletons (found through a static Instance) are the scenes' own objects.
+		return type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type) && !type.IsAbstract && !typeof(BaseMenuView).IsAssignableFrom(type)
+			&& !typeof(BaseMenuController).IsAssignableFrom(type) && type != typeof(Component) && type != typeof(Behaviour) && type != typeof(MonoBehaviour)
+			&& type.GetProperty("Instance", BindingFlags.Public | BindingFlags.Static | BindingFlags.FlattenHierarchy) == null;
 	}
 
 	private static GameObject Child(GameObject parent, string name)

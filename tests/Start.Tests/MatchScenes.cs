@@ -1,16 +1,14 @@
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.SceneManagement;
-using Object = UnityEngine.Object;
 
 /// <summary>
 /// The objects of the scenes a match loads (scenes are engine content, not in this repo): the stage "Stage - Jungle"
 /// (its level with a ground box, blast zones, player starts and a navigation grid baked from the ground), Gameplay
-/// (camera and the match's controllers) and UI (the HUD, the in-game menus and the win screen). The UI's objects are
-/// wired as the editor wires them: every empty reference field gets a blank child object of its own.
+/// (camera and the match's controllers) and UI (the HUD, the in-game menus and the win screen), their widgets filled in
+/// as MainMenuScene fills the menus'.
 /// </summary>
 public static class MatchScenes
 {
@@ -29,7 +27,7 @@ public static class MatchScenes
 		GameObject level = new GameObject("Level");
 		level.SetActive(false);
 		LevelSetup setup = level.AddComponent<LevelSetup>();
-		Wire(setup, 0, 0);
+		MainMenuScene.Filled(setup, 0);
 		setup.horizontalBounds = new Vector2(-16f, 16f);
 		setup.verticalBounds = new Vector2(-8f, 14f);
 		setup.environmentParent = Child(level, "Environment");
@@ -100,7 +98,7 @@ public static class MatchScenes
 		uiCamera.AddComponent<UICamera>();
 		ui.pauseMenuManager = Child(root, "PauseMenu").AddComponent<PauseMenuManager>();
 		ui.uiGameplayManager = Child(root, "Gameplay").AddComponent<UIGameplayManager>();
-		Wire(ui.uiGameplayManager, 3, 8);
+		MainMenuScene.Filled(ui.uiGameplayManager, 3, 8);
 		// The timer's labels blink and its parent pulses with tweens of their own.
 		ui.uiGameplayManager.gameplayTimerLabelMinutes.gameObject.AddComponent<TweenColor>();
 		ui.uiGameplayManager.gameplayTimeLabelSeconds.gameObject.AddComponent<TweenColor>();
@@ -110,11 +108,11 @@ public static class MatchScenes
 		GameObject menus = new GameObject("InGameMenuController");
 		menus.SetActive(false);
 		InGameMenuController inGame = menus.AddComponent<InGameMenuController>();
-		Wire(inGame, 3, 4);
+		MainMenuScene.Filled(inGame, 3, 4);
 		Views(inGame, 3, 4);
 		ui.uiWinScreen = Child(menus, "WinScreen").AddComponent<UIWinScreenManager>();
 		ui.uiWinScreen.gameObject.SetActive(false);
-		Wire(ui.uiWinScreen, 5, 4);
+		MainMenuScene.Filled(ui.uiWinScreen, 5, 4);
 		foreach (CharacterPedestal pedestal in ui.uiWinScreen.GetComponentsInChildren<CharacterPedestal>(true))
 		{
 			pedestal.randomPrefab.AddComponent<Animator>();
@@ -133,117 +131,18 @@ public static class MatchScenes
 	}
 
 	/// <summary>
-	/// Fills the behaviour's empty serialized fields as a scene holds them: arrays and lists empty, serializable classes
-	/// made, and (to the given depth) GameObject and component fields with a blank child of their own, wired the same
-	/// way, arrays and lists of them with arrayLength children. Views are left to Views, managers to their own scenes.
+	/// The menu controller's views and dialogs, each an inactive child filled in to the given depth, as the scene holds
+	/// them hidden until they are opened.
 	/// </summary>
-	private static void Wire(object target, int depth, int arrayLength)
+	private static void Views(Component controller, int depth, int parts)
 	{
-		Component owner = target as Component;
-		foreach (FieldInfo field in Fields(target.GetType()))
+		foreach (FieldInfo field in controller.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public))
 		{
-			object value = field.GetValue(target);
-			Type type = field.FieldType;
-			Type element = type.IsArray ? type.GetElementType() : type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>) ? type.GetGenericArguments()[0] : null;
-			if (element != null && (value == null || ((IList)value).Count == 0))
+			if (typeof(BaseMenuView).IsAssignableFrom(field.FieldType) && !field.FieldType.IsAbstract && field.GetValue(controller) == null)
 			{
-				IList items = type.IsArray ? (IList)new List<object>() : (IList)Activator.CreateInstance(type);
-				for (int i = 0; IsSceneType(element) && depth > 0 && i < arrayLength; i++)
-				{
-					items.Add(New(element, owner, field.Name + i, depth, arrayLength));
-				}
-				if (type.IsArray)
-				{
-					Array array = Array.CreateInstance(element, items.Count);
-					items.CopyTo(array, 0);
-					field.SetValue(target, array);
-				}
-				else
-				{
-					field.SetValue(target, items);
-				}
-			}
-			else if (IsSceneType(type) && !(Object)value && depth > 0)
-			{
-				field.SetValue(target, New(type, owner, field.Name, depth, arrayLength));
-			}
-			else if (value == null && type.IsClass && type.IsSerializable && !typeof(Object).IsAssignableFrom(type) && !typeof(Delegate).IsAssignableFrom(type)
-				&& type != typeof(string) && type.GetConstructor(Type.EmptyTypes) != null)
-			{
-				field.SetValue(target, Activator.CreateInstance(type));
-			}
-		}
-	}
-
-	/// <summary>
-	/// The menu controller's views and dialogs, each an inactive child wired to the given depth, as the scene holds them
-	/// hidden until they are opened.
-	/// </summary>
-	private static void Views(Component controller, int depth, int arrayLength)
-	{
-		foreach (FieldInfo field in Fields(controller.GetType()))
-		{
-			if (typeof(BaseMenuView).IsAssignableFrom(field.FieldType) && !field.FieldType.IsAbstract && !(Object)field.GetValue(controller))
-			{
-				GameObject go = Child(controller.gameObject, field.Name);
-				go.SetActive(false);
-				Component view = go.AddComponent(field.FieldType);
-				Wire(view, depth, arrayLength);
-				field.SetValue(controller, view);
-			}
-		}
-	}
-
-	private static object New(Type type, Component owner, string name, int depth, int arrayLength)
-	{
-		GameObject go = new GameObject(name);
-		if (owner != null)
-		{
-			go.transform.SetParent(owner.transform, false);
-		}
-		if (type == typeof(GameObject) || type == typeof(Transform))
-		{
-			return type == typeof(GameObject) ? (object)go : go.transform;
-		}
-		Component c = go.AddComponent(type);
-		Wire(c, depth - 1, arrayLength);
-		// The art and parts the scene's engine objects hold: a blank material, a blank clip, a bar's thumb.
-		if (c is Renderer)
-		{
-			((Renderer)c).sharedMaterial = (Material)Activator.CreateInstance(typeof(Material), true);
-		}
-		if (c is Animation)
-		{
-			((Animation)c).clip = new AnimationClip { length = 1f };
-		}
-		if (c is UIProgressBar)
-		{
-			((UIProgressBar)c).thumb = Child(go, "Thumb").transform;
-		}
-		return c;
-	}
-
-	private static bool IsSceneType(Type type)
-	{
-		if (type == typeof(GameObject) || type == typeof(Transform))
-		{
-			return true;
-		}
-		return typeof(Component).IsAssignableFrom(type) && !type.IsAbstract && !typeof(BaseMenuView).IsAssignableFrom(type)
-			&& type.GetProperty("Instance", BindingFlags.Public | BindingFlags.Static | BindingFlags.FlattenHierarchy) == null;
-	}
-
-	// The serialized fields of the game's own classes (the engine's and the libraries' objects hold their own state).
-	private static IEnumerable<FieldInfo> Fields(Type type)
-	{
-		for (Type t = type; t != null && t.Assembly == typeof(EntryPoint).Assembly; t = t.BaseType)
-		{
-			foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-			{
-				if ((f.IsPublic || f.GetCustomAttribute<SerializeField>() != null) && !f.IsInitOnly && !f.IsNotSerialized)
-				{
-					yield return f;
-				}
+				GameObject view = Child(controller.gameObject, field.Name);
+				view.SetActive(false);
+				field.SetValue(controller, MainMenuScene.Filled(view.AddComponent(field.FieldType), depth, parts));
 			}
 		}
 	}
