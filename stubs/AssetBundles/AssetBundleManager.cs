@@ -171,8 +171,7 @@ namespace AssetBundles
 			{
 				return data;
 			}
-			string name = (string)baseName;
-			JObject merged = ReadJson(AssetPath(Path.GetDirectoryName(name).Replace(Path.DirectorySeparatorChar, '/'), Path.GetFileName(name)));
+			JObject merged = ReadJson(Path.Combine(AssetsPath, ((string)baseName).Replace('/', Path.DirectorySeparatorChar) + ".json"));
 			foreach (JProperty property in data.Properties())
 			{
 				JArray added = property.Value as JArray;
