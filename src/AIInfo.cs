@@ -140,16 +140,20 @@ public class AIInfo : ScriptableObject
 		}
 
 		// Range: close in when farther than the preferred distance, attack when within it, and
-		// back off from an attacker that is nearer.
+		// back off from an attacker that is nearer. Turning on the spot is for the fighting range:
+		// farther away, closing in turns the fighter.
 		foreach (CharacterDistance distance in DistanceLabels())
 		{
+			string facingAway = Is(AICondition.Relative_Orientation_Self, Orientation.Back) + " AND " + Is(AICondition.Distance_Self, distance);
 			if (distance > preferable)
 			{
 				rules.Add(Rule(Is(AICondition.Distance_Self, distance), AIReaction.MoveCloser, distance == CharacterDistance.VeryFar ? AIDesirability.VeryDesirable : AIDesirability.Desirable));
 				rules.Add(Rule(Is(AICondition.Distance_Self, distance), AIReaction.PlayMove_RandomAttack, AIDesirability.Undesirable));
+				rules.Add(Rule(facingAway, AIReaction.Flip, AIDesirability.TheWorstOption));
 			}
 			else
 			{
+				rules.Add(Rule(facingAway, AIReaction.Flip, AIDesirability.VeryDesirable));
 				rules.Add(Rule(Is(AICondition.Distance_Self, distance), AIReaction.MoveCloser, AIDesirability.Undesirable));
 				rules.Add(Rule(Is(AICondition.Distance_Self, distance), AIReaction.PlayMove_RandomAttack, AIDesirability.Desirable));
 				rules.Add(Rule(Is(AICondition.Distance_Self, distance) + " AND " + Is(AICondition.Attacking_Opponent, TRUE), AIReaction.MoveFurther, AIDesirability.NotBad));
@@ -167,8 +171,7 @@ public class AIInfo : ScriptableObject
 		rules.Add(Rule(Is(AICondition.Distance_Vertical_Self, CharacterDistance.Far) + " AND " + Is(AICondition.Distance_Horizontal_Self, CharacterDistance.Close), AIReaction.JumpStraight, AIDesirability.Desirable));
 		rules.Add(Rule(Is(AICondition.Distance_Vertical_Self, CharacterDistance.Mid) + " AND " + Is(AICondition.Distance_Horizontal_Self, CharacterDistance.Mid), AIReaction.JumpForward, AIDesirability.NotBad));
 
-		// Orientation: face the opponent, and prefer moves aimed where the opponent is.
-		rules.Add(Rule(Is(AICondition.Relative_Orientation_Self, Orientation.Back), AIReaction.Flip, AIDesirability.VeryDesirable));
+		// Orientation: prefer moves aimed where the opponent is.
 		foreach (Orientation orientation in Enum.GetValues(typeof(Orientation)))
 		{
 			rules.Add(Rule(Is(AICondition.Relative_Orientation_Self, orientation), OrientationPreference(orientation), AIDesirability.VeryDesirable));
@@ -209,7 +212,7 @@ public class AIInfo : ScriptableObject
 		rules.Add(Rule(Is(AICondition.UnderMainPlatform_Self, TRUE), AIReaction.GoToSafety, AIDesirability.VeryDesirable));
 		rules.Add(Rule(Is(AICondition.UnderMainPlatform_Self, TRUE) + " AND " + Is(AICondition.AirDashPerformed_Self, FALSE), AIReaction.PlayMove_AirDashTowardsTarget, AIDesirability.Desirable));
 		rules.Add(Rule(Is(AICondition.UnderMainPlatform_Self, TRUE), AIReaction.PlayMove_RandomAttack, AIDesirability.TheWorstOption));
-		rules.Add(Rule(Is(AICondition.NotSafe_Self, FALSE) + " AND " + Is(AICondition.UnderMainPlatform_Self, FALSE), AIReaction.GoToSafety, AIDesirability.Undesirable));
+		rules.Add(Rule(Is(AICondition.NotSafe_Self, FALSE) + " AND " + Is(AICondition.UnderMainPlatform_Self, FALSE), AIReaction.GoToSafety, AIDesirability.TheWorstOption));
 
 		// A custom target point, when there is one, comes first until reached.
 		foreach (CharacterDistance distance in DistanceLabels())

@@ -1182,7 +1182,7 @@ public class FuzzyAI
 			if (shouldRun && !self.Character.BehaviourState.IsSprinting && !sprintStartLastFrame)
 			{
 				// Starting a sprint needs the axis to drop to 0 for one frame before it ramps
-				// again.
+				// again, once until the axis is let go.
 				horizontalAxisValue = 0f;
 				sprintStartLastFrame = true;
 			}
@@ -1193,7 +1193,6 @@ public class FuzzyAI
 				{
 					horizontalAxisValue = 0f;
 				}
-				sprintStartLastFrame = false;
 				float increment = (shouldRun ? (joystickWalkMaxIncrement * 2f) : joystickWalkMaxIncrement);
 				if (axisValue != 0f)
 				{
@@ -1210,6 +1209,7 @@ public class FuzzyAI
 		else
 		{
 			horizontalAxisValue = axisValue;
+			sprintStartLastFrame = false;
 		}
 		inputevent[referencesIndex].Update(InputType.HorizontalAxis, horizontalAxisValue);
 	}

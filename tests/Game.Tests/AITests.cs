@@ -41,16 +41,22 @@ public class FuzzyAIRulesTests : IDisposable
 	}
 
 	[Fact]
-	public void AFarOpponentIsApproachedAndANearOneAttacked()
+	public void AFarOpponentIsApproachedAndANearOneTurnedToAndAttacked()
 	{
 		InferenceSystemThread engine = Engine(AIDifficultyLevel.Five_5);
+		// Behind the fighter, as at the start of a match.
+		engine.SetInput(AICondition.Relative_Orientation_Self, 180f);
 
-		Dictionary<string, float> far = Decide(engine, 12f, AIReaction.MoveCloser, AIReaction.PlayMove_RandomAttack, AIReaction.MoveFurther);
+		Dictionary<string, float> far = Decide(engine, 12f, AIReaction.MoveCloser, AIReaction.PlayMove_RandomAttack, AIReaction.MoveFurther, AIReaction.Flip, AIReaction.GoToSafety);
 		Assert.True(far[AIReaction.MoveCloser] > far[AIReaction.PlayMove_RandomAttack]);
 		Assert.True(far[AIReaction.MoveCloser] > far[AIReaction.MoveFurther]);
+		// Walking there turns the fighter; going back to safety while safe is the worst option.
+		Assert.True(far[AIReaction.Flip] < _info.GetDesirabilityScore(AIDesirability.VeryUndesirable));
+		Assert.True(far[AIReaction.GoToSafety] < _info.GetDesirabilityScore(AIDesirability.VeryUndesirable));
 
-		Dictionary<string, float> near = Decide(engine, 1f, AIReaction.MoveCloser, AIReaction.PlayMove_RandomAttack);
+		Dictionary<string, float> near = Decide(engine, 1f, AIReaction.MoveCloser, AIReaction.PlayMove_RandomAttack, AIReaction.Flip);
 		Assert.True(near[AIReaction.PlayMove_RandomAttack] > near[AIReaction.MoveCloser]);
+		Assert.True(near[AIReaction.Flip] > near[AIReaction.PlayMove_RandomAttack]);
 	}
 
 	[Fact]

@@ -41,11 +41,12 @@ public static class MatchScenes
 		ground.transform.position = new Vector3(0f, -1f, 0f);
 		ground.AddComponent<BoxCollider>().size = new Vector3(20f, 2f, 4f);
 
-		NavGrid grid = new NavGrid(32, 16, 1f);
-		grid.cells = new NavCell[32 * 16];
+		// Cells of half a unit (a fighter is 0.8 wide), so that a path to a fighter ends within reach of it.
+		NavGrid grid = new NavGrid(64, 32, 0.5f);
+		grid.cells = new NavCell[64 * 32];
 		for (int i = 0; i < grid.cells.Length; i++)
 		{
-			grid.cells[i] = new NavCell(i % 32, i / 32, 1f, new Vector3(-16f + i % 32, -4f + i / 32, 0f)) { collidersObstructing = new List<Collider>() };
+			grid.cells[i] = new NavCell(i % 64, i / 64, 0.5f, new Vector3(-16f + 0.5f * (i % 64), -4f + 0.5f * (i / 64), 0f)) { collidersObstructing = new List<Collider>() };
 		}
 		setup.pathfinding = Child(level, "Pathfinding").AddComponent<Pathfinding>();
 		setup.pathfinding.grid = grid;

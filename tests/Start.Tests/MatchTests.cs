@@ -141,16 +141,22 @@ public class MatchTests : IDisposable
 	}
 
 	[Fact]
-	public void ACpuOpponentTurnsWalksAndAttacksWithItsAI()
+	public void ACpuOpponentTurnsWalksUpToTheHumanAndHitsWithItsAI()
 	{
 		StartMatch(GameMode.Stock, PartyGameMode.NONE, true);
 		Assert.IsType<AIController>(Controller(1));
 		BrawlerCharacter cpu = Controller(1).Character;
-		// The human walks away to the left; the CPU, which starts facing right, turns to them, walks and attacks.
-		Hold(KeyLeft, 50);
+		BrawlerCharacter human = Controller(0).Character;
+		// The human walks away to the left, about 5 units off, and stands; the CPU, which starts facing right, turns
+		// to them, closes in and lands an attack from within its reach.
 		float start = cpu.transform.position.x;
-		bool attacked = false, walked = false;
-		StartedGame.RunUntil(() => (attacked |= cpu.CurrentMove.Move != null) & (walked |= cpu.CurrentBasicMove == cpu.CharacterInfo.moveSet.basicMoves.bm_locomotion && Mathf.Abs(cpu.transform.position.x - start) > 0.1f) && !cpu.IsFacingRight);
+		Hold(KeyLeft, 50);
+		int frame = Time.frameCount;
+		StartedGame.RunUntil(() => Controller(0).Damage > 0);
+		Assert.True(Time.frameCount - frame < 900);
+		Assert.False(cpu.IsFacingRight);
+		Assert.True(start - cpu.transform.position.x > 3f);
+		Assert.True(cpu.transform.position.x - human.transform.position.x < 1.6f);
 	}
 
 	[Theory]
