@@ -115,7 +115,8 @@ public class BrawloutTVSection : OnlineReplaySection
 				}
 			}
 
-			LoadReplayCharacterNames(replayPlayers, grid.transform);
+			if (MenuSelections.Instance.MultiAccountSupport)
+				LoadReplayCharacterNames(replayPlayers, grid.transform);
 			_parentView.loadMore.SetActive(arr.Count >= PAGE_SIZE);
 
 			if (!loadMore && firstItem)

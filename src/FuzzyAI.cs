@@ -1227,7 +1227,7 @@ public class FuzzyAI
 			if ((bool)GameplayController.Instance.CharacterControllers[i])
 			{
 				BrawlerCharacter character = GameplayController.Instance.CharacterControllers[i].Character;
-				if (!(character.Controller == self) && (bool)character && character.gameObject.activeInHierarchy && character.Player.PlayerSetup.TeamIndex != self.Character.Player.PlayerSetup.TeamIndex)
+				if ((bool)character && !(character.Controller == self) && character.gameObject.activeInHierarchy && character.Player.PlayerSetup.TeamIndex != self.Character.Player.PlayerSetup.TeamIndex)
 				{
 					float sqrMagnitude = (character.Movement.CurrentPosition - self.Character.Movement.CurrentPosition).sqrMagnitude;
 					if (sqrMagnitude < bestSqrDistance)

@@ -649,7 +649,7 @@ public class GameplayController : UnityEngine.MonoBehaviour
                     
                     // Playback has reached the end of the recorded inputs before the match logic
                     // finished, or the replay has lost sync. Play holds here by taking back this
-                    // frame's time, and a live match starts the buffering timer.
+                    // frame's time, and a live match starts the buffering timer. A skip ends here too.
                     if (this._gameplayFrame == lastReplayFrame && !GameModeHandler.Instance.GameplayEnded || this._matchReplay.OutOfSyncError)
                     {
                         if (this._matchReplay != null && !this._matchReplay.IsRecording && this._matchReplay.IsLiveMatch && this._liveReplayBufferingTimer == -1f)
@@ -658,6 +658,7 @@ public class GameplayController : UnityEngine.MonoBehaviour
                         }
                         
                         this._accumulatedTime = this._accumulatedTime - deltaTime;
+                        GameplayController.IsSkippingReplay = false;
                         return;
                     }
                     

@@ -312,9 +312,9 @@ public class PlayerInput : BaseInput
 
 	public override void VibrateController(float direction, float magnitude, float time)
 	{
-		// Vibrates only for a Remote player with vibration enabled, and only the first
+		// Vibrates only for a local Player with vibration enabled, and only the first
 		// joystick.
-		if (this.RewiredPlayer != null && this.player.PlayerSetup.ControlledBy == CharacterControllerType.Remote && this.player.PlayerSetup.GameSettings.ControlSettings.vibrateControllers && this.RewiredPlayer.controllers.joystickCount > 0)
+		if (this.RewiredPlayer != null && this.player.PlayerSetup.ControlledBy == CharacterControllerType.Player && this.player.PlayerSetup.GameSettings.ControlSettings.vibrateControllers && this.RewiredPlayer.controllers.joystickCount > 0)
 		{
 			Joystick joystick = this.RewiredPlayer.controllers.Joysticks[0];
 			if (joystick.supportsVibration)

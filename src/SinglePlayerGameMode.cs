@@ -88,10 +88,9 @@ public class SinglePlayerGameMode : TimedGameMode
         for (var i = 0; i < opponentCount; i++)
         {
             PlayerSetup playerSetup = Singleton<MenuSelections>.Instance.GetPlayerSetup(index);
-            // Multiplying by Length - 1 and flooring means the last entry is only chosen when the
-            // random value is exactly 1.0 (if the range includes it); with six entries, 0.99 gives
-            // floor(4.95) = 4.
-            playerSetup.CharacterId = CpuCharacters[Mathf.FloorToInt(GameplayController.Instance.Randoms.GetGenericRandom() * (CpuCharacters.Length - 1))].ToString();
+            // Multiplying by Length and flooring gives every entry an equal share; with six entries,
+            // 0.99 gives floor(5.94) = 5, and a value of exactly 1.0 takes the last entry too.
+            playerSetup.CharacterId = CpuCharacters[Mathf.Min(Mathf.FloorToInt(GameplayController.Instance.Randoms.GetGenericRandom() * CpuCharacters.Length), CpuCharacters.Length - 1)].ToString();
             playerSetup.ColorIndex = 0;
             playerSetup.ControlledBy = CharacterControllerType.AI;
             playerSetup.CpuDifficulty = cpuDifficulty;

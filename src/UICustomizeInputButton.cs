@@ -195,12 +195,12 @@ public class UICustomizeInputButton : UISelectableWidget {
     }
 
     /// <summary>
-    /// Preset B is switched back to A first, so the new binding is written over the A maps that are
-    /// then marked Custom.
+    /// A pad on preset B is switched back to A first, so the new binding is written over the A maps
+    /// that are then marked Custom.
     /// </summary>
     protected virtual void OnPollingComplete(ControllerPollingInfo pollingInfo) {
-        // If we are on preset B ;revert to preset A
-        if (this.controlsTab.toggleControllerPreset.GetCurrentOption() == "Preset_B") {
+        // If a pad is on preset B, revert to preset A
+        if (this.controllerType == ControllerType.Joystick && this.controlsTab.toggleControllerPreset.GetCurrentOption() == "Preset_B") {
             Controller cntrlr = ReInput.players.SystemPlayer.controllers.GetController(ControllerType.Joystick, this.controller.id);
             Singleton<JoystickMapper>.Instance.LoadControllerMaps(Singleton<MenuSelections>.Instance.MainPrefs, ReInput.players.SystemPlayer, cntrlr, ControlSettings.SettingsControllerPreset.PresetA);
             GameSettings.CurrentSettings.ControlSettings.SetControlPreset(cntrlr, ControlSettings.SettingsControllerPreset.PresetA);

@@ -32,8 +32,8 @@ public class UICustomizeInputButtonMultipleActions : UICustomizeInputButton {
     }
 
     protected override void OnPollingComplete(ControllerPollingInfo pollingInfo) {
-        // If we are on preset B ;revert to preset A
-        if (this.controlsTab.toggleControllerPreset.GetCurrentOption() == "Preset_B") {
+        // If a pad is on preset B, revert to preset A
+        if (this.controllerType == ControllerType.Joystick && this.controlsTab.toggleControllerPreset.GetCurrentOption() == "Preset_B") {
             Controller cntrlr = ReInput.players.SystemPlayer.controllers.GetController(ControllerType.Joystick, this.controller.id);
             Singleton<JoystickMapper>.Instance.LoadControllerMaps(Singleton<MenuSelections>.Instance.MainPrefs, ReInput.players.SystemPlayer, cntrlr, ControlSettings.SettingsControllerPreset.PresetA);
             GameSettings.CurrentSettings.ControlSettings.SetControlPreset(cntrlr, ControlSettings.SettingsControllerPreset.PresetA);

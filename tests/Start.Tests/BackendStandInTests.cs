@@ -141,6 +141,12 @@ public class BackendStandInTests
 				StartedGame.RunUntil(() => controller.GameplayFrame == 149);
 				EngineLoop.Run(30);
 				Assert.Equal(149, controller.GameplayFrame);
+				// A skip to the end, as the replay slider's last position asks, holds there too and is over, so the next
+				// match's time runs.
+				controller.SkipToGameplayFrame(150);
+				EngineLoop.Run(2);
+				Assert.Equal(149, controller.GameplayFrame);
+				Assert.False(GameplayController.IsSkippingReplay);
 			}
 			finally
 			{

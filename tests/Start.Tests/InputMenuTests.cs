@@ -76,6 +76,16 @@ public class InputMenuTests
 			Assert.Equal("[X]", jump.identifierName.text);
 			controls.toggleControllerPreset.NextOption();
 			Assert.Equal("[Y]", jump.identifierName.text);
+			// Back on the keyboard, a key remapped there is bound and leaves the pad on preset B.
+			controls.toggleCustomizeInputDevice.PreviousOption();
+			UICustomizeInputButton attack = controls.customizeKeyboardParent.GetComponentsInChildren<UICustomizeInputButton>()[0];
+			menu.settingsMenuView.SetSelectedObject(BaseMenuView.mainPlayerIndex, attack, true);
+			Tap(pad, PadA);
+			Tap(ReInput.controllers.Keyboard, 'j');
+			Assert.Equal("J", attack.identifierName.text);
+			StartedGame.RunUntil(() => menu.GetActiveView() == menu.settingsMenuView);
+			controls.toggleCustomizeInputDevice.NextOption();
+			Assert.Equal("[Y]", jump.identifierName.text);
 
 			// B leaves the settings; under preset B, X dodges and no longer jumps.
 			Tap(pad, PadB);

@@ -57,9 +57,10 @@ public class MatchTests : IDisposable
 	}
 
 	/// <summary>
-	/// Two players ready in the given mode, as character select leaves them, then the match loaded until play begins.
+	/// Two players ready in the given mode, as character select leaves them (the second a local player, a CPU, or
+	/// another machine's player as an online session sets it up here), then the match loaded until play begins.
 	/// </summary>
-	static void StartMatch(GameMode mode, PartyGameMode party, bool secondIsCpu)
+	static void StartMatch(GameMode mode, PartyGameMode party, CharacterControllerType second)
 	{
 		MenuSelections menu = MenuSelections.Instance;
 		if (mode == GameMode.Party)
@@ -76,14 +77,19 @@ public class MatchTests : IDisposable
 		for (int i = 0; i < 2; i++)
 		{
 			PlayerSetup player = menu.GetPlayerSetup(i);
-			if (player != menu.MainPlayerSetup)
+			if (i == 1 && second == CharacterControllerType.Remote)
+			{
+				// No save data of this machine's, as the session's new connection gets.
+				player.Reset();
+			}
+			else if (player != menu.MainPlayerSetup)
 			{
 				bool loaded = false;
 				player.LoadDataForPlayer(delegate { loaded = true; });
 				StartedGame.RunUntil(() => loaded);
 			}
 			player.CharacterId = heroes[i];
-			player.ControlledBy = i == 1 && secondIsCpu ? CharacterControllerType.AI : CharacterControllerType.Player;
+			player.ControlledBy = i == 1 ? second : CharacterControllerType.Player;
 			if (player.ControlledBy == CharacterControllerType.AI)
 			{
 				player.CpuDifficulty = 4;
@@ -94,7 +100,7 @@ public class MatchTests : IDisposable
 		// The players' keyboard layouts as character select gives them (the second player took the second layout), on
 		// their default keys.
 		JoystickMapper.Instance.AssignKeyboardToPlayer(menu.GetPlayerSetup(0).RewiredPlayer, true);
-		if (!secondIsCpu)
+		if (second != CharacterControllerType.AI)
 		{
 			JoystickMapper.Instance.AssignKeyboardToPlayer(menu.GetPlayerSetup(1).RewiredPlayer, false);
 		}
@@ -103,10 +109,12 @@ public class MatchTests : IDisposable
 		StartedGame.RunUntil(() => GameplayController.Instance != null && GameplayController.Instance.State == GameplayState.Playing && !GameplayController.GAMEPLAY_CONFIG.lockMovements);
 	}
 
-	[Fact]
-	public void AStockMatchGoesFromKeyPressesToAKnockOutAndPlacements()
+	[Theory]
+	[InlineData(CharacterControllerType.Player)]
+	[InlineData(CharacterControllerType.Remote)]
+	public void AStockMatchGoesFromKeyPressesToAKnockOutAndPlacements(CharacterControllerType second)
 	{
-		StartMatch(GameMode.Stock, PartyGameMode.NONE, false);
+		StartMatch(GameMode.Stock, PartyGameMode.NONE, second);
 		BrawlerCharacter hawk = Controller(0).Character;
 		BrawlerCharacter monkey = Controller(1).Character;
 		Assert.IsType<HawkCharacter>(hawk);
@@ -143,7 +151,7 @@ public class MatchTests : IDisposable
 	[Fact]
 	public void ACpuOpponentTurnsWalksUpToTheHumanAndHitsWithItsAI()
 	{
-		StartMatch(GameMode.Stock, PartyGameMode.NONE, true);
+		StartMatch(GameMode.Stock, PartyGameMode.NONE, CharacterControllerType.AI);
 		Assert.IsType<AIController>(Controller(1));
 		BrawlerCharacter cpu = Controller(1).Character;
 		BrawlerCharacter human = Controller(0).Character;
@@ -168,7 +176,7 @@ public class MatchTests : IDisposable
 	[InlineData(PartyGameMode.DetonationZone, typeof(DetonationZoneGameMode))]
 	public void EachPartyModeStartsFromItsBundleAndEndsWithTheWinScreen(PartyGameMode party, Type mode)
 	{
-		StartMatch(GameMode.Party, party, true);
+		StartMatch(GameMode.Party, party, CharacterControllerType.AI);
 		Assert.IsType(mode, GameModeHandler.Instance.GM);
 		Assert.Equal(2, GameplayController.Instance.CharacterControllers.Count);
 		// The round's time passes at once, as a replay skips ahead.
