@@ -88,6 +88,7 @@ public static class Program
 		audio.defaultSnapshot = new UnityEngine.Audio.AudioMixerSnapshot { name = "Default", audioMixer = audio.audioMixer };
 		audio.pausedSnapshot = new UnityEngine.Audio.AudioMixerSnapshot { name = "Paused", audioMixer = audio.audioMixer };
 		audio.soundtrackAudioSource = Child(audio.gameObject, "Soundtrack").AddComponent<AudioSource>();
+		audio.soundtrackAudioSource.loop = true;
 		audio.announcersAudioSource = Child(audio.gameObject, "Announcers").AddComponent<AudioSource>();
 
 		EntryPoint entryPoint = new GameObject("EntryPoint").AddComponent<EntryPoint>();

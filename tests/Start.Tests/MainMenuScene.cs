@@ -91,6 +91,7 @@ public static class MainMenuScene
 		Tabs(menu.storeMenuView, featured, menu.storeMenuView.sectionHeroes, menu.storeMenuView.sectionItems, menu.storeMenuView.sectionPinatas,
 			Filled(Add<StoreRedeemSection>(menu.storeMenuView, "Redeem"), WidgetDepth));
 
+		menu.acceptMatchDialog = View<AcceptMatchDialog>(root, "AcceptMatchDialog");
 		menu.localMenuView = View<LocalMenuView>(root, "LocalMenuView");
 		DialogArcadeModeWinScreen ending = menu.localMenuView.dialogArcadeModeWinScreen = View<DialogArcadeModeWinScreen>(root, "ArcadeWinScreen");
 		ending.arcadeStoryEndings = Asset<ArcadeStoryEndings>("ArcadeStoryEndings");

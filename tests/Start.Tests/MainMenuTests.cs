@@ -77,16 +77,7 @@ public class MainMenuTests
 	[Fact]
 	public void AnArcadeRunShowsTheTowersOfTheChosenHeroAndAWonTowerEndsWithItsStory()
 	{
-		Assert.Equal("", MainMenuScene.ExceptionsDuring(() =>
-		{
-			_menu.localMenuView.StartNewArcadeMode();
-			PlayerSetup player = MenuSelections.Instance.MainPlayerSetup;
-			StartedGame.RunUntil(() => player.IsPlaying);
-			// The hero on the pedestal, the player readies.
-			player.LobbyStatus = PlayerLobbyStatus.SelectingOptions;
-			_menu.characterSelectMenuView.HandleButtonPress(BaseMenuView.mainPlayerIndex, MenuInputButton.Confirm);
-			StartedGame.RunUntil(() => _menu.localMenuView.arcadeTowersSelectView.IsVisible());
-		}));
+		OpenArcadeTowers();
 		Assert.Equal(3, ArcadeModeManager.TowersMatches.Count);
 		CharacterID hero = MenuSelections.Instance.MainPlayerSetup.Hero.characterID;
 		// Each fight takes place on its opponent's stage.
@@ -110,5 +101,45 @@ public class MainMenuTests
 		ending.HandleButtonPress(BaseMenuView.mainPlayerIndex, MenuInputButton.Confirm);
 		Assert.Equal("ARCADE_ENDING_" + family + "_2", ending.dialogueDefault.dialogueText.text);
 		Assert.False(ArcadeModeManager.PlayingArcadeModeInThisSession);
+	}
+
+	[Fact]
+	public void AnArcadeFightOnTheOpponentsStageStartsAfterTheHeroesDialogue()
+	{
+		OpenArcadeTowers();
+		HeroInfo opponent = HeroInfo.GetHeroInfoByID(ArcadeModeManager.TowersMatches[ArcadeModeManager.Tower.EASY][0].cpuID[0]);
+		MatchScenes.Register();
+		Assert.Equal("", MainMenuScene.ExceptionsDuring(() =>
+		{
+			// The easy tower taken: its first fight opens paused on the two heroes' dialogue, Confirm reads it through,
+			// and the fighters are let go.
+			_menu.localMenuView.arcadeTowersSelectView.HandleButtonPress(BaseMenuView.mainPlayerIndex, MenuInputButton.Confirm);
+			StartedGame.RunUntil(() => GameplayController.Instance != null && GameplayController.Instance.State == GameplayState.Paused);
+			GameplayDialogueManager dialogue = InGameMenuController.Instance.characterDialoguesManager;
+			Assert.Same(dialogue, InGameMenuController.Instance.GetActiveView());
+			Assert.Equal(opponent.arcadeModeStage, MenuSelections.Instance.CurrentLevel.level);
+			for (int line = 0; line < 10 && dialogue.IsVisible(); line++)
+			{
+				dialogue.HandleButtonPress(BaseMenuView.mainPlayerIndex, MenuInputButton.Confirm);
+			}
+			StartedGame.RunUntil(() => !GameplayController.GAMEPLAY_CONFIG.lockMovements);
+			Assert.Equal(GameplayState.Playing, GameplayController.Instance.State);
+			EntryPoint.Instance.LoadMainMenu();
+			StartedGame.RunUntil(() => !EntryPoint.Instance.IsLoading && MainMenuController.Instance);
+		}));
+	}
+
+	// The arcade from the main menu: the hero on the pedestal readied, its towers open.
+	private void OpenArcadeTowers()
+	{
+		Assert.Equal("", MainMenuScene.ExceptionsDuring(() =>
+		{
+			_menu.localMenuView.StartNewArcadeMode();
+			PlayerSetup player = MenuSelections.Instance.MainPlayerSetup;
+			StartedGame.RunUntil(() => player.IsPlaying);
+			player.LobbyStatus = PlayerLobbyStatus.SelectingOptions;
+			_menu.characterSelectMenuView.HandleButtonPress(BaseMenuView.mainPlayerIndex, MenuInputButton.Confirm);
+			StartedGame.RunUntil(() => _menu.localMenuView.arcadeTowersSelectView.IsVisible());
+		}));
 	}
 }

@@ -5,19 +5,21 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 
 /// <summary>
-/// The objects of the scenes a match loads (scenes are engine content, not in this repo): the stage "Stage - Jungle"
-/// (its level with a ground box, blast zones, player starts and a navigation grid baked from the ground), Gameplay
+/// The objects of the scenes a match loads (scenes are engine content, not in this repo): each stage (its level with a
+/// ground box, blast zones, player starts and a navigation grid baked from the ground), Gameplay
 /// (camera and the match's controllers) and UI (the HUD, the in-game menus and the win screen), their widgets filled in
 /// as MainMenuScene fills the menus'.
 /// </summary>
 public static class MatchScenes
 {
-	public const string Stage = "Stage - Jungle";
 	public const int GroundLayer = 8;
 
 	public static void Register()
 	{
-		SceneManager.RegisterSceneContent(Stage, BuildStage);
+		foreach (StageInfo stage in EntryPoint.GLOBAL_CONFIG.store.levels)
+		{
+			SceneManager.RegisterSceneContent(stage.level, BuildStage);
+		}
 		SceneManager.RegisterSceneContent("Gameplay", BuildGameplay);
 		SceneManager.RegisterSceneContent("UI", BuildUI);
 	}
@@ -111,6 +113,7 @@ public static class MatchScenes
 		InGameMenuController inGame = menus.AddComponent<InGameMenuController>();
 		MainMenuScene.Filled(inGame, 3, 4);
 		Views(inGame, 3, 4);
+		inGame.characterDialoguesManager.dialoguesStartFight = AssetBundles.AssetBundleManager.LoadAssetAsync("scenes/ui", "DialoguesStartFight", typeof(DialoguesStartFight)).GetAsset<DialoguesStartFight>();
 		ui.uiWinScreen = Child(menus, "WinScreen").AddComponent<UIWinScreenManager>();
 		ui.uiWinScreen.gameObject.SetActive(false);
 		MainMenuScene.Filled(ui.uiWinScreen, 5, 4);
