@@ -119,7 +119,8 @@ namespace UnityEngine
 
 	public class LineRenderer : Renderer
 	{
-		private readonly List<Vector3> _positions = new List<Vector3>();
+		// A new line has the engine's two points.
+		private readonly List<Vector3> _positions = new List<Vector3> { Vector3.zero, Vector3.forward };
 
 		public float widthMultiplier { get; set; } = 1f;
 

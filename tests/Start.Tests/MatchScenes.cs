@@ -50,8 +50,9 @@ public static class MatchScenes
 		setup.pathfinding.grid = grid;
 		setup.coinsCollectorPoints = setup.pathfinding;
 
-		// Blast zones left, right, below and above.
-		Vector3[] centres = { new Vector3(-22f, 3f, 0f), new Vector3(22f, 3f, 0f), new Vector3(0f, -14f, 0f), new Vector3(0f, 20f, 0f) };
+		// Blast zones left, right, below and above (clear of the level's meteor spawn point, 20 up, where fighters and
+		// the golden belt come back).
+		Vector3[] centres = { new Vector3(-22f, 3f, 0f), new Vector3(22f, 3f, 0f), new Vector3(0f, -14f, 0f), new Vector3(0f, 32f, 0f) };
 		Vector3[] sizes = { new Vector3(12f, 60f, 10f), new Vector3(12f, 60f, 10f), new Vector3(60f, 12f, 10f), new Vector3(60f, 12f, 10f) };
 		setup.falloutTriggers = new FalloutTrigger[4];
 		for (int i = 0; i < 4; i++)

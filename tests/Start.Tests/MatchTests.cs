@@ -175,4 +175,22 @@ public class MatchTests : IDisposable
 		GameplayController.Instance.SkipToGameplayFrame(MenuSelections.Instance.GameTimeSeconds * 60 + 600);
 		StartedGame.RunUntil(() => GameModeHandler.Instance.GameplayEnded && UIManager.Instance.uiWinScreen.IsVisible());
 	}
+
+	[Fact]
+	public void TheGoldenBeltFallsToTheStageAndTheFighterWhoTakesItScoresAndWins()
+	{
+		StartMatch(GameMode.Party, PartyGameMode.GoldenBelt, true);
+		// The belt drops from the level's meteor spawn point onto the stage, where the CPU, which heads for it, stays
+		// near it until it is theirs.
+		CaptureFlag belt = UnityEngine.Object.FindObjectOfType<CaptureFlag>();
+		Assert.True(belt.transform.position.y > 10f);
+		StartedGame.RunUntil(() => !belt.InAir);
+		Assert.Equal(0f, belt.transform.position.y, 1);
+		StartedGame.RunUntil(() => belt.Target != null);
+		Assert.Same(Controller(1).Character, belt.Target);
+		Assert.True(Controller(1).statistics.playerStats.gameScore >= 10);
+		GameplayController.Instance.SkipToGameplayFrame(MenuSelections.Instance.GameTimeSeconds * 60 + 600);
+		StartedGame.RunUntil(() => GameModeHandler.Instance.GameplayEnded && UIManager.Instance.uiWinScreen.IsVisible());
+		Assert.Equal(1, Controller(1).statistics.playerStats.placement);
+	}
 }
