@@ -1,4 +1,5 @@
 using System;
+using HutongGames.PlayMaker;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -10,8 +11,8 @@ using Xunit;
 /// </summary>
 public class MatchTests : IDisposable
 {
-	// The keyboard keys of the two layouts' maps (Player1: D, A, J; Player2: right arrow).
-	const int KeyRight = 100, KeyLeft = 97, KeyAttack = 106, KeyRight2 = 275;
+	// The keyboard keys of the two layouts' maps (Player1: D, A, J, K, L; Player2: right and left arrows, keypad 1).
+	const int KeyRight = 100, KeyLeft = 97, KeyAttack = 106, KeySpecial = 107, KeyDodge = 108, KeyRight2 = 275, KeyLeft2 = 276, KeyAttack2 = 257;
 
 	public MatchTests()
 	{
@@ -174,5 +175,45 @@ public class MatchTests : IDisposable
 		// The round's time passes at once, as a replay skips ahead.
 		GameplayController.Instance.SkipToGameplayFrame(MenuSelections.Instance.GameTimeSeconds * 60 + 600);
 		StartedGame.RunUntil(() => GameModeHandler.Instance.GameplayEnded && UIManager.Instance.uiWinScreen.IsVisible());
+	}
+
+	[Fact]
+	public void TheTutorialsMoveSequenceAndEvadeLessonsFinishFromKeyPresses()
+	{
+		StartMatch(GameMode.Practice, PartyGameMode.NONE, false);
+		BrawlerCharacterController player = Controller(0);
+		BrawlerCharacter opponent = Controller(1).Character;
+		MoveSetData moves = player.Character.CharacterInfo.moveSet;
+		// The two lessons as the tutorial's FSM (its bundle is editor content, not in this repo) runs them on the
+		// practice stage: the ground string jab, side attack, neutral special (retried when it breaks), then one evade.
+		PlayMakerFSM lessons = new GameObject("Tutorial").AddComponent<PlayMakerFSM>();
+		FsmEvent failed = new FsmEvent("FAILED");
+		lessons.Fsm.AddState("Sequence", new WaitToPerformMoveSequence { player = new FsmObject { Value = player }, moveSequence = new FsmArray { Values = new object[] { moves.attackMoves[0], moves.attackMoves[1], moves.attackMoves[3] } }, failedEvent = failed })
+			.AddTransition(failed, "Sequence").AddTransition(FsmEvent.Finished, "Evade");
+		lessons.Fsm.AddState("Evade", new WaitForSuccessfulEvade { controller = new FsmObject { Value = player }, evadeMoves = new FsmArray { Values = new object[] { moves.evadeGround } }, evadeCount = new FsmInt { Value = 1 }, updateTask = new FsmBool() })
+			.AddTransition(FsmEvent.Finished, "Done");
+		lessons.Fsm.AddState("Done");
+		StartedGame.RunUntil(() => player.Character.Movement.State.IsGrounded);
+		Frames(30);
+
+		// Each press comes after the hit frames of the move before, in its link: A, then right and A, then B.
+		Hold(KeyAttack, 2);
+		Frames(16);
+		Rewired.ReInput.controllers.Keyboard.SetElementValue(KeyRight, 1f);
+		Hold(KeyAttack, 2);
+		Rewired.ReInput.controllers.Keyboard.SetElementValue(KeyRight, 0f);
+		Frames(16);
+		Hold(KeySpecial, 2);
+		StartedGame.RunUntil(() => lessons.Fsm.ActiveState.Name == "Evade");
+
+		// The second player walks up and jabs just after the first dodges, into the evade's invincible frames.
+		Rewired.ReInput.controllers.Keyboard.SetElementValue(KeyLeft2, 1f);
+		StartedGame.RunUntil(() => opponent.transform.position.x - player.Character.transform.position.x < 1.1f);
+		Rewired.ReInput.controllers.Keyboard.SetElementValue(KeyLeft2, 0f);
+		Frames(30);
+		Hold(KeyDodge, 2);
+		Hold(KeyAttack2, 2);
+		StartedGame.RunUntil(() => lessons.Fsm.ActiveState.Name == "Done");
+		Assert.Equal(0, player.Damage);
 	}
 }
