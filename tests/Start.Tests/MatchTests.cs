@@ -57,9 +57,10 @@ public class MatchTests : IDisposable
 	}
 
 	/// <summary>
-	/// Two players ready in the given mode, as character select leaves them, then the match loaded until play begins.
+	/// Two players ready in the given mode, as character select leaves them (a CPU on the given level, 0 the first),
+	/// then the match loaded until play begins.
 	/// </summary>
-	static void StartMatch(GameMode mode, PartyGameMode party, bool secondIsCpu)
+	static void StartMatch(GameMode mode, PartyGameMode party, bool secondIsCpu, int cpuLevel = 4)
 	{
 		MenuSelections menu = MenuSelections.Instance;
 		if (mode == GameMode.Party)
@@ -86,7 +87,7 @@ public class MatchTests : IDisposable
 			player.ControlledBy = i == 1 && secondIsCpu ? CharacterControllerType.AI : CharacterControllerType.Player;
 			if (player.ControlledBy == CharacterControllerType.AI)
 			{
-				player.CpuDifficulty = 4;
+				player.CpuDifficulty = cpuLevel;
 			}
 			player.LobbyStatus = PlayerLobbyStatus.CharacterSelectReady;
 			player.SetPlayerEquippedItemsFromProgress();
@@ -140,15 +141,18 @@ public class MatchTests : IDisposable
 		Assert.Equal(2, Controller(1).statistics.playerStats.placement);
 	}
 
-	[Fact]
-	public void ACpuOpponentTurnsWalksUpToTheHumanAndHitsWithItsAI()
+	[Theory]
+	[InlineData(4)]
+	[InlineData(8)]
+	public void ACpuOpponentTurnsWalksUpToTheHumanAndHitsWithItsAI(int level)
 	{
-		StartMatch(GameMode.Stock, PartyGameMode.NONE, true);
+		StartMatch(GameMode.Stock, PartyGameMode.NONE, true, level);
 		Assert.IsType<AIController>(Controller(1));
 		BrawlerCharacter cpu = Controller(1).Character;
 		BrawlerCharacter human = Controller(0).Character;
 		// The human walks away to the left, about 5 units off, and stands; the CPU, which starts facing right, turns
-		// to them, closes in and lands an attack from within its reach.
+		// to them, closes in and lands an attack from within its reach, on level 5 (Balanced) as on level 9
+		// (Aggressive, which weighs its attacks most against walking).
 		float start = cpu.transform.position.x;
 		Hold(KeyLeft, 50);
 		int frame = Time.frameCount;
