@@ -3,6 +3,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
@@ -143,7 +144,8 @@ namespace AssetBundles
 
 		/// <summary>
 		/// The asset file's JSON, where an object that names a "base" ("bundle/asset") is that asset's JSON with the
-		/// object's own keys over it, and its "components" and "children" added to the base's, as a prefab variant is.
+		/// object's own keys over it, and its "components" and "children" added to the base's, as a prefab variant is (a
+		/// component with "replaces" takes the place of the base's component of that type).
 		/// </summary>
 		private static JObject ReadJson(string path)
 		{
@@ -184,7 +186,16 @@ namespace AssetBundles
 				{
 					foreach (JToken item in added)
 					{
-						own.Add(item);
+						// A component that names the base's component it takes the place of ("replaces": its type), as a
+						// class of its own derived from that one, keeps that component's place and fields.
+						JObject replaced = own.OfType<JObject>().FirstOrDefault(part => item["replaces"] != null && (string)part["type"] == (string)item["replaces"]);
+						if (replaced == null)
+						{
+							own.Add(item);
+							continue;
+						}
+						replaced.Merge(item, new JsonMergeSettings { MergeArrayHandling = MergeArrayHandling.Replace });
+						replaced.Remove("replaces");
 					}
 				}
 				else

@@ -261,9 +261,10 @@ public class KnockOutTests : IDisposable
 		AchievementsList.Init();
 		// The KO that ends the match, so no kill feed is shown (the in-game menu is scene content).
 		_world.Make("GameMode").AddComponent<GameModeHandler>().GameplayEnded = true;
-		// The victim is a second local player whose progress has not loaded.
+		// The victim is another machine's player, whose progress this one has not got.
 		BrawlerCharacterController killer = Fighter(PlayerIndex.Player1, _world.Make("Killer").AddComponent<BrawlerCharacter>());
 		BrawlerCharacterController victim = Fighter(PlayerIndex.Player2, _world.Make("Victim").AddComponent<FallenFighter>());
+		victim.Player.PlayerSetup.ControlledBy = CharacterControllerType.Remote;
 		victim._lastOpponentHitBy = killer.Character;
 		int knockOuts = 0;
 		victim.OnCharacterFallout += receiver => knockOuts++;
