@@ -108,6 +108,7 @@ public class MainMenuTests
 	{
 		OpenArcadeTowers();
 		HeroInfo opponent = HeroInfo.GetHeroInfoByID(ArcadeModeManager.TowersMatches[ArcadeModeManager.Tower.EASY][0].cpuID[0]);
+		StageInfo chosen = MenuSelections.Instance.CurrentLevel;
 		MatchScenes.Register();
 		Assert.Equal("", MainMenuScene.ExceptionsDuring(() =>
 		{
@@ -127,6 +128,8 @@ public class MainMenuTests
 			EntryPoint.Instance.LoadMainMenu();
 			StartedGame.RunUntil(() => !EntryPoint.Instance.IsLoading && MainMenuController.Instance);
 		}));
+		// The stage chosen before, as the other tests expect it.
+		MenuSelections.Instance.CurrentLevel = chosen;
 	}
 
 	// The arcade from the main menu: the hero on the pedestal readied, its towers open.
