@@ -97,8 +97,7 @@ public class SinglePlayerGameMode : TimedGameMode
             playerSetup.TeamIndex = 1;
             playerSetup.LobbyStatus = PlayerLobbyStatus.CharacterSelectReady;
             playerSetup.SetPlayerEquippedItemsFromProgress();
-            // The colour is validated against the loop index i, not the setup index.
-            playerSetup.ColorIndex = PlayerSetup.ValidateColorIndex(i, playerSetup.ColorIndex, playerSetup.TeamIndex, false, false, false);
+            playerSetup.ColorIndex = PlayerSetup.ValidateColorIndex(index, playerSetup.ColorIndex, playerSetup.TeamIndex, false, false, false);
             
             index++;
         }

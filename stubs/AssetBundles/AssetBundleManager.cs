@@ -274,7 +274,8 @@ namespace AssetBundles
 			}
 		}
 
-		// A serialized object's fields from JSON; an engine object's settable properties too, as its inspector shows them.
+		// A serialized object's fields from JSON; an engine object's settable properties too (an engine object among them, as a
+		// field holds one), as its inspector shows them.
 		private static void Read(object target, JObject data, int depth, GameObject root, List<Action> links)
 		{
 			JsonUtility.FromJsonOverwrite(data.ToString(), target);
@@ -286,6 +287,10 @@ namespace AssetBundles
 					if (info != null && info.CanWrite && info.DeclaringType != typeof(Object) && !typeof(Object).IsAssignableFrom(info.PropertyType))
 					{
 						info.SetValue(target, property.Value.ToObject(info.PropertyType));
+					}
+					else if (info != null && info.CanWrite && property.Value is JObject)
+					{
+						ReadReference(info.PropertyType, (JObject)property.Value, depth, root, links, delegate (Object value) { info.SetValue(target, value); });
 					}
 				}
 			}

@@ -120,4 +120,31 @@ public class SinglePlayerManagerTests : IDisposable
 		Assert.Equal(CharacterID.RANDOM, _manager.GetCurrentHero());
 		Assert.Equal(_config.MaxDifficultyLevel, prefs.GetInt("SINGLE_PLAYER_MODE_DIFFICULTY_LEVEL", -1));
 	}
+
+	[Fact]
+	public void EachCpuColourIsCheckedAgainstTheFightersAlreadyDrawn()
+	{
+		// Hawk's two skins.
+		CharacterColorInfo[] skins = { ScriptableObject.CreateInstance<CharacterColorInfo>(), ScriptableObject.CreateInstance<CharacterColorInfo>() };
+		skins[0].storeID = 1011;
+		skins[1].storeID = 1012;
+		_world.Hero(CharacterID.hawk).colorVariations = skins;
+		_world.Store();
+		GameplayController gameplay = _world.Gameplay();
+		_world.Menu.GetPlayerSetup(0).CharacterId = "walrus";
+		// The match's randoms draw hawk, cat, hawk (the CPU heroes are cat, frog, walrus, hawk, drifter, wrestler).
+		GameplayRandoms randoms = new GameplayRandoms();
+		randoms.SetRandoms(new SyncedRandoms { genericRandoms = new[] { 0.55f, 0.05f, 0.55f } });
+		typeof(GameplayController).GetField("_randoms", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(gameplay, randoms);
+
+		typeof(SinglePlayerGameMode).GetMethod("SpawnEnemies", BindingFlags.Instance | BindingFlags.NonPublic, null, new[] { typeof(int), typeof(int) }, null).Invoke(new OverPowerSPGameMode(), new object[] { 3, 3 });
+
+		PlayerSetup firstHawk = _world.Menu.GetPlayerSetup(1);
+		PlayerSetup secondHawk = _world.Menu.GetPlayerSetup(3);
+		Assert.Equal("hawk", firstHawk.CharacterId);
+		Assert.Equal("cat", _world.Menu.GetPlayerSetup(2).CharacterId);
+		Assert.Equal("hawk", secondHawk.CharacterId);
+		Assert.Equal(0, firstHawk.ColorIndex);
+		Assert.NotEqual(firstHawk.ColorIndex, secondHawk.ColorIndex);
+	}
 }

@@ -190,7 +190,7 @@ public class MatchTests : IDisposable
 	}
 
 	[Fact]
-	public void TheGoldenBeltFallsToTheStageAndTheFighterWhoTakesItScoresAndWins()
+	public void TheGoldenBeltFallsToTheStageIsTakenAndKnockedOffByAHitAndTheTopScorerWins()
 	{
 		StartMatch(GameMode.Party, PartyGameMode.GoldenBelt, CharacterControllerType.AI);
 		// The belt drops from the level's meteor spawn point onto the stage, where the CPU, which heads for it, stays
@@ -202,9 +202,28 @@ public class MatchTests : IDisposable
 		StartedGame.RunUntil(() => belt.Target != null);
 		Assert.Same(Controller(1).Character, belt.Target);
 		Assert.True(Controller(1).statistics.playerStats.gameScore >= 10);
+
+		// Once the holder's first two seconds are past (the belt counts them on input frames, every other frame), the
+		// human walks up to the CPU and jabs: the hit knocks the belt off.
+		Frames(300);
+		BrawlerCharacter human = Controller(0).Character;
+		for (int tries = 0; tries < 20 && Controller(1).Damage == 0; tries++)
+		{
+			int toward = belt.Target.transform.position.x > human.transform.position.x ? KeyRight : KeyLeft;
+			// Held a few frames at least, so that the human turns to the CPU.
+			Rewired.ReInput.controllers.Keyboard.SetElementValue(toward, 1f);
+			Frames(4);
+			StartedGame.RunUntil(() => Mathf.Abs(belt.Target.transform.position.x - human.transform.position.x) < 1.1f);
+			Rewired.ReInput.controllers.Keyboard.SetElementValue(toward, 0f);
+			Hold(KeyAttack, 4);
+			Frames(10);
+		}
+		Assert.True(Controller(1).Damage > 0);
+		Assert.Null(belt.Target);
 		GameplayController.Instance.SkipToGameplayFrame(MenuSelections.Instance.GameTimeSeconds * 60 + 600);
 		StartedGame.RunUntil(() => GameModeHandler.Instance.GameplayEnded && UIManager.Instance.uiWinScreen.IsVisible());
-		Assert.Equal(1, Controller(1).statistics.playerStats.placement);
+		int leader = Controller(0).statistics.playerStats.gameScore > Controller(1).statistics.playerStats.gameScore ? 0 : 1;
+		Assert.Equal(1, Controller(leader).statistics.playerStats.placement);
 	}
 
 	[Fact]
@@ -245,5 +264,25 @@ public class MatchTests : IDisposable
 		Hold(KeyAttack2, 2);
 		StartedGame.RunUntil(() => lessons.Fsm.ActiveState.Name == "Done");
 		Assert.Equal(0, player.Damage);
+	}
+
+	[Fact]
+	public void TheTutorialSendsACpuToAPointAndTheLessonFinishesWhenItArrives()
+	{
+		StartMatch(GameMode.Practice, PartyGameMode.NONE, CharacterControllerType.AI);
+		BrawlerCharacterController cpu = Controller(1);
+		StartedGame.RunUntil(() => cpu.Character.Movement.State.IsGrounded);
+		// A point on the ground three units to the CPU's right, away from the human: it walks there without turning
+		// back to the human (whose fighting range is a unit away), and arrival counts within one navigation cell.
+		GameObject point = new GameObject("Point");
+		point.transform.position = new Vector3(cpu.Character.transform.position.x + 3f, 0f, 0f);
+		PlayMakerFSM lesson = new GameObject("Tutorial").AddComponent<PlayMakerFSM>();
+		lesson.Fsm.AddState("Go", new SendAiToCustomPoint { ai = new FsmObject { Value = cpu }, moveToPoint = new FsmGameObject { Value = point }, exitGoToStateOnArrival = new FsmBool { Value = true } })
+			.AddTransition(FsmEvent.Finished, "Done");
+		lesson.Fsm.AddState("Done");
+		int frame = Time.frameCount;
+		StartedGame.RunUntil(() => lesson.Fsm.ActiveState != null && lesson.Fsm.ActiveState.Name == "Done" || Time.frameCount - frame > 600);
+		Assert.Equal("Done", lesson.Fsm.ActiveState.Name);
+		Assert.NotEqual(AIBehavior.ReturnToSpot, ((AIController)cpu).Input.FuzzyAI.CurrentAiBehaviour);
 	}
 }
