@@ -174,27 +174,43 @@ namespace AssetBundles
 				return data;
 			}
 			JObject merged = ReadJson(Path.Combine(AssetsPath, ((string)baseName).Replace('/', Path.DirectorySeparatorChar) + ".json"));
+			data.Remove("base");
+			MergeInto(merged, data);
+			return merged;
+		}
+
+		/// <summary>
+		/// A variant's fields over its base's, as a prefab variant or an asset built on another overrides them: an object
+		/// merges into the base's object of that name; in an array of objects, an item with the "name" of a base item (a
+		/// child, a move) merges into it and other items are added, and a component that names the base's component it
+		/// takes the place of ("replaces": its type), as a class of its own derived from that one, keeps that component's
+		/// place and fields, others being added; any other value replaces the base's.
+		/// </summary>
+		private static void MergeInto(JObject merged, JObject data)
+		{
 			foreach (JProperty property in data.Properties())
 			{
 				JArray added = property.Value as JArray;
 				JArray own = merged[property.Name] as JArray;
-				if (property.Name == "base")
+				JObject addedObject = property.Value as JObject;
+				JObject ownObject = merged[property.Name] as JObject;
+				if (addedObject != null && ownObject != null)
 				{
-					continue;
+					MergeInto(ownObject, addedObject);
 				}
-				if ((property.Name == "components" || property.Name == "children") && added != null && own != null)
+				else if (added != null && own != null && (property.Name == "components" || added.All(item => item is JObject && item["name"] != null)))
 				{
-					foreach (JToken item in added)
+					foreach (JObject item in added)
 					{
-						// A component that names the base's component it takes the place of ("replaces": its type), as a
-						// class of its own derived from that one, keeps that component's place and fields.
-						JObject replaced = own.OfType<JObject>().FirstOrDefault(part => item["replaces"] != null && (string)part["type"] == (string)item["replaces"]);
+						string key = property.Name == "components" ? "replaces" : "name";
+						string match = key == "replaces" ? "type" : "name";
+						JObject replaced = item[key] == null ? null : own.OfType<JObject>().FirstOrDefault(part => (string)part[match] == (string)item[key]);
 						if (replaced == null)
 						{
 							own.Add(item);
 							continue;
 						}
-						replaced.Merge(item, new JsonMergeSettings { MergeArrayHandling = MergeArrayHandling.Replace });
+						MergeInto(replaced, item);
 						replaced.Remove("replaces");
 					}
 				}
@@ -203,7 +219,6 @@ namespace AssetBundles
 					merged[property.Name] = property.Value;
 				}
 			}
-			return merged;
 		}
 
 		/// <summary>
