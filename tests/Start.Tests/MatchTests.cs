@@ -12,7 +12,7 @@ using Xunit;
 public class MatchTests : IDisposable
 {
 	// The keyboard keys of the two layouts' maps (Player1: D, A, J, K, L; Player2: right and left arrows, keypad 1).
-	const int KeyRight = 100, KeyLeft = 97, KeyAttack = 106, KeySpecial = 107, KeyDodge = 108, KeyRight2 = 275, KeyLeft2 = 276, KeyAttack2 = 257;
+	internal const int KeyRight = 100, KeyLeft = 97, KeyAttack = 106, KeySpecial = 107, KeyDodge = 108, KeyRight2 = 275, KeyLeft2 = 276, KeyAttack2 = 257;
 
 	public MatchTests()
 	{
@@ -36,12 +36,12 @@ public class MatchTests : IDisposable
 		EntryPoint.Instance.ResetAllPlayerSetups(false, false);
 	}
 
-	static BrawlerCharacterController Controller(int player)
+	internal static BrawlerCharacterController Controller(int player)
 	{
 		return GameplayController.Instance.CharacterControllers.Find(c => (int)c.Player.index == player);
 	}
 
-	static void Frames(int count)
+	internal static void Frames(int count)
 	{
 		for (int i = 0; i < count; i++)
 		{
@@ -49,7 +49,7 @@ public class MatchTests : IDisposable
 		}
 	}
 
-	static void Hold(int key, int frames)
+	internal static void Hold(int key, int frames)
 	{
 		Rewired.ReInput.controllers.Keyboard.SetElementValue(key, 1f);
 		Frames(frames);
@@ -62,7 +62,7 @@ public class MatchTests : IDisposable
 	/// given level, 0 the first, or another machine's player as an online session sets it up here), then the match
 	/// loaded until play begins.
 	/// </summary>
-	static void StartMatch(GameMode mode, PartyGameMode party, CharacterControllerType second, int cpuLevel = 4)
+	internal static void StartMatch(GameMode mode, PartyGameMode party, CharacterControllerType second, int cpuLevel = 4)
 	{
 		MenuSelections menu = MenuSelections.Instance;
 		if (mode == GameMode.Party)
