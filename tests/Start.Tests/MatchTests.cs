@@ -60,9 +60,9 @@ public class MatchTests : IDisposable
 	/// <summary>
 	/// Two players ready in the given mode, as character select leaves them (the second a local player, a CPU on the
 	/// given level, 0 the first, or another machine's player as an online session sets it up here), then the match
-	/// loaded until play begins.
+	/// loaded until play begins; hawk against monkey unless other heroes are given.
 	/// </summary>
-	internal static void StartMatch(GameMode mode, PartyGameMode party, CharacterControllerType second, int cpuLevel = 4)
+	internal static void StartMatch(GameMode mode, PartyGameMode party, CharacterControllerType second, int cpuLevel = 4, string firstHero = "hawk", string secondHero = "monkey")
 	{
 		MenuSelections menu = MenuSelections.Instance;
 		if (mode == GameMode.Party)
@@ -75,7 +75,7 @@ public class MatchTests : IDisposable
 			menu.GameMode = mode;
 			menu.StockCount = 1;
 		}
-		string[] heroes = { "hawk", "monkey" };
+		string[] heroes = { firstHero, secondHero };
 		for (int i = 0; i < 2; i++)
 		{
 			PlayerSetup player = menu.GetPlayerSetup(i);
