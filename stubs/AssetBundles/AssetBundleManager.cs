@@ -198,7 +198,7 @@ namespace AssetBundles
 				{
 					MergeInto(ownObject, addedObject);
 				}
-				else if (added != null && own != null && (property.Name == "components" || added.All(item => item is JObject && item["name"] != null)))
+				else if (added != null && own != null && (property.Name == "components" || added.Count > 0 && added.All(item => item is JObject && item["name"] != null)))
 				{
 					foreach (JObject item in added)
 					{
