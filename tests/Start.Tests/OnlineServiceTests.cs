@@ -22,7 +22,8 @@ public class OnlineServiceTests
 			MenuSelections.Instance.MainPrefs.SetInt("EULA_SHOWN", 1);
 			mainPlayer.platformData.SavePrefs(true, null);
 			OnlineHelper.Instance.StartOnline();
-			StartedGame.RunUntil(() => BeldeTecApi.AuthenticationError);
+			// The error flag is raised on the network thread just before its message is kept.
+			StartedGame.RunUntil(() => BeldeTecApi.AuthenticationError && BeldeTecApi.LastServerError != null);
 			Assert.False(BeldeTecApi.IsAvailable);
 			Assert.Equal("Invalid auth ticket", BeldeTecApi.LastServerError);
 		}
