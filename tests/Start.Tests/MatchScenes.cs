@@ -40,6 +40,16 @@ public static class MatchScenes
 		ground.isStatic = true;
 		ground.transform.position = new Vector3(0f, -1f, 0f);
 		ground.AddComponent<BoxCollider>().size = new Vector3(20f, 2f, 4f);
+		// A ledge at each top corner of the ground, the right one facing right (+1), the left one left (-1).
+		for (int side = -1; side <= 1; side += 2)
+		{
+			GameObject ledge = Child(level, side > 0 ? "LedgeRight" : "LedgeLeft");
+			ledge.transform.position = new Vector3(10f * side, 0f, 0f);
+			LedgeGrabAnchorPoint anchor = ledge.AddComponent<LedgeGrabAnchorPoint>();
+			anchor.platformCollider = ground.GetComponent<BoxCollider>();
+			anchor.direction = side;
+			setup.LedgeGrabPoints.Add(anchor);
+		}
 
 		// Cells of half a unit (a fighter is 0.8 wide), so that a path to a fighter ends within reach of it.
 		NavGrid grid = new NavGrid(64, 32, 0.5f);
