@@ -1,0 +1,104 @@
+using System;
+using Rewired;
+using Xunit;
+
+/// <summary>
+/// The ledges of the match's stage, played with key presses: a fighter that goes off the edge and steers back grabs
+/// the ledge, hangs on it, and leaves it by each of the shared ledge moves.
+/// </summary>
+public class LedgeTests : IDisposable
+{
+	// Player 1's jump (space) and down (S) keys.
+	private const int KeyJump = 32, KeyDown = 115;
+
+	private readonly MatchTests _match = new MatchTests();
+
+	public void Dispose()
+	{
+		_match.Dispose();
+	}
+
+	[Fact]
+	public void AFighterOffTheEdgeGrabsTheLedgeHangsOnItAndLeavesItByEachLedgeMove()
+	{
+		MatchTests.StartMatch(GameMode.Stock, PartyGameMode.NONE, CharacterControllerType.Player);
+		BrawlerCharacter hawk = MatchTests.Controller(0).Character;
+		MoveSetData moves = hawk.CharacterInfo.moveSet;
+		LedgeGrabAnchorPoint ledge = GameplayController.Instance.LedgeGrabPoints.Find(l => l.direction < 0);
+
+		// The first player walks off the left edge and steers back; the second walks behind and stops short of the edge.
+		GrabLedge(hawk, moves, MatchTests.KeyLeft2);
+		// It hangs at the ledge's grab point, facing the stage, invincible on a grab after landing.
+		Assert.Same(hawk, ledge.CharacterOnLedge);
+		MatchTests.Frames(20);
+		Assert.Same(moves.ledgeGrab, hawk.CurrentMove.Move);
+		Assert.Equal(ledge.GrabPosition.x, hawk.transform.position.x, 2);
+		Assert.Equal(0f, hawk.transform.position.y, 2);
+		Assert.True(hawk.IsFacingRight);
+		Assert.True(hawk.BehaviourState.IsInvincible);
+
+		// The ledge attack climbs onto the stage and hits the fighter standing at the edge.
+		MatchTests.Hold(MatchTests.KeyAttack, 2);
+		Assert.Same(moves.ledgeGrabAttack, hawk.CurrentMove.Move);
+		Assert.Null(ledge.CharacterOnLedge);
+		StartedGame.RunUntil(() => MatchTests.Controller(1).Damage > 0);
+		Assert.Equal(8, MatchTests.Controller(1).Damage);
+		StartedGame.RunUntil(() => hawk.CurrentMove.Move == null);
+		Assert.True(hawk.Movement.State.IsGrounded);
+		Assert.True(hawk.transform.position.x > -10f);
+
+		// A hang ends after two seconds: the fighter lets go and catches the ledge again, not invincible on a grab
+		// without landing in between.
+		GrabLedge(hawk, moves);
+		Assert.True(hawk.BehaviourState.IsInvincible);
+		StartedGame.RunUntil(() => hawk.CurrentMove.Move != moves.ledgeGrab);
+		StartedGame.RunUntil(() => hawk.CurrentMove.Move == moves.ledgeGrab);
+		MatchTests.Frames(10);
+		Assert.False(hawk.BehaviourState.IsInvincible);
+
+		// The ledge jump goes up from the ledge, and the fighter steers onto the stage.
+		MatchTests.Hold(KeyJump, 2);
+		Assert.Same(moves.ledgeGrabJump, hawk.CurrentMove.Move);
+		Assert.Null(ledge.CharacterOnLedge);
+		StartedGame.RunUntil(() => hawk.transform.position.y > 3f);
+		ReInput.controllers.Keyboard.SetElementValue(MatchTests.KeyRight, 1f);
+		StartedGame.RunUntil(() => hawk.Movement.State.IsGrounded);
+		ReInput.controllers.Keyboard.SetElementValue(MatchTests.KeyRight, 0f);
+		Assert.True(hawk.transform.position.x > -10f);
+
+		// The ledge dash rolls onto the stage, invincible at first.
+		GrabLedge(hawk, moves);
+		MatchTests.Hold(MatchTests.KeyDodge, 2);
+		Assert.Same(moves.ledgeGrabDash, hawk.CurrentMove.Move);
+		Assert.True(hawk.BehaviourState.IsInvincible);
+		StartedGame.RunUntil(() => hawk.CurrentMove.Move == null);
+		Assert.True(hawk.Movement.State.IsGrounded);
+		Assert.True(hawk.transform.position.x > -10f);
+
+		// Down lets go of the ledge: the fighter drops past it without catching it again.
+		GrabLedge(hawk, moves);
+		MatchTests.Hold(KeyDown, 2);
+		Assert.Same(moves.ledgeGrabFall, hawk.CurrentMove.Move);
+		StartedGame.RunUntil(() => hawk.transform.position.y < -4f);
+		Assert.Null(ledge.CharacterOnLedge);
+		Assert.False(hawk.Movement.State.OnLedgeGrab);
+	}
+
+	/// <summary>
+	/// The first player walks left off the stage (with another key held along until then) and holds right until the
+	/// fighter hangs on the ledge.
+	/// </summary>
+	private static void GrabLedge(BrawlerCharacter fighter, MoveSetData moves, int alongKey = MatchTests.KeyLeft)
+	{
+		ReInput.controllers.Keyboard.SetElementValue(alongKey, 1f);
+		ReInput.controllers.Keyboard.SetElementValue(MatchTests.KeyLeft, 1f);
+		StartedGame.RunUntil(() => !fighter.Movement.State.IsGrounded);
+		ReInput.controllers.Keyboard.SetElementValue(MatchTests.KeyLeft, 0f);
+		ReInput.controllers.Keyboard.SetElementValue(alongKey, 0f);
+		ReInput.controllers.Keyboard.SetElementValue(MatchTests.KeyRight, 1f);
+		StartedGame.RunUntil(() => fighter.CurrentMove.Move == moves.ledgeGrab);
+		ReInput.controllers.Keyboard.SetElementValue(MatchTests.KeyRight, 0f);
+		// The moves off the ledge are open once the fighter has eased onto it.
+		MatchTests.Frames(10);
+	}
+}
