@@ -4,8 +4,8 @@ using Xunit;
 
 /// <summary>
 /// The frog family's kit in a two-player stock match, played with key presses: up and special shoots the tongue, which
-/// pulls the frog along its curve to an opponent in reach, and down and special grabs the victim into the barrel, where
-/// the frog carries it about and throws it forward, or down onto the ground.
+/// pulls the frog along its curve to an opponent in reach, or in the air to a ledge above it, and down and special grabs
+/// the victim into the barrel, where the frog carries it about and throws it forward, or down onto the ground.
 /// </summary>
 public class FrogKitTests : IDisposable
 {
@@ -48,7 +48,7 @@ public class FrogKitTests : IDisposable
 	}
 
 	[Fact]
-	public void TheTongueSwingsTheFrogToItsTargetAndTheBarrelCarriesAndThrowsTheVictim()
+	public void TheTongueSwingsTheFrogToAnOpponentAndToALedgeAndTheBarrelCarriesAndThrowsTheVictim()
 	{
 		MatchTests.StartMatch(GameMode.Stock, PartyGameMode.NONE, CharacterControllerType.Player, 4, "frog");
 		FrogCharacter frog = Assert.IsType<FrogCharacter>(MatchTests.Controller(0).Character);
@@ -85,8 +85,10 @@ public class FrogKitTests : IDisposable
 		float carried = monkey.transform.position.x;
 		MatchTests.Hold(MatchTests.KeyRight, 20);
 		Assert.True(monkey.transform.position.x > carried + 0.3f);
-		Assert.Equal(frog.transform.position.x + 0.6f, monkey.transform.position.x, 1);
-		Assert.Equal(1.2f, monkey.transform.position.y, 1);
+		Vector3 barrel = frog.HitBoxesScript.GetHitbox(BodyPart.grabPointVictim).position.position;
+		Assert.True(barrel.x > frog.transform.position.x && barrel.y > 1f);
+		Assert.Equal(barrel.x, monkey.transform.position.x, 2);
+		Assert.Equal(barrel.y, monkey.transform.position.y, 2);
 
 		// Attack throws it forward and up: it leaves the barrel stunned, flies away and lands further on, unhurt.
 		MatchTests.Hold(MatchTests.KeyAttack, 2);
@@ -114,5 +116,31 @@ public class FrogKitTests : IDisposable
 		Assert.Equal(9, MatchTests.Controller(1).Damage);
 		StartedGame.RunUntil(() => monkey.Movement.VelocityLastFrame.y < -10f);
 		StartedGame.RunUntil(() => monkey.CurrentBasicMove == monkey.MovesHelper.BasicMoves.bm_bounceOnBack);
+
+		// Off the stage's left edge, falling with its head below the ledge, up and special in the air: the tongue
+		// takes the ledge, which is nearer than the monkey, and the frog, turned to it, flies up along the tongue and
+		// hangs on the ledge at its grab point, facing the stage.
+		LedgeGrabAnchorPoint ledge = GameplayController.Instance.LedgeGrabPoints.Find(l => l.direction < 0);
+		Rewired.ReInput.controllers.Keyboard.SetElementValue(MatchTests.KeyLeft, 1f);
+		StartedGame.RunUntil(() => !frog.Movement.State.IsGrounded);
+		Rewired.ReInput.controllers.Keyboard.SetElementValue(MatchTests.KeyLeft, 0f);
+		StartedGame.RunUntil(() => frog.transform.position.y < -2.5f);
+		Press(KeyUp, MatchTests.KeySpecial);
+		Assert.Equal("FrogTongueAir", MoveName(frog));
+		StartedGame.RunUntil(() => tongue.StartedFlying);
+		Assert.True(frog.IsFacingRight);
+		Assert.Null(frog.Controller.GrabVictim);
+		Assert.True(frog.LastLedgeTongueRecoveryAt > 0f);
+		float below = frog.transform.position.y;
+		StartedGame.RunUntil(() => MoveName(frog) == "FrogTongueEnd");
+		Assert.True(frog.transform.position.y > below + 1f);
+		Assert.Same(ledge, frog.Movement.State.LedgeGrabPoint);
+		StartedGame.RunUntil(() => frog.CurrentMove.Move == frog.CharacterInfo.moveSet.ledgeGrab);
+		MatchTests.Frames(20);
+		Assert.Same(frog, ledge.CharacterOnLedge);
+		Assert.Equal(ledge.GrabPosition.x, frog.transform.position.x, 2);
+		Assert.Equal(0f, frog.transform.position.y, 2);
+		Assert.True(frog.IsFacingRight);
+		Assert.False(tongue.tongueCurve.gameObject.activeSelf);
 	}
 }
