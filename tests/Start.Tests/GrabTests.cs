@@ -24,8 +24,8 @@ public class GrabTests : IDisposable
 		BrawlerCharacterController grabber = MatchTests.Controller(0);
 		BrawlerCharacterController victim = MatchTests.Controller(1);
 
-		// The first player walks up to the second and grabs (forward and special): the victim is held in its own held
-		// move at the grabber's hand, off the ground, and stays there while the hold lasts.
+		// The first player walks up to the second and grabs (dodge and attack together): the victim is held in its own
+		// held move at the grabber's hand, off the ground, and stays there while the hold lasts.
 		GrabTheOpponent(grabber.Character, victim.Character);
 		Assert.Equal("GrabHold", grabber.Character.CurrentMove.Move.moveName);
 		Assert.Same(victim.Character, grabber.GrabVictim);
@@ -70,9 +70,9 @@ public class GrabTests : IDisposable
 		StartedGame.RunUntil(() => victim.transform.position.x - grabber.transform.position.x < 1.1f);
 		Rewired.ReInput.controllers.Keyboard.SetElementValue(MatchTests.KeyRight, 0f);
 		MatchTests.Frames(30);
-		Rewired.ReInput.controllers.Keyboard.SetElementValue(MatchTests.KeyRight, 1f);
-		MatchTests.Hold(MatchTests.KeySpecial, 2);
-		Rewired.ReInput.controllers.Keyboard.SetElementValue(MatchTests.KeyRight, 0f);
+		Rewired.ReInput.controllers.Keyboard.SetElementValue(MatchTests.KeyDodge, 1f);
+		MatchTests.Hold(MatchTests.KeyAttack, 2);
+		Rewired.ReInput.controllers.Keyboard.SetElementValue(MatchTests.KeyDodge, 0f);
 		StartedGame.RunUntil(() => victim.BehaviourState.IsGrabbed);
 	}
 }
