@@ -307,6 +307,11 @@ namespace AssetBundles
 					{
 						ReadReference(info.PropertyType, (JObject)property.Value, depth, root, links, delegate (Object value) { info.SetValue(target, value); });
 					}
+					else if (info == null && target is Material && property.Name.StartsWith("_"))
+					{
+						// A material's float properties (its shader's, named as "_VertexOffset" is), as the asset saves them.
+						((Material)target).SetFloat(property.Name, (float)property.Value);
+					}
 				}
 			}
 			ReadHeldAssets(target, data, depth, root, links);
