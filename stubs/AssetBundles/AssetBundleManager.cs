@@ -365,13 +365,22 @@ namespace AssetBundles
 					{
 						list = type.IsArray ? (System.Collections.IList)Array.CreateInstance(elementType, 0) : (System.Collections.IList)Activator.CreateInstance(type);
 					}
-					else if (IsPlainClass(elementType) && depth < MaxDepth)
+					else if ((IsPlainClass(elementType) || IsPlainStruct(elementType)) && depth < MaxDepth)
 					{
 						for (int i = 0; i < list.Count; i++)
 						{
-							if (list[i] != null)
+							object element = list[i];
+							if (element != null)
 							{
-								ReadHeldAssets(list[i], items != null && i < items.Count ? items[i] as JObject : null, depth + 1, root, links);
+								ReadHeldAssets(element, items != null && i < items.Count ? items[i] as JObject : null, depth + 1, root, links);
+								if (elementType.IsValueType)
+								{
+									// A struct is read as a copy, put back once the prefab's own objects are linked into it.
+									int index = i;
+									System.Collections.IList held = list;
+									list[i] = element;
+									links.Add(delegate { held[index] = element; });
+								}
 							}
 						}
 					}
@@ -488,6 +497,12 @@ namespace AssetBundles
 		{
 			return typeof(ScriptableObject).IsAssignableFrom(type)
 				|| (typeof(Object).IsAssignableFrom(type) && !IsSceneObject(type) && type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null);
+		}
+
+		// A struct of the game's own, as a move's custom parameter is, that may hold engine objects.
+		private static bool IsPlainStruct(Type type)
+		{
+			return type.IsValueType && !type.IsPrimitive && !type.IsEnum && type.Assembly != typeof(Object).Assembly && SerializationRules.IsSerializableType(type, false);
 		}
 
 		private static bool IsPlainClass(Type type)
