@@ -1,0 +1,106 @@
+using System;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The move kits that nothing in the code ties to a hero, each on the specials of the cat it fits, played from key
+/// presses in a stock match against the monkey as MatchTests plays one.
+/// </summary>
+public class MoveKitTests : IDisposable
+{
+	private readonly MatchTests _match = new MatchTests();
+
+	public void Dispose()
+	{
+		_match.Dispose();
+	}
+
+	private static void Press(params int[] keys)
+	{
+		foreach (int key in keys)
+		{
+			Rewired.ReInput.controllers.Keyboard.SetElementValue(key, 1f);
+		}
+		MatchTests.Frames(2);
+		foreach (int key in keys)
+		{
+			Rewired.ReInput.controllers.Keyboard.SetElementValue(key, 0f);
+		}
+	}
+
+	/// <summary>The keys play the named move; runs until its frame is reached.</summary>
+	private static CurrentMoveInfo Play(BrawlerCharacter fighter, string move, int frame, params int[] keys)
+	{
+		Press(keys);
+		Assert.Equal(move, fighter.CurrentMove.Move ? fighter.CurrentMove.Move.moveName : null);
+		StartedGame.RunUntil(() => fighter.CurrentMove.currentFrame >= frame);
+		return fighter.CurrentMove;
+	}
+
+	private static void EndOfMove(BrawlerCharacter fighter)
+	{
+		StartedGame.RunUntil(() => !fighter.CurrentMove.Move);
+	}
+
+	[Fact]
+	public void TheDemonsDashesAndUpSpecialTeleportUnderSandAndItsSideSpecialSmears()
+	{
+		MatchTests.StartMatch(GameMode.Stock, PartyGameMode.NONE, CharacterControllerType.Player, 4, "cat_demon");
+		BrawlerCharacter demon = MatchTests.Controller(0).Character;
+		TeleportMove teleport = demon.GetComponent<TeleportMove>();
+		CharacterMaterialFXSmear materials = Assert.IsType<CharacterMaterialFXSmear>(demon.CharacterMaterialFX);
+		GameObject body = teleport.meshesToHideShow[0];
+		Renderer renderer = body.GetComponent<Renderer>();
+		StartedGame.RunUntil(() => demon.Movement.State.IsGrounded);
+		MatchTests.Frames(30);
+
+		// Each ground dash (back, then forward, which ends turned round) hides the demon under a sand cover for its
+		// middle frames and carries it over a unit and a half; it shows again, uncovered, at the end.
+		foreach (int key in new[] { MatchTests.KeyLeft, MatchTests.KeyRight })
+		{
+			float start = demon.transform.position.x;
+			Play(demon, key == MatchTests.KeyLeft ? "DashGroundB" : "DashGroundF", 4, key, MatchTests.KeyDodge);
+			Assert.False(body.activeSelf);
+			Assert.Contains(materials.materialSand, renderer.materials);
+			EndOfMove(demon);
+			Assert.True(body.activeSelf);
+			Assert.DoesNotContain(materials.materialSand, renderer.materials);
+			Assert.True(Mathf.Abs(demon.transform.position.x - start) > 1.5f);
+			MatchTests.Frames(20);
+		}
+		Assert.False(demon.IsFacingRight);
+		MatchTests.Hold(MatchTests.KeyRight, 2);
+
+		// Side B rushes at the monkey two units ahead under the smear material, whose previous position trails the
+		// demon's, and hits; the demon's own material is back at the end.
+		Material skin = renderer.material;
+		int position = Shader.PropertyToID("_Position"), previous = Shader.PropertyToID("_PrevPosition");
+		Play(demon, "SandRush", 7, MatchTests.KeyRight, MatchTests.KeySpecial);
+		Material smear = renderer.material;
+		Assert.Equal("cat_demon_smear", smear.name);
+		Assert.True(materials.smearEffectController.enabled);
+		Assert.Same(demon.transform, materials.smearEffectController.TransformSmearPositionBasedOn);
+		StartedGame.RunUntil(() => MatchTests.Controller(1).Damage > 0);
+		Assert.Equal(10, MatchTests.Controller(1).Damage);
+		Assert.True(smear.GetVector(position).x - smear.GetVector(previous).x > 0.2f);
+		EndOfMove(demon);
+		Assert.Same(skin, renderer.material);
+		Assert.False(materials.smearEffectController.enabled);
+
+		// Up B in a jump: the demon, under sand, vanishes from frame 6 to 24 while it is carried up and forward, and
+		// shows again uncovered.
+		StartedGame.RunUntil(() => demon.Movement.Velocity.x == 0f);
+		Press(DashTests.KeyJump);
+		StartedGame.RunUntil(() => demon.transform.position.y > 0.5f);
+		Play(demon, "SandTeleport", 6, DashTests.KeyUp, MatchTests.KeySpecial);
+		Vector3 from = demon.transform.position;
+		Assert.False(body.activeSelf);
+		Assert.Contains(materials.materialSand, renderer.materials);
+		StartedGame.RunUntil(() => demon.CurrentMove.currentFrame >= 24);
+		Assert.True(body.activeSelf);
+		Assert.True(demon.transform.position.x - from.x > 2f);
+		Assert.True(demon.transform.position.y - from.y > 3f);
+		EndOfMove(demon);
+		Assert.DoesNotContain(materials.materialSand, renderer.materials);
+	}
+}
