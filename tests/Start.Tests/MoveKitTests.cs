@@ -103,4 +103,49 @@ public class MoveKitTests : IDisposable
 		EndOfMove(demon);
 		Assert.DoesNotContain(materials.materialSand, renderer.materials);
 	}
+
+	[Fact]
+	public void TheInsectsAirSpecialGlidesDownSlowlyAndItsWingsFollowGroundGlideAndStun()
+	{
+		MatchTests.StartMatch(GameMode.Stock, PartyGameMode.NONE, CharacterControllerType.Player, 4, "cat_insect");
+		BrawlerCharacter insect = MatchTests.Controller(0).Character;
+		Animator wings = insect.GetComponentInChildren<WingsAnimator>(false).wingsAnimator;
+		int glide = Animator.StringToHash("Glide"), grounded = Animator.StringToHash("Grounded"), retract = Animator.StringToHash("Retract");
+		StartedGame.RunUntil(() => insect.Movement.State.IsGrounded);
+		MatchTests.Frames(30);
+		Assert.True(wings.GetBool(grounded));
+
+		// B while falling from a jump glides: the fall holds at 1.5 units a second until the insect lands, once in
+		// that airtime, with the wings spread in the glide.
+		Press(DashTests.KeyJump);
+		StartedGame.RunUntil(() => insect.Movement.Velocity.y < 0f);
+		Assert.False(wings.GetBool(grounded));
+		Assert.False(wings.GetBool(glide));
+		Play(insect, "Air Glide", 10, MatchTests.KeySpecial);
+		Assert.True(wings.GetBool(glide));
+		Assert.Equal(-1.5f, insect.Movement.Velocity.y, 3);
+		Assert.Equal(1, insect.Movement.AirSecondarySpecialMoveCount);
+		float height = insect.transform.position.y;
+		MatchTests.Frames(20);
+		Assert.Equal(-1.5f, insect.Movement.Velocity.y, 3);
+		Assert.InRange(height - insect.transform.position.y, 0.2f, 0.3f);
+		StartedGame.RunUntil(() => insect.Movement.State.IsGrounded);
+		MatchTests.Frames(2);
+		Assert.False(insect.CurrentMove.Move);
+		Assert.False(wings.GetBool(glide));
+		Assert.True(wings.GetBool(grounded));
+		Assert.Equal(0, insect.Movement.AirSecondarySpecialMoveCount);
+
+		// The monkey walks up and jabs: the insect's wings fold while it is stunned.
+		BrawlerCharacter monkey = MatchTests.Controller(1).Character;
+		Rewired.ReInput.controllers.Keyboard.SetElementValue(MatchTests.KeyLeft2, 1f);
+		StartedGame.RunUntil(() => monkey.transform.position.x - insect.transform.position.x < 1.1f);
+		Rewired.ReInput.controllers.Keyboard.SetElementValue(MatchTests.KeyLeft2, 0f);
+		MatchTests.Frames(30);
+		Assert.False(wings.GetBool(retract));
+		MatchTests.Hold(MatchTests.KeyAttack2, 2);
+		StartedGame.RunUntil(() => MatchTests.Controller(0).StunTime > 0f);
+		MatchTests.Frames(1);
+		Assert.True(wings.GetBool(retract));
+	}
 }
