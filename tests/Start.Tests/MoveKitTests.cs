@@ -148,4 +148,33 @@ public class MoveKitTests : IDisposable
 		MatchTests.Frames(1);
 		Assert.True(wings.GetBool(retract));
 	}
+
+	[Fact]
+	public void TheDruidsUpSpecialFliesItAsAChickenThatFacesItsFlight()
+	{
+		MatchTests.StartMatch(GameMode.Stock, PartyGameMode.NONE, CharacterControllerType.Player, 4, "cat_druid");
+		BrawlerCharacter druid = MatchTests.Controller(0).Character;
+		ChickenActivator chicken = druid.GetComponent<ChickenActivator>();
+		GameObject mesh = chicken.customMeshesToEnable[0];
+		Renderer body = druid.CharacterMaterialFX.characterMeshes[0];
+		StartedGame.RunUntil(() => druid.Movement.State.IsGrounded);
+		MatchTests.Frames(30);
+
+		// Up B in a jump: from frame 2 the chicken shows in place of the druid's body, and the chicken's blend follows
+		// the angle of its flight, up and forward as the flutter lifts it, then down as it falls, until frame 34.
+		Press(DashTests.KeyJump);
+		StartedGame.RunUntil(() => druid.transform.position.y > 0.5f);
+		float height = druid.transform.position.y;
+		Play(druid, "ChickenFlight", 5, DashTests.KeyUp, MatchTests.KeySpecial);
+		Assert.True(mesh.activeSelf);
+		Assert.False(body.enabled);
+		Assert.InRange(chicken.chickenAnimator.GetFloat(AnimationHash.moveBlendParam), 50f, 60f);
+		StartedGame.RunUntil(() => druid.CurrentMove.currentFrame >= 30);
+		Assert.True(mesh.activeSelf);
+		Assert.InRange(chicken.chickenAnimator.GetFloat(AnimationHash.moveBlendParam), 300f, 320f);
+		Assert.True(druid.transform.position.y - height > 1.5f);
+		StartedGame.RunUntil(() => druid.CurrentMove.currentFrame >= 34);
+		Assert.False(mesh.activeSelf);
+		Assert.True(body.enabled);
+	}
 }
