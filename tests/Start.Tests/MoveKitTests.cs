@@ -29,12 +29,11 @@ public class MoveKitTests : IDisposable
 	}
 
 	/// <summary>The keys play the named move; runs until its frame is reached.</summary>
-	private static CurrentMoveInfo Play(BrawlerCharacter fighter, string move, int frame, params int[] keys)
+	private static void Play(BrawlerCharacter fighter, string move, int frame, params int[] keys)
 	{
 		Press(keys);
 		Assert.Equal(move, fighter.CurrentMove.Move ? fighter.CurrentMove.Move.moveName : null);
 		StartedGame.RunUntil(() => fighter.CurrentMove.currentFrame >= frame);
-		return fighter.CurrentMove;
 	}
 
 	private static void EndOfMove(BrawlerCharacter fighter)
@@ -110,7 +109,8 @@ public class MoveKitTests : IDisposable
 		MatchTests.StartMatch(GameMode.Stock, PartyGameMode.NONE, CharacterControllerType.Player, 4, "cat_insect");
 		BrawlerCharacter insect = MatchTests.Controller(0).Character;
 		Animator wings = insect.GetComponentInChildren<WingsAnimator>(false).wingsAnimator;
-		int glide = Animator.StringToHash("Glide"), grounded = Animator.StringToHash("Grounded"), retract = Animator.StringToHash("Retract");
+		int glide = Animator.StringToHash("Glide"), grounded = Animator.StringToHash("Grounded");
+		int retract = Animator.StringToHash("Retract");
 		StartedGame.RunUntil(() => insect.Movement.State.IsGrounded);
 		MatchTests.Frames(30);
 		Assert.True(wings.GetBool(grounded));
@@ -176,5 +176,74 @@ public class MoveKitTests : IDisposable
 		StartedGame.RunUntil(() => druid.CurrentMove.currentFrame >= 34);
 		Assert.False(mesh.activeSelf);
 		Assert.True(body.enabled);
+	}
+
+	[Fact]
+	public void TheCatsWhipStrikesWithItsTrailExplodesItsBallAndGrabsAndPullsUnderACameraAnimation()
+	{
+		MatchTests.StartMatch(GameMode.Stock, PartyGameMode.NONE, CharacterControllerType.Player, 4, "cat");
+		BrawlerCharacter cat = MatchTests.Controller(0).Character;
+		BrawlerCharacter monkey = MatchTests.Controller(1).Character;
+		WhipController strike = cat.GetComponent<WhipController>();
+		WhipControllerExplode ball = cat.GetComponent<WhipControllerExplode>();
+		WhipGrabber grab = cat.GetComponent<WhipGrabber>();
+		// The gameplay scene's camera has its depth of field, which the camera animation reads.
+		Com.LuisPedroFonseca.ProCamera2D.ProCamera2D camera = GameplayController.Instance.ProCameraController;
+		camera.dof = camera.gameObject.AddComponent<UnityStandardAssets.ImageEffects.DepthOfField>();
+		StartedGame.RunUntil(() => cat.Movement.State.IsGrounded);
+		MatchTests.Frames(30);
+
+		// Side B: the whip takes the fist's place from frame 4 to 16, its trail shows with sparks at its points from
+		// frame 5, and it hits the monkey two units ahead; the trail fades out after the move.
+		GameObject trail = strike.whipTrail.MeshRenderers[0].gameObject;
+		Play(cat, "WhipStrike", 6, MatchTests.KeyRight, MatchTests.KeySpecial);
+		Assert.True(strike.whip.activeSelf);
+		Assert.False(strike.fist.activeSelf);
+		Assert.True(trail.activeSelf);
+		Assert.NotNull(strike.whipSpawningParticles.whipPoints[0].GetComponentInChildren<FxActivator>(false));
+		StartedGame.RunUntil(() => MatchTests.Controller(1).Damage > 0);
+		Assert.Equal(9, MatchTests.Controller(1).Damage);
+		EndOfMove(cat);
+		Assert.False(strike.whip.activeSelf);
+		Assert.True(strike.fist.activeSelf);
+		StartedGame.RunUntil(() => !trail.activeSelf);
+
+		// Neutral B with the monkey back nearly three units off: the whip's hand flies out and catches it, and the pull
+		// that follows drags it in, held, to arm's length under the move's camera animation; it is let go at the end.
+		StartedGame.RunUntil(() => MatchTests.Controller(1).StunTime <= 0f && monkey.Movement.State.IsGrounded);
+		Rewired.ReInput.controllers.Keyboard.SetElementValue(MatchTests.KeyLeft2, 1f);
+		StartedGame.RunUntil(() => monkey.transform.position.x - cat.transform.position.x < 3.3f);
+		Rewired.ReInput.controllers.Keyboard.SetElementValue(MatchTests.KeyLeft2, 0f);
+		MatchTests.Frames(20);
+		Assert.True(monkey.transform.position.x - cat.transform.position.x > 2.8f);
+		Press(MatchTests.KeySpecial);
+		StartedGame.RunUntil(() => cat.CurrentMove.Move && cat.CurrentMove.Move.moveName == "WhipGrabPull");
+		Assert.Equal(12, MatchTests.Controller(1).Damage);
+		Assert.Same(monkey, cat.Controller.GrabVictim);
+		Assert.True(monkey.BehaviourState.IsGrabbed);
+		StartedGame.RunUntil(() => cat.CurrentMove.currentFrame >= 10);
+		Assert.InRange(monkey.transform.position.x - cat.transform.position.x, 1.8f, 2.2f);
+		Assert.Equal(grab.whipEndDummy.position.x, monkey.charPelvis.position.x, 0);
+		CameraAnimation animation = UnityEngine.Object.FindObjectOfType<CameraAnimation>();
+		Assert.True(animation.anim.IsPlaying("WhipGrabCamera"));
+		Assert.Same(cat.Controller, camera.GetCameraOwner());
+		Assert.True(Vector3.Distance(animation.posTransform.position, camera.XForm.position) < 0.1f);
+		EndOfMove(cat);
+		Assert.Null(cat.Controller.GrabVictim);
+		Assert.False(monkey.BehaviourState.IsGrabbed);
+		Assert.Equal(Animator.StringToHash("fist"), grab.handAnimator.GetCurrentAnimatorStateInfo(0).shortNameHash);
+		StartedGame.RunUntil(() => camera.GetCameraOwner() == null && !animation);
+
+		// Down B: the ball at the whip's tip hits the monkey with the sweet spot and explodes; the exploded ball goes
+		// with the whip.
+		Play(cat, "WhipBall", 5, DashTests.KeyDown, MatchTests.KeySpecial);
+		Assert.True(ball.whipBall.activeInHierarchy);
+		StartedGame.RunUntil(() => MatchTests.Controller(1).Damage > 12);
+		Assert.Equal(24, MatchTests.Controller(1).Damage);
+		Assert.False(ball.whipBall.activeInHierarchy);
+		Assert.True(ball.whipBallExploded.activeInHierarchy);
+		StartedGame.RunUntil(() => cat.CurrentMove.currentFrame >= 18);
+		Assert.False(ball.whip.activeSelf);
+		Assert.False(ball.whipBallExploded.activeInHierarchy);
 	}
 }
