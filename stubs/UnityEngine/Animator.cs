@@ -44,12 +44,6 @@ namespace UnityEngine
 		public void SetBool(string name, bool value) { SetBool(StringToHash(name), value); }
 		public void SetBool(int id, bool value) { _bools[id] = value; }
 
-		public bool GetBool(int id)
-		{
-			bool value;
-			return _bools.TryGetValue(id, out value) && value;
-		}
-
 		public void SetTrigger(string name) { SetTrigger(StringToHash(name)); }
 		public void SetTrigger(int id) { _triggers[id] = true; }
 

@@ -113,16 +113,16 @@ public class MoveKitTests : IDisposable
 		int retract = Animator.StringToHash("Retract");
 		StartedGame.RunUntil(() => insect.Movement.State.IsGrounded);
 		MatchTests.Frames(30);
-		Assert.True(wings.GetBool(grounded));
+		Assert.True(Flag(wings, grounded));
 
 		// B while falling from a jump glides: the fall holds at 1.5 units a second until the insect lands, once in
 		// that airtime, with the wings spread in the glide.
 		Press(DashTests.KeyJump);
 		StartedGame.RunUntil(() => insect.Movement.Velocity.y < 0f);
-		Assert.False(wings.GetBool(grounded));
-		Assert.False(wings.GetBool(glide));
+		Assert.False(Flag(wings, grounded));
+		Assert.False(Flag(wings, glide));
 		Play(insect, "Air Glide", 10, MatchTests.KeySpecial);
-		Assert.True(wings.GetBool(glide));
+		Assert.True(Flag(wings, glide));
 		Assert.Equal(-1.5f, insect.Movement.Velocity.y, 3);
 		Assert.Equal(1, insect.Movement.AirSecondarySpecialMoveCount);
 		float height = insect.transform.position.y;
@@ -132,8 +132,8 @@ public class MoveKitTests : IDisposable
 		StartedGame.RunUntil(() => insect.Movement.State.IsGrounded);
 		MatchTests.Frames(2);
 		Assert.False(insect.CurrentMove.Move);
-		Assert.False(wings.GetBool(glide));
-		Assert.True(wings.GetBool(grounded));
+		Assert.False(Flag(wings, glide));
+		Assert.True(Flag(wings, grounded));
 		Assert.Equal(0, insect.Movement.AirSecondarySpecialMoveCount);
 
 		// The monkey walks up and jabs: the insect's wings fold while it is stunned.
@@ -142,11 +142,11 @@ public class MoveKitTests : IDisposable
 		StartedGame.RunUntil(() => monkey.transform.position.x - insect.transform.position.x < 1.1f);
 		Rewired.ReInput.controllers.Keyboard.SetElementValue(MatchTests.KeyLeft2, 0f);
 		MatchTests.Frames(30);
-		Assert.False(wings.GetBool(retract));
+		Assert.False(Flag(wings, retract));
 		MatchTests.Hold(MatchTests.KeyAttack2, 2);
 		StartedGame.RunUntil(() => MatchTests.Controller(0).StunTime > 0f);
 		MatchTests.Frames(1);
-		Assert.True(wings.GetBool(retract));
+		Assert.True(Flag(wings, retract));
 	}
 
 	[Fact]
@@ -245,5 +245,12 @@ public class MoveKitTests : IDisposable
 		StartedGame.RunUntil(() => cat.CurrentMove.currentFrame >= 18);
 		Assert.False(ball.whip.activeSelf);
 		Assert.False(ball.whipBallExploded.activeInHierarchy);
+	}
+
+	// The animator's bool parameter as the wings set it (the engine stand-in keeps parameters without a getter).
+	private static bool Flag(Animator animator, int id)
+	{
+		bool value;
+		return ((System.Collections.Generic.Dictionary<int, bool>)typeof(Animator).GetField("_bools", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(animator)).TryGetValue(id, out value) && value;
 	}
 }
