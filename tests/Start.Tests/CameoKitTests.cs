@@ -1,0 +1,99 @@
+using System;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// Cameo's own kit in a match, played from key presses: its own projectile while it holds none, its tongue that
+/// catches an enemy's projectile, and its special that then fires that kind back.
+/// </summary>
+public class CameoKitTests : IDisposable
+{
+	// The second player's special key (keypad 2).
+	private const int KeySpecial2 = 258;
+
+	private readonly MatchTests _match = new MatchTests();
+
+	public void Dispose()
+	{
+		foreach (int key in new[] { MatchTests.KeyRight, MatchTests.KeySpecial, MatchTests.KeyLeft2 })
+		{
+			Rewired.ReInput.controllers.Keyboard.SetElementValue(key, 0f);
+		}
+		_match.Dispose();
+	}
+
+	private static void Press(params int[] keys)
+	{
+		foreach (int key in keys)
+		{
+			Rewired.ReInput.controllers.Keyboard.SetElementValue(key, 1f);
+		}
+		MatchTests.Frames(3);
+		foreach (int key in keys)
+		{
+			Rewired.ReInput.controllers.Keyboard.SetElementValue(key, 0f);
+		}
+	}
+
+	/// <summary>The keys play the fighter's special, which casts a projectile of its own.</summary>
+	private static ProjectileController Fire(BrawlerCharacter fighter, params int[] keys)
+	{
+		Press(keys);
+		StartedGame.RunUntil(() => GameplayController.Instance.Projectiles.Exists(p => p.Owner == fighter && p.ProjectileActive));
+		return GameplayController.Instance.Projectiles.Find(p => p.Owner == fighter && p.ProjectileActive);
+	}
+
+	[Fact]
+	public void TheTongueCatchesAnEnemysProjectileAndTheSpecialFiresThatKindBackInsteadOfItsOwn()
+	{
+		MatchTests.StartMatch(GameMode.Stock, PartyGameMode.NONE, CharacterControllerType.Player, 4, "cameo", "frog_mexican");
+		CameoCharacter cameo = Assert.IsType<CameoCharacter>(MatchTests.Controller(0).Character);
+		BrawlerCharacter mex = MatchTests.Controller(1).Character;
+		Cameo_ProjectileCapture tongue = cameo.GetComponent<Cameo_ProjectileCapture>();
+		MatchTests.Frames(30);
+
+		// Holding nothing, B spits cameo's own water (of a kind another cameo could catch).
+		ProjectileController water = Fire(cameo, MatchTests.KeySpecial);
+		Assert.Equal("SpecialNeutral", cameo.CurrentMove.Move.moveName);
+		Assert.Equal(CameoCapturedProjectileType.YookaWater, water.cameoCapturedType);
+		StartedGame.RunUntil(() => GameplayController.Instance.Projectiles.Count == 0 && !cameo.CurrentMove.Move);
+
+		// Apart and face to face, the frog throws its hat at cameo; once it is within reach, forward and B shoot the
+		// tongue, which catches it at its grab frame: the hat stops, cameo holds its kind, and the tongue pulls it to
+		// cameo's mouth, where it goes back to its pool and the frog's own hat is back on its head.
+		MatchTests.Hold(MatchTests.KeyLeft, 40);
+		MatchTests.Hold(MatchTests.KeyRight, 2);
+		MatchTests.Hold(MatchTests.KeyLeft2, 2);
+		MatchTests.Frames(20);
+		ProjectileController hat = Fire(mex, KeySpecial2);
+		GameObject frogsHat = mex.HitBoxesScript.GetBodyPartTransform(BodyPart.custom1).gameObject;
+		Assert.False(frogsHat.activeSelf);
+		ObjectPool.AdvancedObjectPool pool = ObjectPool.Instance.GetPool(hat.ProjectileInfo.projectilePrefab);
+		int free = pool.FreeCount;
+		StartedGame.RunUntil(() => hat.CurrentPosition.x - cameo.transform.position.x < 4.5f);
+		Press(MatchTests.KeyRight, MatchTests.KeySpecial);
+		StartedGame.RunUntil(() => cameo.CapturedProjectileType != CameoCapturedProjectileType.none);
+		Assert.Equal("CameoTongue", cameo.CurrentMove.Move.moveName);
+		Assert.Equal(tongue.startFlyFrame, cameo.CurrentMove.currentFrame);
+		Assert.Equal(CameoCapturedProjectileType.MexBoomerangHat, cameo.CapturedProjectileType);
+		Assert.False(hat.ProjectileActive);
+		Assert.True(tongue.tongueCurve.gameObject.activeSelf);
+		float caught = hat.CurrentPosition.x;
+		StartedGame.RunUntil(() => GameplayController.Instance.Projectiles.Count == 0);
+		Assert.True(caught - hat.CurrentPosition.x > 1.5f);
+		Assert.True(Vector3.Distance(hat.CurrentPosition, tongue.GetCurrentTonguePosition()) < 0.5f);
+		Assert.Equal(free + 1, pool.FreeCount);
+		Assert.True(frogsHat.activeSelf);
+		StartedGame.RunUntil(() => !cameo.CurrentMove.Move && !tongue.tongueCurve.gameObject.activeSelf);
+
+		// Now B fires a hat of cameo's own instead of the water, and it hits the frog.
+		float damage = MatchTests.Controller(1).Damage;
+		ProjectileController thrown = Fire(cameo, MatchTests.KeySpecial);
+		Assert.Equal("CameoCapturedShot", cameo.CurrentMove.Move.moveName);
+		Assert.IsType<MexicanHatProjectile>(thrown);
+		Assert.Same(hat.ProjectileInfo.projectilePrefab, thrown.ProjectileInfo.projectilePrefab);
+		StartedGame.RunUntil(() => MatchTests.Controller(1).Damage > damage);
+		Assert.Equal(damage + 8, MatchTests.Controller(1).Damage);
+		Assert.Equal(CameoCapturedProjectileType.MexBoomerangHat, cameo.CapturedProjectileType);
+	}
+}
