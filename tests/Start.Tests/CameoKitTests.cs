@@ -4,18 +4,18 @@ using Xunit;
 
 /// <summary>
 /// Cameo's own kit in a match, played from key presses: its own projectile while it holds none, its tongue that
-/// catches an enemy's projectile, and its special that then fires that kind back.
+/// catches an enemy's projectile (or, in the air, a ledge), and its special that then fires that kind back.
 /// </summary>
 public class CameoKitTests : IDisposable
 {
-	// The second player's special key (keypad 2).
-	private const int KeySpecial2 = 258;
+	// The first player's jump key (space) and the second player's special key (keypad 2).
+	private const int KeyJump = 32, KeySpecial2 = 258;
 
 	private readonly MatchTests _match = new MatchTests();
 
 	public void Dispose()
 	{
-		foreach (int key in new[] { MatchTests.KeyRight, MatchTests.KeySpecial, MatchTests.KeyLeft2 })
+		foreach (int key in new[] { MatchTests.KeyRight, MatchTests.KeyLeft, MatchTests.KeySpecial })
 		{
 			Rewired.ReInput.controllers.Keyboard.SetElementValue(key, 0f);
 		}
@@ -44,7 +44,7 @@ public class CameoKitTests : IDisposable
 	}
 
 	[Fact]
-	public void TheTongueCatchesAnEnemysProjectileAndTheSpecialFiresThatKindBackInsteadOfItsOwn()
+	public void TheTongueCatchesAnEnemysProjectileOrALedgeAndTheSpecialFiresTheCaughtKindBackInsteadOfItsOwn()
 	{
 		MatchTests.StartMatch(GameMode.Stock, PartyGameMode.NONE, CharacterControllerType.Player, 4, "cameo", "frog_mexican");
 		CameoCharacter cameo = Assert.IsType<CameoCharacter>(MatchTests.Controller(0).Character);
@@ -95,5 +95,25 @@ public class CameoKitTests : IDisposable
 		StartedGame.RunUntil(() => MatchTests.Controller(1).Damage > damage);
 		Assert.Equal(damage + 8, MatchTests.Controller(1).Damage);
 		Assert.Equal(CameoCapturedProjectileType.MexBoomerangHat, cameo.CapturedProjectileType);
+
+		// Off the left edge, three units out and below the ledge, facing the stage, forward and B in the air catch the
+		// ledge with the tongue: cameo flies up along it and hangs on the ledge.
+		Rewired.ReInput.controllers.Keyboard.SetElementValue(MatchTests.KeyLeft, 1f);
+		StartedGame.RunUntil(() => cameo.transform.position.x < -8.5f);
+		Rewired.ReInput.controllers.Keyboard.SetElementValue(MatchTests.KeyLeft, 0f);
+		MatchTests.Frames(20);
+		MatchTests.Hold(MatchTests.KeyRight, 2);
+		MatchTests.Frames(20);
+		Press(KeyJump);
+		Rewired.ReInput.controllers.Keyboard.SetElementValue(MatchTests.KeyLeft, 1f);
+		StartedGame.RunUntil(() => cameo.transform.position.y < -2.5f);
+		Rewired.ReInput.controllers.Keyboard.SetElementValue(MatchTests.KeyLeft, 0f);
+		Assert.True(cameo.transform.position.x < -13f);
+		Press(MatchTests.KeyRight, MatchTests.KeySpecial);
+		Assert.Equal("CameoTongueAir", cameo.CurrentMove.Move.moveName);
+		StartedGame.RunUntil(() => cameo.CurrentMove.Move == cameo.CharacterInfo.moveSet.ledgeGrab);
+		Assert.Same(GameplayController.Instance.LedgeGrabPoints.Find(l => l.direction < 0), cameo.Movement.State.LedgeGrabPoint);
+		MatchTests.Frames(20);
+		Assert.Equal(0f, cameo.transform.position.y, 2);
 	}
 }
