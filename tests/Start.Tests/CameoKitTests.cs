@@ -8,8 +8,8 @@ using Xunit;
 /// </summary>
 public class CameoKitTests : IDisposable
 {
-	// The first player's jump key (space) and the second player's special key (keypad 2).
-	private const int KeyJump = 32, KeySpecial2 = 258;
+	// The first player's jump key (space) and the second player's down and special keys (down arrow, keypad 2).
+	private const int KeyJump = 32, KeyDown2 = 274, KeySpecial2 = 258;
 
 	private readonly MatchTests _match = new MatchTests();
 
@@ -115,5 +115,58 @@ public class CameoKitTests : IDisposable
 		Assert.Same(GameplayController.Instance.LedgeGrabPoints.Find(l => l.direction < 0), cameo.Movement.State.LedgeGrabPoint);
 		MatchTests.Frames(20);
 		Assert.Equal(0f, cameo.transform.position.y, 2);
+	}
+
+	[Fact]
+	public void AProjectileHitsAndGoesBackToItsPoolAReflectorTurnsItBackAndCameoCatchesItAndFiresItBack()
+	{
+		MatchTests.StartMatch(GameMode.Stock, PartyGameMode.NONE, CharacterControllerType.Player, 4, "cameo", "drifter");
+		CameoCharacter cameo = Assert.IsType<CameoCharacter>(MatchTests.Controller(0).Character);
+		BrawlerCharacterController drifter = MatchTests.Controller(1);
+		MatchTests.Frames(30);
+
+		// Cameo's water, taken from its pool, hits the drifter two units ahead with its damage and knocks it away; done,
+		// it leaves play and goes back to the pool.
+		ProjectileController water = Fire(cameo, MatchTests.KeySpecial);
+		ObjectPool.AdvancedObjectPool pool = ObjectPool.Instance.GetPool(water.ProjectileInfo.projectilePrefab);
+		int free = pool.FreeCount;
+		float hit = drifter.Character.transform.position.x;
+		StartedGame.RunUntil(() => drifter.Damage > 0);
+		Assert.Equal(7, drifter.Damage);
+		StartedGame.RunUntil(() => GameplayController.Instance.Projectiles.Count == 0);
+		Assert.Equal(free + 1, pool.FreeCount);
+		Assert.False(water.gameObject.activeSelf);
+		StartedGame.RunUntil(() => drifter.StunTime <= 0f && drifter.Character.Movement.State.IsGrounded);
+		Assert.True(drifter.Character.transform.position.x > hit + 1f);
+
+		// Further apart and face to face, cameo spits again and the drifter's reflector (down and B) turns the water
+		// back just before it: the water leaves play, and one of the drifter's own, stronger and faster, flies at cameo.
+		MatchTests.Hold(MatchTests.KeyLeft, 40);
+		MatchTests.Hold(MatchTests.KeyRight, 2);
+		MatchTests.Hold(MatchTests.KeyLeft2, 2);
+		MatchTests.Frames(20);
+		water = Fire(cameo, MatchTests.KeySpecial);
+		StartedGame.RunUntil(() => drifter.Character.transform.position.x - water.CurrentPosition.x < 2f);
+		ProjectileController back = Fire(drifter.Character, KeyDown2, KeySpecial2);
+		Assert.Equal("Reflector", drifter.Character.CurrentMove.Move.moveName);
+		Assert.False(water.ProjectileActive);
+		Assert.Same(water.ProjectileInfo.projectilePrefab, back.ProjectileInfo.projectilePrefab);
+		Assert.Equal(-10.8f, back.MovementForce.x, 3);
+		Assert.Equal(8.4f, back.ProjectileInfo.damageOnHit, 3);
+
+		// Cameo's tongue catches the reflected water before it hits: cameo holds its kind, and B lobs it back at the
+		// drifter.
+		StartedGame.RunUntil(() => !cameo.CurrentMove.Move && back.CurrentPosition.x - cameo.transform.position.x < 4.5f);
+		Press(MatchTests.KeyRight, MatchTests.KeySpecial);
+		StartedGame.RunUntil(() => cameo.CapturedProjectileType != CameoCapturedProjectileType.none);
+		Assert.Equal(CameoCapturedProjectileType.YookaWater, cameo.CapturedProjectileType);
+		Assert.False(back.ProjectileActive);
+		StartedGame.RunUntil(() => GameplayController.Instance.Projectiles.Count == 0 && !cameo.CurrentMove.Move);
+		Assert.Equal(0, MatchTests.Controller(0).Damage);
+		ProjectileController lobbed = Fire(cameo, MatchTests.KeySpecial);
+		Assert.Equal("CameoCapturedLob", cameo.CurrentMove.Move.moveName);
+		Assert.Same(water.ProjectileInfo.projectilePrefab, lobbed.ProjectileInfo.projectilePrefab);
+		StartedGame.RunUntil(() => drifter.Damage > 7);
+		Assert.Equal(15, drifter.Damage);
 	}
 }
