@@ -24,15 +24,7 @@ public class CameoKitTests : IDisposable
 
 	private static void Press(params int[] keys)
 	{
-		foreach (int key in keys)
-		{
-			Rewired.ReInput.controllers.Keyboard.SetElementValue(key, 1f);
-		}
-		MatchTests.Frames(3);
-		foreach (int key in keys)
-		{
-			Rewired.ReInput.controllers.Keyboard.SetElementValue(key, 0f);
-		}
+		MatchTests.Press(3, 0, keys);
 	}
 
 	/// <summary>The keys play the fighter's special, which casts a projectile of its own.</summary>

@@ -25,15 +25,7 @@ public class DashTests : IDisposable
 
 	private static void Press(params int[] keys)
 	{
-		foreach (int key in keys)
-		{
-			Rewired.ReInput.controllers.Keyboard.SetElementValue(key, 1f);
-		}
-		MatchTests.Frames(2);
-		foreach (int key in keys)
-		{
-			Rewired.ReInput.controllers.Keyboard.SetElementValue(key, 0f);
-		}
+		MatchTests.Press(2, 0, keys);
 	}
 
 	private static string MoveName(BrawlerCharacter fighter)

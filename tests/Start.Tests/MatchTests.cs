@@ -49,6 +49,21 @@ public class MatchTests : IDisposable
 		}
 	}
 
+	/// <summary>Keys pressed together for the given frames, then let go, with the given frames after.</summary>
+	internal static void Press(int frames, int after, params int[] keys)
+	{
+		foreach (int key in keys)
+		{
+			Rewired.ReInput.controllers.Keyboard.SetElementValue(key, 1f);
+		}
+		Frames(frames);
+		foreach (int key in keys)
+		{
+			Rewired.ReInput.controllers.Keyboard.SetElementValue(key, 0f);
+		}
+		Frames(after);
+	}
+
 	internal static void Hold(int key, int frames)
 	{
 		Rewired.ReInput.controllers.Keyboard.SetElementValue(key, 1f);

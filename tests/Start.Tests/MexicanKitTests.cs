@@ -117,15 +117,7 @@ public class MexicanKitTests : IDisposable
 
 	private static void Press(params int[] keys)
 	{
-		foreach (int key in keys)
-		{
-			Rewired.ReInput.controllers.Keyboard.SetElementValue(key, 1f);
-		}
-		MatchTests.Frames(3);
-		foreach (int key in keys)
-		{
-			Rewired.ReInput.controllers.Keyboard.SetElementValue(key, 0f);
-		}
+		MatchTests.Press(3, 0, keys);
 	}
 
 	/// <summary>The special the keys play casts its projectile, taken from its pool, while the hat is off the head.</summary>

@@ -17,15 +17,7 @@ public class MoveKitTests : IDisposable
 
 	private static void Press(params int[] keys)
 	{
-		foreach (int key in keys)
-		{
-			Rewired.ReInput.controllers.Keyboard.SetElementValue(key, 1f);
-		}
-		MatchTests.Frames(2);
-		foreach (int key in keys)
-		{
-			Rewired.ReInput.controllers.Keyboard.SetElementValue(key, 0f);
-		}
+		MatchTests.Press(2, 0, keys);
 	}
 
 	/// <summary>The keys play the named move; runs until its frame is reached.</summary>
