@@ -84,6 +84,41 @@ public class LedgeTests : IDisposable
 		Assert.False(hawk.Movement.State.OnLedgeGrab);
 	}
 
+	[Fact]
+	public void AFighterKnockedPastTheEdgeSteersBackAndGrabsTheLedge()
+	{
+		MatchTests.StartMatch(GameMode.Stock, PartyGameMode.NONE, CharacterControllerType.Player);
+		BrawlerCharacter hawk = MatchTests.Controller(0).Character;
+		BrawlerCharacterController monkey = MatchTests.Controller(1);
+		BrawlerCharacter fighter = monkey.Character;
+		LedgeGrabAnchorPoint ledge = GameplayController.Instance.LedgeGrabPoints.Find(l => l.direction > 0);
+
+		// The second player walks to three units from the right edge; the first walks up to it and side-attacks.
+		ReInput.controllers.Keyboard.SetElementValue(MatchTests.KeyRight2, 1f);
+		StartedGame.RunUntil(() => fighter.transform.position.x > 6.5f);
+		ReInput.controllers.Keyboard.SetElementValue(MatchTests.KeyRight2, 0f);
+		ReInput.controllers.Keyboard.SetElementValue(MatchTests.KeyRight, 1f);
+		StartedGame.RunUntil(() => fighter.transform.position.x - hawk.transform.position.x < 1.1f);
+		MatchTests.Frames(20);
+		MatchTests.Hold(MatchTests.KeyAttack, 4);
+		ReInput.controllers.Keyboard.SetElementValue(MatchTests.KeyRight, 0f);
+		StartedGame.RunUntil(() => monkey.Damage > 0);
+
+		// Knocked out past the edge, the fighter holds toward the stage as it tumbles: it drifts back under the
+		// ledge's reach and catches it once the hit's time-out is past, with its stock kept.
+		float farthest = 0f;
+		ReInput.controllers.Keyboard.SetElementValue(MatchTests.KeyLeft2, 1f);
+		StartedGame.RunUntil(() =>
+		{
+			farthest = Math.Max(farthest, fighter.transform.position.x);
+			return fighter.CurrentMove.Move == fighter.CharacterInfo.moveSet.ledgeGrab || monkey.Lives == 0;
+		});
+		ReInput.controllers.Keyboard.SetElementValue(MatchTests.KeyLeft2, 0f);
+		Assert.True(farthest > 10.4f);
+		Assert.Same(fighter, ledge.CharacterOnLedge);
+		Assert.Equal(1, monkey.Lives);
+	}
+
 	/// <summary>
 	/// The first player walks left off the stage (with another key held along until then) and holds right until the
 	/// fighter hangs on the ledge.
