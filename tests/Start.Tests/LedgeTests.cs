@@ -8,8 +8,8 @@ using Xunit;
 /// </summary>
 public class LedgeTests : IDisposable
 {
-	// Player 1's jump (space) and down (S) keys.
-	private const int KeyJump = 32, KeyDown = 115;
+	// Player 1's jump (space) and down (S) keys, and a pad's vertical stick axis.
+	private const int KeyJump = 32, KeyDown = 115, PadVertical = 1;
 
 	private readonly MatchTests _match = new MatchTests();
 
@@ -21,7 +21,7 @@ public class LedgeTests : IDisposable
 	[Fact]
 	public void AFighterOffTheEdgeGrabsTheLedgeHangsOnItAndLeavesItByEachLedgeMove()
 	{
-		MatchTests.StartMatch(GameMode.Stock, PartyGameMode.NONE, CharacterControllerType.Player);
+		MatchTests.StartMatch(GameMode.Timed, PartyGameMode.NONE, CharacterControllerType.Player);
 		BrawlerCharacter hawk = MatchTests.Controller(0).Character;
 		MoveSetData moves = hawk.CharacterInfo.moveSet;
 		LedgeGrabAnchorPoint ledge = GameplayController.Instance.LedgeGrabPoints.Find(l => l.direction < 0);
@@ -56,12 +56,16 @@ public class LedgeTests : IDisposable
 		MatchTests.Frames(10);
 		Assert.False(hawk.BehaviourState.IsInvincible);
 
-		// The ledge jump goes up from the ledge, and the fighter steers onto the stage.
+		// The ledge jump goes up from the ledge, and the fighter steers onto the stage; the jump's pose eases from
+		// level toward the way the stick pushes (forward).
 		MatchTests.Hold(KeyJump, 2);
 		Assert.Same(moves.ledgeGrabJump, hawk.CurrentMove.Move);
 		Assert.Null(ledge.CharacterOnLedge);
+		Assert.Equal(0f, hawk.MecanimHelper.GetMoveBlendParam());
 		StartedGame.RunUntil(() => hawk.transform.position.y > 3f);
 		ReInput.controllers.Keyboard.SetElementValue(MatchTests.KeyRight, 1f);
+		StartedGame.RunUntil(() => hawk.CurrentMove.Move != moves.ledgeGrabJump);
+		Assert.InRange(hawk.MecanimHelper.GetMoveBlendParam(), 0.05f, 0.5f);
 		StartedGame.RunUntil(() => hawk.Movement.State.IsGrounded);
 		ReInput.controllers.Keyboard.SetElementValue(MatchTests.KeyRight, 0f);
 		Assert.True(hawk.transform.position.x > -10f);
@@ -82,6 +86,29 @@ public class LedgeTests : IDisposable
 		StartedGame.RunUntil(() => hawk.transform.position.y < -4f);
 		Assert.Null(ledge.CharacterOnLedge);
 		Assert.False(hawk.Movement.State.OnLedgeGrab);
+
+		// Back after the respawn, on a pad: a light push down (under half the stick's reach) keeps the hang, a full
+		// one lets go.
+		StartedGame.RunUntil(() => hawk.CurrentMove.Move == moves.spawnMeteor);
+		StartedGame.RunUntil(() => hawk.Movement.State.IsGrounded && hawk.CurrentMove.Move == null);
+		Joystick pad = ReInput.controllers.ConnectJoystick("Gamepad", "ledge-pad");
+		try
+		{
+			JoystickMapper.Instance.AssignJoystickToPlayer(pad, MenuSelections.Instance.GetPlayerSetup(0).RewiredPlayer);
+			GrabLedge(hawk, moves);
+			pad.SetElementValue(PadVertical, -0.3f);
+			MatchTests.Frames(6);
+			Assert.Same(moves.ledgeGrab, hawk.CurrentMove.Move);
+			pad.SetElementValue(PadVertical, 0f);
+			MatchTests.Frames(4);
+			pad.SetElementValue(PadVertical, -1f);
+			MatchTests.Frames(4);
+			Assert.Same(moves.ledgeGrabFall, hawk.CurrentMove.Move);
+		}
+		finally
+		{
+			ReInput.controllers.DisconnectJoystick(pad);
+		}
 	}
 
 	[Fact]

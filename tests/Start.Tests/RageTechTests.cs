@@ -63,11 +63,25 @@ public class RageTechTests : IDisposable
 	}
 
 	[Fact]
-	public void ATechOnLandingEndsTheStunAndATechRollRollsAwayHidingTheBody()
+	public void ATechOnLandingEndsTheStunAndATechRollRollsAwayButNotOffTheEdge()
 	{
 		MatchTests.StartMatch(GameMode.Stock, PartyGameMode.NONE, CharacterControllerType.Player);
 		BrawlerCharacterController monkey = MatchTests.Controller(1);
 		BrawlerCharacter fighter = monkey.Character;
+
+		// The dodge key, pressed standing, dodges in place with the body meshes swapped for the custom one over its
+		// invincible frames.
+		Renderer body = fighter.CharacterMaterialFX.characterMeshes[0];
+		GameObject customMesh = fighter.GetComponent<CustomMeshActivator>().customMeshesToEnable[0];
+		StartedGame.RunUntil(() => fighter.Movement.State.IsGrounded);
+		MatchTests.Hold(KeyDodge2, 2);
+		Assert.Equal("EvadeGround", MoveName(fighter));
+		MatchTests.Frames(10);
+		Assert.False(body.enabled);
+		Assert.True(customMesh.activeSelf);
+		StartedGame.RunUntil(() => !fighter.CurrentMove.Move);
+		Assert.True(body.enabled);
+		Assert.False(customMesh.activeSelf);
 
 		// At 80% a jab throws the fighter across the stage onto its back, still stunned; the dodge pressed just before
 		// landing techs: the ground tech ends the stun at once.
@@ -79,8 +93,7 @@ public class RageTechTests : IDisposable
 		Assert.False(fighter.BehaviourState.IsStunned);
 		Assert.Equal(0f, monkey.StunTime);
 
-		// Holding away from the attacker (back, for a fighter that faces it) as it techs rolls back, with the body
-		// meshes swapped for the custom one during the roll.
+		// Holding away from the attacker (back, for a fighter that faces it) as it techs rolls back.
 		monkey.Damage = 80;
 		WalkUpAndTakeAJab();
 		Rewired.ReInput.controllers.Keyboard.SetElementValue(MatchTests.KeyRight2, 1f);
@@ -88,15 +101,22 @@ public class RageTechTests : IDisposable
 		StartedGame.RunUntil(() => MoveName(fighter) == "TechGroundDashB");
 		Rewired.ReInput.controllers.Keyboard.SetElementValue(MatchTests.KeyRight2, 0f);
 		float x = fighter.transform.position.x;
-		Renderer body = fighter.CharacterMaterialFX.characterMeshes[0];
-		GameObject customMesh = fighter.GetComponent<CustomMeshActivator>().customMeshesToEnable[0];
-		MatchTests.Frames(10);
-		Assert.False(body.enabled);
-		Assert.True(customMesh.activeSelf);
 		StartedGame.RunUntil(() => !fighter.CurrentMove.Move);
 		Assert.True(fighter.transform.position.x - x > 1f);
-		Assert.True(body.enabled);
-		Assert.False(customMesh.activeSelf);
+
+		// At 100% the jab throws the fighter to two units from the edge, where the back roll would end past it: the
+		// fighter techs in place and stays on the stage.
+		monkey.Damage = 100;
+		WalkUpAndTakeAJab();
+		Rewired.ReInput.controllers.Keyboard.SetElementValue(MatchTests.KeyRight2, 1f);
+		DodgeJustBeforeLanding();
+		StartedGame.RunUntil(() => fighter.CurrentMove.Move);
+		x = fighter.transform.position.x;
+		Assert.InRange(x, 7.5f, 9f);
+		StartedGame.RunUntil(() => !fighter.CurrentMove.Move);
+		Rewired.ReInput.controllers.Keyboard.SetElementValue(MatchTests.KeyRight2, 0f);
+		Assert.Equal(x, fighter.transform.position.x, 1);
+		Assert.True(fighter.Movement.State.IsGrounded);
 	}
 
 	/// <summary>
