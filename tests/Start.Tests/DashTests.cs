@@ -28,11 +28,6 @@ public class DashTests : IDisposable
 		MatchTests.Press(2, 0, keys);
 	}
 
-	private static string MoveName(BrawlerCharacter fighter)
-	{
-		return fighter.CurrentMove.Move ? fighter.CurrentMove.Move.moveName : null;
-	}
-
 	[Fact]
 	public void TheDodgeKeyWithADirectionDashesOnTheGroundAndOnceAJumpInTheAir()
 	{
@@ -44,8 +39,8 @@ public class DashTests : IDisposable
 		// Facing the second player on the right, left with the dodge key dashes back, away from them, still facing them.
 		float start = fighter.transform.position.x;
 		Press(MatchTests.KeyLeft, MatchTests.KeyDodge);
-		Assert.Equal("DashGroundB", MoveName(fighter));
-		StartedGame.RunUntil(() => MoveName(fighter) == null);
+		Assert.Equal("DashGroundB", MatchTests.MoveName(fighter));
+		StartedGame.RunUntil(() => MatchTests.MoveName(fighter) == null);
 		Assert.True(start - fighter.transform.position.x > 2f);
 		Assert.True(fighter.IsFacingRight);
 
@@ -53,8 +48,8 @@ public class DashTests : IDisposable
 		MatchTests.Frames(30);
 		start = fighter.transform.position.x;
 		Press(MatchTests.KeyRight, MatchTests.KeyDodge);
-		Assert.Equal("DashGroundF", MoveName(fighter));
-		StartedGame.RunUntil(() => MoveName(fighter) == null);
+		Assert.Equal("DashGroundF", MatchTests.MoveName(fighter));
+		StartedGame.RunUntil(() => MatchTests.MoveName(fighter) == null);
 		Assert.True(fighter.transform.position.x - start > 2f);
 		Assert.False(fighter.IsFacingRight);
 
@@ -65,19 +60,19 @@ public class DashTests : IDisposable
 		StartedGame.RunUntil(() => fighter.transform.position.y > 0.5f);
 		start = fighter.transform.position.x;
 		Press(MatchTests.KeyLeft, MatchTests.KeyDodge);
-		Assert.Equal("DashAirF", MoveName(fighter));
+		Assert.Equal("DashAirF", MatchTests.MoveName(fighter));
 		StartedGame.RunUntil(() => fighter.CurrentMove.currentFrame > 1);
 		float height = fighter.transform.position.y;
-		StartedGame.RunUntil(() => MoveName(fighter) == null);
+		StartedGame.RunUntil(() => MatchTests.MoveName(fighter) == null);
 		Assert.True(start - fighter.transform.position.x > 1.5f);
 		Assert.Equal(height, fighter.transform.position.y, 1);
 		Press(MatchTests.KeyLeft, MatchTests.KeyDodge);
-		Assert.Equal("EvadeAir", MoveName(fighter));
-		StartedGame.RunUntil(() => fighter.Movement.State.IsGrounded && MoveName(fighter) == null);
+		Assert.Equal("EvadeAir", MatchTests.MoveName(fighter));
+		StartedGame.RunUntil(() => fighter.Movement.State.IsGrounded && MatchTests.MoveName(fighter) == null);
 		Press(KeyJump);
 		StartedGame.RunUntil(() => fighter.transform.position.y > 0.5f);
 		Press(KeyUp, MatchTests.KeyDodge);
-		Assert.Equal("DashAirU", MoveName(fighter));
+		Assert.Equal("DashAirU", MatchTests.MoveName(fighter));
 	}
 
 	[Fact]
@@ -93,16 +88,16 @@ public class DashTests : IDisposable
 		Press(KeyJump);
 		StartedGame.RunUntil(() => !fighter.Movement.State.IsGrounded);
 		Press(MatchTests.KeyLeft, KeyDown, MatchTests.KeyDodge);
-		Assert.Equal("DashWaveB", MoveName(fighter));
-		StartedGame.RunUntil(() => MoveName(fighter) != "DashWaveB");
-		Assert.Equal("WaveDashLand", MoveName(fighter));
+		Assert.Equal("DashWaveB", MatchTests.MoveName(fighter));
+		StartedGame.RunUntil(() => MatchTests.MoveName(fighter) != "DashWaveB");
+		Assert.Equal("WaveDashLand", MatchTests.MoveName(fighter));
 		Assert.True(fighter.Movement.State.IsGrounded);
 		MatchTests.Frames(6);
 		Assert.True(start - fighter.transform.position.x > 0.5f);
 
 		// A jump leaves the landing at once, rather than waiting for it to end.
 		Press(KeyJump);
-		Assert.Null(MoveName(fighter));
+		Assert.Null(MatchTests.MoveName(fighter));
 		Assert.True(fighter.BehaviourState.IsTakingOff);
 	}
 }

@@ -31,11 +31,6 @@ public class FrogKitTests : IDisposable
 		Rewired.ReInput.controllers.Keyboard.SetElementValue(direction, 0f);
 	}
 
-	private static string MoveName(BrawlerCharacter fighter)
-	{
-		return fighter.CurrentMove.Move ? fighter.CurrentMove.Move.moveName : null;
-	}
-
 	/// <summary>The first player walks to the right until the second stands within reach ahead.</summary>
 	private static void WalkUpTo(BrawlerCharacter frog, BrawlerCharacter victim)
 	{
@@ -61,11 +56,11 @@ public class FrogKitTests : IDisposable
 		// shrinks back and hides.
 		float start = frog.transform.position.x;
 		Press(KeyUp, MatchTests.KeySpecial);
-		Assert.Equal("FrogTongue", MoveName(frog));
+		Assert.Equal("FrogTongue", MatchTests.MoveName(frog));
 		StartedGame.RunUntil(() => tongue.StartedFlying);
 		Assert.Same(monkey, frog.Controller.GrabVictim);
 		Assert.True(tongue.tongueCurve.gameObject.activeSelf);
-		StartedGame.RunUntil(() => MoveName(frog) == "FrogTongueEndGround" || MoveName(frog) == "FrogTongueEnd");
+		StartedGame.RunUntil(() => MatchTests.MoveName(frog) == "FrogTongueEndGround" || MatchTests.MoveName(frog) == "FrogTongueEnd");
 		Assert.True(frog.transform.position.x > start + 1.5f);
 		Assert.True(Vector3.Distance(tongue.GetCurrentTonguePosition(), monkey.charNeck.position) < 0.6f);
 		Assert.Null(frog.Controller.GrabVictim);
@@ -78,7 +73,7 @@ public class FrogKitTests : IDisposable
 		WalkUpTo(frog, monkey);
 		Press(KeyDown, MatchTests.KeySpecial);
 		StartedGame.RunUntil(() => frog.IsCarryingCharacter);
-		Assert.Equal("FrogBarrelGrab", MoveName(frog));
+		Assert.Equal("FrogBarrelGrab", MatchTests.MoveName(frog));
 		Assert.Same(monkey, frog.CarryingCharacter);
 		Assert.True(monkey.BehaviourState.IsGrabbed);
 		StartedGame.RunUntil(() => !frog.CurrentMove.Move);
@@ -92,7 +87,7 @@ public class FrogKitTests : IDisposable
 
 		// Attack throws it forward and up: it leaves the barrel stunned, flies away and lands further on, unhurt.
 		MatchTests.Hold(MatchTests.KeyAttack, 2);
-		Assert.Equal("FrogBarrelThrow", MoveName(frog));
+		Assert.Equal("FrogBarrelThrow", MatchTests.MoveName(frog));
 		StartedGame.RunUntil(() => !frog.IsCarryingCharacter);
 		Assert.False(monkey.BehaviourState.IsGrabbed);
 		Assert.True(MatchTests.Controller(1).StunTime > 0f);
@@ -109,7 +104,7 @@ public class FrogKitTests : IDisposable
 		Press(KeyDown, MatchTests.KeySpecial);
 		StartedGame.RunUntil(() => frog.IsCarryingCharacter && !frog.CurrentMove.Move);
 		Press(KeyDown, MatchTests.KeyAttack);
-		Assert.Equal("FrogBarrelThrowDown", MoveName(frog));
+		Assert.Equal("FrogBarrelThrowDown", MatchTests.MoveName(frog));
 		Assert.False(frog.IsCarryingCharacter);
 		Assert.True(monkey.BehaviourState.IsGrabbed);
 		StartedGame.RunUntil(() => !monkey.BehaviourState.IsGrabbed);
@@ -126,13 +121,13 @@ public class FrogKitTests : IDisposable
 		Rewired.ReInput.controllers.Keyboard.SetElementValue(MatchTests.KeyLeft, 0f);
 		StartedGame.RunUntil(() => frog.transform.position.y < -2.5f);
 		Press(KeyUp, MatchTests.KeySpecial);
-		Assert.Equal("FrogTongueAir", MoveName(frog));
+		Assert.Equal("FrogTongueAir", MatchTests.MoveName(frog));
 		StartedGame.RunUntil(() => tongue.StartedFlying);
 		Assert.True(frog.IsFacingRight);
 		Assert.Null(frog.Controller.GrabVictim);
 		Assert.True(frog.LastLedgeTongueRecoveryAt > 0f);
 		float below = frog.transform.position.y;
-		StartedGame.RunUntil(() => MoveName(frog) == "FrogTongueEnd");
+		StartedGame.RunUntil(() => MatchTests.MoveName(frog) == "FrogTongueEnd");
 		Assert.True(frog.transform.position.y > below + 1f);
 		Assert.Same(ledge, frog.Movement.State.LedgeGrabPoint);
 		StartedGame.RunUntil(() => frog.CurrentMove.Move == frog.CharacterInfo.moveSet.ledgeGrab);

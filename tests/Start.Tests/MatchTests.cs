@@ -41,6 +41,12 @@ public class MatchTests : IDisposable
 		return GameplayController.Instance.CharacterControllers.Find(c => (int)c.Player.index == player);
 	}
 
+	/// <summary>The name of the move the fighter plays, null when it plays none.</summary>
+	internal static string MoveName(BrawlerCharacter fighter)
+	{
+		return fighter.CurrentMove.Move ? fighter.CurrentMove.Move.moveName : null;
+	}
+
 	internal static void Frames(int count)
 	{
 		for (int i = 0; i < count; i++)

@@ -40,7 +40,7 @@ public class RageTechTests : IDisposable
 		WalkUpAndTakeAJab();
 		float x = fighter.transform.position.x;
 		PressRage();
-		Assert.Equal("ComboBreakerGround", MoveName(fighter));
+		Assert.Equal("ComboBreakerGround", MatchTests.MoveName(fighter));
 		Assert.False(fighter.BehaviourState.IsStunned);
 		Assert.Equal(0f, monkey.StunTime);
 		Assert.Equal(0f, monkey.Rage);
@@ -55,7 +55,7 @@ public class RageTechTests : IDisposable
 		}
 		StartedGame.RunUntil(() => !fighter.BehaviourState.IsStunned && fighter.Movement.State.IsGrounded);
 		PressRage();
-		Assert.Equal("EnterRageGround", MoveName(fighter));
+		Assert.Equal("EnterRageGround", MatchTests.MoveName(fighter));
 		Assert.True(monkey.InRage);
 		MatchTests.Frames(60);
 		Assert.True(monkey.InRage);
@@ -75,7 +75,7 @@ public class RageTechTests : IDisposable
 		GameObject customMesh = fighter.GetComponent<CustomMeshActivator>().customMeshesToEnable[0];
 		StartedGame.RunUntil(() => fighter.Movement.State.IsGrounded);
 		MatchTests.Hold(KeyDodge2, 2);
-		Assert.Equal("EvadeGround", MoveName(fighter));
+		Assert.Equal("EvadeGround", MatchTests.MoveName(fighter));
 		MatchTests.Frames(10);
 		Assert.False(body.enabled);
 		Assert.True(customMesh.activeSelf);
@@ -89,7 +89,7 @@ public class RageTechTests : IDisposable
 		WalkUpAndTakeAJab();
 		DodgeJustBeforeLanding();
 		StartedGame.RunUntil(() => fighter.CurrentMove.Move);
-		Assert.Equal("TechGround", MoveName(fighter));
+		Assert.Equal("TechGround", MatchTests.MoveName(fighter));
 		Assert.False(fighter.BehaviourState.IsStunned);
 		Assert.Equal(0f, monkey.StunTime);
 
@@ -98,7 +98,7 @@ public class RageTechTests : IDisposable
 		WalkUpAndTakeAJab();
 		Rewired.ReInput.controllers.Keyboard.SetElementValue(MatchTests.KeyRight2, 1f);
 		DodgeJustBeforeLanding();
-		StartedGame.RunUntil(() => MoveName(fighter) == "TechGroundDashB");
+		StartedGame.RunUntil(() => MatchTests.MoveName(fighter) == "TechGroundDashB");
 		Rewired.ReInput.controllers.Keyboard.SetElementValue(MatchTests.KeyRight2, 0f);
 		float x = fighter.transform.position.x;
 		StartedGame.RunUntil(() => !fighter.CurrentMove.Move);
@@ -135,11 +135,6 @@ public class RageTechTests : IDisposable
 		float damage = monkey.Damage;
 		MatchTests.Hold(MatchTests.KeyAttack, 4);
 		StartedGame.RunUntil(() => monkey.Damage > damage);
-	}
-
-	private static string MoveName(BrawlerCharacter fighter)
-	{
-		return fighter.CurrentMove.Move ? fighter.CurrentMove.Move.moveName : null;
 	}
 
 	private static void PressRage()

@@ -39,11 +39,6 @@ public class RatPimpDrifterKitTests : IDisposable
 		return GameplayController.Instance.Projectiles[0];
 	}
 
-	private static string MoveName(BrawlerCharacter fighter)
-	{
-		return fighter.CurrentMove.Move ? fighter.CurrentMove.Move.moveName : null;
-	}
-
 	[Fact]
 	public void ThePostRatsBallPoisonsFromAfarAndItsCloudPoisonsAndTripsAVictimInTheAir()
 	{
@@ -82,8 +77,8 @@ public class RatPimpDrifterKitTests : IDisposable
 		Assert.IsType<RatPoisonCloud>(cloud);
 		StartedGame.RunUntil(() => victim.Damage > damage);
 		Assert.True(victim.Character.BehaviourState.IsPoisoned);
-		Assert.NotEqual("FallOnBackAir", MoveName(victim.Character));
-		StartedGame.RunUntil(() => MoveName(victim.Character) == "FallOnBackAir");
+		Assert.NotEqual("FallOnBackAir", MatchTests.MoveName(victim.Character));
+		StartedGame.RunUntil(() => MatchTests.MoveName(victim.Character) == "FallOnBackAir");
 		Assert.False(victim.Character.Movement.State.IsCollidingBelow);
 		StartedGame.RunUntil(() => GameplayController.Instance.Projectiles.Count == 0);
 		Assert.False(cloud.gameObject.activeSelf);
