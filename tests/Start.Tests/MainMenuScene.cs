@@ -92,6 +92,8 @@ public static class MainMenuScene
 			Filled(Add<StoreRedeemSection>(menu.storeMenuView, "Redeem"), WidgetDepth));
 
 		menu.acceptMatchDialog = View<AcceptMatchDialog>(root, "AcceptMatchDialog");
+		// The day's login reward, which a signed-in session offers on the main menu.
+		menu.dailyRewardsDialog = View<DailyRewardsDialog>(root, "DailyRewardsDialog");
 		menu.localMenuView = View<LocalMenuView>(root, "LocalMenuView");
 		DialogArcadeModeWinScreen ending = menu.localMenuView.dialogArcadeModeWinScreen = View<DialogArcadeModeWinScreen>(root, "ArcadeWinScreen");
 		ending.arcadeStoryEndings = Asset<ArcadeStoryEndings>("ArcadeStoryEndings");
