@@ -109,6 +109,8 @@ public class InputMenuTests
 		StartedGame.EnsureStarted();
 		MenuSelections.Instance.MainPrefs.SetInt("EULA_SHOWN", 1);
 		StartedGame.RunUntil(() => !EntryPoint.Instance.IsLoading);
+		// A daily reward that an earlier test's sign-in offered is left for later, as MainMenuScene does.
+		OnlineHelper.Instance.NeedToShowDailyRewards = false;
 		// As at the start, no device is claimed for the main player before the press (a main menu, once opened, polls
 		// for one).
 		JoystickMapper.Instance.EndPollingForPlayer(MenuSelections.Instance.MainPlayerSetup.RewiredPlayer);
