@@ -1,7 +1,9 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 
 /// <summary>
 /// Keeps instances of effect, projectile and sound prefabs for reuse, one pool per prefab. Objects
@@ -34,9 +36,12 @@ public class ObjectPool : Singleton<ObjectPool>
 			_root = root;
 		}
 
+		/// <summary>
+		/// The free elements that are still there: one put away in a scene went with it when it unloaded.
+		/// </summary>
 		public int FreeCount
 		{
-			get { return _free.Count; }
+			get { return _free.Count(element => element != null); }
 		}
 
 		/// <summary>
@@ -147,6 +152,9 @@ public class ObjectPool : Singleton<ObjectPool>
 
 		GameObject obj = Instance.GetPool(prefab).GetNextElement();
 		obj.transform.parent = null;
+		// Out of the pool, it belongs to the scene in play and is unloaded with it, so that what a match leaves out does
+		// not outlive it.
+		SceneManager.MoveGameObjectToScene(obj, SceneManager.GetActiveScene());
 		obj.SetActive(true);
 		return obj;
 	}

@@ -100,4 +100,29 @@ public class DashTests : IDisposable
 		Assert.Null(MatchTests.MoveName(fighter));
 		Assert.True(fighter.BehaviourState.IsTakingOff);
 	}
+
+	[Fact]
+	public void AJumpInTheAirDoubleJumpsAndAThirdJumpDoesNothing()
+	{
+		MatchTests.StartMatch(GameMode.Stock, PartyGameMode.NONE, CharacterControllerType.Player);
+		BrawlerCharacter fighter = MatchTests.Controller(0).Character;
+		BasicMoves moves = fighter.MovesHelper.BasicMoves;
+		StartedGame.RunUntil(() => fighter.Movement.State.IsGrounded);
+		MatchTests.Frames(30);
+
+		// At the top of the first jump a second press jumps again and rises higher; a third press falls on.
+		Press(KeyJump);
+		StartedGame.RunUntil(() => fighter.Movement.State.AirApexReached);
+		float top = fighter.transform.position.y;
+		Press(KeyJump);
+		StartedGame.RunUntil(() => fighter.CurrentBasicMove == moves.bm_jumpDoubleUp);
+		StartedGame.RunUntil(() => fighter.Movement.State.AirApexReached);
+		Assert.True(fighter.transform.position.y > top + 1f);
+		top = fighter.transform.position.y;
+		Press(KeyJump);
+		MatchTests.Frames(10);
+		Assert.NotSame(moves.bm_jumpUp, fighter.CurrentBasicMove);
+		Assert.NotSame(moves.bm_jumpDoubleUp, fighter.CurrentBasicMove);
+		Assert.True(fighter.transform.position.y < top);
+	}
 }

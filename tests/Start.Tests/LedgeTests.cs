@@ -1,5 +1,6 @@
 using System;
 using Rewired;
+using UnityEngine;
 using Xunit;
 
 /// <summary>
@@ -144,6 +145,33 @@ public class LedgeTests : IDisposable
 		Assert.True(farthest > 10.4f);
 		Assert.Same(fighter, ledge.CharacterOnLedge);
 		Assert.Equal(1, monkey.Lives);
+	}
+
+	[Fact]
+	public void UpAndSpecialInTheAirPlaysTheSharedRecoveryThatLiftsAndACpuBelowTheEdgePlaysIt()
+	{
+		MatchTests.StartMatch(GameMode.Stock, PartyGameMode.NONE, CharacterControllerType.AI, 8);
+		BrawlerCharacter hawk = MatchTests.Controller(0).Character;
+		BrawlerCharacter cpu = MatchTests.Controller(1).Character;
+
+		// The CPU (on the top level, which keeps to its rules most), put below the right edge with its jumps and air dash
+		// spent, recovers with it.
+		cpu.Movement.SetPositionAndRotation(new Vector3(11f, -3f, 0f), cpu.transform.rotation);
+		cpu.BehaviourState.AvailableJumps = 0;
+		cpu.Movement.LastDashAt = GameplayController.Instance.GameplayTime;
+		StartedGame.RunUntil(() => MatchTests.MoveName(cpu) == "Recovery");
+
+		// Meanwhile, far from it, up with the special key in a jump: the hawk, which has no up special of its own, lifts
+		// in the recovery.
+		MatchTests.Hold(KeyJump, 2);
+		MatchTests.Frames(10);
+		float jumped = hawk.transform.position.y;
+		MatchTests.Press(3, 0, DashTests.KeyUp, MatchTests.KeySpecial);
+		StartedGame.RunUntil(() => hawk.CurrentMove.Move);
+		Assert.Equal("Recovery", MatchTests.MoveName(hawk));
+		Assert.True(hawk.BehaviourState.RecoveryPerformed);
+		StartedGame.RunUntil(() => MatchTests.MoveName(hawk) == null);
+		Assert.True(hawk.transform.position.y > jumped + 2f);
 	}
 
 	/// <summary>

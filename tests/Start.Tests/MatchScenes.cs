@@ -7,8 +7,8 @@ using UnityEngine.SceneManagement;
 /// <summary>
 /// The objects of the scenes a match loads (scenes are engine content, not in this repo): each stage (its level with a
 /// ground box, blast zones, player starts and a navigation grid baked from the ground), Gameplay
-/// (camera and the match's controllers) and UI (the HUD, the in-game menus and the win screen), their widgets filled in
-/// as MainMenuScene fills the menus'.
+/// (camera with its depth of field, and the match's controllers) and UI (the HUD, the in-game menus and the win
+/// screen), their widgets filled in as MainMenuScene fills the menus'.
 /// </summary>
 public static class MatchScenes
 {
@@ -96,6 +96,7 @@ public static class MatchScenes
 		GameObject camera = new GameObject("Main Camera");
 		camera.tag = "MainCamera";
 		camera.AddComponent<Camera>();
+		camera.AddComponent<UnityStandardAssets.ImageEffects.DepthOfField>();
 		camera.AddComponent<Com.LuisPedroFonseca.ProCamera2D.ProCamera2D>();
 		camera.AddComponent<Com.LuisPedroFonseca.ProCamera2D.ProCamera2DShake>();
 		new GameObject("GameModeHandler").AddComponent<GameModeHandler>();

@@ -292,7 +292,9 @@ public class MatchTests : IDisposable
 	{
 		StartMatch(GameMode.Practice, PartyGameMode.NONE, CharacterControllerType.AI);
 		BrawlerCharacterController cpu = Controller(1);
+		// Settled on the ground below its start spot, half a unit up, before it is sent off.
 		StartedGame.RunUntil(() => cpu.Character.Movement.State.IsGrounded);
+		Frames(30);
 		// A point on the ground three units to the CPU's right, away from the human: it walks there without turning
 		// back to the human (whose fighting range is a unit away), and arrival counts within one navigation cell.
 		GameObject point = new GameObject("Point");

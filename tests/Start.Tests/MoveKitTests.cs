@@ -179,9 +179,7 @@ public class MoveKitTests : IDisposable
 		WhipController strike = cat.GetComponent<WhipController>();
 		WhipControllerExplode ball = cat.GetComponent<WhipControllerExplode>();
 		WhipGrabber grab = cat.GetComponent<WhipGrabber>();
-		// The gameplay scene's camera has its depth of field, which the camera animation reads.
 		Com.LuisPedroFonseca.ProCamera2D.ProCamera2D camera = GameplayController.Instance.ProCameraController;
-		camera.dof = camera.gameObject.AddComponent<UnityStandardAssets.ImageEffects.DepthOfField>();
 		StartedGame.RunUntil(() => cat.Movement.State.IsGrounded);
 		MatchTests.Frames(30);
 

@@ -169,4 +169,38 @@ public class WalrusKitTests : IDisposable
 		StartedGame.RunUntil(() => GameplayController.Instance.Projectiles.Count == 0);
 		Assert.False(platform.gameObject.activeSelf);
 	}
+
+	[Fact]
+	public void APillarCastFacingLeftRisesUnderTheWalrusWhoStandsOnIt()
+	{
+		MatchTests.StartMatch(GameMode.Stock, PartyGameMode.NONE, CharacterControllerType.Player, 4, "walrus", "monkey");
+		WalrusCharacter walrus = Assert.IsType<WalrusCharacter>(MatchTests.Controller(0).Character);
+		StartedGame.RunUntil(() => walrus.Movement.State.IsGrounded);
+		MatchTests.Hold(MatchTests.KeyLeft, 4);
+		MatchTests.Frames(20);
+		Assert.False(walrus.IsFacingRight);
+
+		Special(KeyUp);
+		StartedGame.RunUntil(() => GameplayController.Instance.Projectiles.Count > 0);
+		IceBlocksProjectile pillar = Assert.IsType<IceBlocksProjectile>(GameplayController.Instance.Projectiles[0]);
+		StartedGame.RunUntil(() => !pillar.ProjectileActive || walrus.Movement.State.IsGrounded && walrus.transform.position.y > 1f);
+		Assert.Equal(2f, walrus.transform.position.y, 1);
+		Assert.Same(pillar.transform, walrus.Movement.State.GroundObject.transform.parent);
+	}
+
+	[Fact]
+	public void AnIcePlatformStillShowingWhenTheMatchEndsIsNotInTheNextMatch()
+	{
+		MatchTests.StartMatch(GameMode.Stock, PartyGameMode.NONE, CharacterControllerType.Player, 4, "walrus", "monkey");
+		WalrusCharacter walrus = Assert.IsType<WalrusCharacter>(MatchTests.Controller(0).Character);
+		MatchTests.Hold(KeyJump, 20);
+		MatchTests.Frames(20);
+		Special(KeyDown);
+		StartedGame.RunUntil(() => UnityEngine.Object.FindObjectOfType<FxActivatorIceSlide>() != null);
+
+		// Back to the menu at once, and another match.
+		_match.Dispose();
+		MatchTests.StartMatch(GameMode.Stock, PartyGameMode.NONE, CharacterControllerType.Player, 4, "walrus", "monkey");
+		Assert.Null(UnityEngine.Object.FindObjectOfType<FxActivatorIceSlide>());
+	}
 }

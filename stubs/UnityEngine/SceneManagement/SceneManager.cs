@@ -97,6 +97,17 @@ namespace UnityEngine.SceneManagement
 			return op;
 		}
 
+		public static Scene GetActiveScene()
+		{
+			return new Scene(_activeHandle);
+		}
+
+		// Moves a root object, with its children, from its scene to the given one, with which it is then unloaded.
+		public static void MoveGameObjectToScene(GameObject go, Scene scene)
+		{
+			go.SetSceneRecursive(scene.handle);
+		}
+
 		internal static SceneData DataOf(int handle)
 		{
 			if (handle == DontDestroyOnLoadHandle)
