@@ -7,7 +7,7 @@ using UnityEngine.SceneManagement;
 
 /// <summary>
 /// Keeps instances of effect, projectile and sound prefabs for reuse, one pool per prefab. Objects
-/// come out of GetObject active and at the scene root, and go back inactive under the pool with
+/// come out of GetObject active and at the root of the scene in play, and go back inactive where they are with
 /// ReturnObject. The menu and gameplay fill the pools ahead (CacheMainMenu, CacheGameplay) a few
 /// objects per frame, then raise OnCachingComplete.
 /// </summary>

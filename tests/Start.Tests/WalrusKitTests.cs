@@ -192,7 +192,7 @@ public class WalrusKitTests : IDisposable
 	public void AnIcePlatformStillShowingWhenTheMatchEndsIsNotInTheNextMatch()
 	{
 		MatchTests.StartMatch(GameMode.Stock, PartyGameMode.NONE, CharacterControllerType.Player, 4, "walrus", "monkey");
-		WalrusCharacter walrus = Assert.IsType<WalrusCharacter>(MatchTests.Controller(0).Character);
+		Assert.IsType<WalrusCharacter>(MatchTests.Controller(0).Character);
 		MatchTests.Hold(KeyJump, 20);
 		MatchTests.Frames(20);
 		Special(KeyDown);
