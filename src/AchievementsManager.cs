@@ -115,7 +115,7 @@ public class AchievementsManager
 			AchievementBase achievement3 = AchievementsList.GetAchievement("ACH_PLAY_X_RANKED_MATCHES");
 			if (achievement3 != null && !achievement3.IsCompleted(pData))
 			{
-				achievement3.SetCurrentProgressCount(pData, onlineStats.Ranked.wins, hasEnteredMatch);
+				achievement3.SetCurrentProgressCount(pData, onlineStats.Ranked.startedMatches, hasEnteredMatch);
 			}
 		}
 		LocalStats localStats = pData.playerProgressHelper.PlayerProgress.LocalStats;
