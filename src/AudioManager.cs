@@ -299,6 +299,17 @@ public class AudioManager : Singleton<AudioManager>
 
     public void StopSoundtrack()
     {
+        Coroutine delayed;
+        if (_playDelayed.TryGetValue(soundtrackAudioSource, out delayed))
+        {
+            if (delayed != null)
+            {
+                StopCoroutine(delayed);
+            }
+
+            _playDelayed.Remove(soundtrackAudioSource);
+        }
+
         soundtrackAudioSource.Stop();
         CurrentSoundtrack = null;
     }
