@@ -72,10 +72,13 @@ public abstract class BaseGameMode {
 		bcc.OnCharacterFallout -= Character_OnCharacterFallout;
 		bcc.OnCharacterPreFallout -= Character_OnPreCharacterFallout;
 
-		// The team list is kept even when it ends up empty, and placements read element 0 of every
+		// The team list is dropped when it ends up empty, since placements read element 0 of every
 		// list.
 		if (teams.Keys.Contains(bcc.Player.PlayerSetup.TeamIndex)) {
 			teams[bcc.Player.PlayerSetup.TeamIndex].Remove(bcc);
+			if (teams[bcc.Player.PlayerSetup.TeamIndex].Count == 0) {
+				teams.Remove(bcc.Player.PlayerSetup.TeamIndex);
+			}
 		}
 	}
 	#endregion
@@ -149,8 +152,7 @@ public abstract class BaseGameMode {
 
 	/// <summary>
 	/// Team score is the mean game score of the members, times 10 and rounded. Scores 3 and 4 give
-	/// a mean of 3.5 and a team score of 35 for both. An empty team divides by zero, which gives
-	/// NaN for float division.
+	/// a mean of 3.5 and a team score of 35 for both.
 	/// </summary>
 	public virtual void CalculateTeamScores() {
 		foreach (KeyValuePair<int, List<BrawlerCharacterController>> team in teams) {

@@ -257,6 +257,13 @@ public class GameModeHandlerTests : IDisposable
 
 		Assert.Equal(new[] { 50, 20, 50 }, fighters.Select(f => f.statistics.playerStats.teamScore));
 		Assert.Equal(new byte[] { 1, 2, 1 }, fighters.Select(f => f.statistics.playerStats.placement));
+
+		// A fighter who leaves mid-match takes its emptied team out of the placings.
+		mode.RemoveController(fighters[1]);
+		fighters[2].statistics.playerStats.gameScore = 3;
+		mode.CalculateTeamScores();
+		mode.CalculatePlacements(false);
+		Assert.Equal(new byte[] { 1, 2 }, new[] { fighters[0], fighters[2] }.Select(f => f.statistics.playerStats.placement));
 	}
 
 	[Fact]
