@@ -184,8 +184,8 @@ public class BaseInput : MonoBehaviour
         }
     }
     /// <summary>
-    /// For directions, a press needs the axis to flip from the opposite sign within one frame. Last
-    /// 1 and now -1 gives Back pressed. Last 0 and now -1 does not.
+    /// For directions, a press needs the axis to take the matching sign this frame without having it
+    /// last frame. Last 1 or 0 and now -1 gives Back pressed. Last -1 and now -1 does not.
     /// </summary>
     public bool GetButtonPressed(InputButton inputButton)
     {
@@ -194,22 +194,22 @@ public class BaseInput : MonoBehaviour
             case InputButton.Back:
                 {
                     int index = inputMapping[this.HorizontalAxis.actionID];
-                    return _currentInputs[index].axis < 0f && _lastInputs[index].axis > 0f;
+                    return _currentInputs[index].axis < 0f && !(_lastInputs[index].axis < 0f);
                 }
             case InputButton.Forward:
                 {
                     int index = inputMapping[this.HorizontalAxis.actionID];
-                    return _currentInputs[index].axis > 0f && _lastInputs[index].axis < 0f;
+                    return _currentInputs[index].axis > 0f && !(_lastInputs[index].axis > 0f);
                 }
             case InputButton.Up:
                 {
                     int index = inputMapping[this.VerticalAxis.actionID];
-                    return _currentInputs[index].axis > 0f && _lastInputs[index].axis < 0f;
+                    return _currentInputs[index].axis > 0f && !(_lastInputs[index].axis > 0f);
                 }
             case InputButton.Down:
                 {
                     int index = inputMapping[this.VerticalAxis.actionID];
-                    return _currentInputs[index].axis < 0f && _lastInputs[index].axis > 0f;
+                    return _currentInputs[index].axis < 0f && !(_lastInputs[index].axis < 0f);
                 }
             default:
                 return GetButtonPressed(GetInputReferenceByButton(inputButton));
