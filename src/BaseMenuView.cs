@@ -412,7 +412,7 @@ public abstract class BaseMenuView : MonoBehaviour
                     // points back to the previous widget, which prevents cycling between two
                     // widgets. When no next widget exists, the press goes to the current widget
                     // instead, for example to step a value.
-                    while (!next_Selection || !next_Selection.IsEnabled)
+                    while (!next_Selection || !next_Selection.IsEnabled || next_Selection.selectionGroup != currentSelection.selectionGroup)
                     {
                         switch (btn)
                         {
