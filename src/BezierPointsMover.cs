@@ -61,9 +61,9 @@ public class BezierPointsMover : MonoBehaviour
 
         var n = points.Length;
 
-        // With one point this divides by zero; endPercent below startPercent gives a negative
+        // With one point the step is zero; endPercent below startPercent gives a negative
         // step, clamped to zero so all points share startPercent.
-        float percentPerPoint = (endPercent - startPercent) / (n - 1);
+        float percentPerPoint = n > 1 ? (endPercent - startPercent) / (n - 1) : 0f;
         if (percentPerPoint < 0)
         {
             percentPerPoint = 0;
@@ -100,10 +100,10 @@ public class BezierPointsMover : MonoBehaviour
                 // the curve.
                 points[i].LookAt(points[i+1], transform.right);
             }
-            else
+            else if (i > 0)
             {
-                // The last point has no successor and copies its neighbour's rotation; with one
-                // point this index is -1.
+                // The last point has no successor and copies its neighbour's rotation; a single
+                // point keeps its own rotation.
                 points[i].rotation = points[i-1].rotation;
             }
         }
