@@ -824,8 +824,8 @@ public class BrawlerCharacter : MonoBehaviour, IMovingPlatformReceiverInterface 
             Controller.GrabVictim.KillCurrentMove(null, false);
         }
 
-        // Controller is used here without the null check made above.
-        if (Controller.Character.CurrentMove != null) {
+        // The current move is killed only while a controller possesses the character.
+        if (Controller && Controller.Character.CurrentMove != null) {
             Controller.Character.KillCurrentMove(null, false);
         }
 
