@@ -480,6 +480,7 @@ public abstract class BrawlerCharacterController : RageDamageReceiver
    private CameraMovement currentCinematix;
    private float cinematixTime;
    private bool cinematicCasted;
+   private readonly List<int> castedCinematixIndices = new List<int>();
    private void UpdateCurrentCinematix(float deltaTime)
    {
       if (currentCinematix != null)
@@ -1541,12 +1542,17 @@ public abstract class BrawlerCharacterController : RageDamageReceiver
             }
          }
 
+         if (currentMove.IsJustStarted)
+         {
+            castedCinematixIndices.Clear();
+         }
          for (int i = 0; i < currentMove.Move.cameraMovements.Length; i++)
          {
             // Only one cinematic runs at a time. A later camera movement starts on the first frame
             // after its casting frame when none is running.
-            if (currentCinematix == null && currentMove.currentFrame >= currentMove.Move.cameraMovements[i].castingFrame)
+            if (currentCinematix == null && !castedCinematixIndices.Contains(i) && currentMove.currentFrame >= currentMove.Move.cameraMovements[i].castingFrame)
             {
+               castedCinematixIndices.Add(i);
                StartCinematix(currentMove.Move.cameraMovements[i]);
             }
          }
