@@ -399,7 +399,10 @@ namespace Brawlout.Multiplayer
 					_startedFindingSessionsAt = 0;
 					_findPreviouslyJoinedSessions = false;
 					_findSessionFilters = null;
-					_createOrJoinAttributes = null;
+					if (string.IsNullOrEmpty(_sessionToJoin))
+					{
+						_createOrJoinAttributes = null;
+					}
 					_findSessionMaxMembers = 0;
 				}
 			}
