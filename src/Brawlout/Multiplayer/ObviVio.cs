@@ -244,10 +244,8 @@ namespace ObviVio
                     _sslStream = null;
                 }
             }
-            else
-            {
-                base.Close(fireEvent);
-            }
+
+            base.Close(fireEvent);
         }
 
         public override void Send(byte[] sendBuffer, int offset, int length)
@@ -543,7 +541,7 @@ public static class AESWrapper
                     {
                         // Read the decrypted bytes from the decrypting stream
                         // and place them in a string.
-                        plaintext = srDecrypt.ReadToEnd();
+                        plaintext = srDecrypt.ReadToEnd().TrimEnd('\0');
                     }
                 }
             }
