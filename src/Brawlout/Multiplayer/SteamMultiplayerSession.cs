@@ -259,9 +259,6 @@ using UnityEngine;
 					OnStationAuthenticated(station, true);
 					break;
 
-				case EBeginAuthSessionResult.k_EBeginAuthSessionResultInvalidTicket:
-				case EBeginAuthSessionResult.k_EBeginAuthSessionResultInvalidVersion:
-				case EBeginAuthSessionResult.k_EBeginAuthSessionResultGameMismatch:
 				case EBeginAuthSessionResult.k_EBeginAuthSessionResultExpiredTicket:
 					OnStationAuthenticated(station, false);
 					break;
