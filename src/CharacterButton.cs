@@ -484,7 +484,7 @@ public class CharacterButton : UISelectableWidget
 			}
 		}
 		
-		labelName.gameObject.SetActive(false);
+		labelName.gameObject.SetActive(true);
 	}
 
 	protected float _defaultBorderAlpha = 0f;
