@@ -94,7 +94,7 @@ public class CharacterMaterialFX : MonoBehaviour
       materialOnFire = GameplayController.GAMEPLAY_CONFIG.fxMaterials.fxMatOnFire;
       materialDebugStunned = GameplayController.GAMEPLAY_CONFIG.fxMaterials.fxMatDebugStunned;
       materialDebugInvincible = GameplayController.GAMEPLAY_CONFIG.fxMaterials.fxMatDebugInvincible;
-      materialPoison = GameplayController.GAMEPLAY_CONFIG.fxMaterials.fxMatPoisoned;
+      materialPoison = GameplayController.GAMEPLAY_CONFIG.fxMaterials.fxMatPoisoned ? new Material(GameplayController.GAMEPLAY_CONFIG.fxMaterials.fxMatPoisoned) : null;
       GameObject poisonEffect = Instantiate( GameplayController.GAMEPLAY_CONFIG.hitOptions.poisonEffect );
       poisonEffect.transform.parent = this.transform;
       poisonEffect.transform.localPosition = Vector3.zero;
@@ -110,6 +110,12 @@ public class CharacterMaterialFX : MonoBehaviour
     _currentMaterials = new Dictionary<Renderer, Material[]>(characterMeshes.Length);
     _materialProperties = new MaterialPropertyBlock();
     _character = GetComponent<BrawlerCharacter>();
+  }
+
+  private void OnDestroy()
+  {
+    if(materialPoison)
+      Destroy(materialPoison);
   }
 
   /// <summary>
@@ -333,9 +339,10 @@ public class CharacterMaterialFX : MonoBehaviour
         for (int j = 0; j < equippedGearMapping.meshesShowHide.Length; j++)
         {
           int meshIndex = equippedGearMapping.meshesShowHide[j].meshIndex;
-          // This restores each affected mesh to the visibility forced by the current skin. It
-          // relies on EquippedColor.forceHiddenMesh covering every index in the mapping.
-          characterRenderersWithCustomSkinColors[ meshIndex ].gameObject.SetActive( !EquippedColor.forceHiddenMesh[meshIndex] );
+          // This restores each affected mesh to the visibility forced by the current skin. A mesh
+          // the skin does not force hidden is shown.
+          bool forceHidden = EquippedColor.forceHiddenMesh!=null && meshIndex<EquippedColor.forceHiddenMesh.Length && EquippedColor.forceHiddenMesh[meshIndex];
+          characterRenderersWithCustomSkinColors[ meshIndex ].gameObject.SetActive( !forceHidden );
         }
       }
       equippedGear = null;
@@ -789,18 +796,17 @@ public class CharacterMaterialFX : MonoBehaviour
 
 
     float time = 0f;
-    // With a zero fade time, the offset is applied once at its end value. time / fadeTime is 0/0
-    // here, which Mathf.Lerp clamps to a result.
+    // With a zero fade time, the offset is applied once at its end value.
     while(time <= fadeTime)
     {
-      float percent = time / fadeTime;
+      float percent = fadeTime > 0f ? time / fadeTime : 1f;
       float vertexOffsetStart = fadeOut ? freezeVertexOffsetMax : freezeVertexOffsetMin;
       float vertexOffsetEnd = fadeOut ? freezeVertexOffsetMin : freezeVertexOffsetMax;
       float vertexOffset = Mathf.Lerp(vertexOffsetStart, vertexOffsetEnd, percent);
 
       _materialProperties.SetFloat("_VertexOffset", vertexOffset);
 
-      if(fadeTime > 0f)
+      if(fadeTime > 0f && time < fadeTime)
       {
         yield return null;
         time += Time.deltaTime;
@@ -1165,10 +1171,9 @@ public class CharacterMaterialFX : MonoBehaviour
   }
 
   /// <summary>
-  /// Property block values set during the frame by any effect are pushed to every mesh once, here,
-  /// and then cleared. A frame with no SetFloat calls leaves the last applied block on the
-  /// renderers untouched. Coroutines that animate a value must therefore set it every frame they
-  /// want it changed.
+  /// Property block values set by any effect are kept in one block, which is pushed to every mesh
+  /// here each frame. A value keeps its last setting until an effect sets it again. Coroutines
+  /// that animate a value must therefore set it every frame they want it changed.
   /// </summary>
   protected virtual void LateUpdate()
   {
@@ -1180,7 +1185,6 @@ public class CharacterMaterialFX : MonoBehaviour
         if(rend)
           rend.SetPropertyBlock(_materialProperties);
       }
-      _materialProperties.Clear();
     }
   }
 

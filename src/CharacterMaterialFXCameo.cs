@@ -14,6 +14,8 @@ public class CharacterMaterialFXCameo : CharacterMaterialFX
 
 	private float _desiredGlow;
 
+	private MaterialPropertyBlock _glowProperties;
+
 	public bool IsGlowing
 	{
 		get
@@ -46,6 +48,7 @@ public class CharacterMaterialFXCameo : CharacterMaterialFX
 	{
 		base.Initialize();
 		this._glowPropertyId = Shader.PropertyToID("_GlowColor");
+		this._glowProperties = new MaterialPropertyBlock();
 		this._materialProperties.SetColor(this._glowPropertyId, Color.black);
 		this._currentGlow = -1f;
 		this._desiredGlow = -1f;
@@ -59,7 +62,7 @@ public class CharacterMaterialFXCameo : CharacterMaterialFX
 		{
 			// Reads the renderer's current block first so values set by other code survive this
 			// write.
-			this.glowRenderer.GetPropertyBlock(this._materialProperties);
+			this.glowRenderer.GetPropertyBlock(this._glowProperties);
 			this._currentGlow = Mathf.Lerp(this._currentGlow, this._desiredGlow, Time.deltaTime * this.glowChangeSpeed);
 			// Lerp by deltaTime only approaches the target, so snap within 0.01 or the
 			// exact-equality check below would never pass.
@@ -76,16 +79,14 @@ public class CharacterMaterialFXCameo : CharacterMaterialFX
 			{
 				color = Color.Lerp(this.glowColorMin, this.glowColorMax, this._currentGlow);
 			}
-			this._materialProperties.SetColor(this._glowPropertyId, color);
+			this._glowProperties.SetColor(this._glowPropertyId, color);
 			// Only flips while in the 0..1 pulse range; at -1 (off) the target stays put. Example:
 			// reaching 0 sets target 1, reaching 1 sets target 0.
 			if (this._currentGlow == this._desiredGlow && this._currentGlow >= 0f)
 			{
 				this._desiredGlow = 1f - this._desiredGlow;
 			}
-			this.glowRenderer.SetPropertyBlock(this._materialProperties);
-			// The block object is shared, so it is cleared after each write.
-			this._materialProperties.Clear();
+			this.glowRenderer.SetPropertyBlock(this._glowProperties);
 		}
 	}
 
