@@ -134,14 +134,44 @@ public class CharacterMaterialFXSmear : CharacterMaterialFX
 		{
 			// Order matters: the sand material is added before fading in, and faded out before
 			// being removed.
+			if (this.sandFadeOutRoutine != null)
+			{
+				base.StopCoroutine(this.sandFadeOutRoutine);
+				this.sandFadeOutRoutine = null;
+			}
 			this.AddExtraMaterialOnAllCharacterMeshes(this.materialSand, false);
 			this.FadeSandCovered(false, fadeTime);
+		}
+		else if (fadeTime > 0f && base.gameObject.activeInHierarchy)
+		{
+			if (this.sandFadeOutRoutine != null)
+			{
+				base.StopCoroutine(this.sandFadeOutRoutine);
+			}
+			this.sandFadeOutRoutine = base.StartCoroutine(this.FadeOutAndRemoveSandCR(fadeTime));
 		}
 		else
 		{
 			this.FadeSandCovered(true, fadeTime);
 			this.RemoveMaterialFromAllCharacterMeshes(this.materialSand, false);
 		}
+	}
+
+	private void OnDisable()
+	{
+		// A fade-out cut short by deactivation still removes the sand.
+		if (this.sandFadeOutRoutine != null)
+		{
+			this.sandFadeOutRoutine = null;
+			this.RemoveMaterialFromAllCharacterMeshes(this.materialSand, false);
+		}
+	}
+
+	private IEnumerator FadeOutAndRemoveSandCR(float fadeTime)
+	{
+		yield return this.FadeSandCoveredCR(true, fadeTime);
+		this.RemoveMaterialFromAllCharacterMeshes(this.materialSand, false);
+		this.sandFadeOutRoutine = null;
 	}
 
 	public void FadeSandCovered(bool fadeOut, float fadeTime)
@@ -168,7 +198,7 @@ public class CharacterMaterialFXSmear : CharacterMaterialFX
 			}
 			float alphaValue = Mathf.Lerp(0f, 1f, percent);
 			this._materialProperties.SetFloat("_Opacity", alphaValue);
-			if (fadeTime <= 0f)
+			if (fadeTime <= 0f || time >= fadeTime)
 			{
 				break;
 			}
@@ -195,4 +225,6 @@ public class CharacterMaterialFXSmear : CharacterMaterialFX
 	private List<MaterialMeshPair> tempMaterialsPerMesh;
 
 	private bool initializedSmearMaterials;
+
+	private Coroutine sandFadeOutRoutine;
 }
