@@ -681,12 +681,13 @@ public class CharacterOptions : MonoBehaviour
 
     private void PSetup_OnCharacterIdChanged(string arg1, string arg2)
     {
-        ClearColors();
+        PopulateGears(pSetup);
         if (itemsGrid)
             itemsGrid.Reposition();
         if (colorSlider)
         {
             colorSlider.gameObject.SetActive(!pSetup.PlayerData.randomCharacter);
+            PopulateColors(pSetup);
         }
     }
 
