@@ -49,6 +49,7 @@ public class CollectCoin : FallingObject
 		pickUpEffect.gameObject.SetActive(false);
 		untouchableEffect.gameObject.SetActive(true);
 		positionID = posID;
+		IsCollected = false;
 		// A negative position ID marks a coin lying on the ground rather than at a hover spawn
 		// point.
 		if (posID < 0)
@@ -122,7 +123,7 @@ public class CollectCoin : FallingObject
 		else
 		{
 			// A ground coin still holding a fly target skips collision checks.
-			if(positionID < 0 && _flyTarget != null)
+			if(_deactivating || (positionID < 0 && _flyTarget != null))
 			{
 				return;
 			}
