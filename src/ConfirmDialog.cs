@@ -2,8 +2,7 @@ using System;
 using UnityEngine;
 
 /// <summary>
-/// Plain yes/no popup; handlers are added to events on every ShowDialog and never removed here, so
-/// repeated calls stack callbacks.
+/// Plain yes/no popup; handlers passed to ShowDialog replace the ones passed on the previous call.
 /// </summary>
 public class ConfirmDialog : MonoBehaviour
 {
@@ -30,19 +29,23 @@ public class ConfirmDialog : MonoBehaviour
 	public void ShowDialog(string question, Action confirmAction, Action denyAction = null, string confirmText = null, string denyText = null)
 	{
 		this.questionLabel.text = question;
+		this.onAccept -= this.shownAccept;
+		this.onDeny -= this.shownDeny;
+		this.shownAccept = confirmAction;
 		this.onAccept += confirmAction;
 		if (denyAction != null)
 		{
-			this.onDeny += denyAction;
+			this.shownDeny = denyAction;
 		}
 		else
 		{
 			// With no deny action given, Deny just deactivates the popup.
-			this.onDeny += delegate()
+			this.shownDeny = delegate()
 			{
 				base.gameObject.SetActive(false);
 			};
 		}
+		this.onDeny += this.shownDeny;
 		if (confirmText != null)
 		{
 			this.ConfirmLabel.text = confirmText;
@@ -71,4 +74,8 @@ public class ConfirmDialog : MonoBehaviour
 	public UILabel ConfirmLabel;
 
 	public UILabel DenyLabel;
+
+	private Action shownAccept;
+
+	private Action shownDeny;
 }
