@@ -156,6 +156,8 @@ public class ControllerReconnectDialog : BaseMenuView
                                 }
                             }
                         }
+
+                        Singleton<JoystickMapper>.Instance.ReAssignJoystick(joy, waitingForControllerPlayerSetup.RewiredPlayer);
                     }
                 }
             }
