@@ -221,8 +221,10 @@ public class DialogItemUnlocked : BaseMenuView
             else {                  
                 // The view is closed before the pinata opens, and the dismissal callback goes to
                 // OpenPinata rather than to Hide.
+                System.Action pinataCallback = _callbackActionWhenHidingDialogue;
+                _callbackActionWhenHidingDialogue = null;
                 GameModeHandler.ActiveMenuController.PreviousView();
-                Singleton<StoreManager>.Instance.StartCoroutine(Singleton<StoreManager>.Instance.OpenPinata(_pinataType, _callbackActionWhenHidingDialogue));
+                Singleton<StoreManager>.Instance.StartCoroutine(Singleton<StoreManager>.Instance.OpenPinata(_pinataType, pinataCallback));
             }
         }
         else {
