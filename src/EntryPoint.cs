@@ -827,7 +827,7 @@ public class EntryPoint : MonoBehaviour
 
         // CurrentLevel must be set unless a replay is playing; a replay's own level takes its
         // place. The stage loads first as the Single scene, then Gameplay and UI are added to it.
-        string currentLevel = MenuSelections.Instance.CurrentLevel.level;
+        string currentLevel = GameplayController.START_WITH_REPLAY != null ? null : MenuSelections.Instance.CurrentLevel.level;
         if (GameplayController.START_WITH_REPLAY != null)
         {
             currentLevel = GameplayController.START_WITH_REPLAY.MatchReplayMeta.level;
