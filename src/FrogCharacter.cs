@@ -208,10 +208,10 @@ public class FrogCharacter : BrawlerCharacter {
 			carryingCharacter.XFrom.rotation = Quaternion.Euler(0,-90,0);
 		}
 		if (carryingCharacter.CharacterInfo.flipByMirroring) {
-			// Scale is taken from the frog's own charRoot and applied to the victim's.
+			// The victim's own charRoot scale is kept, with its x sign set to match its facing.
 			float charRootScale = carryingCharacter.IsFacingRight ?
-				Mathf.Abs (charRoot.localScale.x) : -Mathf.Abs (charRoot.localScale.x);
-			carryingCharacter.charRoot.localScale = new Vector3 (charRootScale, charRoot.localScale.y, charRoot.localScale.z);
+				Mathf.Abs (carryingCharacter.charRoot.localScale.x) : -Mathf.Abs (carryingCharacter.charRoot.localScale.x);
+			carryingCharacter.charRoot.localScale = new Vector3 (charRootScale, carryingCharacter.charRoot.localScale.y, carryingCharacter.charRoot.localScale.z);
 		}
 	}
 
