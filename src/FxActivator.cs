@@ -429,7 +429,10 @@ public class FxActivator : MonoBehaviour
 		}
 		if (_deactivateRealtimeCoroutine != null)
 		{
-			StopCoroutine(_deactivateRealtimeCoroutine);
+			if (Singleton<ParticleEffectsHelper>.Instance)
+			{
+				Singleton<ParticleEffectsHelper>.Instance.StopCoroutine(_deactivateRealtimeCoroutine);
+			}
 			_deactivateRealtimeCoroutine = null;
 		}
 
@@ -542,7 +545,10 @@ public class FxActivator : MonoBehaviour
 			}
 			if (_deactivateRealtimeCoroutine != null)
 			{
-				StopCoroutine(_deactivateRealtimeCoroutine);
+				if (Singleton<ParticleEffectsHelper>.Instance)
+				{
+					Singleton<ParticleEffectsHelper>.Instance.StopCoroutine(_deactivateRealtimeCoroutine);
+				}
 				_deactivateRealtimeCoroutine = null;
 			}
 
