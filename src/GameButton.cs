@@ -268,9 +268,8 @@ public class GameButton : MonoBehaviour
     {
         get
         {
-            // Unlike the other accessors, this one runs Initialize again once initialized and
-            // returns null before.
-            if (initialized)
+            // Like the other accessors, this one runs Initialize only when not yet initialized.
+            if (!initialized)
             {
                 Initialize();
             }
@@ -282,7 +281,7 @@ public class GameButton : MonoBehaviour
     {
         get
         {
-            if (initialized)
+            if (!initialized)
             {
                 Initialize();
             }
