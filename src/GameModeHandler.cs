@@ -68,7 +68,7 @@ public class GameModeHandler : MonoBehaviour
                         if (ps.playerStats.gameScore > maxGameScore)
                         {
                             maxGameScore = ps.playerStats.gameScore;
-                            highestScorer = i;
+                            highestScorer = (int)bcc.Player.index;
                         }
                         if ((int)bcc.Player.index == Singleton<NORDEVEXMultiplayer>.Instance.PlayerIndex)
                             arcadeChar = bcc;
@@ -77,9 +77,8 @@ public class GameModeHandler : MonoBehaviour
                     BeldeTecRequest arcadeRequest = new BeldeTecRequest("NotifyEndMatchRequest");
                     arcadeRequest.AddString("mId", matchId);
                     arcadeRequest.Add("reason", (byte)5);
-                    // Win compares a position in CharacterControllers with the multiplayer player
-                    // index, so it only holds while list order matches player index order. With no
-                    // controllers, highestScorer stays -1 and win is 0.
+                    // Win compares the highest scorer's player index with the multiplayer player
+                    // index. With no controllers, highestScorer stays -1 and win is 0.
                     arcadeRequest.Add("win", Convert.ToInt32(highestScorer != -1 && highestScorer == Singleton<NORDEVEXMultiplayer>.Instance.PlayerIndex));
                     if(arcadeChar) // Can be null if quitting before the game actually starts
                         arcadeRequest.Add("l", arcadeChar.statistics.playerStats.lives);
