@@ -532,11 +532,14 @@ public class GraphicsSettings : SaveSettings {
 				return false;
 			}
 			
-			// Compares every public field, including advancedGraphicsSettings, with the field's
-			// own Equals; a null field value in obj throws here rather than returning false.
+			// Compares every public field not marked [Skip], including advancedGraphicsSettings,
+			// through static object.Equals so a null field value does not throw.
 			var myFields = GetType().GetFields(BindingFlags.Public | BindingFlags.Instance);
 			foreach (FieldInfo field in myFields) {
-				if (!field.GetValue(obj).Equals(field.GetValue(this))) {
+				if (field.IsDefined(typeof(SkipAttribute), false)) {
+					continue;
+				}
+				if (!Equals(field.GetValue(obj), field.GetValue(this))) {
 					return false;
 				}
 			}
