@@ -99,11 +99,11 @@ public class GameplayDialogueManager : BaseMenuView{
 			switch(btn){
 			case MenuInputButton.Confirm:
 	
-				// Assumes a dialogue was started; with no matching tree the bubble and tree are
-				// null here.
-				if(currentDialogueBubble.FinishedShowingAllText) {
+				// With no matching tree the bubble and tree may be null here; Confirm then closes
+				// the dialogue.
+				if(currentDialogueBubble == null || CurrentDialogueTree == null || currentDialogueBubble.FinishedShowingAllText) {
 					// Past the last line, Confirm closes the dialogue and resumes the game.
-					if(CurrentDialogueTree.dialogueLines.Length > currentLineIndex) {
+					if(CurrentDialogueTree != null && CurrentDialogueTree.dialogueLines.Length > currentLineIndex) {
 						ShowLine(currentLineIndex);
 						currentLineIndex ++;
 					}else {
