@@ -181,7 +181,7 @@ public class Grab : CustomMoveLogic
 		if (!_character.Controller.GrabVictim.CharacterInfo.flipByMirroring && !_character.Controller.GrabVictim.IsFacingRight)
 		{
 			_character.Controller.GrabVictim.charRoot.localScale = new Vector3(
-				-_character.Controller.GrabVictim.charRoot.localScale.x,
+				-Mathf.Abs(_character.Controller.GrabVictim.charRoot.localScale.x),
 				_character.Controller.GrabVictim.charRoot.localScale.y,
 				_character.Controller.GrabVictim.charRoot.localScale.z);
 		}
