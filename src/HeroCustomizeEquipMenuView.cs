@@ -54,8 +54,7 @@ public class HeroCustomizeEquipMenuView : MainMenuBaseView
 			{
 				StoreItemButton button = UIGridListsWithPrefabsHelper.CreateListItem<StoreItemButton>(this.gridItems, this.prefabStoreItem, ref this.allItems);
 				button.Show(colorInfo, this.CurrentCharacter);
-                // Only skin buttons get the click handler here, so taunt and win pose buttons do
-                // not equip through this view.
+                // Each button gets the click handler so unlocked items equip on click.
                 button.OnButtonClick += this.NewItem_OnButtonClick;
 			
 				if(firstButton == null)
@@ -70,6 +69,7 @@ public class HeroCustomizeEquipMenuView : MainMenuBaseView
 			{
 				StoreItemButton button = UIGridListsWithPrefabsHelper.CreateListItem<StoreItemButton>(this.gridItems, this.prefabStoreItem, ref this.allItems);
 				button.Show(tauntInfo, this.CurrentCharacter);
+                button.OnButtonClick += this.NewItem_OnButtonClick;
 
                 if (firstButton == null)
 				{
@@ -83,6 +83,7 @@ public class HeroCustomizeEquipMenuView : MainMenuBaseView
 			{
 				StoreItemButton button = UIGridListsWithPrefabsHelper.CreateListItem<StoreItemButton>(this.gridItems, this.prefabStoreItem, ref this.allItems);
 				button.Show(winPoseInfo, this.CurrentCharacter);
+                button.OnButtonClick += this.NewItem_OnButtonClick;
 
                 if (firstButton == null)
 				{
