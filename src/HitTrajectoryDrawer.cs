@@ -39,7 +39,10 @@ public class HitTrajectoryDrawer : MonoBehaviour
 
     void OnDestroy()
     {
-        Instance = null;
+        if (Instance == this)
+        {
+            Instance = null;
+        }
     }
 
     public void ClearAllTrajectories()
