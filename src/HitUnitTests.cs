@@ -30,7 +30,7 @@ public class HitUnitTests : UnitTestBase
 
 	public override void Execute()
 	{
-		float num = 0f;
+		float num = hitMagnitude;
 		float num2 = 0f;
 		// Velocity change per frame. Rising works only when this is negative, so the loop exits
 		// once velocity drops below zero.
