@@ -18,24 +18,26 @@ public class InGamePopupMessage : MonoBehaviour
 	{
 		// The popup is hidden before the callback runs, so the callback can open a new popup.
 		this.popupHolderGO.SetActive(false);
-		if (this._cancelAction != null)
-		{
-			EventHandlerExtensions.InvokeSafe(this._cancelAction);
-		}
+		Action cancelAction = this._cancelAction;
 		// Both callbacks are cleared after either button so a stale action cannot run on a later
 		// click.
 		this._okAction = (this._cancelAction = null);
+		if (cancelAction != null)
+		{
+			EventHandlerExtensions.InvokeSafe(cancelAction);
+		}
 	}
 
 	// Token: 0x06008125 RID: 33061 RVA: 0x00044A00 File Offset: 0x00042C00
 	private void buttonOkClick()
 	{
 		this.popupHolderGO.SetActive(false);
-		if (this._okAction != null)
-		{
-			EventHandlerExtensions.InvokeSafe(this._okAction);
-		}
+		Action okAction = this._okAction;
 		this._okAction = (this._cancelAction = null);
+		if (okAction != null)
+		{
+			EventHandlerExtensions.InvokeSafe(okAction);
+		}
 	}
 
 	// Token: 0x06008126 RID: 33062 RVA: 0x00083684 File Offset: 0x00081884
