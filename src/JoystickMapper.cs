@@ -611,9 +611,8 @@ public class JoystickMapper : Singleton<JoystickMapper>
           {
             PlayerSetup playerSetup = Singleton<MenuSelections>.Instance.GetPlayerSetup(BaseMenuView.mainPlayerIndex);
             this.AssignJoystickToPlayer(list[index].controller, playerSetup.RewiredPlayer);
-            // The value stored here is BaseMenuView.mainPlayerIndex, not
-            // playerSetup.RewiredPlayerId.
-            this.assignedControllerPlayerPairs.Add(list[index].controller.id, BaseMenuView.mainPlayerIndex);
+            // The value stored here is playerSetup.RewiredPlayerId, replacing any earlier owner.
+            this.assignedControllerPlayerPairs[list[index].controller.id] = playerSetup.RewiredPlayerId;
             this.joystickAssignedToMainPlayer = true;
             pUserId = -1;
             controllerId = ulong.MaxValue;

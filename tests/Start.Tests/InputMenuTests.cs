@@ -94,6 +94,14 @@ public class InputMenuTests
 			Assert.False(Holds(fighter, pad, PadX, InputButton.Jump));
 			Assert.True(Holds(fighter, pad, PadA, InputButton.ButtonA));
 			Object.Destroy(fighter.gameObject);
+
+			// Back at the title screen, A on the pad that the main player already holds leaves it again.
+			EntryPoint.Instance.LoadMainMenu(false, null, true);
+			StartedGame.RunUntil(() => MainMenuController.Instance != menu && !EntryPoint.Instance.IsLoading);
+			menu = MainMenuController.Instance;
+			Tap(pad, PadA);
+			StartedGame.RunUntil(() => menu.GetActiveView() == menu.mainMenuView);
+			Assert.Contains(pad, MenuSelections.Instance.MainPlayerSetup.RewiredPlayer.controllers.Joysticks);
 		}
 		finally
 		{
