@@ -23,8 +23,8 @@ public class LeaderboardEntryRanked : UISelectableWidget
     protected override void Initialize()
     {
         base.Initialize();
-        // The clip is only registered when assigned; PlayPersonalAnimation reads
-        // personalAnimation.name without a null check.
+        // The clip is only registered when assigned; PlayPersonalAnimation does nothing without
+        // it.
         if (personalAnimation)
         {
             _anim.AddClip(personalAnimation, personalAnimation.name);
@@ -61,6 +61,8 @@ public class LeaderboardEntryRanked : UISelectableWidget
 
     void PlayPersonalAnimation()
     {
+        if (!personalAnimation)
+            return;
         string clipName = personalAnimation.name;
         var clip = _anim[clipName];
         clip.normalizedTime = 0;
