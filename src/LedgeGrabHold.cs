@@ -67,20 +67,26 @@ public class LedgeGrabHold : SimpleCustomMoveLogic
 
 	public override void OnMoveEnd(MoveInfo oldMove, MoveInfo nextMove)
 	{
-		// The ledge is released on every exit, even when the next move is another ledge move.
-		FreeLedge();
-		if ((bool)nextMove)
+		// The ledge is kept when the next move is another ledge hold, and released on every other exit.
+		ICustomMoveLogic customMoveLogic = (bool)nextMove ? base._character.MovesHelper.GetCustomMoveLogic(nextMove) : null;
+		if (!(customMoveLogic is LedgeGrabHold))
 		{
-			ICustomMoveLogic customMoveLogic = base._character.MovesHelper.GetCustomMoveLogic(nextMove);
-			// Passes the flag on before clearing it below, so a follow-up ledge move inherits
-			// whether this grab was invincible.
-			if (customMoveLogic is LedgeGrabMove)
-			{
-				(customMoveLogic as LedgeGrabMove).enableInvincibility = enableInvincibility;
-			}
+			FreeLedge();
 		}
+		bool passOnInvincibility = enableInvincibility;
 		base._character.SetInvincibleState(turnOn: false);
 		enableInvincibility = false;
+		// Passes the flag on after clearing it above, so a follow-up ledge move inherits
+		// whether this grab was invincible.
+		if (customMoveLogic is LedgeGrabMove)
+		{
+			(customMoveLogic as LedgeGrabMove).enableInvincibility = passOnInvincibility;
+		}
+		else if (customMoveLogic is LedgeGrabHold)
+		{
+			(customMoveLogic as LedgeGrabHold).enableInvincibility = passOnInvincibility;
+			(customMoveLogic as LedgeGrabHold).grabPointOffsetX = grabPointOffsetX;
+		}
 	}
 
 	private Vector3 GetCharacterDesiredPosition()
