@@ -309,6 +309,15 @@ public class MatchHistorySection : OnlineReplaySection
 			}, delegate
 			{
 				_isLoadingReplays = false;
+				if (!gameObject || !IsVisible)
+				{
+					return;
+				}
+				loading.SetActive(false);
+				if (grid.transform.childCount == 0)
+				{
+					emptyResult.SetActive(true);
+				}
 			});
 		}
 	}
