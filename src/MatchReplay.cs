@@ -475,7 +475,7 @@ public class MatchReplay : IDisposable
             {
                 int playerIndex = _players[j].index;
 
-                int POSFrameNumberSize = BinarySerializable.INT_SIZE;
+                int POSFrameNumberSize = NordevexTools.playerInputsSize;
                 bytesRead = fs.Read(_tmpSerializeBuffer, 0, POSFrameNumberSize);
                 if (bytesRead < POSFrameNumberSize)
                     throw new ApplicationException("Error reading inputs from replay!");

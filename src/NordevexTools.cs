@@ -21,7 +21,7 @@ public static class NordevexTools
 	/// <summary>
 	/// Bytes of one frame of inputs: the horizontal and vertical axes as one signed byte each (steps of
 	/// 1/125, as InputEvents keeps them), then the buttons as 16 bits, in the order of the button
-	/// references. Replays read it back as one int, so it must stay the size of an int.
+	/// references. Replays write and read each frame as this many bytes.
 	/// </summary>
 	public const int playerInputsSize = 4;
 
