@@ -84,7 +84,7 @@ public class MexicanHatProjectile : MexicanBaseProjectile
         float hitSign = base.GetHitForceSign(victim);
         // On the way back the knockback direction is flipped, since the hat now travels the other
         // way.
-        if(_currentFrame > slowDownEndFrame)
+        if(spawnedFromMex && _currentFrame > slowDownEndFrame)
         {
             hitSign *= -1;
         }
