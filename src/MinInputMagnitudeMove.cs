@@ -24,13 +24,13 @@ public class MinInputMagnitudeMove : SimpleCustomMoveLogic
 	}
 
 	/// <summary>
-	/// The threshold is only set in OnMoveStart, so this check uses the value from the last time
-	/// the move started (0 before the first start).
+	/// The threshold is read from the given move's own parameter each time this check runs.
 	/// </summary>
 	public override bool CustomEntryCondition(MoveInfo move)
 	{
 		float num = base._character.Controller.CurrentHorizontalInput * base._character.Controller.CurrentHorizontalInput + base._character.Controller.CurrentVerticalInput * base._character.Controller.CurrentVerticalInput;
 		// Strictly greater: input exactly at the threshold is rejected.
-		return num > tresholdMagnitudeSqr;
+		float minMagnitude = move.GetCustomParameterAsFloat(0);
+		return num > minMagnitude * minMagnitude;
 	}
 }

@@ -113,6 +113,28 @@ public class LedgeTests : IDisposable
 	}
 
 	[Fact]
+	public void ALightPushDownOnAPadKeepsTheMatchsFirstHang()
+	{
+		MatchTests.StartMatch(GameMode.Timed, PartyGameMode.NONE, CharacterControllerType.Player);
+		BrawlerCharacter hawk = MatchTests.Controller(0).Character;
+		MoveSetData moves = hawk.CharacterInfo.moveSet;
+		Joystick pad = ReInput.controllers.ConnectJoystick("Gamepad", "ledge-pad");
+		try
+		{
+			// The ledge fall's own reach (half the stick) holds before the fall has ever played.
+			JoystickMapper.Instance.AssignJoystickToPlayer(pad, MenuSelections.Instance.GetPlayerSetup(0).RewiredPlayer);
+			GrabLedge(hawk, moves);
+			pad.SetElementValue(PadVertical, -0.3f);
+			MatchTests.Frames(6);
+			Assert.Same(moves.ledgeGrab, hawk.CurrentMove.Move);
+		}
+		finally
+		{
+			ReInput.controllers.DisconnectJoystick(pad);
+		}
+	}
+
+	[Fact]
 	public void AFighterKnockedPastTheEdgeSteersBackAndGrabsTheLedge()
 	{
 		MatchTests.StartMatch(GameMode.Stock, PartyGameMode.NONE, CharacterControllerType.Player);
