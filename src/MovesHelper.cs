@@ -154,9 +154,12 @@ public class MovesHelper
                 {
                     var customMove = (CustomMoveLogic) character.GetComponent(temp);
                     if (!customMove)
+                    {
                         Debug.LogError(
                             move.moveName + " is using custom logic " + move.customMoveType +
                             " but script not found on " + character, character);
+                        return;
+                    }
                     else
                     {
                         // The key is moveName, so two moves with the same name and a custom type
