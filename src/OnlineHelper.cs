@@ -1233,8 +1233,12 @@ public class OnlineHelper : Singleton<OnlineHelper>
             Array.Copy(ticketBuffer, ticket, size);
             // This is held in a temporary field until OnGetAuthTicket matches the handle. If the
             // handle is invalid or the size is zero, nothing is stored, and WaitingForAuthTicket
-            // stays set.
+            // is cleared so a later request can run.
             _tempAuthTicket = Convert.ToBase64String(ticket);
+        }
+        else
+        {
+            WaitingForAuthTicket = false;
         }
     }
 
@@ -1477,6 +1481,7 @@ public class OnlineHelper : Singleton<OnlineHelper>
         {
             _invitedToLobby = lobby;
             _invitedBy = user;
+            _invitedByName = null;
             STEAM_GetOnlinePlayerName(user, (string name) =>
             {
                 // The name may arrive after the invite was already declined and cleared. It is
@@ -1605,6 +1610,10 @@ public class OnlineHelper : Singleton<OnlineHelper>
         if (response.m_eResult == Steamworks.EResult.k_EResultOK && response.m_hAuthTicket == _hAuthTicket)
         {
             OnAuthTicketReceived(_tempAuthTicket);
+        }
+        else if (response.m_hAuthTicket == _hAuthTicket)
+        {
+            WaitingForAuthTicket = false;
         }
     }
 
