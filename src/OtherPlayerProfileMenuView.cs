@@ -53,10 +53,15 @@ public class OtherPlayerProfileMenuView : TabbedMenuView
             topTabs.SetActive(false);
             uiLoadingOffline.ShowLoading();
 
-            // The callback may arrive after this view is hidden or destroyed; nothing here checks
-            // for that.
+            // The callback may arrive after this view is hidden or destroyed; a destroyed view
+            // ignores it.
             Singleton<OnlineHelper>.Instance.GetOtherPlayerProgress(playerId, delegate(OtherPlayerProgressInfo progress)
             {
+                if (this == null)
+                {
+                    return;
+                }
+
                 if (progress != null)
                 {
                     otherPlayerProgress = progress;
