@@ -285,7 +285,7 @@ public class Pathfinding : MonoBehaviour
     /// <summary>
     /// Re-stamps each moving collider at its current bounds. Cells it has left are then given back
     /// the type of their last remaining obstructing collider, or Air if none remain. Cells that are
-    /// already Ground are never overwritten by a moving collider.
+    /// already Ground are only re-stamped by the moving collider that covers them.
     /// </summary>
     private void NavigationElementsUpdate(HashSet<Collider> movingColliders)
     {
@@ -304,7 +304,7 @@ public class Pathfinding : MonoBehaviour
                 for (int i = 0; i < grid.cells.Length; i++)
                 {
                     NavCell gridCell = grid.cells[i];
-                    if (gridCell.celType != NavCellType.Ground && Test2DRectangleCollision(min, max, gridCell.minBounds, gridCell.maxBounds))
+                    if ((gridCell.celType != NavCellType.Ground || (goNaviationMapping.ContainsKey(col) && goNaviationMapping[col].cells.Contains(i))) && Test2DRectangleCollision(min, max, gridCell.minBounds, gridCell.maxBounds))
                     {
                         _tmpMapping.Add(i);
                         if (obstacleLayer == oneWayMask)
@@ -326,8 +326,13 @@ public class Pathfinding : MonoBehaviour
                 }
             }
 
-            // Expects every moving collider to have an entry in goNaviationMapping. The indexer
-            // throws if a collider was never stamped onto any cell.
+            // A navigation collider that was never stamped onto any cell gets an empty entry here;
+            // colliders on other layers are skipped.
+            if (goNaviationMapping.ContainsKey(col) == false)
+            {
+                if (obstacleLayer != groundMask && obstacleLayer != oneWayMask && obstacleLayer != trueOneWayPlatformMask) continue;
+                goNaviationMapping.Add(col, new DynamicCollisionData(0, permanentMovingCollider.Contains(col) == false));
+            }
             foreach(int i in goNaviationMapping[col].cells)
             {
                 if(_tmpMapping.Contains(i) == false)
@@ -861,7 +866,7 @@ public class Pathfinding : MonoBehaviour
                 }
                 else
                 {
-                    NavCell node = grid.GetCellAfterIndex(newLocationX + i, newLocationY + pathData.characterHeight - 1);
+                    NavCell node = grid.GetCellAfterIndex(newLocationX, newLocationY + pathData.characterHeight - 1);
                     if (node != null && node.celType == NavCellType.Ground)
                     {
                         canStandNearBy = true;
@@ -1117,6 +1122,7 @@ public class Pathfinding : MonoBehaviour
                 Location loc = EntryPoint.Instance.PathfindingThreadPool.GetLocation(newLocation2, pNodes.Count - 1);
 
                 if (nodes[loc.xy] == null) nodes[loc.xy] = new List<PathFinderNode>(20);
+                if (mOpen.Count >= mOpen.MaxSize) mOpen.Resize(mOpen.MaxSize * 2);
                 mOpen.Enqueue(loc, nodes[loc.xy][loc.z].F);
             }
 
@@ -1194,7 +1200,7 @@ public class Pathfinding : MonoBehaviour
             
             bool jumpNode = IsJumpNode(nextPathCell, previousPathCell, currentPathCell, jumpHeight);
 
-            if (ShouldAddPathNode(path, previousNavCell, nextNavCell, nextPathCell, previousPathCell, nextPathCell, jumpNode, jumpHeight))
+            if (ShouldAddPathNode(path, previousNavCell, nextNavCell, nextPathCell, previousPathCell, currentPathCell, jumpNode, jumpHeight))
             {
                 path.Add(new PathNode(previousNavCell, jumpNode));
             }
