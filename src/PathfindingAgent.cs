@@ -726,7 +726,7 @@ public class PathfindingAgent : MonoBehaviour
 			}
 
 			// Go down through one way platform
-			if (pathPosition.y - currCell.y > 0 && character.Movement.StandingOnLayer(oneWayPlatformLayer))
+			if (pathPosition.y - currCell.y > LevelSetup.Instance.pathfinding.grid.cellSize / 2 && character.Movement.StandingOnLayer(oneWayPlatformLayer))
 			{
 				SetButton(inputEvent, InputButton.Down, true);
 			}
