@@ -22,6 +22,8 @@ public class PathfindingThreadPool : IDisposable
 
     protected readonly LinkedList<PathData> _tasks = new LinkedList<PathData>();
 
+    readonly List<Thread> _allWorkers = new List<Thread>();
+
     protected bool _disallowAdd;
     protected bool _disposed;
 
@@ -63,6 +65,7 @@ public class PathfindingThreadPool : IDisposable
 			worker.Start(ManagerBase<LevelSetup>.Instance.pathfinding);
 
 			_workers.AddLast(GetWorkerNode(worker));
+			_allWorkers.Add(worker);
 		}
 	}
 
@@ -225,7 +228,7 @@ public class PathfindingThreadPool : IDisposable
 			return;
 		}
 
-		foreach (Thread t in _workers)
+		foreach (Thread t in _allWorkers)
 			t.Join();
 	}
 
