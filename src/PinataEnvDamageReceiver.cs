@@ -90,7 +90,10 @@ public class PinataEnvDamageReceiver : EnvironmentDamageReceiver
 		}
 		explosionParent.gameObject.SetActive(true);
 		// The explosion effect is parented to the receiver's own transform.
-		explodeFX.parent = transform;
+		if (explodeFX != null)
+		{
+			explodeFX.parent = transform;
+		}
 		Singleton<AudioManager>.Instance.PlayCharacterSound(transform, breakSound);
 	}
 
