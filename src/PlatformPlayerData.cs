@@ -161,8 +161,8 @@ public class PlatformPlayerData
 
 					var progress = response.GetAsString("data");
 
-					// A null "data" field leaves local progress untouched and the callback is
-					// never invoked.
+					// A null "data" field leaves local progress untouched and the callback fires
+					// with false.
 					if( progress != null )
 					{
 						var justLoadedProgress = JsonHelper.DeserializeObject<PlayerProgressInfo>(progress);
@@ -216,6 +216,10 @@ public class PlatformPlayerData
 						ProgressLoadedFromServer = true;
 
 						callback.InvokeSafe(true, this);
+					}
+					else
+					{
+						callback.InvokeSafe(false, this);
 					}
 				}
 			},
@@ -391,8 +395,8 @@ public class PlatformPlayerData
 	/// success state. If the update fails the claimed state is reverted.</param>
 	public void SetAchievementClaimed(string achievementId, System.Action<bool, List<ServerRewardItem>> callback = null)
 	{
-		// The claim is set locally first and reverted on server failure. The callback is not
-		// invoked when the id was already claimed, or in local mode, or when no online id is set.
+		// The claim is set locally first and reverted on server failure or when no online id is set.
+		// The callback is not invoked when the id was already claimed, or in local mode.
 		if (playerProgressHelper.PlayerProgress.Achievements.TryGetValue(achievementId, out AchievementData achData))
 		{
 			if (achData.claimed) return;
@@ -424,6 +428,11 @@ public class PlatformPlayerData
 				}
 				callback.InvokeSafe(success, rewards);
 			});
+		}
+		else
+		{
+			achData.claimed = false;
+			callback.InvokeSafe(false, null);
 		}
 	}
 
