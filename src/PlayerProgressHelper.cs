@@ -73,6 +73,7 @@ public class PlayerProgressHelper {
 
 
 		Singleton<StorageHelper>.Instance.AddStorageOperation(()=>{
+			bool loaded = false;
 			try {
 				byte[] data = StorageHelper.ReadFile (pUserId, GetFileName(pUserId), StorageHelper.PathType.PersistentDataPath, SaveType.PlayerProgress);
 				if (data != null) {
@@ -93,6 +94,7 @@ public class PlayerProgressHelper {
 
 					lock(this){
 						_playerProgress = JsonHelper.DeserializeObject<PlayerProgressInfo> (decriptedText);
+						loaded = true;
 					}
 				} 
 			} catch(Exception ex){
@@ -103,7 +105,7 @@ public class PlayerProgressHelper {
 
 			// Covers both a missing file and a failed load. Fresh progress is saved right away,
 			// which writes over any unreadable file.
-			if(_playerProgress == null){
+			if(!loaded || _playerProgress == null){
 				lock(this){
 					_playerProgress = new PlayerProgressInfo();
 				}
