@@ -27,7 +27,7 @@ public class PlayerStatistics
 		if (playerSetup.ControlledBy == CharacterControllerType.Player)
 		{
 			// The first kill, or one within 1 s of the previous, extends the streak; a later kill
-			// resets it to 0 rather than 1.
+			// starts a new streak at 1.
 			if (GameplayController.Instance.GameplayTime - lastKillConfirmAt < 1f || lastKillConfirmAt < 0f)
 			{
 				killStrike++;
@@ -35,7 +35,7 @@ public class PlayerStatistics
 			}
 			else
 			{
-				killStrike = 0;
+				killStrike = 1;
 			}
 			lastKillConfirmAt = GameplayController.Instance.GameplayTime;
 		}
