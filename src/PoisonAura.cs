@@ -133,6 +133,14 @@ public class PoisonAura : InputUpdateObject
 
                 yield return null;
             }
+
+            // The aura may have left newTarget during the fade-out; then only the old fighter is cleared.
+            if (Target != newTarget)
+            {
+                oldTarget.CharacterMaterialFX.RemoveMaterialFromAllCharacterMeshes(PoisonMaterial);
+                playDelayedCoroutine = null;
+                yield break;
+            }
         }
         else
         {
