@@ -429,9 +429,12 @@ public class PracticeTabCPU : TabView {
 
     public void ToggleResetCPUPosition(int currentOptionIndex, string currentOptionString) {
         practiceCPUSettings.resetPositionAfterCombo = toggleResetPositionAfterCombo.GetCurrentOption().ToLower() == "on";
-        // Every change to this toggle stores a start position taken from a new
-        // CharacterController.
-        practiceCPUSettings.SaveStartPosition(new CharacterController());
+        // Every change to this toggle stores a start position taken from the opponent's
+        // spawned controller, when there is one.
+        BrawlerCharacterController bcc = practiceCPUSettings.CurrentPlayer.controller;
+        if (bcc != null) {
+            practiceCPUSettings.SaveStartPosition(bcc.GetComponent<CharacterController>());
+        }
     }
     public void ToggleAutoReturnToStage(int currentOptionIndex, string currentOptionString) {
         practiceCPUSettings.autoReturnToStageWhenFalling = toggleAutoReturnToStageAfterFalling.GetCurrentOption().ToLower() == "on";        
