@@ -682,12 +682,11 @@ public class ProjectileController : MonoBehaviour, IMovingPlatformReceiverInterf
 			}
 			else if (_impactFrameCounter <= _projectile.warpHoleDurationFrames + _projectile.warpHoleFadeOutFrames)
 			{
-				// The subtraction is between ints and so is the division, so this ratio is an
-				// integer before it becomes a float: it stays 0 through the fade-out and only
-				// reaches 1 on its last frame. With 10 fade frames, frame 15 of a 10-frame hole
-				// gives 5 / 10 = 0, not 0.5. A fade-out of 0 frames never reaches this branch
+				// The frame difference is divided as a float, so this ratio scales over the
+				// fade-out and reaches 1 on its last frame. With 10 fade frames, frame 15 of a
+				// 10-frame hole gives 5 / 10 = 0.5. A fade-out of 0 frames never reaches this branch
 				// because the else-if range is empty.
-				float num = (_impactFrameCounter - _projectile.warpHoleDurationFrames) / _projectile.warpHoleFadeOutFrames;
+				float num = (float)(_impactFrameCounter - _projectile.warpHoleDurationFrames) / _projectile.warpHoleFadeOutFrames;
 				if (num < 0f)
 				{
 					num = 0f;
