@@ -37,7 +37,10 @@ public class SaveSettings
 	public void MarkedChanged(bool save = true)
 	{
 		EventHandlerExtensions.InvokeSafe(OnSettingUpdated);
-		Save(Singleton<MenuSelections>.Instance.MainPlayerSetup.platformData);
+		if (save)
+		{
+			Save(Singleton<MenuSelections>.Instance.MainPlayerSetup.platformData);
+		}
 	}
 
 	public virtual void Save(PlatformPlayerData pData)
@@ -57,8 +60,13 @@ public class SaveSettings
 			{
 				continue;
 			}
-			// Non-generic class fields, strings included, are walked recursively with a longer
-			// prefix. A null field value makes the nested GetType call throw.
+			if (fields[i].FieldType == typeof(string))
+			{
+				prefs.SetString(prefPrefix + "_" + fields[i].Name, ((string)fields[i].GetValue(obj)) ?? string.Empty);
+				continue;
+			}
+			// Other non-generic class fields are walked recursively with a longer prefix. A null
+			// field value makes the nested GetType call throw.
 			if (fields[i].FieldType.IsClass && !fields[i].FieldType.IsGenericType)
 			{
 				SaveObjectFieldsToPrefs(prefs, prefPrefix + "_" + fields[i].Name, fields[i].GetValue(obj));
@@ -106,6 +114,12 @@ public class SaveSettings
 			DefaultValueAttribute[] array2 = fields[i].GetCustomAttributes(typeof(DefaultValueAttribute), inherit: false) as DefaultValueAttribute[];
 			if (array != null && array.Length != 0)
 			{
+				continue;
+			}
+			if (fields[i].FieldType == typeof(string))
+			{
+				string text = prefs.GetString(prefPrefix + "_" + fields[i].Name, (string)fields[i].GetValue(obj));
+				fields[i].SetValue(obj, text);
 				continue;
 			}
 			if (fields[i].FieldType.IsClass && !fields[i].FieldType.IsGenericType)
