@@ -103,19 +103,18 @@ public class SettingsMenuView : TabbedMenuView
             }
         }
 
-        bool anyStillVisible = true;
+        bool anyStillVisible = false;
 
         for (int i = 0; i < tabs.Length; i++)
         {
             if (tabs[i].IsVisible)
             {
-                anyStillVisible = false;
+                anyStillVisible = true;
+                break;
             }
-
-            break;
         }
 
-        if (anyStillVisible)
+        if (!anyStillVisible)
         {
             GameModeHandler.ActiveMenuController.PreviousView();
         }
