@@ -56,9 +56,19 @@ public class SmashTarget : FallingObject
             return;
         }
 
+        if (activating)
+        {
+            activateTimer -= GameplayController.InputDeltaTime;
+            if (activateTimer <= 0)
+            {
+                activating = false;
+            }
+        }
+
         // Only the first fighter that collides in list order scores. The return stops more than
-        // one hit being reported in the same frame.
-        if (!activating && (positionID >=0 || !InAir))
+        // one hit being reported in the same frame. A smashed target scores no more while it waits
+        // to go back to the pool.
+        if (!activating && smashTarget.activeSelf && (positionID >=0 || !InAir))
         {
             for (int i = 0; i < GameplayController.Instance.CharacterControllers.Count; i++)
             {
