@@ -142,7 +142,9 @@ public class StorageHelper : Singleton<StorageHelper>{
 
 	// the storage thread returns this node to the cache
 	void ReturnLLNode(LinkedListNode<StorageAction> llNode){
-		nodeCache.Enqueue (llNode);
+		lock (storageOperations) {
+			nodeCache.Enqueue (llNode);
+		}
 	}
 
 	/// <summary>
