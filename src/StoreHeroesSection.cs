@@ -108,9 +108,11 @@ public class StoreHeroesSection : TabView {
 						break;
 					}
 				}
-				// A locked hero with no mastery source keeps whatever the overlay showed before.
+				// A locked hero with no mastery source shows only its name and rarity.
 				if( unlockForHeroAtMasteryLevel > 0 ) {
 					showcaseOverlay.Show(Localization.Get(character.displayName), string.Format(Localization.Get("UNLOCK_AT_X_MASTERY_Y"), unlockingHeroName, unlockForHeroAtMasteryLevel), StoreManager.RarityColor[character.itemRarity]);
+				} else {
+					showcaseOverlay.Show(Localization.Get(character.displayName), string.Empty, StoreManager.RarityColor[character.itemRarity]);
 				}
 				_parentView.UpdateInputTip(string.Empty);
 			}
