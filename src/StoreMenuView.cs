@@ -310,7 +310,7 @@ public class StoreMenuView : TabbedMenuView
         if (this._updatingPinata) return;
         if (this.gameObject.activeInHierarchy)
         {
-            this.StartCoroutine(this.BreakAndOpenPinata());
+            StoreManager.Instance.StartCoroutine(this.BreakAndOpenPinata());
         }
         else
         {
