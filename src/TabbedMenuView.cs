@@ -163,7 +163,7 @@ public class TabbedMenuView : BaseMenuView
         }
 
         tabs[nextSelectedTab].Show();
-        SetSelectedObject(0, tabButtons[nextSelectedTab], false, true);
+        SetSelectedObject(BaseMenuView.mainPlayerIndex, tabButtons[nextSelectedTab], false, true);
     }
 
     /// <summary>
