@@ -61,7 +61,7 @@ public class TeleportMove : CustomMoveLogic
     {
         SetGameObjectsActive(meshesToHideShow, show);
 
-        // Equipped gear is hidden with the body but is not restored in OnMoveEnd.
+        // Equipped gear is hidden with the body and is restored with it in OnMoveEnd.
         if(characterMaterialFXSmear.EquippedGear != null)
         {
             characterMaterialFXSmear.EquippedGear.SetActive(show);
@@ -74,7 +74,7 @@ public class TeleportMove : CustomMoveLogic
 
         // Restores the look even when the move is cut short before the enable or unsand frames.
         characterMaterialFXSmear.ToggleSandCovered(false, 0.1f);
-        SetGameObjectsActive(meshesToHideShow, true);
+        ToggleMeshes(true);
         _move = null;
     }
 }
