@@ -48,6 +48,7 @@ public class TimedGameMode : BaseGameMode
     {
         _isSuddenDeath = false;
         _timeIsUp = false;
+        _gameTimer = 0;
         for (var index = 0; index < _players.Count; index++)
         {
             var controller = _players[index];
