@@ -33,6 +33,8 @@ public abstract class TimedStockPartyGameMode : TimedGameMode
 		
 		base.RestartGame();
 
+		_charactersAlive = _characters.Count;
+
 		for (int i = 0; i < _characters.Count; i++)
 		{
 			_characters[i].Lives = characterLivesCount;
