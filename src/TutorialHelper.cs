@@ -47,7 +47,7 @@ public class TutorialHelper : MonoBehaviour
 	/// </summary>
 	public HitTrajectoryDrawer.HitTrajectoryData GetTrajectory(string key)
 	{
-		if (this.trajectories.ContainsKey(key))
+		if (this.trajectories != null && this.trajectories.ContainsKey(key))
 		{
 			return this.trajectories[key];
 		}
@@ -56,7 +56,7 @@ public class TutorialHelper : MonoBehaviour
 
 	public void RemoveTrajectory(string key)
 	{
-		if (this.trajectories.ContainsKey(key))
+		if (this.trajectories != null && this.trajectories.ContainsKey(key))
 		{
 			this.trajectories.Remove(key);
 		}
