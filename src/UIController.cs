@@ -19,6 +19,8 @@ public class UIController : Singleton<UIController> {
 
     private void controller_OnPossess(BrawlerCharacterController bcc, BrawlerCharacter character) {
         Player p = bcc.Player;
+        bcc.OnDamageChanged -= character_OnHealthChanged;
+        bcc.OnDamageChanged += character_OnHealthChanged;
         // Update the initial values of the characters
         hpTexts[(int)p.index].text = Localization.Get(p.PlayerSetup.Hero.displayName) + "P" + (int)p.index + "\n " + bcc.Damage + " %";
         hpTexts[(int)p.index].gameObject.SetActive(true);
