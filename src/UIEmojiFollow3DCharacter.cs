@@ -70,8 +70,8 @@ public class UIEmojiFollow3DCharacter : MonoBehaviour
     {
         if (_targetCharacterHead != null && _targetCharacterHead.gameObject.activeInHierarchy)
         {
-            // Offsets are in world units (Y defaults to 1). Depth is dropped before projecting.
-            Vector3 worldPosition = new Vector3(_targetCharacterHead.position.x + offsetOnX, _targetCharacterHead.position.y + offsetOnY, 0f);
+            // Offsets are in world units (Y defaults to 1). Depth is kept from the head before projecting.
+            Vector3 worldPosition = new Vector3(_targetCharacterHead.position.x + offsetOnX, _targetCharacterHead.position.y + offsetOnY, _targetCharacterHead.position.z);
 
             Vector3 ViewportPosition = _gameCamera.WorldToViewportPoint(worldPosition);
 
