@@ -80,12 +80,13 @@ public class UIInputMappingEntry : MonoBehaviour
             if (buttonList.Count <= labelInputButtons.Count || !showMoreThanOneInputButtonForController)
             {
                 int buttonListLength = buttonList.Count;
-                // Keyboards show every mapped key. Controllers show one unless the flag is set. An
-                // empty mapping hides all labels.
+                // Keyboards show every mapped key that has a label. Controllers show one unless the
+                // flag is set. An empty mapping hides all labels.
                 if (controllerFont != ControllerFonts.Keyboard && controllerFont != ControllerFonts.KeyboardSecondary && !showMoreThanOneInputButtonForController && buttonList.Count >= 1)
                 {
                     buttonListLength = 1;
                 }
+                buttonListLength = Mathf.Min(buttonListLength, labelInputButtons.Count);
                 for (int i = 0; i < buttonListLength; ++i)
                 {
                     labelInputButtons[i].gameObject.SetActive(true);
