@@ -34,10 +34,12 @@ public class UIManager : MonoBehaviour {
     }
 
     /// <summary>
-    /// Clears the singleton on any destroy, including a duplicate that never became the instance.
+    /// Clears the singleton only when this object is the current instance.
     /// </summary>
     void OnDestroy () {
-        _instance = null;
+        if (_instance == this) {
+            _instance = null;
+        }
     }
 
     /// <summary>
