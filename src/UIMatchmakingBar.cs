@@ -120,13 +120,14 @@ public class UIMatchmakingBar : Singleton<UIMatchmakingBar>
             return;
         }
 
-        if (visible != _isVisible)
+        if (visible != _isVisible || (visible && _hiding))
         {
             if (visible)
             {
                 // Visible is set at once on show, but cleared only after the hide tween ends, so
                 // the bar counts as visible while it slides out.
                 _isVisible = true;
+                _hiding = false;
             }
 
             if (positionVisible != null)
