@@ -175,7 +175,7 @@ public class UINavigation : MonoBehaviour
 		var go = GetFirstActive(up);
 		if (go) return go;
 		if (constraint == UIKeyNavigation.Constraint.Horizontal || constraint == UIKeyNavigation.Constraint.Explicit) return null;
-		return Get(Vector3.up, 1f, 2f);
+		return Get(Vector3.up, 2f, 1f);
 	}
 
 	/// <summary>
@@ -186,6 +186,6 @@ public class UINavigation : MonoBehaviour
 		var go = GetFirstActive(down);
 		if (go) return go;
 		if (constraint == UIKeyNavigation.Constraint.Horizontal || constraint == UIKeyNavigation.Constraint.Explicit) return null;
-		return Get(Vector3.down, 1f, 2f);
+		return Get(Vector3.down, 2f, 1f);
 	}
 }
