@@ -40,6 +40,11 @@ public class UIOptionsButton : UISelectableWidget {
 
     public void SetOptions(string[] newOptions) {
         options = newOptions.ToList();
+
+        if (_currentOptionIndex >= options.Count) {
+            _currentOptionIndex = 0;
+        }
+
         UpdateOptionName();
     }
 
