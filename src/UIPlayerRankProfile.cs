@@ -47,7 +47,8 @@ public class UIPlayerRankProfile : MonoBehaviour {
     /// </summary>
     public void ErrorUpdatingFromServer() {
         labelPointsCount.gameObject.SetActive(false);
-        labelTierName.gameObject.SetActive(false);
+        if (labelTierName != null)
+            labelTierName.gameObject.SetActive(false);
         if (progressTier) {
             progressTier.gameObject.SetActive(false);
         }
