@@ -19,6 +19,7 @@ public class UIReplayPlayerProfile : MonoBehaviour
 
         labelElo.gameObject.SetActive(false);
         textureTier.gameObject.SetActive(false);
+        labelTier.text = string.Empty;
 
         HeroInfo heroInfo = EntryPoint.GLOBAL_CONFIG.store.GetHeroInfo(player.characterId);
         if (heroInfo)
@@ -27,8 +28,7 @@ public class UIReplayPlayerProfile : MonoBehaviour
 
             labelName.SetPlayerName(player.playerName, player.isVerifiedOnlineAccount);
 
-            // labelTier is never hidden here, so its text from an earlier player can remain when
-            // the new elo has no league.
+            // labelTier text is cleared above, so it stays empty when the new elo has no league.
             if (player.elo > 0)
             {
                 labelElo.gameObject.SetActive(true);
