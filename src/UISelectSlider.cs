@@ -14,7 +14,7 @@ public class UISelectSlider : UISelectableWidget
     public UIButton arrowLeft;
     public UIButton arrowRight;
     public UITexture uiTexture;
-    private List<Texture> listElements;
+    private List<Texture> listElements = new List<Texture>();
     private int index;
 
     protected override void Initialize()
@@ -27,6 +27,10 @@ public class UISelectSlider : UISelectableWidget
     public void PreviousOption()
     {
         // Going back from the first element wraps to the last; with 3 elements, index 0 becomes 2.
+        if (listElements.Count == 0)
+        {
+            return;
+        }
         if (index == 0)
         {
             index = listElements.Count - 1;
@@ -43,6 +47,10 @@ public class UISelectSlider : UISelectableWidget
     public void NextOption()
     {
         // Going forward from the last element wraps to 0.
+        if (listElements.Count == 0)
+        {
+            return;
+        }
         if (index == listElements.Count - 1)
         {
             index = 0;
