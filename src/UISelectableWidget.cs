@@ -278,6 +278,7 @@ public class UISelectableWidget : MonoBehaviour
                     silent = true
                 };
                 OnPlayerSelect(selectArgs);
+                _selections[i] = false;
             }
         }
         UpdateSelections();
@@ -511,8 +512,8 @@ public class UISelectableWidget : MonoBehaviour
                         };
 
                         OnPlayerSelect(selectArgs);
-                        playClickSound = true;
                     }
+                    playClickSound = true;
                 }
             }
 
