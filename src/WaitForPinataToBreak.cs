@@ -43,8 +43,8 @@ public class WaitForPinataToBreak : FsmStateAction
 
 	public override void OnExit()
 	{
-		// Unsubscribes by the current activeInScene flag, so a pinata set inactive on breaking
-		// keeps its handler.
+		// Unsubscribes by the current activeInScene flag; a pinata set inactive on breaking
+		// is unsubscribed by the break handler.
 		foreach (PinataBreakerHelper.ScenePinata scenePinata in scenePinatas)
 		{
 			if (scenePinata.activeInScene)
@@ -69,6 +69,7 @@ public class WaitForPinataToBreak : FsmStateAction
 		if (health <= 0)
 		{
 			GameplayController.Instance.ProCameraController.RemoveCameraTarget(dmgReceiver.transform, 2);
+			dmgReceiver.OnHealthChanged -= Pinata_OnPinataBroke;
 			PinataBreakerHelper.ScenePinata breakingPinata = pHelper.ScenePinataWithGO(dmgReceiver.gameObject);
 			if(breakingPinata != null)
 			{
