@@ -40,6 +40,15 @@ public class WaitForSuccessfulEvade : InputFrameFSMAction
         evadeCounter = 0;
     }
 
+    public override void OnExit()
+    {
+        base.OnExit();
+        if (bcc != null)
+        {
+            bcc.OnHitWhileInvincible -= Bcc_OnHitWhileInvincible;
+        }
+    }
+
     void Bcc_OnHitWhileInvincible()
     {
         if (bcc.Character.CurrentMove.Move)
