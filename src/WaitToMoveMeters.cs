@@ -31,6 +31,7 @@ public class WaitToMoveMeters : InputFrameFSMAction
 	public override void InputOnEnter()
 	{
 		this.bc = (this.player.Value as BrawlerCharacterController).Character;
+		this.distDone = 0f;
 	}
 
 	public override void InputOnUpdate()
