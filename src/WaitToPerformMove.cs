@@ -41,6 +41,7 @@ public class WaitToPerformMove : InputFrameFSMAction
 	public override void InputOnEnter()
 	{
 		this._bcc = (player.Value as BrawlerCharacterController);
+		this.moveCounter = 0;
 		// Casts are cached once on enter so the per-frame loop avoids the FsmArray lookups.
 		this._mInfo = new MoveInfo[this.moveInfos.Values.Length];
 		for (int i = 0; i < this.moveInfos.Values.Length; i++)
