@@ -96,8 +96,7 @@ public class CameoCharacter : BrawlerCharacter
 
         if (removed)
         {
-            // Assumes _playerUI is set; a player beyond the UI list would throw here.
-            if (_playerUI.moveOnCooldown.gameObject.activeSelf)
+            if (_playerUI && _playerUI.moveOnCooldown.gameObject.activeSelf)
             {
                 _playerUI.moveOnCooldown.ResetProgress();
             }
@@ -192,7 +191,7 @@ public class CameoCharacter : BrawlerCharacter
     {
         // The cooldown is set only while an icon is shown; without a capture the call does
         // nothing.
-        if(_playerUI.moveOnCooldown.gameObject.activeSelf)
+        if(_playerUI && _playerUI.moveOnCooldown.gameObject.activeSelf)
         {
             _playerUI.moveOnCooldown.SetInitialProgress(seconds, true);
         }

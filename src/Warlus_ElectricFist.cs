@@ -36,7 +36,8 @@ public class Warlus_ElectricFist : CustomMoveLogic
                     _electricirtyTimeLeft -= GameplayController.InputDeltaTime;
                 }
 
-                _playerUI.moveOnCooldown.UpdateProgress(deltaTime);
+                if (_playerUI != null)
+                    _playerUI.moveOnCooldown.UpdateProgress(deltaTime);
                 if (_electricirtyTimeLeft <= 0)
                 {
                     ResetElectricFist();
@@ -54,8 +55,7 @@ public class Warlus_ElectricFist : CustomMoveLogic
         base.Initialize(bcc);
         electricityPercent = 0f;
         int playerID = (int)bcc.Player.index;
-        // Players without a UI slot keep _playerUI null, and the UI calls in OnMoveEnd and
-        // ResetElectricFist would then throw.
+        // Players without a UI slot keep _playerUI null; the UI calls are then skipped.
         if (playerID < BaseMenuController<InGameMenuController>.Instance.uiGameplay.uiGameplayPlayerInfos.Length)
             _playerUI = BaseMenuController<InGameMenuController>.Instance.uiGameplay.uiGameplayPlayerInfos[playerID];
     }
@@ -98,9 +98,12 @@ public class Warlus_ElectricFist : CustomMoveLogic
         _electricirtyTimeLeft = this.electricityPercent * (_isAirMove ? maxElectricityTimeAir : maxElectricityTimeGrounded);
         if (_electricirtyTimeLeft > 0f)
         {
-            _playerUI.moveOnCooldown.gameObject.SetActive(true);
-            _playerUI.moveOnCooldown.SetTexture(electricEffectTexture);
-            _playerUI.moveOnCooldown.SetInitialProgress(_electricirtyTimeLeft, false);
+            if (_playerUI != null)
+            {
+                _playerUI.moveOnCooldown.gameObject.SetActive(true);
+                _playerUI.moveOnCooldown.SetTexture(electricEffectTexture);
+                _playerUI.moveOnCooldown.SetInitialProgress(_electricirtyTimeLeft, false);
+            }
             _shrinkElectricity = true;
         }
         else
@@ -118,7 +121,8 @@ public class Warlus_ElectricFist : CustomMoveLogic
         this.electricityPercent = 0f;
         this.electricityEffect.Deactivate(true);
         this.electricityEffect.gameObject.SetActive(false);
-        this._playerUI.moveOnCooldown.gameObject.SetActive(false);
+        if (this._playerUI != null)
+            this._playerUI.moveOnCooldown.gameObject.SetActive(false);
     }
 
     /// <summary>
