@@ -9,7 +9,9 @@ public class WeightedRandom<T>
 	public static void RandomizeSeed()
 	{
 		// Seeds from clock and uptime values, then reseeds from the first seed's random output.
-		Random.InitState(Math.Abs(((int)(DateTime.Now.Ticks%2147483648L) - (int)(Time.realtimeSinceStartup + 2000)) / (DateTime.Now.Day - (int)DateTime.Now.DayOfWeek*DateTime.Now.DayOfYear)));
+		int divisor = DateTime.Now.Day - (int)DateTime.Now.DayOfWeek*DateTime.Now.DayOfYear;
+		if (divisor == 0) divisor = 1;
+		Random.InitState(Math.Abs(((int)(DateTime.Now.Ticks%2147483648L) - (int)(Time.realtimeSinceStartup + 2000)) / divisor));
         Random.InitState(Math.Abs((int)((Random.value * DateTime.Now.Ticks) * Random.Range(0,2) + Random.value * Time.realtimeSinceStartup * Random.Range(1f,3f)) + 1 ));
 	}
 
