@@ -112,7 +112,7 @@ public class WhipGrabber : CustomMoveLogic
 
                         // Ground grabs lock the victim at move start. Air grabs never call
                         // EnterGrab, so in the air only the grabber moves.
-                        if (!airGrab && !_character.BehaviourState.IsGrabbed)
+                        if (!airGrab && !_character.BehaviourState.IsGrabbed && _character.Controller.GrabVictim.Grabber != _character)
                         {
                             EnterGrab();
                         }
