@@ -252,8 +252,8 @@ public class XWeaponTrailAdvanced : MonoBehaviour
 
     private System.Collections.IEnumerator ActivateDelayedCR(float timeout)
     {
-        // Waits exactly one frame. The delay value itself is not used.
-        yield return null;
+        // Waits for the given delay before activating.
+        yield return new WaitForSeconds(timeout);
         this.Activate();
     }
 
