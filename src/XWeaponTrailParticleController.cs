@@ -39,8 +39,12 @@ public class XWeaponTrailParticleController : MonoBehaviour
 
     private void Deactivate()
     {
-        // Assumes Activate has already filled the list. Disabling before the first Activate
-        // finishes would hit a null list.
+        // Nothing to stop if Activate has not yet filled the list, as when disabled before the
+        // first Activate finishes.
+        if (this.fxActivators == null)
+        {
+            return;
+        }
         for (int i = 0; i < this.fxActivators.Count; i++)
         {
             this.fxActivators[i].StopEmission(true, false);
