@@ -171,8 +171,9 @@ public class Shine : SimpleCustomMoveLogic
 		projectile.bodyPart = BodyPart.root;
 		projectile.damageOnHit *= 1.2f;
 		Vector3 initialMovementVector = p.InitialMovementVector;
-		// X is flipped only when the projectile travels the way the character faces, so it always
-		// leaves in the facing direction; Y is kept.
+		// The copy is cast in the reflector's facing, which multiplies X by its direction sign. Both
+		// tests hold only for a right-facing reflector, so X is negated then and kept otherwise: the
+		// projectile goes back the way it came either way. Y is kept.
 		if ((initialMovementVector.x * (float)base._character.DirectionSign > 0f && initialMovementVector.x > 0f) || (initialMovementVector.x * (float)base._character.DirectionSign < 0f && initialMovementVector.x < 0f))
 		{
 			initialMovementVector.x = 0f - initialMovementVector.x;
