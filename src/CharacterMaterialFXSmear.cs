@@ -130,24 +130,20 @@ public class CharacterMaterialFXSmear : CharacterMaterialFX
 
 	public void ToggleSandCovered(bool value, float fadeTime = 0f)
 	{
+		if (this.sandFadeOutRoutine != null)
+		{
+			base.StopCoroutine(this.sandFadeOutRoutine);
+			this.sandFadeOutRoutine = null;
+		}
 		if (value)
 		{
 			// Order matters: the sand material is added before fading in, and faded out before
 			// being removed.
-			if (this.sandFadeOutRoutine != null)
-			{
-				base.StopCoroutine(this.sandFadeOutRoutine);
-				this.sandFadeOutRoutine = null;
-			}
 			this.AddExtraMaterialOnAllCharacterMeshes(this.materialSand, false);
 			this.FadeSandCovered(false, fadeTime);
 		}
 		else if (fadeTime > 0f && base.gameObject.activeInHierarchy)
 		{
-			if (this.sandFadeOutRoutine != null)
-			{
-				base.StopCoroutine(this.sandFadeOutRoutine);
-			}
 			this.sandFadeOutRoutine = base.StartCoroutine(this.FadeOutAndRemoveSandCR(fadeTime));
 		}
 		else
