@@ -365,7 +365,7 @@ public class CharacterMovement : MonoBehaviour
 
         float timeToReachMaxFall = Mathf.Abs(_character.CharacterInfo.physics.maxFreeFallSpeed) / wByG;
 
-        float fallSpeedEquilibrium = (height - (-wByG * Mathf.Pow(timeToReachMaxFall, 2)) / 2) / Mathf.Abs(_character.CharacterInfo.physics.maxFreeFallSpeed);
+        float fallSpeedEquilibrium = (height - (wByG * Mathf.Pow(timeToReachMaxFall, 2)) / 2) / Mathf.Abs(_character.CharacterInfo.physics.maxFreeFallSpeed);
        
         float ret = timeToReachMaxFall + fallSpeedEquilibrium;
         return ret;
@@ -1668,7 +1668,7 @@ public class CharacterMovement : MonoBehaviour
         float angleRot = rot.eulerAngles.z;
         float forceMultiplier = Mathf.Sin(angleRot * Mathf.Deg2Rad) * Mathf.Sqrt((diDirection.x * diDirection.x + diDirection.y * diDirection.y));
         float rotVal = forceMultiplier * forceMultiplier * 18f;
-        float lhsRightOrLeft = Mathf.Sign(Vector3.Cross(_externalForce, diDirection).y);
+        float lhsRightOrLeft = Mathf.Sign(Vector3.Cross(_externalForce, diDirection).z);
         _character.Controller.LastHitData.knockback = Quaternion.Euler(0, 0, lhsRightOrLeft * rotVal) * _externalForce;
     }
 
@@ -1887,11 +1887,11 @@ public class CharacterMovement : MonoBehaviour
             // The axis that lost the most velocity to collision picks which normal to reflect on.
             if (Math.Abs(tmpVelocity.x - _velocity.x) > Math.Abs(tmpVelocity.y - _velocity.y))
             {
-                reflectionNormal = verticalCollisionNormal ?? horizontalCollisionNormal;
+                reflectionNormal = horizontalCollisionNormal ?? verticalCollisionNormal;
             }
             else
             {
-                reflectionNormal = horizontalCollisionNormal ?? verticalCollisionNormal;
+                reflectionNormal = verticalCollisionNormal ?? horizontalCollisionNormal;
             }
 
             if (reflectionNormal != null)
@@ -2303,7 +2303,7 @@ public class CharacterMovement : MonoBehaviour
         _reachApexAproxTime = jv.JumpDuration;
 
         //here set ease cuad values acording to the charVars
-        if (_externalForce.x > 0 && _externalForce.x > GameplayController.GAMEPLAY_CONFIG.hitOptions.lightHurtLimit)
+        if (Mathf.Abs(_externalForce.x) > GameplayController.GAMEPLAY_CONFIG.hitOptions.lightHurtLimit)
         {
             if (GameplayController.GAMEPLAY_CONFIG.physicsOptions.jumpEaseType != EaseType.None)
             {
