@@ -549,7 +549,7 @@ public class FuzzyAI
 				{
 					CalculatePath(AIReactionType.GoToSafety, currentOpponent);
 				}
-				if (simulatedInputForMove.Count > 0)
+				if (simulatedInputForMove != null && simulatedInputForMove.Count > 0)
 				{
 					for (int i = 0; i < simulatedInputForMove.Count; i++)
 					{
@@ -1136,7 +1136,7 @@ public class FuzzyAI
 			side = 0f - side;
 			otherSideChecked = true;
 		}
-		return bestCell.position;
+		return bestCell != null ? bestCell.position : currentPosition;
 	}
 
 	/// <summary>
@@ -1725,6 +1725,8 @@ public class FuzzyAI
 				// kept.
 				bool followRules = UnityEngine.Random.value < newRuleCompliance;
 				movements.Clear();
+				// A local copy, so the combo weighting below lasts for this decision only.
+				float attackWeight = this.attackWeight;
 				if ((bool)self.Character.CurrentMove.Move && currentOpponent.BehaviourState.IsStunned)
 				{
 					// While attacking a stunned opponent, the movement weight becomes 1 -
@@ -2241,7 +2243,7 @@ public class FuzzyAI
 		int firstMoveIndex = movements.Count;
 		float desirability;
 		int filterCount;
-		float aggressiveness = aiInfo.advancedOptions.aggressiveness;
+		float aggressiveness = attackWeight;
 		MovesHelper movesHelper = self.Character.MovesHelper;
 		AIReactionParameters reactionParameters = aiInfo.advancedOptions.reactionParameters;
 		for (int i = 0; i < movesHelper.Moves.Length; i++)
@@ -2600,7 +2602,7 @@ public class FuzzyAI
 				else if (aiInfo.advancedOptions.attackDesirabilityCalculation == AIAttackDesirabilityCalculation.Min)
 				{
 					// Disabled filters are passed as +infinity so they never become the minimum.
-					desirability = MinValue(aiInfo.advancedOptions.reactionParameters.enableAttackTypeFilter ? attackTypeScore : float.PositiveInfinity, aiInfo.advancedOptions.reactionParameters.enableRageFilter ? rageScore : float.PositiveInfinity, aiInfo.advancedOptions.reactionParameters.enableDistanceFilter ? distanceScore : float.PositiveInfinity, aiInfo.advancedOptions.reactionParameters.enableHitConfirmTypeFilter ? hitConfirmScore : float.PositiveInfinity, aiInfo.advancedOptions.reactionParameters.enableAttackSpeedFilter ? startupScore : float.PositiveInfinity, aiInfo.advancedOptions.reactionParameters.enableHitTypeFilter ? hitTypeScore : float.PositiveInfinity, aiInfo.advancedOptions.reactionParameters.enableDamageFilter ? damageScore : float.PositiveInfinity, aiInfo.advancedOptions.reactionParameters.enableOrientationFilter ? orientationScore : float.PositiveInfinity, recoveryScore);
+					desirability = MinValue(aiInfo.advancedOptions.reactionParameters.enableAttackTypeFilter ? attackTypeScore : float.PositiveInfinity, aiInfo.advancedOptions.reactionParameters.enableRageFilter ? rageScore : float.PositiveInfinity, aiInfo.advancedOptions.reactionParameters.enableDistanceFilter ? distanceScore : float.PositiveInfinity, aiInfo.advancedOptions.reactionParameters.enableHitConfirmTypeFilter ? hitConfirmScore : float.PositiveInfinity, aiInfo.advancedOptions.reactionParameters.enableAttackSpeedFilter ? startupScore : float.PositiveInfinity, aiInfo.advancedOptions.reactionParameters.enableHitTypeFilter ? hitTypeScore : float.PositiveInfinity, aiInfo.advancedOptions.reactionParameters.enableDamageFilter ? damageScore : float.PositiveInfinity, aiInfo.advancedOptions.reactionParameters.enableOrientationFilter ? orientationScore : float.PositiveInfinity, aiInfo.advancedOptions.reactionParameters.enableAttackSpeedFilter ? recoveryScore : float.PositiveInfinity);
 				}
 			}
 			movements.Add(GetMovementInfo(moveInfo.moveName, desirability * aggressiveness, turnToFaceOpponent: true));
