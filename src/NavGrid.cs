@@ -32,7 +32,7 @@ public class NavGrid  {
 
     public bool IsOneWayPlatform(int posX, int posY)
     {
-        if (posY < 0 || posY >= height)
+        if (posY < 0 || posY >= height || posX < 0 || posX >= width)
         {
             return false;
         }
@@ -41,7 +41,7 @@ public class NavGrid  {
 
 
     public bool IsAir(int posX, int posY) {
-		if(posY<0 || posY>= height)
+		if(posY<0 || posY>= height || posX < 0 || posX >= width)
 			return false;
 		return cells[(posY << mGridWidthLog2) + posX].celType == NavCellType.Air;
 	}
@@ -155,7 +155,7 @@ public class NavGrid  {
     public NavCell GetGroundCellUnderPosition(Vector3 pos, bool onlyGround)
     {
         NavCell NavCell = GetCellAfterWorldCoordinates(pos);
-        var nextCell = GetNeighbour(NavCell, NavDir.Down);
+        var nextCell = NavCell != null ? GetNeighbour(NavCell, NavDir.Down) : null;
 
         while (nextCell != null && ((onlyGround && nextCell.celType != NavCellType.Ground) || (!onlyGround && nextCell.celType == NavCellType.Air)))
         {
@@ -233,9 +233,8 @@ public class NavGrid  {
 
     /// <summary>
     /// Spiral outward from (posX,posY) and return the first cell the validator accepts. Cells off
-    /// the grid are passed as null. Steps are max(posX,posY) squared within a window of half of
-    /// each coordinate: (10,4) gives 100 steps with x in -5..5 and y in -2..2. At (0,0) no cell is
-    /// tested.
+    /// the grid are passed as null. Steps are max(width,height) squared within a window of half of
+    /// the grid each way: a 10 by 4 grid gives 100 steps with x in -5..5 and y in -2..2.
     /// </summary>
     private NavCell CircularSearchAirCell(int posX, int posY, CellValid validator) {
         //https://stackoverflow.com/questions/398299/looping-in-a-spiral
@@ -243,10 +242,10 @@ public class NavGrid  {
         int dx, dy;
         x = y = dx = 0;
         dy = -1;
-        int t = Mathf.Max(posX, posY);
+        int t = Mathf.Max(width, height);
         int maxI = t * t;
-        int halfGridX = posX / 2;
-        int halfGridY = posY / 2;
+        int halfGridX = width / 2;
+        int halfGridY = height / 2;
 
         for (int i = 0; i < maxI; i++)
         {
