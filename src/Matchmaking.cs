@@ -18,6 +18,7 @@ public class Matchmaking : Singleton<Matchmaking> {
     private System.Action<bool> _onPrivateLobbyEntered;
     private float _timeToRestartMatchmaking;
     private UnityEngine.Coroutine startFindingCoroutine;
+    private bool _startFindingRunning;
     private UnityEngine.Coroutine _waitToAcceptCoroutine;
 
     public bool IsMatchmaking {
@@ -156,7 +157,12 @@ public class Matchmaking : Singleton<Matchmaking> {
         if (!silent) {
             this.OnMatchmakingChanged.InvokeSafe(_isMatchmaking);
         }
-        startFindingCoroutine = StartCoroutine(WaitToEnterInitializedState(searchFilters, createAttributes, preserveSession, silent));
+        _startFindingRunning = true;
+        UnityEngine.Coroutine starting = StartCoroutine(WaitToEnterInitializedState(searchFilters, createAttributes, preserveSession, silent));
+        // A start that ran to its end inside StartCoroutine has already cleared the field.
+        if (_startFindingRunning) {
+            startFindingCoroutine = starting;
+        }
     }
 
     private System.Collections.IEnumerator WaitToEnterInitializedState(Brawlout.Multiplayer.SessionSearchFilter[] searchFilters, Brawlout.Multiplayer.SessionAttribute[] createAttributes, bool preserveSession, bool silent = false) {
@@ -197,12 +203,16 @@ public class Matchmaking : Singleton<Matchmaking> {
             }
         }
         else {
+            // StopMatchmaking does nothing once _isMatchmaking is false, so the handler subscribed
+            // by this start is removed here.
+            Brawlout.Multiplayer.MultiplayerSession.Instance.OnStateChanged -= MultiplayerSession_OnStateChanged;
             this.OnMatchmakingChanged.InvokeSafe(_isMatchmaking);
             UnityEngine.Debug.LogError("Failed to start matchmaking");
         }
         // Cleared last, because the state handler treats a null coroutine as "not starting" and
         // stops matchmaking on Initializing or Initialized.
         startFindingCoroutine = null;
+        _startFindingRunning = false;
     }
 
     public bool CreateLocalSession() {
@@ -309,6 +319,12 @@ public class Matchmaking : Singleton<Matchmaking> {
         else if (_waitingToAcceptMatch) {
             if (!Brawlout.Multiplayer.MultiplayerSession.Instance.PreserveSessionForFindSession) {
                 StopMatchmaking(false);
+            }
+            else {
+                // The search goes on in the kept session, so a new opponent needs a fresh countdown
+                // and fresh acceptances.
+                ResetWaitingToAcceptMatch();
+                ResetLobbyAccepted();
             }
             this.OnLobbyInvalid.InvokeSafe();
         }
