@@ -748,8 +748,8 @@ public class MenuSelections : Singleton<MenuSelections>
 	}
 	
 	/// <summary>
-	/// AI slots count as ready. A slot's team is recorded even when it is out of the lobby, so an
-	/// empty slot between players can set lastTeam.
+	/// AI slots count as ready. Only slots in the lobby record their team, so an empty slot between
+	/// players does not set lastTeam.
 	/// </summary>
 	public bool GetAllPlayersCharacterReady()
 	{
@@ -774,9 +774,9 @@ public class MenuSelections : Singleton<MenuSelections>
 				{
 					isOnSameTeam = false;
 				}
-			}
 
-			lastTeam = playerSetup.TeamIndex;
+				lastTeam = playerSetup.TeamIndex;
+			}
 		}
 		
 		// For team battle, we require that at least two different teams are in the game
