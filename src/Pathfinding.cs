@@ -604,7 +604,10 @@ public class Pathfinding : MonoBehaviour
     {
         PathFindingState state = (PathFindingState)asyncresult.AsyncState;
         PathReadyData pReadyData = state.action.EndInvoke(asyncresult);
-        readyOrders.Add(pReadyData);
+        lock (readyOrders)
+        {
+            readyOrders.Add(pReadyData);
+        }
 
         state.pCache.Reset();
         lock (pathCaches)
