@@ -312,9 +312,7 @@ public class StorageHelper : Singleton<StorageHelper>{
 			filePath = Path.Combine (Singleton<StorageHelper>.Instance.PersistentDataPath, filePath);
 			break;
 		case PathType.StreamingAssetsPath:
-			// StreamingAssetsPath also resolves to the persistent data folder here, unlike
-			// ReadFileAsync.
-			filePath = Path.Combine (Singleton<StorageHelper>.Instance.PersistentDataPath, filePath);
+			filePath = Path.Combine (Singleton<StorageHelper>.Instance.StreamingAssertPath, filePath);
 			break;
 		}
 
