@@ -123,7 +123,7 @@ public class Warlus_IceFist : CustomMoveLogic
             && _iceExplodeFrame > _iceGrowStartFrame && currentMove.currentFrame >= _iceExplodeFrame
             && iceFistRenderer.gameObject.activeSelf)
         {
-            _iceExplodeComponent.ExplodeIce(_character.IsFacingRight, true);
+            _iceExplodeComponent.ExplodeIce(!_character.IsFacingRight, true);
         }
     }
 
