@@ -168,6 +168,14 @@ public class LobbySlotTests : IDisposable
 		human.LobbyStatus = PlayerLobbyStatus.CharacterSelectReady;
 		Assert.True(menu.GetAllPlayersCharacterReady());
 
+		// A team match needs two teams among those playing; the empty slot between them, left on the
+		// other team, does not count.
+		menu.Teams = true;
+		menu.GetPlayerSetup(1).TeamIndex = 1;
+		Assert.False(menu.GetAllPlayersCharacterReady());
+		cpu.TeamIndex = 1;
+		Assert.True(menu.GetAllPlayersCharacterReady());
+
 		// After the match the lobby is kept once everyone who played reached the results.
 		Assert.False(menu.AllPlayersInMatchResult());
 		menu.ResetLobbyStatusAndInputs(PlayerLobbyStatus.MatchResults, false);
@@ -279,6 +287,20 @@ public class MatchmakingSessionTests : IClassFixture<SessionWorld>, IDisposable
 		EngineLoop.Run(900);
 		Assert.Equal(SessionState.Initialized, session.State);
 		Assert.Null(session.SessionId);
+	}
+
+	[Fact]
+	public void LosingTheHostedLobbyEndsTheSearch()
+	{
+		MultiplayerSession session = MultiplayerSession.Instance;
+		Matchmaking.Instance.StartMatchmaking(MultiplayerGameType.QuickMatch);
+		Assert.True(RunUntil(() => session.State == SessionState.SessionJoined));
+
+		// What the Steam session does when the connection drops.
+		session.Reinitialize(SessionLeftReason.Error, "LOBBY_NO_CONNECTION");
+
+		Assert.True(RunUntil(() => session.State == SessionState.Initialized));
+		Assert.False(Matchmaking.Instance.IsMatchmaking);
 	}
 
 	[Fact]
