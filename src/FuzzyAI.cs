@@ -2243,7 +2243,7 @@ public class FuzzyAI
 		int firstMoveIndex = movements.Count;
 		float desirability;
 		int filterCount;
-		float aggressiveness = attackWeight;
+		float aggressiveness = aiInfo.advancedOptions.aggressiveness;
 		MovesHelper movesHelper = self.Character.MovesHelper;
 		AIReactionParameters reactionParameters = aiInfo.advancedOptions.reactionParameters;
 		for (int i = 0; i < movesHelper.Moves.Length; i++)
