@@ -129,7 +129,7 @@ public class PathfindingTests : IDisposable
 		}
 	}
 
-	PathReadyData Search(int jumpHeight, int jumps)
+	PathReadyData Search(int jumpHeight, int jumps, Vector3? end = null)
 	{
 		if (_pathfinding == null)
 		{
@@ -139,7 +139,7 @@ public class PathfindingTests : IDisposable
 		{
 			pathFinding = _pathfinding,
 			startPosition = new Vector3(2f, 2f, 0f),
-			endPosition = new Vector3(13f, 2f, 0f),
+			endPosition = end ?? new Vector3(13f, 2f, 0f),
 			endOnGround = true,
 			jumpHeight = jumpHeight,
 			jumpWidth = jumpHeight,
@@ -190,6 +190,13 @@ public class PathfindingTests : IDisposable
 		Assert.Equal(13, End(ready).posX);
 		Assert.Equal(2, End(ready).posY);
 		Assert.All(ready.path, node => Assert.Equal(NavCellType.Air, node.navCell.celType));
+
+		// A target high in the air (a jumping opponent) with the path to end standing: it ends on the floor below, no
+		// farther to the side than the target is above it.
+		PathReadyData below = Search(3, 2, new Vector3(13f, 6f, 0f));
+		Assert.True(below.pathComplete);
+		Assert.Equal(2, End(below).posY);
+		Assert.InRange(End(below).posX, 9, 15);
 	}
 
 	[Fact]
@@ -206,6 +213,10 @@ public class PathfindingTests : IDisposable
 		Assert.True(tall.IsAir(2, 6));
 		Assert.True(tall.IsOneWayPlatform(1, 6));
 		Assert.False(tall.IsAir(2, 8));
+		// Columns beside the grid are neither air nor a platform, and there is no ground under a point beside it.
+		Assert.False(tall.IsAir(-1, 6));
+		Assert.False(tall.IsOneWayPlatform(5, 5));
+		Assert.Null(tall.GetGroundCellUnderPosition(new Vector3(6f, 3f, 0f), true));
 	}
 
 	[Fact]
