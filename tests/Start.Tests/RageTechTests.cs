@@ -87,6 +87,12 @@ public class RageTechTests : IDisposable
 		// landing techs: the ground tech ends the stun at once.
 		monkey.Damage = 80;
 		WalkUpAndTakeAJab();
+		// The time such a fall takes to the ground: from rest the fighter speeds up for t to its top fall speed v,
+		// covering v * t / 2, then falls on at v, so a height of v * t / 2 + v takes t + 1 seconds.
+		PhysicsData physics = fighter.CharacterInfo.physics;
+		float v = Mathf.Abs(physics.maxFreeFallSpeed);
+		float t = v / Mathf.Abs(GameplayController.GAMEPLAY_CONFIG.gravity * physics.weight);
+		Assert.Equal(t + 1f, fighter.Movement.GetFallTime(v * t / 2f + v), 3);
 		DodgeJustBeforeLanding();
 		StartedGame.RunUntil(() => fighter.CurrentMove.Move);
 		Assert.Equal("TechGround", MatchTests.MoveName(fighter));

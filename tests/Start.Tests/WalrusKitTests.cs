@@ -62,6 +62,8 @@ public class WalrusKitTests : IDisposable
 		IceFistExplosionFxActivator shards = UnityEngine.Object.FindObjectOfType<IceFistExplosionFxActivator>();
 		Assert.Equal(1f, shards.percent);
 		Assert.Equal(0f, fist.icePercent);
+		// The shards burst the way the walrus faces (right here, so unturned).
+		Assert.Equal(0f, Mathf.DeltaAngle(shards.transform.rotation.eulerAngles.z, 0f), 1);
 
 		// Up special beside the monkey: the pillar rises from the pool under both, hits the monkey and lifts the walrus
 		// onto its top, stands its four seconds, breaks and goes back to the pool.
