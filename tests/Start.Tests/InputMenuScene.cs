@@ -5,7 +5,8 @@ using UnityEngine.SceneManagement;
 
 /// <summary>
 /// The MainMenu scene's objects that the input tests go through (scenes are engine content, not in this repo): the
-/// menu controller with its title screen, main menu, settings with the controls tab, and the remap dialog.
+/// menu controller with its title screen, main menu, settings with the controls tab, the remap dialog, and the message
+/// that any pad may confirm.
 /// </summary>
 public static class InputMenuScene
 {
@@ -46,6 +47,13 @@ public static class InputMenuScene
 		dialog.selectedInput.label = dialog.selectedInput.gameObject.AddComponent<UILabel>();
 		dialog.autoCancelLabel = Child(dialog.gameObject, "AutoCancel").AddComponent<UILabel>();
 		menu.customizeInputDialog = dialog;
+
+		// The message that any pad may confirm, with its OK button.
+		MessageModalDialogAnyController message = View<MessageModalDialogAnyController>(root, "MessageDialogAnyController", MenuViewType.DialogWindow);
+		message.messageLabel = Child(message.gameObject, "Message").AddComponent<UILabel>();
+		message.buttonOk = Widget<UISelectableWidget>(message.gameObject, "Ok");
+		message.labelOk = message.buttonOk.gameObject.AddComponent<UILabel>();
+		menu.messageDialogAnyController = message;
 
 		// The notification that a pad was plugged in or out.
 		UINotificationSliding notification = Child(root, "Notification").AddComponent<UINotificationSliding>();

@@ -95,6 +95,19 @@ public class InputMenuTests
 			Assert.True(Holds(fighter, pad, PadA, InputButton.ButtonA));
 			Object.Destroy(fighter.gameObject);
 
+			// A message that any pad may confirm ignores the confirm while its OK button counts down, and takes it after.
+			int confirmed = 0;
+			menu.ShowMessageDialogAnyInput("SIGN_IN_STATE_CHANGED", true, delegate { confirmed++; });
+			Tap(pad, PadA);
+			EngineLoop.Run(3);
+			Assert.Same(menu.messageDialogAnyController, menu.GetActiveView());
+			Assert.Equal(0, confirmed);
+			StartedGame.RunUntil(() => menu.messageDialogAnyController.buttonOk.IsEnabled);
+			Tap(pad, PadA);
+			EngineLoop.Run(3);
+			Assert.Same(menu.mainMenuView, menu.GetActiveView());
+			Assert.Equal(1, confirmed);
+
 			// Back at the title screen, A on the pad that the main player already holds leaves it again.
 			EntryPoint.Instance.LoadMainMenu(false, null, true);
 			StartedGame.RunUntil(() => MainMenuController.Instance != menu && !EntryPoint.Instance.IsLoading);
