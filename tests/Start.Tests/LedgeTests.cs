@@ -177,11 +177,23 @@ public class LedgeTests : IDisposable
 		BrawlerCharacter cpu = MatchTests.Controller(1).Character;
 
 		// The CPU (on the top level, which keeps to its rules most), put below the right edge with its jumps and air dash
-		// spent, recovers with it.
-		cpu.Movement.SetPositionAndRotation(new Vector3(11f, -3f, 0f), cpu.transform.rotation);
-		cpu.BehaviourState.AvailableJumps = 0;
-		cpu.Movement.LastDashAt = GameplayController.Instance.GameplayTime;
-		StartedGame.RunUntil(() => MatchTests.MoveName(cpu) == "Recovery");
+		// spent, recovers with it. A decision against the rules (one in ten at this level) may play an air attack
+		// instead and let it fall out of reach: such a fall puts it back.
+		Action putBelowTheEdge = () =>
+		{
+			cpu.Movement.SetPositionAndRotation(new Vector3(11f, -3f, 0f), cpu.transform.rotation);
+			cpu.BehaviourState.AvailableJumps = 0;
+			cpu.Movement.LastDashAt = GameplayController.Instance.GameplayTime;
+		};
+		putBelowTheEdge();
+		StartedGame.RunUntil(() =>
+		{
+			if (cpu.transform.position.y < -8f && !cpu.CurrentMove.Move)
+			{
+				putBelowTheEdge();
+			}
+			return MatchTests.MoveName(cpu) == "Recovery";
+		});
 
 		// Meanwhile, far from it, up with the special key in a jump: the hawk, which has no up special of its own, lifts
 		// in the recovery.
